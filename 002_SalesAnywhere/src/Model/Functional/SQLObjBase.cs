@@ -1,0 +1,149 @@
+using SQLite;
+using System;
+using System.Collections.Generic;
+
+namespace SalesAnywhere.Model.Functional
+{
+    /// <summary>
+    /// Keeps one shared static connection. Every operation opens it and then closes it, so nothing
+    /// stays open between calls.
+    /// </summary>
+    public class SQLObjBase
+    {
+        protected static object syncer = new object();
+        protected static SQLiteConnection Db { get; set; }
+
+        protected static bool Open(string dataBasePath)
+        {
+            try
+            {
+                // Each call replaces Db without closing the previous connection, and the open
+                // itself is not under syncer.
+                Db = new SQLiteConnection(dataBasePath, true);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        protected static bool Close()
+        {
+            try
+            {
+                if (Db != null)
+                {
+                    lock (syncer)
+                    {
+                        Db.Close();
+                    }
+                }
+                // Db is cleared even when it was already null. If Close throws, the method returns
+                // false before this line, so Db stays set.
+                Db = null;
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public static bool Delete<T>(string databasePath, object Key)
+        {
+            if (Open(databasePath))
+            {
+                try
+                {
+                    lock (syncer)
+                    {
+                        // Errors from the delete are swallowed, so true means only that the
+                        // database could be opened, not that a row was removed.
+                        Db.Delete<T>(Key);
+                    }
+                }
+                catch
+                {
+
+                }
+                finally
+                {
+                    Close();
+                }
+                return true;
+            }
+            return false;
+        }
+
+        public static bool Delete(string databasePath, object obj)
+        {
+            if (Open(databasePath))
+            {
+                try
+                {
+                    lock (syncer)
+                    {
+                        Db.Delete(obj);
+                    }
+                }
+                catch
+                {
+
+                }
+                finally
+                {
+                    Close();
+                }
+                return true;
+            }
+            return false;
+        }
+
+        public static bool Update(string databasePath, object obj)
+        {
+            if (Open(databasePath))
+            {
+                lock (syncer)
+                {
+                    // Unlike Delete, an exception here skips Close and propagates to the caller
+                    // with the connection left open.
+                    Db.Update(obj);
+                }
+                Close();
+                return true;
+            }
+            return false;
+        }
+
+        public static int Insert(string databasePath, object obj)
+        {
+            // Stays -1 when the database cannot be opened; otherwise holds the count that Insert
+            // returns.
+            int id = -1;
+            if (Open(databasePath))
+            {
+                lock (syncer)
+                {
+                    id = Db.Insert(obj);
+                }
+                Close();
+            }
+            return id;
+        }
+
+        public static bool InsertAll<T>(string databasePath, List<T> obj)
+        {
+            if (Open(databasePath))
+            {
+                lock (syncer)
+                {
+                    Db.InsertAll(obj);
+                }
+                Close();
+                return true;
+            }
+            return false;
+        }
+    }
+}

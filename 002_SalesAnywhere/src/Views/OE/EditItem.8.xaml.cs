@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace SalesAnywhere.Views.OE
+{
+	public partial class EditItem : ContentPage
+	{
+	}
+}
