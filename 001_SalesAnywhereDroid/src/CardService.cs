@@ -1,5 +1,4 @@
 using System;
-using SalesAnywhere.Webservices;
 using SalesAnywhere.Droid;
 using SalesAnywhere.Interface;
 using Xamarin.Forms;

@@ -26,7 +26,6 @@ using Android.Net;
 using Plugin.DownloadManager;
 using Plugin.DownloadManager.Abstractions;
 using Xamarin.Forms;
-using SalesAnywhere.Webservices;
 
 using FFImageLoading.Forms.Platform;
 using System.Linq;
@@ -54,6 +53,11 @@ namespace SalesAnywhere.Droid
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             Download();
             DependencyService.Register<SalesAnywhere.Droid.Platform.UserContactsService>();
+            DependencyService.Register<SalesAnywhere.Droid.WebService>();
+            DependencyService.Register<SalesAnywhere.Droid.Platform.AndroidDownloader>();
+            DependencyService.Register<SalesAnywhere.Droid.Platform.AndroidBlueToothService>();
+            DependencyService.Register<SalesAnywhere.Droid.CardService>();
+            DependencyService.Register<SalesAnywhere.Droid.AndroidNotificationManager>();
 
             // Forms and its plugins are initialised before LoadApplication, which builds pages
             // that rely on them.

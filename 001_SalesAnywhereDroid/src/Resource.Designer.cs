@@ -206,6 +206,8 @@ namespace SalesAnywhere.Droid {
 			
 			public const int btn_radio_on_to_off_mtrl_animation = 2131165289;
 			
+			public const int butterfly = 2131165604;
+			
 			public const int Camera = 2131165290;
 			
 			public const int Camera24 = 2131165291;
@@ -839,6 +841,32 @@ namespace SalesAnywhere.Droid {
 			}
 			
 			private Drawable() {
+			}
+		}
+		
+		public class Id {
+			
+			public const int toolbar = 2131230720;
+			
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+		}
+		
+		public class Layout {
+			
+			public const int Tabbar = 2131427328;
+			
+			public const int Toolbar = 2131427329;
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
 			}
 		}
 	}

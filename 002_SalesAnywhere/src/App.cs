@@ -1,5 +1,4 @@
 using Plugin.FirebasePushNotification;
-using SalesAnywhere.Tables;
 using SalesAnywhere.Model.Functional;
 using System;
 using System.Collections.Generic;

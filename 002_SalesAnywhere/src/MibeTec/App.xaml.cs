@@ -1,17 +1,16 @@
 using Plugin.FirebasePushNotification;
-using MibeTec.Interface;
-using MibeTec.Model.Functional;
+using SalesAnywhere.Interface;
+using SalesAnywhere.Model.Functional;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static MibeTec.Model.Functional.PropertyHelper;
-using static MibeTec.Model.Functional.UtilityHelper;
-using static MibeTec.Model.Functional.Setting;
-using static MibeTec.Model.Functional.WS;
-using static MibeTec.Model.Functional.Utility;
+using static SalesAnywhere.Model.Functional.PropertyHelper;
+using static SalesAnywhere.Model.Functional.Setting;
+using static SalesAnywhere.Model.Functional.WS;
+using static SalesAnywhere.Model.Functional.Utility;
 
-namespace MibeTec
+namespace SalesAnywhere
 {
     public partial class App : Application
     {
@@ -38,7 +37,7 @@ namespace MibeTec
 
             NewWS();
 
-            SessionInfo Session = SessionInfo;
+            SessionInfo Session = PropertyHelper.SessionInfo;
             if (Session != null)
             {
                 WS.Session = Session;

@@ -5,11 +5,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using SalesAnywhere.ApiData;
-using SalesAnywhere.Data;
 using SalesAnywhere.Model;
 using SalesAnywhere.Object;
-using SalesAnywhere.APICall;
 using SkiaSharp;
 
 namespace SalesAnywhere.Views

@@ -4,9 +4,6 @@ using Xamarin.Forms.Xaml;
 using SQLiteNetExtensions;
 using System.Web.Services;
 using System.Runtime;
-using SalesAnywhere.Controls;
-using SalesAnywhere.ViewModels;
-using SalesAnywhere.Data;
 using SQLite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -19,12 +16,6 @@ namespace SalesAnywhere.Views
 	public partial class AddCustomer : ContentPage
     {
         
-
-        public AddCustomer ()
-		{
-			// Must run first; it builds the controls declared in the page's XAML.
-			InitializeComponent ();
-		}
 
         /// <summary>
         /// Each call builds a fresh template whose factory creates new views per row, so no control

@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddCustomer : ContentPage
     {
        

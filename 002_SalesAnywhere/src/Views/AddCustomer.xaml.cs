@@ -6,8 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using Period = SalesAnywhere.Model.Class.Period;
-using Fiscal = SalesAnywhere.Model.Class.Fiscal;
 using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Services;
 using System.Timers;

@@ -1,30 +1,22 @@
-using SalesAnywhere.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing;
 using ZXing.Net.Mobile.Forms;
-using SalesAnywhere.Data;
 using SQLiteNetExtensions.Extensions;
 using Rg.Plugins.Popup.Pages;
-using SalesAnywhere.Controls;
 using SQLite;
 using System.Net.Http;
-using Emit.SalesAnywhere.Object;
 using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Services;
-using SalesAnywhere.Controls.Alert_popup_menu;
 using Newtonsoft.Json;
 using MonkeyCache.FileStore;
 using FFImageLoading.Forms;
-using static SalesAnywhere.ViewModels.Productssearch_ViewModel;
 using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
 using Plugin.DeviceSensors;
 using DLToolkit.Forms.Controls;
-using static SalesAnywhere.Controls.CustomerTypePopup;
-using static SalesAnywhere.ViewModels.ProductsFilter_ViewModel;
 using Xamarin.Essentials;
 
 namespace SalesAnywhere.Views

@@ -4,9 +4,6 @@ using Xamarin.Forms.Xaml;
 using SQLiteNetExtensions;
 using System.Web.Services;
 using System.Runtime;
-using SalesAnywhere.Controls;
-using SalesAnywhere.ViewModels;
-using SalesAnywhere.Data;
 using SQLite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -14,7 +11,6 @@ using MonkeyCache.FileStore;
 using SalesAnywhere.Object;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using Emit.SalesAnywhere.Object;
 
 namespace SalesAnywhere.Views
 {

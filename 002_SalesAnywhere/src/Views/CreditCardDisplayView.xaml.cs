@@ -1,4 +1,3 @@
-using SalesAnywhere.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

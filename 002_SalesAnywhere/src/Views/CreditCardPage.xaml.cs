@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using XamarinFastEntrySample.FastEntry;
 using Rg.Plugins.Popup.Pages;
 using SalesAnywhere.ViewModel;
 

@@ -1,9 +1,6 @@
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.Entities;
 using System;
 using System.Linq;
-using Toasts.Forms.Plugin.Abstractions;
-using Toast = SalesAnywhere.Helpers.Toast;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SalesAnywhere.Model.Functional;

@@ -1,11 +1,6 @@
-using SalesAnywhere.Common;
-using SalesAnywhere.Models;
-using SalesAnywhere.Services;
-using SalesAnywhere.Services.ZebraScanner;
 using System;
 using SignaturePad.Forms;
 using Xamarin.Forms;
-using System.Web;
 
 namespace SalesAnywhere.Views
 {

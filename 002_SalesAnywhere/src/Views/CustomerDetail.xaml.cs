@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using Plugin.DeviceSensors;
-using SalesAnywhere.Model.DTO;
 using static SalesAnywhere.Model.Functional.Utility;
 using static SalesAnywhere.Model.Functional.WS;
 

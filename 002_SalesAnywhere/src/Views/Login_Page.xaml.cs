@@ -9,7 +9,6 @@ using System.Net.Mail;
 using SalesAnywhere.ViewModel;
 using System.Net.Http;
 using Rg.Plugins.Popup.Services;
-using SalesAnywhere.Views.PopupPage;
 using System.Linq;
 using System.Threading.Tasks;
 using Plugin.DeviceSensors;

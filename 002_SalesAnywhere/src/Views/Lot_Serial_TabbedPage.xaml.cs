@@ -1,6 +1,4 @@
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.Data;
-using SalesAnywhere.Model.Framework;
 using SalesAnywhere.Model.Functional;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -148,7 +146,7 @@ namespace SalesAnywhere.Views
             // The kit tab is found by its title, so this relies on KitComponent's Title being
             // exactly "Kit Component".
             if (CurrentPage.Title == "Kit Component")
-                await ((SalesAnywhere.Views.OE.KitComponent)CurrentPage).UpdateView();
+                await ((SalesAnywhere.Views.OE.KitComponentPage)CurrentPage).UpdateView();
         }
 
     }

@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.WSObj;
 using SalesAnywhere.Object;
 using SQLite;
 using Xamarin.Forms;

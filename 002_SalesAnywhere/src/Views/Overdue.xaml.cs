@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Resx;
 using SalesAnywhere.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using SalesAnywhere.Controls.Frame;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using System;

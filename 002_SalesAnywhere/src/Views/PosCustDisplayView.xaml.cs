@@ -216,7 +216,7 @@ namespace SalesAnywhere.Views
                     Model.Class.Customer selectedCustomer = item as Model.Class.Customer;
                     if (Utility.LastPromotion != null)
                     {
-                        Model.Class.PromotionReturnInfo info = await Utility.GetPromotion(Utility.LastPromotion.ScannedString, selectedCustomer.customerId);
+                        Model.Class.Promotion info = await Utility.GetPromotion(Utility.LastPromotion.ScannedString, selectedCustomer.customerId);
                         // A result code of "002" blocks this customer for the scanned promotion,
                         // and the selection stops before any customer data is loaded.
                         if (info.ReturnResult == "002")

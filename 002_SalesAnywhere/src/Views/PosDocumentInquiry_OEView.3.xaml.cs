@@ -8,11 +8,6 @@ namespace SalesAnywhere.Views
 {
     public partial class PosDocumentInquiry_OEView : StackLayout
     {
-        public PosDocumentInquiry_OEView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the layout in code. Field names must match those the gk and gl template loaders
         /// and event handlers expect.

@@ -8,9 +8,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SalesAnywhere.Classes;
 
-using DataManager2;
 
 namespace SalesAnywhere.Views
 {

@@ -44,7 +44,7 @@ namespace SalesAnywhere.Views
 				// edges.
 				frame_2.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_2.BorderColor = Color.Transparent;
-				frame_2.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_2.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_2 = new Label {};
 				// The binding path is resolved against the row's BindingContext by name, so it
 				// must match the property name exactly, including case. A missing property leaves
@@ -61,7 +61,7 @@ namespace SalesAnywhere.Views
 				frame_3.VerticalOptions = LayoutOptions.StartAndExpand;
 				frame_3.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_3.BorderColor = Color.Transparent;
-				frame_3.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_3.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_3 = new Label {};
 				label_3.SetBinding(Label.TextProperty, new Binding("orderNo", BindingMode.Default, null, null, null, null));
 				label_3.TextColor = Color.Black;
@@ -75,7 +75,7 @@ namespace SalesAnywhere.Views
 				frame_4.VerticalOptions = LayoutOptions.StartAndExpand;
 				frame_4.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_4.BorderColor = Color.Transparent;
-				frame_4.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_4.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_4 = new Label {};
 				label_4.SetBinding(Label.TextProperty, new Binding("custNo", BindingMode.Default, null, null, null, null));
 				label_4.TextColor = Color.Black;
@@ -89,7 +89,7 @@ namespace SalesAnywhere.Views
 				frame_5.VerticalOptions = LayoutOptions.StartAndExpand;
 				frame_5.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_5.BorderColor = Color.Transparent;
-				frame_5.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_5.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_5 = new Label {};
 				label_5.SetBinding(Label.TextProperty, new Binding("custName", BindingMode.Default, null, null, null, null));
 				label_5.TextColor = Color.Black;
@@ -103,7 +103,7 @@ namespace SalesAnywhere.Views
 				frame_6.VerticalOptions = LayoutOptions.StartAndExpand;
 				frame_6.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_6.BorderColor = Color.Transparent;
-				frame_6.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_6.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_6 = new Label {};
 				label_6.SetBinding(Label.TextProperty, new Binding("shipToName", BindingMode.Default, null, null, null, null));
 				label_6.TextColor = Color.Black;
@@ -117,7 +117,7 @@ namespace SalesAnywhere.Views
 				frame_7.VerticalOptions = LayoutOptions.StartAndExpand;
 				frame_7.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_7.BorderColor = Color.Transparent;
-				frame_7.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_7.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_7 = new Label {};
 				// Binds to the formatted tax string, not a raw number, so any number formatting
 				// has to happen in the bound property.
@@ -136,7 +136,7 @@ namespace SalesAnywhere.Views
 				frame_8.VerticalOptions = LayoutOptions.StartAndExpand;
 				frame_8.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_8.BorderColor = Color.Transparent;
-				frame_8.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_8.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_8 = new Label {};
 				label_8.SetBinding(Label.TextProperty, new Binding("netTotalFMT", BindingMode.Default, null, null, null, null));
 				label_8.TextColor = Color.Black;
@@ -151,7 +151,7 @@ namespace SalesAnywhere.Views
 				frame_9.VerticalOptions = LayoutOptions.StartAndExpand;
 				frame_9.Padding = new Thickness(0d, 0d, 0d, 0d);
 				frame_9.BorderColor = Color.Transparent;
-				frame_9.HasShadow = (Boolean)new BoolTypeConverter().ConvertFromInvariantString("False");
+				frame_9.HasShadow = (Boolean)new System.ComponentModel.BooleanConverter().ConvertFromInvariantString("False");
 				var label_9 = new Label {};
 				// The last-user column is centred, unlike the left-aligned text columns and the
 				// right-aligned amounts.

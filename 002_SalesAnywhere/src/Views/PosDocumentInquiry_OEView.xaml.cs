@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.DataAdapter;
 using SalesAnywhere.Model.Functional;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

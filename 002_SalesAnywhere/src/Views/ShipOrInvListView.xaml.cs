@@ -3,7 +3,6 @@ using SalesAnywhere.Model.Functional;
 using Plugin.DeviceSensors;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Toasts.Forms.Plugin.Abstractions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

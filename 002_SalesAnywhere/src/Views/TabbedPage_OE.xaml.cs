@@ -12,7 +12,6 @@ using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Views;
 using SalesAnywhere.Views.OE;
-using SalesAnywhere.Localization;
 
 namespace SalesAnywhere.Views
 {

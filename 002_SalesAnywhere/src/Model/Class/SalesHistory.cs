@@ -427,4 +427,15 @@ namespace SalesAnywhere.Model.Class
             }
         }
     }
+
+    /// <summary>
+    /// One lot ("0") or serial ("1") row of a sales-history line, as shown by SalesHistorySerialLotPopUp.
+    /// </summary>
+    public class SalesHistorySerialLotUI
+    {
+        public string Type { get; set; }
+        public string Number { get; set; }
+        public string Qty { get; set; }
+        public string Uom { get; set; }
+    }
 }

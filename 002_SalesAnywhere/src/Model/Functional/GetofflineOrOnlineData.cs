@@ -1,4 +1,3 @@
-using SalesAnywhere.Resources;
 using System;
 using System.Collections.Generic;
 using System.Data;

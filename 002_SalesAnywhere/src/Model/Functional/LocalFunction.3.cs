@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using Microsoft.Data.Sqlite;
 using SalesAnywhere.Model.OfflineClass;
-using SalesAnywhere.Models;
-using SalesAnywhere.ViewModels;
 
 namespace SalesAnywhere.Model.Functional
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.OfflineClass;
-using SalesAnywhere.Model.ServiceGateway.SearchWebService;
 
 namespace SalesAnywhere.Model.Functional
 {

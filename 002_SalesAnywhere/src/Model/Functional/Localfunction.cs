@@ -13,7 +13,7 @@ using SalesAnywhere.Model.Functional;
 
 namespace SalesAnywhere.Model.Functional
 {
-    class Localfunction
+    partial class Localfunction
     {
         public static string ErrorString { set; get; }
 

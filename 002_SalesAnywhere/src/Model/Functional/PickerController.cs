@@ -1,7 +1,6 @@
 using Rg.Plugins.Popup.Services;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.OfflineClass;
-using SalesAnywhere.View;
 using SQLite;
 using Xamarin.Forms;
 

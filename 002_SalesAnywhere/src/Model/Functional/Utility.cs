@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Themes;
 using SalesAnywhere.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;

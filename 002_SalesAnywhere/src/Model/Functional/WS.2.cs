@@ -9,11 +9,9 @@ using System.Threading.Tasks;
 #region SalesAnywhere 
 
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Utility.Preference;
 using System.Data;
 using Xamarin.Essentials;
 using System.Globalization;
-using static SalesAnywhere.Utility.Enumeration.AppEnum;
 using MonkeyCache.FileStore;
 
 #endregion

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Data;
 using System.Net.Http;
-using System.Web;
 using MonkeyCache.FileStore;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.OfflineClass;

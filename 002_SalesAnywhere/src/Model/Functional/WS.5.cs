@@ -7,11 +7,9 @@ using System.Web.Services.Protocols;
 using SalesAnywhere.Control;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.OfflineClass;
-using SalesAnywhere.Remote;
 using SalesAnywhere.Views.OE;
 using SQLite;
 using Xamarin.Forms;
-using static SalesAnywhere.Model.OfflineClass.GetOfflineData;
 
 namespace SalesAnywhere.Model.Functional
 {

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using SalesAnywhere.Globalization;
 using Xamarin.Forms;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using SalesAnywhere.Util.CConstants;
 using SalesAnywhere.Model.Functional;
 using System.Threading.Tasks;
 using System.Linq;

@@ -2,11 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Web.Services.Protocols;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.DataServce;
 using System.Collections.Generic;
-using SalesAnywhere.Model.Class.ABCProduct;
-using SalesAnywhere.Model.Class.AR;
-using SalesAnywhere.Model.Class.OE;
 using System.Data;
 using System.Collections.ObjectModel;
 

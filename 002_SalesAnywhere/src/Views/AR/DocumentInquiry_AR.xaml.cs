@@ -2,7 +2,6 @@ using Rg.Plugins.Popup.Services;
 using SalesAnywhere.Interface;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Model.Navigation;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

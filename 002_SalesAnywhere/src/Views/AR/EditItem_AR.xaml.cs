@@ -5,7 +5,6 @@ using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static SalesAnywhere.Views.Home.EditItem;
 
 namespace SalesAnywhere.Views.AR
 {

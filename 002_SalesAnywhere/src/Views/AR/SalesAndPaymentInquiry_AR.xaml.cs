@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Toasts.Forms.Plugin.Abstractions;
 using SalesAnywhere.Object;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;

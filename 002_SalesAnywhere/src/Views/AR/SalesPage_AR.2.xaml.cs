@@ -1,12 +1,7 @@
-using System.Web;
-using SalesAnywhere.Data;
 using SalesAnywhere.Object;
-using SalesAnywhere.Popup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SQLite;
-using SalesAnywhere.Format;
-using SalesAnywhere.Language;
 using SalesAnywhere.Views;
 using ZXing.Net.Mobile.Forms;
 using ZXing;
@@ -15,7 +10,6 @@ using Rg.Plugins.Popup.Extensions;
 
 namespace SalesAnywhere.Views.AR
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SalesPage_AR : CustContentPage
 	{
 		private ToolbarItem cameraButton;
@@ -63,11 +57,6 @@ namespace SalesAnywhere.Views.AR
 		private Button Tablet_PaymentButton;
 		private Button Tablet_VoidButton;
 		private Button Tablet_PrintButton;
-
-		public SalesPage_AR()
-		{
-			InitializeComponent();
-		}
 
 		/// <summary>
 		/// Builds the whole page in code, so no XAML loader runs; phone and tablet trees both exist

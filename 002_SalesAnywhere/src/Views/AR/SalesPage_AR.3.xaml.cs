@@ -11,7 +11,6 @@ using ZXing;
 
 namespace SalesAnywhere.Views.AR
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesPage_AR : CustContentPage
     {
         public static string errMsg = "";

@@ -1,13 +1,11 @@
 using System;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
-using SalesAnywhere.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.AR
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesPage_AR : CustContentPage
     {
         /// <summary>

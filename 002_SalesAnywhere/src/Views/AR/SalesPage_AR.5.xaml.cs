@@ -1,11 +1,5 @@
-using SalesAnywhere.DataService;
-using SalesAnywhere.EventConnect;
-using SalesAnywhere.Localize;
 using SalesAnywhere.Object;
-using SalesAnywhere.Services;
-using SalesAnywhere.Setting;
 using System;
-using System.Ext;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

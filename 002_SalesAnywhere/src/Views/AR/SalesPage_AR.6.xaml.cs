@@ -2,23 +2,12 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SalesAnywhere.Data;
-using SalesAnywhere.Helpers;
-using SalesAnywhere.Services;
 using SalesAnywhere.Object;
 
 namespace SalesAnywhere.Views.AR
 {
     public partial class SalesPage_AR : CustContentPage
     {
-        /// <summary>
-        /// Constructor
-        /// </summary>
-        public SalesPage_AR()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the cell shown for each item line of the sale
         /// </summary>

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using System.Net.NetworkInformation;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
-using SalesAnywhere.Resources;
 using FFImageLoading.Forms;
 using SalesAnywhere.Object;
 using Newtonsoft.Json;
@@ -17,8 +16,6 @@ using ZXing.Net.Mobile.Forms;
 using ZXing;
 using MonkeyCache.FileStore;
 using Xamarin.Essentials;
-using static SalesAnywhere.Object.EnumClass;
-using SalesAnywhere.Model.Data;
 
 namespace SalesAnywhere.Views.OE
 {

@@ -180,21 +180,6 @@ namespace SalesAnywhere.Views.OE
             }
         }
 
-        private void DiscIncludedOnChecked(object sender, CheckedChangedEventArgs e)
-        {
-            // Runs on the main thread because the tax call updates labels. Totals are refreshed
-            // only after the tax has been awaited.
-            Device.BeginInvokeOnMainThread(async () =>
-            {
-                try
-                {
-                    await CalcDocTax();
-                    UpdateOrderTotals();
-                }
-                catch (Exception ex) { throw ex; }
-            });
-        }
-
         private async void AutoCalcTax_Tapped(object sender, EventArgs e)
         {
             // Manual tax request. It is only offered when auto-calculation is off and the app is

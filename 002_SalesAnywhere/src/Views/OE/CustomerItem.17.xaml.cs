@@ -8,12 +8,9 @@ using Xamarin.Forms.Xaml;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
-using SalesAnywhere.Views.CheckOut;
-using SalesAnywhere.Views.OE.OEObject;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerItem : CustContentPage
     {
         async Task LoadInfoFromInvoice(string DocNo)

@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerItem : CustContentPage
     {
         async void Void(object sender, EventArgs e)

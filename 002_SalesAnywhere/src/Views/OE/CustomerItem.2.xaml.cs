@@ -1,11 +1,6 @@
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Model.Functional.Services;
-using SalesAnywhere.Model.Functional.WBService;
 using SalesAnywhere.Object;
-using SalesAnywhere.Views.App;
-using SalesAnywhere.Views.CBPopUp;
-using SalesAnywhere.Views.Popup;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -14,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerItem : CustContentPage
     {
 

@@ -2,8 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SalesAnywhere.Object;
-using SalesAnywhere.Engine;
-using SalesAnywhere.ViewComponent;
 using SalesAnywhere.ViewModel;
 
 namespace SalesAnywhere.Views.OE

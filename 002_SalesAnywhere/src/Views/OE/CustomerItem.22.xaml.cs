@@ -1,22 +1,11 @@
-using SalesAnywhere.CustomUtility;
-using SalesAnywhere.Models.OE;
 using SalesAnywhere.Object;
-using SalesAnywhere.Resx;
-using SalesAnywhere.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\OE\\CustomerItem.xaml")]
     public partial class CustomerItem : CustContentPage
     {
-        public CustomerItem()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Resolves a resource key through TranslateExtension in code, since these controls are
         /// built without XAML markup; ProvideValue gets no service provider.

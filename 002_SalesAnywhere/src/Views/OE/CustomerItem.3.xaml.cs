@@ -9,7 +9,6 @@ using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using static SalesAnywhere.Model.Functional.Utility;
 using static SalesAnywhere.Model.Functional.Sale;
-using static SalesAnywhere.Model.Class.CustomerMaster;
 
 namespace SalesAnywhere.Views.OE
 {

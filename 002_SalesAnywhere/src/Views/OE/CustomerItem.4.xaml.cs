@@ -4,7 +4,6 @@ using SalesAnywhere.Functional;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
-using SalesAnywhere.View;
 using System;
 using System.Collections.Generic;
 using System.Data;

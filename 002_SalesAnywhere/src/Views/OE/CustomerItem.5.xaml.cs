@@ -13,7 +13,6 @@ using SignaturePad.Forms;
 using Xamarin.Essentials;
 using SkiaSharp;
 using ZXing.Net.Mobile.Forms;
-using Toasts.Forms.Plugin.Abstractions;
 using ZXing;
 
 namespace SalesAnywhere.Views.OE

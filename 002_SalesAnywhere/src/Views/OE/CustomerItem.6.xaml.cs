@@ -11,7 +11,6 @@ using SalesAnywhere.Object;
 
 namespace SalesAnywhere.Views.OE
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerItem : CustContentPage
 	{
 		ProgressHelper progress;
@@ -23,10 +22,6 @@ namespace SalesAnywhere.Views.OE
 
 		IOpenFile openfile;
 		IShare share;
-
-		readonly string pdfDirectory;
-		IDownloader downloader;
-		List<KittingItem> tempKittingItems;
 
 		/// <summary>
 		/// Checks every stock line (itemType "1") before posting. It returns whether all of those

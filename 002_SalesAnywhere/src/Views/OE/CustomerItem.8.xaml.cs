@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SalesAnywhere.Control;
-using SalesAnywhere.Helpers;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;

@@ -4,9 +4,7 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using SalesAnywhere.Control;
-using SalesAnywhere.Model.API;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.Data;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
 using SalesAnywhere.ViewModel;
@@ -16,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerItem : CustContentPage
     {
         /// <summary>

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Plugin.Toasts;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
@@ -10,12 +11,11 @@ using SalesAnywhere.Object;
 using SalesAnywhere.Functional;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using static SalesAnywhere.Object.Usings;
 using SelectedItemChangedEventArgs = Xamarin.Forms.SelectedItemChangedEventArgs;
-using SalesAnywhere.Main;
 
 namespace SalesAnywhere.Views.OE
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerItem : CustContentPage
     {
         public string ReferenceText = "";

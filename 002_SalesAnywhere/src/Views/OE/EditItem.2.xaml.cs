@@ -1,4 +1,3 @@
-using SalesAnywhere.CustomControl;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;

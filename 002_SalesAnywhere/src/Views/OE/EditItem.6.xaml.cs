@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Model.Data;
 using SalesAnywhere.Model.Class;
 using System.Threading.Tasks;
 using System.Linq;

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;

@@ -1,9 +1,7 @@
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.Data;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SalesAnywhere.Controller.Notification;
-using SalesAnywhere.Model.ApplcationEventHandlingClass;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.DB;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Views.PopupPages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,8 +1,5 @@
-using SalesAnywhere.AppContext;
-using SalesAnywhere.Localization;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.ViewModels;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

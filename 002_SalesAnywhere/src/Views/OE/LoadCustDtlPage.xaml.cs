@@ -1,6 +1,5 @@
 using System;
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

@@ -1,11 +1,9 @@
 using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.DAO;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.ViewModel;
 using System;

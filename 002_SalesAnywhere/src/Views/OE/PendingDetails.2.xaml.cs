@@ -8,10 +8,7 @@ using SQLite;
 using SalesAnywhere.Model.OfflineClass;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Model.Class;
-using Toasts.Forms.Plugin.Abstractions;
 using Rg.Plugins.Popup.Extensions;
-using SalesAnywhere.Typography;
-using SalesAnywhere.Views.INQ;
 
 namespace SalesAnywhere.Views.OE
 {

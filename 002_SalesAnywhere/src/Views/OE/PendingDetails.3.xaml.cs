@@ -1,18 +1,12 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using Rg.Plugins.Popup.Events;
 using System.Net.NetworkInformation;
 using Rg.Plugins.Popup.Services;
-using SystemDefinitions;
 using MonkeyCache.FileStore;
-using SalesAnywhere.Models;
-using SalesAnywhere.ViewModels;
-using SalesAnywhere.ViewModels.OE;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PendingDetails : ContentPage
     {
         /// <summary>

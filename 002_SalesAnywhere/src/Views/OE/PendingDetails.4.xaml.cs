@@ -8,13 +8,8 @@ using Functional = SalesAnywhere.Model.Functional;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.OfflineClass;
-using SalesAnywhere.Views.IN;
 
 using Newtonsoft.Json;
-using SalesAnywhere.Models.SelectedSalesRepClass;
-using Toasts.Forms.Plugin.Abstractions;
-using SalesAnywhere.Views.Promotion;
-using SalesAnywhere.Model.Functional.PromotionTools;
 
 namespace SalesAnywhere.Views.OE
 {
@@ -87,7 +82,7 @@ namespace SalesAnywhere.Views.OE
                             pending.disAmtOver = false;
 
                             pending.onHold = postedInvoice.onHold;
-                            if (pending.currentStage == Functional.Utility.SALE_STAGE_INVOICE)
+                            if (pending.currentStage == Model.Functional.Utility.SALE_STAGE_INVOICE)
                             {
                                 // A held invoice gets no invoice number, so the order number is
                                 // shown with an on-hold marker.
@@ -96,7 +91,7 @@ namespace SalesAnywhere.Views.OE
                                 else
                                     pending.DocNo = postedInvoice.orderNo + " - " + StringResources.str_IsOnHolded;
                             }
-                            else if (pending.currentStage == Functional.Utility.SALE_STAGE_SHIPMENT)
+                            else if (pending.currentStage == Model.Functional.Utility.SALE_STAGE_SHIPMENT)
                             {
                                 // A held shipment gets no shipment number, so the order number is
                                 // shown with the on-hold marker.
@@ -116,7 +111,7 @@ namespace SalesAnywhere.Views.OE
                             this.conn.Update(pending);
                             this.conn.Close();
                             //New Record Update Orig Return No
-                            if (pending.PostForEdit || !pending.onHold || (pending.onHold && pending.currentStage == Functional.Utility.SALE_STAGE_ORDER))
+                            if (pending.PostForEdit || !pending.onHold || (pending.onHold && pending.currentStage == Model.Functional.Utility.SALE_STAGE_ORDER))
                                 await SalesAnywhere.Model.Functional.Localfunction.UpdateReturnno(pending, postedInvoice);
                         }
                         else
@@ -154,14 +149,14 @@ namespace SalesAnywhere.Views.OE
                             {
                                 pending.DocNo = pending.originOrderNo;
                             }
-                            else if (pending.currentStage == Functional.Utility.INQ_STAGE_INVOICE || pending.currentStage == Utility.INQ_STAGE_SHIP_INVOICE)
+                            else if (pending.currentStage == Model.Functional.Utility.INQ_STAGE_INVOICE || pending.currentStage == Utility.INQ_STAGE_SHIP_INVOICE)
                             {
                                 if (!pending.onHold)
                                     pending.DocNo = postedInvoice.invoiceNo;
                                 else
                                     pending.DocNo = postedInvoice.orderNo + " - " + StringResources.str_IsOnHolded;
                             }
-                            else if (pending.currentStage == Functional.Utility.INQ_STAGE_SHIP)
+                            else if (pending.currentStage == Model.Functional.Utility.INQ_STAGE_SHIP)
                             {
                                 if (!pending.onHold)
                                     pending.DocNo = postedInvoice.shipNo;
@@ -188,13 +183,13 @@ namespace SalesAnywhere.Views.OE
                             this.conn.Update(pending);
                             this.conn.Close();
                             //Inq Order Update
-                            if (pending.PostForEdit || !pending.onHold || (pending.onHold && pending.currentStage == Functional.Utility.INQ_STAGE_ORDER))
+                            if (pending.PostForEdit || !pending.onHold || (pending.onHold && pending.currentStage == Model.Functional.Utility.INQ_STAGE_ORDER))
                                 await SalesAnywhere.Model.Functional.Localfunction.UpdateReturnno(pending, postedInvoice);
                         }
 
                         //Post Payment again if existed
-                        if (pending.PostForEdit || !pending.onHold || ((pending.onHold && pending.postFlag == -1 && pending.currentStage == Functional.Utility.SALE_STAGE_ORDER) ||
-                            (pending.onHold && pending.postFlag != -1 && pending.currentStage == Functional.Utility.INQ_STAGE_ORDER)))
+                        if (pending.PostForEdit || !pending.onHold || ((pending.onHold && pending.postFlag == -1 && pending.currentStage == Model.Functional.Utility.SALE_STAGE_ORDER) ||
+                            (pending.onHold && pending.postFlag != -1 && pending.currentStage == Model.Functional.Utility.INQ_STAGE_ORDER)))
                             await this.PostPaymentAgainReturnDoc(Pendingid);
 
                         // pending.DocNo holds the number chosen above, which may carry the on-hold

@@ -4,13 +4,13 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PendingDetails : ContentPage
     {
-        public PendingDetails()
+        /// <summary>
+        /// Builds one pending line cell for the Pendingdetail list.
+        /// </summary>
+        private object CreatePendingItemCell()
         {
-            InitializeComponent();
-            _list.ItemTemplate = new DataTemplate(() =>
             {
                 // Translations are resolved once per cell build, not once per page, and the
                 // translated text is used as a String.Format pattern below. A translation without
@@ -140,51 +140,7 @@ namespace SalesAnywhere.Views.OE
                         },
                     }
                 };
-            });
-        }
-
-        #region WINDOW EVENTS
-        /// <summary>
-        /// Returning false does not stop the default back handling; the page is popped here as a
-        /// modal without awaiting the pop.
-        /// </summary>
-        protected override bool OnBackButtonPressed()
-        {
-            Navigation.PopModalAsync();
-            return false;
-        }
-
-        #endregion
-        #region GET AND SETS
-        private string _rackcode;
-        private bool _submitted;
-
-        /// <summary>
-        /// Setting Rackcode reloads the lines straight away, so assigning both Rackcode and
-        /// Submitted runs GetLines twice. The first run sees the other value still unset.
-        /// </summary>
-        public string Rackcode
-        {
-            get { return _rackcode; }
-            set
-            {
-                _rackcode = value;
-                GetLines();
             }
         }
-
-        /// <summary>
-        /// Setting this also reloads the lines, even when the value has not changed.
-        /// </summary>
-        public bool Submitted
-        {
-            get { return _submitted; }
-            set
-            {
-                _submitted = value;
-                GetLines();
-            }
-        }
-        #endregion
     }
 }

@@ -9,7 +9,6 @@ using SalesAnywhere.Model.OfflineClass;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using Plugin.FirebasePushNotification;
-using Toasts.Forms.Plugin.Abstractions;
 using SQLite;
 
 namespace SalesAnywhere.Views.OE
@@ -35,7 +34,7 @@ namespace SalesAnywhere.Views.OE
             this.Title = pendNo;
             CustomerCurrency.Text = cusinfo.currency;
             CustomerName.Text = cusinfo.customerName;
-            OriginDocNo.Text = SalesAnywhere.Resources.StringResources.lbl_FromDocNo + cusinfo.originDocNo;
+            OriginDocNo.Text = StringResources.lbl_FromDocNo + cusinfo.originDocNo;
             OriginDocNo.IsVisible = !String.IsNullOrEmpty(cusinfo.originDocNo);
 
             ObservableCollection<Pending_item> items = Localfunction.PrepareDocumentInfo(pendNo, source);
@@ -235,7 +234,7 @@ namespace SalesAnywhere.Views.OE
         }
         async void OnclickPost(object sender, EventArgs e)
         {
-            bool result = await this.DisplayAlert(SalesAnywhere.Resources.StringResources.prompt_message, SalesAnywhere.Resources.StringResources.msg_PostDocAndPayments, SalesAnywhere.Resources.StringResources.prompt_confirm, SalesAnywhere.Resources.StringResources.prompt_cancel);
+            bool result = await this.DisplayAlert(StringResources.prompt_message, StringResources.msg_PostDocAndPayments, StringResources.prompt_confirm, StringResources.prompt_cancel);
             if (result)
             {
                 try
@@ -283,7 +282,7 @@ namespace SalesAnywhere.Views.OE
                             // applied and the document is still marked posted.
                             if (resultInvoice.errorMsg != "")
                             {
-                                await this.DisplayAlert(SalesAnywhere.Resources.StringResources.prompt_message, resultInvoice.errorMsg, SalesAnywhere.Resources.StringResources.prompt_ok);
+                                await this.DisplayAlert(StringResources.prompt_message, resultInvoice.errorMsg, StringResources.prompt_ok);
                             }
 
                             cusinfo.subTotalBeforeDisc = resultInvoice.subTotalBeforeDisc;
@@ -314,7 +313,7 @@ namespace SalesAnywhere.Views.OE
                                 }
                                 else
                                 {
-                                    cusinfo.DocNo = resultInvoice.orderNo + " - " + SalesAnywhere.Resources.StringResources.str_IsOnHolded;
+                                    cusinfo.DocNo = resultInvoice.orderNo + " - " + StringResources.str_IsOnHolded;
                                 }
                             }
                             else if (cusinfo.currentStage == Utility.SALE_STAGE_SHIPMENT)
@@ -325,7 +324,7 @@ namespace SalesAnywhere.Views.OE
                                 }
                                 else
                                 {
-                                    cusinfo.DocNo = resultInvoice.orderNo + " - " + SalesAnywhere.Resources.StringResources.str_IsOnHolded;
+                                    cusinfo.DocNo = resultInvoice.orderNo + " - " + StringResources.str_IsOnHolded;
                                 }
                             }
                             else
@@ -353,7 +352,7 @@ namespace SalesAnywhere.Views.OE
                         {
                             if (resultInvoice.errorMsg != "")
                             {
-                                await this.DisplayAlert(SalesAnywhere.Resources.StringResources.prompt_message, resultInvoice.errorMsg, SalesAnywhere.Resources.StringResources.prompt_ok);
+                                await this.DisplayAlert(StringResources.prompt_message, resultInvoice.errorMsg, StringResources.prompt_ok);
                             }
 
                             cusinfo.tax = resultInvoice.tax;
@@ -400,7 +399,7 @@ namespace SalesAnywhere.Views.OE
                                     }
                                     else
                                     {
-                                        cusinfo.DocNo = resultInvoice.orderNo + " - " + SalesAnywhere.Resources.StringResources.str_IsOnHolded;
+                                        cusinfo.DocNo = resultInvoice.orderNo + " - " + StringResources.str_IsOnHolded;
                                     }
                                 }
                                 else if (cusinfo.currentStage == Utility.INQ_STAGE_SHIP)
@@ -411,7 +410,7 @@ namespace SalesAnywhere.Views.OE
                                     }
                                     else
                                     {
-                                        cusinfo.DocNo = resultInvoice.orderNo + " - " + SalesAnywhere.Resources.StringResources.str_IsOnHolded;
+                                        cusinfo.DocNo = resultInvoice.orderNo + " - " + StringResources.str_IsOnHolded;
                                     }
                                 }
                                 else
@@ -453,7 +452,7 @@ namespace SalesAnywhere.Views.OE
                         }
 
                         //update listview and total & subtotal
-                        await this.DisplayAlert(SalesAnywhere.Resources.StringResources.prompt_message, String.Format(SalesAnywhere.Resources.StringResources.prompt_successPost_ord, cusinfo.DocNo), SalesAnywhere.Resources.StringResources.prompt_ok);
+                        await this.DisplayAlert(StringResources.prompt_message, String.Format(StringResources.prompt_successPost_ord, cusinfo.DocNo), StringResources.prompt_ok);
                         // OnAppearing and refreshPage are called by hand because the page stays on
                         // screen after posting. The labels and buttons must be rebuilt from the
                         // updated row.
@@ -471,7 +470,7 @@ namespace SalesAnywhere.Views.OE
                         cusinfo = conn.Table<Pending>().Where(x => x.pendingNo == Pendingid).FirstOrDefault();
                         conn.Close();
 
-                        await this.DisplayAlert(SalesAnywhere.Resources.StringResources.prompt_error, cusinfo.PostFailMessage, SalesAnywhere.Resources.StringResources.prompt_ok);
+                        await this.DisplayAlert(StringResources.prompt_error, cusinfo.PostFailMessage, StringResources.prompt_ok);
                         // The post button is re-enabled only on the failed-result path. When an
                         // exception is thrown it stays disabled until the page refreshes its
                         // buttons.
@@ -480,7 +479,7 @@ namespace SalesAnywhere.Views.OE
                 }
                 catch (Exception eee)
                 {
-                    await this.DisplayAlert(SalesAnywhere.Resources.StringResources.prompt_error, eee.Message, SalesAnywhere.Resources.StringResources.prompt_ok);
+                    await this.DisplayAlert(StringResources.prompt_error, eee.Message, StringResources.prompt_ok);
                 }
             }
         }

@@ -9,7 +9,6 @@ using SalesAnywhere.Model.Functional;
 using SalesAnywhere.ViewModel;
 using Xamarin.Forms.Xaml;
 using System.Collections.ObjectModel;
-using Toasts.Forms.Plugin.Abstractions;
 using Rg.Plugins.Popup.Services;
 using System.ComponentModel;
 using Xamarin.Essentials;

@@ -5,7 +5,6 @@ using SalesAnywhere.Control;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
-using Toasts.Forms.Plugin.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -13,9 +12,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SalesAnywhere.CrossLogic;
 using SalesAnywhere.Model;
-using ZXing.Net.Mobile.Core;
 using Xamarin.Essentials;
 using SalesAnywhere.ViewModel;
 

@@ -11,11 +11,8 @@ using ListView = Xamarin.Forms.ListView;
 using String = System.String;
 using SalesAnywhere.Model.Class;
 using Rg.Plugins.Popup.Services;
-using SalesAnywhere.Db;
 using System.Web.Services.Protocols;
 using SalesAnywhere.Control;
-using Fennorix.Common.Printing.Bluetooth;
-using Fennorix.Common.Printing;
 using ZXing.Net.Mobile.Forms;
 using SalesAnywhere.Object;
 
@@ -482,14 +479,6 @@ namespace SalesAnywhere.Views.OE
                     return;
                 }
             }
-        }
-        private void DiscIncludedOnChecked(object sender, CheckedChangedEventArgs e)
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                Sale.updateInfo();
-                refreshsummary();
-            });
         }
         public void SetCustomDefaultShipVia()
         {

@@ -5,23 +5,17 @@ using System.Data;
 using Rg.Plugins.Popup.Services;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Model.Language;
 using SalesAnywhere.Object;
-using SalesAnywhere.Pages.BranchAndWarehouse;
-using SalesAnywhere.Pages.Customer;
-using SalesAnywhere.Pages.KittingManagement;
-using SalesAnywhere.Pages.OE;
-using SalesAnywhere.Utils;
 using SalesAnywhere.ViewModel;
 using System.Threading.Tasks;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Entry = Xamarin.Forms.Entry;
+using ImageButton = Xamarin.Forms.ImageButton;
 using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
-using SalesAnywhere.Model.Model.Stripe;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static SalesAnywhere.Pages.OE.ItemsPage;
 
 namespace SalesAnywhere.Views.OE
 {

@@ -1,4 +1,3 @@
-using Plugin.Toast;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
@@ -11,10 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PosPage : CustContentPage
     {
-        public ProgressHelper progress = null;
         public bool isEdit = false;
         public bool loadingInqDoc;
         bool shipAllClicked = false;

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.DbData;
 using Xamarin.Essentials;
 using SalesAnywhere.ViewModel;
 

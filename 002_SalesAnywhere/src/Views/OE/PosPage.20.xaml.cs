@@ -1,5 +1,4 @@
 using System;
-using SalesAnywhere.Language;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
 

@@ -1,16 +1,9 @@
 using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Extensions;
 using SalesAnywhere.Functional;
-using SalesAnywhere.Functional.DataBaseAction;
-using SalesAnywhere.Functional.PersistentData;
 using SalesAnywhere.Model;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.Class.customControl;
-using SalesAnywhere.Model.Class.PopUpPage;
-using SalesAnywhere.Model.DataBase;
-using SalesAnywhere.Model.Flag;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.View.POS.posPopUpPage;
 using SalesAnywhere.ViewModel;
 using Stripe;
 using System;
@@ -24,7 +17,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PosPage : SalesAnywhere.Object.CustContentPage
     {
         public async Task ResetOrder(bool q, bool o, bool s, bool i, bool copy = false)

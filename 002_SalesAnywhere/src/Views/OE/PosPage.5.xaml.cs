@@ -1,8 +1,6 @@
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.Database;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
-using SalesAnywhere.View;
 using SalesAnywhere.ViewModel;
 using System;
 using System.Collections.ObjectModel;
@@ -14,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PosPage : CustContentPage
     {
         /// <summary>

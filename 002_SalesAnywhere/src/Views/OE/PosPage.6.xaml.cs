@@ -3,24 +3,16 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using MonkeyCache;
 using Plugin.FirebasePushNotification;
-using Plugin.FirebasePushNotification.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
-using SalesAnywhere.CloneFiles;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Object;
-using SalesAnywhere.Views.Setting;
-using Toasts.Forms.Plugin.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using ZXing;
-using static SalesAnywhere.Model.Functional.ApiResponse;
-using static SalesAnywhere.Model.Functional.Printing;
 using static SalesAnywhere.Model.Functional.Sale;
 using static SalesAnywhere.Model.Functional.Utility;
-using static SalesAnywhere.Views.OE.SearchPopup;
-using Item = SalesAnywhere.Model.Class.Item;
 
 namespace SalesAnywhere.Views.OE
 {

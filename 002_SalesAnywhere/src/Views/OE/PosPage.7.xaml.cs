@@ -12,7 +12,6 @@ using static SalesAnywhere.Model.Functional.Utility;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PosPage : CustContentPage
     {
         /// <summary>

@@ -8,7 +8,6 @@ using SalesAnywhere.Object;
 using SalesAnywhere.Model.Functional;
 using ZXing.Mobile;
 using SalesAnywhere.Interface;
-using SalesAnywhere.Model.CustomSerializationBinder;
 using Rg.Plugins.Popup.Services;
 
 namespace SalesAnywhere.Views.OE

@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using SalesAnywhere.Controls;
 using SalesAnywhere.Interface;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;

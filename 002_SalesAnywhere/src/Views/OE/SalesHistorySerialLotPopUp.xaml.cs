@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Services;
+using SalesAnywhere.Model.Class;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

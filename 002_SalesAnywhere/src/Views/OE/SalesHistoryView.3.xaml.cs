@@ -1,11 +1,8 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SalesAnywhere.Behaviours;
-using SalesAnywhere.ViewModels.OE;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesHistoryView : RelativeLayout
     {
         /// <summary>

@@ -11,7 +11,6 @@ using Rg.Plugins.Popup;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SalesAnywhere.Interface;
-using SalesAnywhere.Messages;
 using SalesAnywhere.Model;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
@@ -23,11 +22,11 @@ using SQLite;
 using SQLiteNetExtensions.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Constraint = Xamarin.Forms.Constraint;
 using ZXing;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesHistoryView : RelativeLayout
     {
         int SearchPagePage;

@@ -1,7 +1,4 @@
-using SalesAnywhere.Localization;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Services;
-using SalesAnywhere.Services.Print;
 using System;
 using System.Collections.Generic;
 using System.Data;

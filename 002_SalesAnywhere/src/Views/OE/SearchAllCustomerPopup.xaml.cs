@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Pages;
-using SalesAnywhere.Language;
 using SalesAnywhere.Model.Class;
 using SalesAnywhere.Model.Functional;
 using System;

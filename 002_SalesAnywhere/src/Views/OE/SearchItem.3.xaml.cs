@@ -14,13 +14,8 @@ using Xamarin.Forms;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchItem : Object.CustContentPage
     {
-        ObservableCollection<SelectItem<SaleItem>> searchItemList;
-        int lastMiscItem;
-        ProgressHelper progress;
-
         private void OnGridClicked(object sender, EventArgs e)
         {
             progress.On();

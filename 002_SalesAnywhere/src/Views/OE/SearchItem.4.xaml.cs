@@ -1,11 +1,7 @@
 using DLToolkit.Forms.Controls;
 using Newtonsoft.Json;
 using SalesAnywhere.Model.Class;
-using SalesAnywhere.Model.DbAccess;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Model.LoadPreData;
-using SalesAnywhere.Resources;
-using SalesAnywhere.Resources.Values;
 using SalesAnywhere.Object;
 using SalesAnywhere.ViewModel;
 using System;
@@ -18,7 +14,6 @@ namespace SalesAnywhere.Views.OE
 {
     public partial class SearchItem : CustContentPage
     {
-        ObservableCollection<SelectItem<SaleItem>> searchItemList;
         /// <summary>
         /// async void because the event handler signature is fixed; exceptions from the awaited
         /// load are not returned to any caller.

@@ -1,6 +1,4 @@
-using SalesAnywhere.Models;
 using SalesAnywhere.Object;
-using SalesAnywhere.Services;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -8,16 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\OE\\SearchItem.xaml")]
     public partial class SearchItem : CustContentPage
     {
-        public SearchItem()
-        {
-            BindingContext = new VMSearchItem();
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one result cell per item; the grid binds against the row's view model (GridColor,
         /// AnItem), not against the page's VMSearchItem.

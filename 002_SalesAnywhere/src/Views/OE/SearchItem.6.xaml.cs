@@ -1,9 +1,6 @@
 using System;
 using Rg.Plugins.Popup.Extensions;
-using SalesAnywhere.Class;
-using SalesAnywhere.Data;
 using SalesAnywhere.Object;
-using SalesAnywhere.Views.PopupPages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

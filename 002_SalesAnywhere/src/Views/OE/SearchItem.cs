@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using MonkeyCache.FileStore;
-using SalesAnywhere.Functions;
 using SalesAnywhere.Object;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

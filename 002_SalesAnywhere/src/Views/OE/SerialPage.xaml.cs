@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.ViewModel;
-using SalesAnywhere.Model.Enum;
 using System.Collections.ObjectModel;
 using SalesAnywhere.Model.Class;
 

@@ -5,13 +5,7 @@ namespace SalesAnywhere.Views.OE
     using System.Collections.Generic;
     using System.ComponentModel;
     using Rg.Plugins.Popup.Services;
-    using SalesAnywhere.CustomView;
-    using SalesAnywhere.Helpers;
-    using SalesAnywhere.Implementations.OE;
-    using SalesAnywhere.ImplementationsApi;
-    using SalesAnywhere.Interfaces;
     using SalesAnywhere.Model.Class;
-    using SalesAnywhere.Resources.AppResource;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 

@@ -6,7 +6,6 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SalesAnywhere.Model.Functional;
-using SalesAnywhere.Model.Local;
 using SignaturePad.Forms;
 
 

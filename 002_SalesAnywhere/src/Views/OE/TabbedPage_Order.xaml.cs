@@ -1,11 +1,6 @@
-using SalesAnywhere.Language;
-using SalesAnywhere.Model.ERPConnection;
 using SalesAnywhere.Model.Functional;
 using SalesAnywhere.Model.OfflineClass;
-using SalesAnywhere.Model.OnlineOrder;
 using SalesAnywhere.Object;
-using SalesAnywhere.Resources;
-using SalesAnywhere.Services.LocalMethods;
 using SQLite;
 using System;
 using System.Collections.Generic;

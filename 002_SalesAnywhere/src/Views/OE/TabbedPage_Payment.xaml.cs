@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Data;
 using SQLite;
-using SalesAnywhere.Service;
 using SalesAnywhere.Model;
 using SalesAnywhere.Model.OfflineClass;
 using SalesAnywhere.Model.Functional;

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using SalesAnywhere.Views.OE;
-using SalesAnywhere.Views.Setting;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SQLite;
 using SalesAnywhere.Model.OfflineClass;
-using SalesAnywhere.Views.OE_Child;
 using SalesAnywhere.Object;
 using SalesAnywhere.Model.Functional;
 

@@ -1,17 +1,10 @@
 using FFImageLoading.Forms;
-using MibeTec.Constant;
-using MibeTec.Control;
-using MibeTec.Models;
-using MibeTec.Models.OE;
-using MibeTec.Object;
-using MibeTec.Services;
-using MibeTec.Utils;
-using MibeTec.ViewModels;
-using MibeTec.ViewModels.OE;
+using SalesAnywhere.Control;
+using SalesAnywhere.Object;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace MibeTec.Views.OE {
+namespace SalesAnywhere.Views.OE {
     public partial class PosPage : CustContentPage{
 
         private DataTemplate CreateItemRowTemplate()

@@ -1,19 +1,19 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using MibeTec.Model.Class;
-using MibeTec.Model.Functional;
+using SalesAnywhere.Model.Class;
+using SalesAnywhere.Model.Functional;
 using Xamarin.Forms;
-using MibeTec.ViewModel;
+using SalesAnywhere.ViewModel;
 using System.Threading.Tasks;
-using MibeTec.Object;
+using SalesAnywhere.Object;
 using SkiaSharp;
-using MibeTec.Control;
+using SalesAnywhere.Control;
 using FFImageLoading.Work;
 using Xamarin.Essentials;
 using MonkeyCache.FileStore;
 
-namespace MibeTec.Views.OE
+namespace SalesAnywhere.Views.OE
 {
     public partial class PosPage : CustContentPage
     {
@@ -477,7 +477,7 @@ namespace MibeTec.Views.OE
                         searchItemGroup = vi.ItemGroup;
                         // The flag is reset so paging starts over for the new group.
                         AllItemsLoadedforImageView = false;
-                        await SearchInImageView("");
+                        await SearchInImageView("", "", false);
                     }
 
                     resetLoctaionInfo();

@@ -1,14 +1,12 @@
-using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Services;
-using MibeTec.Controller.Objects.Sale;
-using MibeTec.Model.Functional;
+using SalesAnywhere.Model.Functional;
 using System;
 using System.ComponentModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-namespace MibeTec.Views.OE{
+namespace SalesAnywhere.Views.OE{
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReferencePopup : Rg.Plugins.Popup.Pages.PopupPage, INotifyPropertyChanged
     {

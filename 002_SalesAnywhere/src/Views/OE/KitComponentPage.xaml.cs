@@ -8,17 +8,16 @@ using SalesAnywhere.Model.Functional;
 using Xamarin.Essentials;
 using SalesAnywhere.Model.Class;
 using FFImageLoading.Forms;
-using SalesAnywhere.Services;
 using Rg.Plugins.Popup.Extensions;
 using static Rg.Plugins.Popup.Extensions.NavigationExtension;
 
 namespace SalesAnywhere.Views.OE
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class KitComponent : ContentPage
+    public partial class KitComponentPage : ContentPage
     {
         private int selectedItemIndex;
-        public KitComponent()
+        public KitComponentPage()
         {
             InitializeComponent();
             // Captured once at construction, so cancel restores the line that was selected when
