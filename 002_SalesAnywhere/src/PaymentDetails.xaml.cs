@@ -9,6 +9,14 @@ using System; using System.Collections.Generic; using System.Linq; using System.
         public bool payBeforePost;
         private ProgressHelper progress;
 
+        public PaymentDetails(string pendingNo, string source)
+        {
+            InitializeComponent();
+            progress = new ProgressHelper(this);
+            pendNo = pendingNo;
+            this.source = source;
+        }
+
         protected override void OnAppearing()
         {
             base.OnAppearing();

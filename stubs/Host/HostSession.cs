@@ -360,7 +360,7 @@ namespace SalesAnywhere.Host
             var flyout = Chain().OfType<FlyoutPage>().LastOrDefault();
             if (key == "menu" && flyout != null && !flyout.IsPresented) { flyout.IsPresented = true; return null; }
             var names = Names(Chain());
-            var item = ToolbarItems().FirstOrDefault(t => names.TryGetValue(t, out var n) && n == key)
+            var item = ToolbarItems().FirstOrDefault(t => ToolName(t, names) == key)
                 ?? ToolbarItems().FirstOrDefault(t => string.Equals(t.Text, key, StringComparison.OrdinalIgnoreCase))
                 ?? throw new CommandError("no toolbar item " + key);
             if (!item.IsEnabled) throw new CommandError("disabled: " + key);

@@ -226,7 +226,7 @@ namespace SalesAnywhere.Views
                             // loaded document is then edited as unposted.
                             Sale.isPosted = false;
                             ((PosPage)currPage).refreshview();
-                            await ((PosPage)currPage).SetOrder(false);
+                            await ((PosPage)currPage).SetOrder(false, false, false);
                             ((PosPage)currPage).loadingInqDoc = false;
                             ((PosPage)currPage).resetLoctaionInfo();
                         }

@@ -60,12 +60,8 @@ namespace Xamarin.Forms.Platform.Android
 
         public override void Send(SendOrPostCallback d, object state)
         {
-            if (Thread.CurrentThread == Thread) { d(state); return; }
-            using (var done = new ManualResetEventSlim())
-            {
-                Post(_ => { try { d(state); } finally { done.Set(); } }, null);
-                done.Wait();
-            }
+            if (Thread.CurrentThread == Thread) d(state);
+            else using (var done = new ManualResetEventSlim()) { Post(_ => { try { d(state); } finally { done.Set(); } }, null); done.Wait(); }
         }
 
         public override SynchronizationContext CreateCopy() => this;
@@ -108,9 +104,10 @@ namespace Xamarin.Forms.Platform.Android
             DependencyService.Register<IDeserializer, Deserializer>();
             Dialogs.Clear();
             shown.Clear();
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(Dialogs, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(Dialogs, Page.ActionSheetSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(Dialogs, Page.PromptSignalName);
+        }
+
+        static HeadlessPlatform()
+        {
             MessagingCenter.Subscribe<Page, AlertArguments>(Dialogs, Page.AlertSignalName, (p, a) => Dialogs.Add(a));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(Dialogs, Page.ActionSheetSignalName, (p, a) => Dialogs.Add(a));
             MessagingCenter.Subscribe<Page, PromptArguments>(Dialogs, Page.PromptSignalName, (p, a) => Dialogs.Add(a));
@@ -164,8 +161,7 @@ namespace Xamarin.Forms.Platform.Android
         public static IEnumerable<Cell> Cells(ListView list)
         {
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            if (!list.IsGroupingEnabled) return items;
-            return Enumerable.Range(0, items.Count).SelectMany(g => items.GetGroup(g));
+            return list.IsGroupingEnabled ? Enumerable.Range(0, items.Count).SelectMany(g => items.GetGroup(g)) : items;
         }
 
         class Services : IPlatformServices
@@ -180,25 +176,12 @@ namespace Xamarin.Forms.Platform.Android
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
             public string GetHash(string input) => GetMD5Hash(input);
 
-            public string GetMD5Hash(string input)
-            {
-                using (var md5 = MD5.Create())
-                    return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
-            }
+            public string GetMD5Hash(string input) =>
+                string.Concat(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
 
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
-            {
-                switch (size)
-                {
-                    case NamedSize.Micro: return 10;
-                    case NamedSize.Small: case NamedSize.Header: return 14;
-                    case NamedSize.Medium: return 17;
-                    case NamedSize.Large: return 22;
-                    case NamedSize.Caption: return 12;
-                    case NamedSize.Title: return 24;
-                    default: return 16;
-                }
-            }
+            static readonly double[] sizes = { 14, 10, 14, 17, 22, 16, 14, 24, 16, 12 }; // by NamedSize, Android's values
+
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => sizes[(int)size];
 
             public Color GetNamedColor(string name) => Color.Default;
 

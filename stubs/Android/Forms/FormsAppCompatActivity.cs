@@ -19,6 +19,14 @@ namespace Xamarin.Forms.Platform.Android
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
 
+        /// <summary>Kept only: the Host's screen has no orientation.</summary>
+        public global::Android.Content.PM.ScreenOrientation RequestedOrientation { get; set; }
+
+        /// <summary>No Android views exist here: null.</summary>
+        public T FindViewById<T>(int id) where T : global::Android.Views.View => null;
+
+        public void SetSupportActionBar(global::AndroidX.AppCompat.Widget.Toolbar toolbar) { }
+
         /// <summary>Makes the app Application.Current and, once OnCreate has returned (Android's OnStart),
         /// sends it Start; the platform then shows its MainPage (HeadlessPlatform.Sync).</summary>
         protected void LoadApplication(Application application)

@@ -36,7 +36,7 @@ namespace SalesAnywhere.Model.Functional
                 string tableNameWspace = "ARCUS ";
                 switch (Utility.currentType)
                 {
-                    case Utility.SALE_TYPE_DUNNING: 
+                    case int type when type == Utility.SALE_TYPE_DUNNING: 
                         tableName = dunningTableName; 
                         searchColumnList = SearchConfig.getSearchColumnList(dunningTableName);
                         resultColumnList = SearchConfig.getResultColumnList(dunningTableName);

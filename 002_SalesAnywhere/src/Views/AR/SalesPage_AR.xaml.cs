@@ -195,7 +195,7 @@ namespace SalesAnywhere.Views.AR
             try
             {
 
-                if ((await SearchActivity.SearchSaleItem(Utility.selectedCustomer.customerId, "0", 0,  scannedString)).Count == 0)
+                if ((await SearchActivity.SearchSaleItem(Utility.selectedCustomer.customerId, "0", 0,  scannedString, "", false)).Count == 0)
                 {
                     await DisplayAlert(StringResources.prompt_error,
                         StringResources.err_scanFailed_itemNo + scannedString,

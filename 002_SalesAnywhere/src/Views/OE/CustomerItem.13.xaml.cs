@@ -58,7 +58,7 @@ namespace SalesAnywhere.Views.OE
 				{
 					// Item1 is the item number, Item2 the unit and Item3 whether the customer may
 					// buy it; an empty Item1 means the code did not resolve.
-					Tuple<string, string, bool> itemAndUomAndCanAccess = await WS.ResolveIfMfgItemWithUom(searchNo, Utility.selectedCustomer.customerId, WS.currentCompanyName, WS.currentDBID);
+					Tuple<string, string, bool> itemAndUomAndCanAccess = await WS.ResolveIfMfgItemWithUom(searchNo, Utility.selectedCustomer.customerId, WS.currentCompanyName, WS.currentDBID, "");
 					if (!string.IsNullOrWhiteSpace(itemAndUomAndCanAccess.Item1) && itemAndUomAndCanAccess.Item3)
 					{
 						var items = await SearchActivity.SearchSaleItem(Utility.selectedCustomer.customerId, "0", (int)Utility.SEARCH_BY.ITEM_NO, itemAndUomAndCanAccess.Item1, "", isOE);
@@ -103,7 +103,7 @@ namespace SalesAnywhere.Views.OE
 
 						// CheckCanAddItem returns false to stop the add; it handles any message to
 						// the user itself.
-						if (!await CheckCanAddItem(tempItem))
+						if (!await CheckCanAddItem(tempItem, 1))
 						{
 							return;
 						}

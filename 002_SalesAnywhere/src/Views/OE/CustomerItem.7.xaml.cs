@@ -440,7 +440,7 @@ namespace SalesAnywhere.Views.OE
             {
                 if (!isPromotion)
                 {
-                    await LoadScanningItem(scannedString);
+                    await LoadScanningItem(scannedString, false);
                 }
                 // Cleared in the finally so the scanner is released even when item loading throws.
                 scanProcessing = false;

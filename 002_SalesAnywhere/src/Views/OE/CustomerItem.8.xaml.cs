@@ -17,7 +17,7 @@ namespace SalesAnywhere.Views.OE {
             Tuple<string, string, bool> itemAndUom = null;
             progress.On(); //activate progress ring while checking item number
             try {
-                itemAndUom = await WS.ResolveIfMfgItemWithUom(itemString, Utility.selectedCustomer.customerId, WS.currentCompanyName, WS.currentDBID);
+                itemAndUom = await WS.ResolveIfMfgItemWithUom(itemString, Utility.selectedCustomer.customerId, WS.currentCompanyName, WS.currentDBID, "");
 
             } catch (Exception ex) {
                 progress.Off();
@@ -183,7 +183,7 @@ namespace SalesAnywhere.Views.OE {
                 await PopupHelper.PushAsync(this, new PaymentPage(), true);
                 PaymentButton.IsEnabled = true;
             } else {
-                await PopupHelper.PushAsync(this, new PaymentPage());
+                await PopupHelper.PushAsync(this, new PaymentPage(), false);
             }
             progress.Off();
         }

@@ -14,7 +14,7 @@ namespace SalesAnywhere.Views.OE
     {
         int selectedItemIndex = -1;
 
-        ProgressHelper progress = new ProgressHelper();
+        ProgressHelper progress;
         public static decimal qtyInLocation = 0;
         SaleItem originItem;
         double OriginalPrice = 0;
@@ -36,6 +36,12 @@ namespace SalesAnywhere.Views.OE
         bool disableEdit = false;
         bool removeDocDisc = false;
         bool hasGetDefaultBasePrice = false;
+
+        public EditItem()
+        {
+            InitializeComponent();
+            progress = new ProgressHelper(this);
+        }
 
         private async Task InitKittingItem()
         {

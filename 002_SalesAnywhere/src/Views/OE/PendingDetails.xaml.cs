@@ -229,7 +229,7 @@ namespace SalesAnywhere.Views.OE
             connection.Table<Pending>().Where(x => x.pendingNo == pendNo).FirstOrDefault();
             connection.Close();
             // The progress indicator stays on until the payment page has been pushed.
-            await PopupHelper.PushAsync(this, new PendingPaymentPage(pendNo));
+            await PopupHelper.PushAsync(this, new PendingPaymentPage(pendNo), false);
             progress.Off();
         }
         async void OnclickPost(object sender, EventArgs e)
