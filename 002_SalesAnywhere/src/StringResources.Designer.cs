@@ -598,6 +598,12 @@ namespace SalesAnywhere {
             }
         }
         
+        public static string err_invalid_percentage {
+            get {
+                return ResourceManager.GetString("err_invalid_percentage", resourceCulture);
+            }
+        }
+        
         public static string err_invalidDP {
             get {
                 return ResourceManager.GetString("err_invalidDP", resourceCulture);
@@ -709,6 +715,12 @@ namespace SalesAnywhere {
         public static string err_lot_overStock2 {
             get {
                 return ResourceManager.GetString("err_lot_overStock2", resourceCulture);
+            }
+        }
+        
+        public static string err_lotAssignedIncompletely {
+            get {
+                return ResourceManager.GetString("err_lotAssignedIncompletely", resourceCulture);
             }
         }
         
@@ -3982,6 +3994,12 @@ namespace SalesAnywhere {
             }
         }
         
+        public static string prompt_restoreOrginLot {
+            get {
+                return ResourceManager.GetString("prompt_restoreOrginLot", resourceCulture);
+            }
+        }
+        
         public static string prompt_Serial_notFinished {
             get {
                 return ResourceManager.GetString("prompt_Serial_notFinished", resourceCulture);
@@ -4591,6 +4609,12 @@ namespace SalesAnywhere {
         public static string warn_unShipAllremoveAllLotSerialInfo {
             get {
                 return ResourceManager.GetString("warn_unShipAllremoveAllLotSerialInfo", resourceCulture);
+            }
+        }
+        
+        public static string warn_unShipLine {
+            get {
+                return ResourceManager.GetString("warn_unShipLine", resourceCulture);
             }
         }
         

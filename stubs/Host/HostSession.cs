@@ -11,7 +11,7 @@
 //                        SearchBar: search button), unfocus
 //   pick NAME ITEM|INDEX Picker item (text or index); DatePicker date (yyyy-MM-dd); TimePicker time (hh:mm)
 //   item LIST ROW        tap a ListView row (ItemSelected, ItemTapped); LIST is a name or list index, ROW a
-//                        row index or row text
+//                        row index (a number) or row text (a whole row, one part of it, else a substring)
 //   toggle NAME          Switch, CheckBox or SwitchCell
 //   tab NAME|INDEX       select a tab of the TabbedPage shown
 //   toolbar NAME|TEXT    activate a toolbar item; `toolbar menu` opens the flyout (drawer) menu
@@ -65,12 +65,7 @@ namespace SalesAnywhere.Host
         {
             using (var ready = new ManualResetEventSlim())
             {
-                thread = new Thread(() =>
-                {
-                    loop = new MainLoop();
-                    ready.Set();
-                    while (!stopped) loop.RunOne(-1);
-                }) { IsBackground = true, Name = "main" };
+                thread = new Thread(() => { loop = new MainLoop(); ready.Set(); while (!stopped) loop.RunOne(-1); }) { IsBackground = true, Name = "main" };
                 thread.Start();
                 ready.Wait();
             }
@@ -147,7 +142,7 @@ namespace SalesAnywhere.Host
 
         /// <summary>Runs the main loop until the app is idle: no queued work, and either no async handler
         /// running and no background work (or a dialog waiting for the user), or a screen that has not
-        /// changed for StableTime. Bounded by Timeout.</summary>
+        /// changed for StableTime (5 times that while background work runs). Bounded by Timeout.</summary>
         void WaitIdle()
         {
             var total = Stopwatch.StartNew();
@@ -163,7 +158,7 @@ namespace SalesAnywhere.Host
                 if (settled) return;
                 var screen = Render();
                 if (screen != last) { last = screen; stable.Restart(); }
-                else if (stable.Elapsed >= StableTime) return;
+                else if (stable.Elapsed >= (BusyWorkers() == 0 ? StableTime : TimeSpan.FromTicks(StableTime.Ticks * 5))) return;
             }
         }
 
@@ -312,10 +307,9 @@ namespace SalesAnywhere.Host
                 ?? throw new CommandError("no list " + listKey);
             var cells = HeadlessPlatform.Cells(list).ToList();
             var rows = cells.Select(RowText).ToList();
-            int index = rows.FindIndex(r => r == row || r.Split(new[] { " | " }, StringSplitOptions.None).Contains(row));
-            if (index < 0 && !(int.TryParse(row, out index) && index >= 0 && index < cells.Count))
-                index = rows.FindIndex(r => r.IndexOf(row, StringComparison.OrdinalIgnoreCase) >= 0);
-            if (index < 0) throw new CommandError("no row " + row + " in " + listKey);
+            if (!int.TryParse(row, out var index)) index = rows.FindIndex(r => r == row || r.Split(new[] { " | " }, StringSplitOptions.None).Contains(row));
+            if (index < 0) index = rows.FindIndex(r => r.IndexOf(row, StringComparison.OrdinalIgnoreCase) >= 0);
+            if (index < 0 || index >= cells.Count) throw new CommandError("no row " + row + " in " + listKey);
             return TapRow(cells[index]);
         }
 
@@ -360,7 +354,7 @@ namespace SalesAnywhere.Host
             var flyout = Chain().OfType<FlyoutPage>().LastOrDefault();
             if (key == "menu" && flyout != null && !flyout.IsPresented) { flyout.IsPresented = true; return null; }
             var names = Names(Chain());
-            var item = ToolbarItems().FirstOrDefault(t => ToolName(t, names) == key)
+            var item = ToolbarItems().FirstOrDefault(t => names.TryGetValue(t, out var n) && n == key)
                 ?? ToolbarItems().FirstOrDefault(t => string.Equals(t.Text, key, StringComparison.OrdinalIgnoreCase))
                 ?? throw new CommandError("no toolbar item " + key);
             if (!item.IsEnabled) throw new CommandError("disabled: " + key);

@@ -67,10 +67,6 @@ namespace SalesAnywhere.Host
                     if (!names.ContainsKey(pair.Value)) names[pair.Value] = pair.Key;
         }
 
-        /// <summary>A toolbar item's x:Name, else its (old) Name property.</summary>
-        static string ToolName(ToolbarItem item, Dictionary<object, string> names) =>
-            names.TryGetValue(item, out var name) ? name : string.IsNullOrEmpty(item.Name) ? null : item.Name;
-
         static List<ToolbarItem> ToolbarItems() => Chain().SelectMany(p => p.ToolbarItems).ToList();
 
         string Render()
@@ -89,7 +85,7 @@ namespace SalesAnywhere.Host
                 if (chain.OfType<TabbedPage>().LastOrDefault() is TabbedPage tabs)
                     text.AppendLine("Tabs: " + string.Join(" | ", tabs.Children.Select(c => (c == tabs.CurrentPage ? "*" : "") + (string.IsNullOrEmpty(c.Title) ? c.GetType().Name : c.Title))));
                 var names = Names(chain);
-                var tools = ToolbarItems().Select(t => "[" + (ToolName(t, names) is string n ? n + " " : "") + Q(t.Text) + (t.IsEnabled ? "" : " disabled") + "]").ToList();
+                var tools = ToolbarItems().Select(t => "[" + (names.TryGetValue(t, out var n) ? n + " " : "") + Q(t.Text) + (t.IsEnabled ? "" : " disabled") + "]").ToList();
                 if (chain.OfType<FlyoutPage>().Any(f => !f.IsPresented)) tools.Insert(0, "[menu]");
                 if (tools.Count > 0) text.AppendLine("Toolbar: " + string.Join(" ", tools));
             }

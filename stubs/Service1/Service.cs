@@ -9,7 +9,7 @@ using SalesAnywhere.Droid.localhost;
 
 namespace SalesAnywhere.Service1StandIn
 {
-    public sealed class Service
+    public sealed partial class Service
     {
         /// <summary>Version the service reports; the app's version gates go up to 6.9.0.1.</summary>
         const string Version = "6.9.0.1";

@@ -174,8 +174,8 @@ INSERT INTO ItemPrices VALUES
  ('SAMLTD', 'STD', 'GBP', 'G100', 'EA', 12.00), ('SAMLTD', 'STD', 'GBP', 'G200', 'KG', 30.00);
 
 INSERT INTO ItemLoc VALUES
- ('SAMINC', 'A1100', 'WH1', 120, 50, 10, 5), ('SAMINC', 'A1100', 'WH2', 30, 0, 0, 0),
- ('SAMINC', 'A1200', 'WH1', 40, 0, 2, 2), ('SAMINC', 'B2100', 'WH1', 5000, 0, 0, 0),
+ ('SAMINC', 'A1100', 'WH1', 120, 50, 0, 0), ('SAMINC', 'A1100', 'WH2', 30, 0, 0, 0),
+ ('SAMINC', 'A1200', 'WH1', 40, 0, 0, 0), ('SAMINC', 'B2100', 'WH1', 5000, 0, 0, 0),
  ('SAMINC', 'B2200', 'WH1', 60, 0, 0, 0), ('SAMINC', 'C3100', 'WH1', 3, 5, 0, 0),
  ('SAMLTD', 'G100', 'MAIN', 25, 0, 0, 0), ('SAMLTD', 'G200', 'MAIN', 12.5, 0, 0, 0);
 
@@ -247,3 +247,71 @@ INSERT INTO Promotions VALUES
  ('SAMINC', 'PM001', 'Hammer week', 'I', '', 'A1100', 'STD', 'CAD', '20250101', '20301231', 1, 100, '', '10% off hammers', '', '', '', 1, '');
 
 INSERT INTO PaymentGateways VALUES ('SAMINC', 'STRIPE', '', '');
+
+-- documents (helper-8): what posting keeps beside the columns above.
+-- OEDocs: DocType C is a credit note voiding an invoice. SOURCEDOC is the shipment an invoice bills, or the
+-- invoice a credit note voids. DISCINCLMISC/DISAMTOVER: the document discount includes misc. charges / is an
+-- amount. SHPPHONEC/SHPFAXC/SHPEMAILC: ship-to contact. Salespersons 2-5 beside SALESPER1.
+-- OELines: DetailNo is shared by an order line and its shipment, invoice and credit note lines.
+-- Payments: AppliedTo is the invoice a receipt or prepayment is applied to ('' = prepayment not yet applied).
+ALTER TABLE OEDocs ADD COLUMN SOURCEDOC TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN DISCINCLMISC BOOLEAN DEFAULT 0;
+ALTER TABLE OEDocs ADD COLUMN DISAMTOVER BOOLEAN DEFAULT 0;
+ALTER TABLE OEDocs ADD COLUMN SHPPHONEC TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN SHPFAXC TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN SHPEMAILC TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN SALESPER2 TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN SALESPER3 TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN SALESPER4 TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN SALESPER5 TEXT DEFAULT '';
+ALTER TABLE OEDocs ADD COLUMN SALESPLT2 DECIMAL DEFAULT 0;
+ALTER TABLE OEDocs ADD COLUMN SALESPLT3 DECIMAL DEFAULT 0;
+ALTER TABLE OEDocs ADD COLUMN SALESPLT4 DECIMAL DEFAULT 0;
+ALTER TABLE OEDocs ADD COLUMN SALESPLT5 DECIMAL DEFAULT 0;
+ALTER TABLE OELines ADD COLUMN ORIUNITPRICE DECIMAL DEFAULT 0;
+ALTER TABLE OELines ADD COLUMN PRICEOVER BOOLEAN DEFAULT 0;
+ALTER TABLE OELines ADD COLUMN LINEEXPDATE TEXT DEFAULT '';
+ALTER TABLE OELines ADD COLUMN LINESHIPVIA TEXT DEFAULT '';
+ALTER TABLE OELines ADD COLUMN QTYCOMMIT DECIMAL DEFAULT 0;
+ALTER TABLE OELines ADD COLUMN LINEDISAMTOVER BOOLEAN DEFAULT 0;
+ALTER TABLE Payments ADD COLUMN AppliedTo TEXT DEFAULT '';
+UPDATE OEDocs SET SOURCEDOC = 'SHI0001001' WHERE cmpName = 'SAMINC' AND DocNo = 'INV0001001';
+UPDATE Payments SET AppliedTo = 'INV0001001' WHERE cmpName = 'SAMINC' AND PaymentNo = 'RCP0001001';
+INSERT INTO Counters VALUES ('SAMINC', 'CREDIT', 'CRN', 1001), ('SAMLTD', 'CREDIT', 'CRN', 1001);
+
+-- items/customers (helper-7)
+-- ItemLoc holds the stock before the documents of OEDocs: on hand goes down by what an order's shipments or invoices
+-- moved, sales orders and committed go up by the open orders' unshipped lines (computed by the stand-in).
+-- Default price list of each company: prices fall back to it when the customer's list has none.
+ALTER TABLE Companies ADD COLUMN DEFPRICE TEXT;
+UPDATE Companies SET DEFPRICE = 'STD';
+-- Currency of each account set (CodeLists ACCTSET) and source currency of each tax group.
+ALTER TABLE CodeLists ADD COLUMN Currency TEXT;
+UPDATE CodeLists SET Currency = Code WHERE List = 'ACCTSET';
+ALTER TABLE TaxGroups ADD COLUMN SRCCURN TEXT;
+UPDATE TaxGroups SET SRCCURN = (SELECT HomeCurrency FROM Companies WHERE LTDNAME = TaxGroups.cmpName);
+-- Account type of a customer: 0 open item, 1 balance forward.
+ALTER TABLE Customers ADD COLUMN SWBALFWD INTEGER DEFAULT 0;
+-- What a customer group (CodeLists CUSTGROUP) gives a new customer.
+CREATE TABLE CustGroupDefaults (cmpName TEXT, IDGRP TEXT, CODETAXGRP TEXT, IDACCTSET TEXT, SWBALFWD INTEGER, CODETERM TEXT,
+  IDBILLCYCL TEXT, IDSVCCHG TEXT, PRIMARY KEY (cmpName, IDGRP));
+INSERT INTO CustGroupDefaults VALUES
+ ('SAMINC', 'RETAIL', 'ONTARIO', 'CAD', 0, 'COD', 'MONTH', 'STD'), ('SAMINC', 'WHOLE', 'ONTARIO', 'CAD', 0, 'NET30', 'MONTH', 'STD'),
+ ('SAMLTD', 'RETAIL', 'UKVAT', 'GBP', 0, 'NET30', 'MONTH', 'STD');
+-- SalesAnywhere customer groups of the customers: a user with Users.CustGroups sees only the customers of those groups.
+CREATE TABLE CustSAGroups (cmpName TEXT, IDCUST TEXT, GroupID TEXT, PRIMARY KEY (cmpName, IDCUST, GroupID));
+INSERT INTO CustSAGroups SELECT cmpName, IDCUST, IDGRP FROM Customers;
+-- Manufacturer's (bar code) numbers of items and the unit they stand for.
+CREATE TABLE ItemManu (cmpName TEXT, MANITEMNO TEXT, ITEMNO TEXT, UOM TEXT, PRIMARY KEY (cmpName, MANITEMNO, ITEMNO));
+INSERT INTO ItemManu VALUES ('SAMINC', '0012345678905', 'A1100', 'EA'), ('SAMINC', '0012345678912', 'B2100', 'BOX');
+-- Open purchase order lines: ItemLoc.QtyOnPO by document.
+CREATE TABLE POLines (cmpName TEXT, PONUMBER TEXT, VDCODE TEXT, VDNAME TEXT, ITEMNO TEXT, LOCATION TEXT, POORDERED DECIMAL, DATE TEXT, EXPARRIVAL TEXT);
+INSERT INTO POLines VALUES
+ ('SAMINC', 'PO0000101', 'V100', 'Acme Tool Supply', 'A1100', 'WH1', 50, '20250220', '20250415'),
+ ('SAMINC', 'PO0000102', 'V200', 'Drill Makers Ltd', 'C3100', 'WH1', 5, '20250225', '20250420');
+-- Unit price limits on a price list (LOCATION '' = every location; CheckType 1 warning, 2 error; prices per UOM).
+CREATE TABLE PriceChecks (cmpName TEXT, PRICLIST TEXT, CURRENCY TEXT, ITEMNO TEXT, LOCATION TEXT, CheckType INTEGER,
+  MinPrice DECIMAL, MaxPrice DECIMAL, UOM TEXT);
+INSERT INTO PriceChecks VALUES ('SAMINC', 'STD', 'CAD', 'A1100', '', 1, 15, 40, 'EA'), ('SAMINC', 'STD', 'CAD', 'C3100', '', 2, 120, 200, 'EA');
+-- The text a promotion's QR code scans as (matched as it is: the stand-in decodes nothing). None is seeded.
+ALTER TABLE Promotions ADD COLUMN QRDATA TEXT;

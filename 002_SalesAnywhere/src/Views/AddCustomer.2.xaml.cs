@@ -22,7 +22,7 @@ namespace SalesAnywhere.Views
             // Every field assigned below is looked up by its x:Name, so a renamed element in the
             // XAML makes FindByName return null here and the failure only shows when the field is
             // first used.
-            LoadFromXaml(this, typeof(AddCustomer));
+            this.LoadFromXaml(typeof(AddCustomer));
             // The page carries two parallel layouts, forTablet and forPhone, and each control
             // exists twice with a _Phone twin, so a field added to one layout needs its twin added
             // as well.

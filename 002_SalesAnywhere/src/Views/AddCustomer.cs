@@ -152,7 +152,7 @@ namespace SalesAnywhere.Views
                 try
                 {
                     CustomerGroupList = await WS.GetCustomerGroupList(WS.currentCompanyName);
-                    CustomerGroupCodeList = CustomerGroupList.Select(items => items.customerGroupCode).ToList();
+                    CustomerGroupCodeList = CustomerGroupList.Select(items => items.groupID).ToList();
                 }
                 catch (Exception ex)
                 {
@@ -168,7 +168,7 @@ namespace SalesAnywhere.Views
                 try
                 {
                     TaxGroupList = await WS.GetTaxCodeList(WS.currentCompanyName);
-                    TaxGroupCodeList = TaxGroupList.Select(items => items.taxGroup).ToList();
+                    TaxGroupCodeList = TaxGroupList.Select(items => items.TaxGroupID).ToList();
                 }
                 catch (Exception ex)
                 {
@@ -184,7 +184,7 @@ namespace SalesAnywhere.Views
                 try
                 {
                     AccountSetList = await WS.GetAcctSetList(WS.currentCompanyName);
-                    AccountSetCodeList = AccountSetList.Select(items => items.acctSetCode).ToList();
+                    AccountSetCodeList = AccountSetList.Select(items => items.AcctSetID).ToList();
                 }
                 catch (Exception ex)
                 {

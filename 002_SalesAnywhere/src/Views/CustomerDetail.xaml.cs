@@ -12,6 +12,9 @@ namespace SalesAnywhere.Views
 {
 	public partial class CustomerDetail : ContentPage
 	{
+        ProgressHelper progress;
+        bool AllDisable;
+
         /// <summary>
         /// Constructor that shows the selected customer in one pass: billing address, ship-to,
         /// numbers, contact, comment and salesperson split. It reads the shared selectedCustomer

@@ -205,6 +205,61 @@ namespace SalesAnywhere.Views
 		}
 
         /// <summary>
+        /// Downloads the prepared bundle (output/{company}/{dBName}.zip on the service), unpacks it
+        /// over the local data folder, records the download time and tells the service.
+        /// </summary>
+        public async void DownloadData_Button_Clicked(object sender, EventArgs e)
+        {
+            progress.On();
+            downloadButton.IsEnabled = false;
+            downloadGrid.IsVisible = true;
+            ProgressBar_Percentage.IsVisible = true;
+            string zipPath = Path.Combine(Path.GetTempPath(), dBName + ".zip");
+            string unzipFolder = Path.Combine(Path.GetTempPath(), dBName);
+            try
+            {
+                using (var client = new HttpClient())
+                using (var response = await client.GetAsync(string.Format("{0}/output/{1}/{2}.zip", Setting.BaseUrl, WS.currentCompanyName, dBName), HttpCompletionOption.ResponseHeadersRead))
+                {
+                    response.EnsureSuccessStatusCode();
+                    using (var source = await response.Content.ReadAsStreamAsync())
+                    using (var target = File.Create(zipPath))
+                    {
+                        byte[] buffer = new byte[81920];
+                        long done = 0;
+                        int read;
+                        while ((read = await source.ReadAsync(buffer, 0, buffer.Length)) > 0)
+                        {
+                            await target.WriteAsync(buffer, 0, read);
+                            done += read;
+                            ProgressBar.Progress = fileSize > 0 ? (double)done / fileSize : 0;
+                            ProgressBar_Percentage.Text = (int)(ProgressBar.Progress * 100) + "%";
+                        }
+                    }
+                }
+                ProgressBar_Percentage.Text = StringResources.lbl_unzip;
+                if (Directory.Exists(unzipFolder))
+                    Directory.Delete(unzipFolder, true);
+                System.IO.Compression.ZipFile.ExtractToDirectory(zipPath, unzipFolder);
+                DirCopy(unzipFolder, Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
+
+                UserDbInfo lastRequest = SalesAnywhere.Model.Functional.Localfunction.getLastRequest();
+                SalesAnywhere.Model.Functional.Localfunction.SetDownloadTime(lastRequest.RequestTime, DBperiod);
+                await WS.ZipDownloaded(lastRequest.Uuid, new List<string>(), WS.currentCompanyName, WS.currentUser);
+                OfflineReady.Text = StringResources.lbl_OfflineDBisReady;
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+                downloadButton.IsEnabled = true;
+            }
+            finally
+            {
+                progress.Off();
+            }
+        }
+
+        /// <summary>
         /// Copies the tree recursively, replacing files that already exist in the target;
         /// subfolders are created by the recursive CreateDirectory calls.
         /// </summary>

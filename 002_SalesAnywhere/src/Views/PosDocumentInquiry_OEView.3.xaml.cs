@@ -8,6 +8,42 @@ namespace SalesAnywhere.Views
 {
     public partial class PosDocumentInquiry_OEView : StackLayout
     {
+        private Entry Order_No;
+        private Entry ShipInv_No;
+        private Entry Ship_To_Name;
+        private Entry Customer_No;
+        private Entry Customer_Name;
+        private CheckBox IncludedDateRangeCheckBox;
+        private DatePicker DateFrom;
+        private DatePicker DateTo;
+        private CheckBox IncludeCompletedCheckBox;
+        private Label Lbl_IncludedCompleted;
+        private SalesAnywhere.Object.MyPicker completePicker;
+        private Button Search_Button;
+        private SalesAnywhere.Object.CustButton Clear_Button;
+        private ColumnDefinition OnHoldHeaderWidth;
+        private Label orderNoHeader;
+        private Label custNoHeader;
+        private Label DocHeader;
+        private Label custNoHeader_New;
+        private ListView Document_List;
+        private ListView Document_List_NewForShipInv;
+
+        /// <summary>
+        /// The row template loaders get the page and the elements above the template.
+        /// </summary>
+        private sealed partial class gk
+        {
+            internal object[] parentValues;
+            internal PosDocumentInquiry_OEView root;
+        }
+
+        private sealed partial class gl
+        {
+            internal object[] parentValues;
+            internal PosDocumentInquiry_OEView root;
+        }
+
         /// <summary>
         /// Builds the layout in code. Field names must match those the gk and gl template loaders
         /// and event handlers expect.

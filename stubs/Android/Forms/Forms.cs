@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
@@ -92,6 +93,7 @@ namespace Xamarin.Forms.Platform.Android
         public static Func<IEnumerable<Page>> Overlays { get; set; }
 
         static List<Page> shown = new List<Page>();
+        static readonly ConditionalWeakTable<Cell, object> rowsShown = new ConditionalWeakTable<Cell, object>();
 
         internal static void Install()
         {
@@ -136,7 +138,19 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (page.Width <= 0) page.Layout(new Rectangle(Point.Zero, ScreenSize));
                 ((IPageController)page).SendAppearing();
+                if (page is ContentPage) ShowRows(page);
             }
+        }
+
+        /// <summary>A list shows the rows that fit on the screen (about 50 units each) at its top: those
+        /// cells get ItemAppearing once; rows further down would need scrolling.</summary>
+        static void ShowRows(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible) return;
+            if (element is ListView list)
+                foreach (var cell in Cells(list).Take((int)(ScreenSize.Height / 50)).ToList())
+                    if (!rowsShown.TryGetValue(cell, out _)) { rowsShown.Add(cell, null); list.SendCellAppearing(cell); }
+            foreach (var child in ((IElementController)element).LogicalChildren) ShowRows(child);
         }
 
         static void AddVisible(Page page, List<Page> visible)

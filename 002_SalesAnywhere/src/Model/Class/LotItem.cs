@@ -123,6 +123,11 @@ namespace SalesAnywhere.Model.Class
             }
         }
 
+        /// <summary>
+        /// The lot is one of those reserved for the line itself.
+        /// </summary>
+        public bool isOwnLot { get; set; }
+
         public LotItem()
         { }
 

@@ -23,6 +23,9 @@ namespace SalesAnywhere.Model.Class
         public double basePrice { get; set; } // base price
         public double dPLbasePrice { get; set; } // base price
         public string dPLUOM { get; set; }
+        public string uom { get; set; }
+        [SQLite.Ignore]
+        public System.Collections.Generic.List<UomItemInfo> arUomList { get; set; }
 
         /// <summary>
         /// Returns false when the database cannot be opened; the connection is closed again after

@@ -8,6 +8,8 @@ namespace SalesAnywhere.Model.Class
         public decimal unitPrice { get; set; }
         public decimal extPrice { get; set; }
         public string discount { get; set; }
+        public string puom { get; set; }
+        public int unitPriceDecimals { get; set; }
         public PricingInfo()
         {
             this.unitPrice = 0;

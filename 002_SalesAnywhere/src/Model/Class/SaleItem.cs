@@ -1010,6 +1010,11 @@ namespace SalesAnywhere.Model.Class
                 OnPropertyChanged();
             }
         }
+        /// <summary>
+        /// Lots of the line as they were when editing began, keyed by item number, " _ " and location.
+        /// </summary>
+        public Dictionary<string, List<LotItem>> itemLotDictionaryEDITCopy = new Dictionary<string, List<LotItem>>();
+
         private List<UomItemInfo> _arUomList;
 
 
@@ -2006,7 +2011,7 @@ namespace SalesAnywhere.Model.Class
             try
             {
                 // The customer's price list is used here, not LinePriceList.
-                PricingInfo pricingInfo = await WS.GetPricingInfo(cust.customerId, itemNo, uom, location, cust.getPriceList());
+                PricingInfo pricingInfo = await WS.GetPricingInfo(cust.customerId, itemNo, cust.currency, uom, cust.getPriceList(), quantity, WS.currentCompanyName);
 
                 // An empty pricing unit, when a line price list is set, is treated as an invalid
                 // customer, currency or promotion combination.
@@ -2015,7 +2020,7 @@ namespace SalesAnywhere.Model.Class
                     throw new Exception(StringResources.err_invalid_customer_cur_promotion);
                 }
 
-                unitPrice = pricingInfo.unitPrice;
+                unitPrice = (double)pricingInfo.unitPrice;
                 // Record the loaded price as the base price before the amount is worked out.
                 BasePrice = unitPrice;
                 unitPriceDecimals = pricingInfo.unitPriceDecimals;
@@ -2052,7 +2057,7 @@ namespace SalesAnywhere.Model.Class
 
                 // The decimals are set before the unit change so that any price display raised by
                 // the unit change already uses the new precision.
-                unitPriceDecimals = priceInfo.unitPriceDecimals;
+                unitPriceDecimals = priceInfo.priceDecimals;
                 // When the helper switches the selling unit to match the price, it also takes the
                 // new unit and conversion factor. puom is assigned after this block, so the ratio
                 // it raises reads the final units.

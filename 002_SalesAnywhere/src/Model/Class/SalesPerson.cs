@@ -25,6 +25,12 @@ namespace SalesAnywhere.Model.Class
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
 
+        /// <summary>
+        /// Offered on the add-customer page. The salesperson list has no column for it, so every
+        /// salesperson is.
+        /// </summary>
+        public bool IsUserOnly { get; set; } = true;
+
         public string SalesPersonID
         {
             get

@@ -186,6 +186,27 @@ namespace SalesAnywhere.Model.Functional
         }
 
         /// <summary>
+        /// Takes the stock lines of a document kept offline off the offline quantity available to
+        /// ship at their locations, in stocking units.
+        /// </summary>
+        public static void UpdateOfflineStock(System.Collections.ObjectModel.ObservableCollection<Class.SaleItem> items)
+        {
+            var conn = new SQLiteConnection(Offitemlocdtl.dbpath(), true);
+            foreach (Class.SaleItem item in items.Where(x => x.itemType == "1"))
+            {
+                string itemNo = GetUnFormatItemNo(item.itemNo);
+                string location = item.location;
+                var stock = conn.Table<Offitemlocdtl>().Where(x => x.itemNo == itemNo && x.location == location).FirstOrDefault();
+                if (stock != null)
+                {
+                    stock.QtytAvailableToShip -= item.quantity * item.convertFactor;
+                    conn.Update(stock);
+                }
+            }
+            conn.Close();
+        }
+
+        /// <summary>
         /// This builds one page of the item list with a price for each item. The customer's list is
         /// tried first, then the default list, and otherwise a zero-price row is added, so every
         /// item returned by the search gets exactly one row.

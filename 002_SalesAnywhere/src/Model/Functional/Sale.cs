@@ -85,6 +85,14 @@ namespace SalesAnywhere.Model.Functional
         /// -1 means no document type has been chosen yet.
         /// </summary>
         public static int currentDocType = -1;
+
+        /// <summary>
+        /// currentDocType of a document not yet known (a new one).
+        /// </summary>
+        public static class DocType
+        {
+            public const int Unkonw = -1;
+        }
         /// <summary>
         /// Set only when payments exceed the balance; it is not cleared by initInfo, so a value
         /// from an earlier calculation stays until overpayment happens again.

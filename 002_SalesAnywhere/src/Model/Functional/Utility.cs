@@ -18,6 +18,13 @@ namespace SalesAnywhere.Model.Functional
         public static readonly int SALE_TYPE_OE = 2;
         public static readonly int SALE_TYPE_QUOTE = 3;
         public static readonly int SALE_TYPE_DUNNING = 4;
+        // TRANTP codes of an OE document inquiry: order, shipment, invoice, quotation.
+        public static readonly int TRAN_ORDER = 0;
+        public static readonly int TRAN_SALE = 1;
+        public static readonly int TRAN_RETURN = 2;
+        public static readonly int TRAN_QUOTE = 3;
+        // sortType of SearchActivity.SearchSaleItem (the first item_picker entry).
+        public enum SEARCH_BY { ITEM_NO = 0 }
 
         public static readonly int SALE_STAGE_ORDER = 0;
         public static readonly int SALE_STAGE_SHIPMENT = 1;

@@ -304,6 +304,152 @@ namespace SalesAnywhere.Model.Functional
             }
         }
 
+        /// <summary>
+        /// Reads an OE document (order, shipment, invoice or quotation, by trantp) into an
+        /// InvoiceInfo. Every row repeats the header; rows with s_QTY -1 only pad the list of
+        /// payments, lots and serials, which are tied to their line by detail number.
+        /// </summary>
+        public static async Task<InvoiceInfo> GetCusAndOECommentInvoiceInfoWithTRANTP(string invNo, int trantp, string ShipOrInvNum, bool isEdit, string cmpName, string DBID)
+        {
+            var tbl = await GetofflineOrOnlineData.GetCusAndOECommentInvoiceInfoWithTRANTP(invNo, trantp, ShipOrInvNum, isEdit, cmpName, DBID);
+            if (tbl == null || tbl.Rows.Count == 0)
+                return null;
+
+            DataRow h = tbl.Rows[0];
+            string Text(DataRow r, string col) => tbl.Columns.Contains(col) ? r[col].ToString().Trim() : string.Empty;
+            double Number(DataRow r, string col) { double.TryParse(Text(r, col), out double v); return v; }
+            bool Flag(DataRow r, string col) => Text(r, col) == "1" || Text(r, col).ToLower() == "true";
+            DateTime Date(DataRow r, string col) => DateTime.TryParseExact(Text(r, col), SageDateFormat, null, System.Globalization.DateTimeStyles.None, out DateTime d) ? d : DateTime.Today;
+
+            var info = new InvoiceInfo
+            {
+                type = trantp,
+                orderNo = invNo,
+                invoiceNo = trantp == (int)TranTypeCode.OE_ORDER || trantp == 3 ? invNo : ShipOrInvNum,
+                shipNo = Text(h, "ShipNo"),
+                customerNo = Text(h, "CustNo"),
+                customerName = Text(h, "CustName"),
+                customerAddress1 = Text(h, "CustAddr1"),
+                customerAddress2 = Text(h, "CustAddr2"),
+                customerAddress3 = Text(h, "CustAddr3"),
+                customerAddress4 = Text(h, "CustAddr4"),
+                contactName = Text(h, "ContactName"),
+                telephone = Text(h, "Telephone"),
+                currency = Text(h, "Currency"),
+                decimals = Text(h, "Decimals"),
+                netTotal = Number(h, "INVNETNOTX"),
+                total = Number(h, "INVNETWTX"),
+                taxTotal = Number(h, "Taxtotal"),
+                netTotalAll = Number(h, "NETNOTXTotal"),
+                taxTotalAll = Number(h, "ETAXTOTTotal"),
+                totalAll = Number(h, "NETWTXTotal"),
+                postFlag = (int)Number(h, "PostFlag"),
+                currencySymbol = Text(h, "cursymbol"),
+                decimalSeparator = Text(h, "decsep"),
+                thousandSeparator = Text(h, "thousep"),
+                comment = Text(h, "comment"),
+                creditNoteFlag = Flag(h, "creditnoteflag"),
+                docDiscPer = Number(h, "INVDISCPER"),
+                docDiscAmt = Number(h, "INVDISCAMT"),
+                subTotalBeforeDisc = Number(h, "INVSUBTOT"),
+                docDiscIncludedMisc = Flag(h, "IDISONMISC"),
+                disAmtOver = Flag(h, "DISAMTOVER"),
+                onHold = Flag(h, "onHold"),
+                reference = Text(h, "reference"),
+                poNumber = Text(h, "poNumber"),
+                shipVia = Text(h, "shipVia"),
+                expectedShipDate = Date(h, "expectedShipDate"),
+                shipToCode = Text(h, "shipToCode"),
+                shipToName = Text(h, "shiptoname"),
+                shipToAddress1 = Text(h, "shiptoaddr1"),
+                shipToAddress2 = Text(h, "shiptoaddr2"),
+                shipToAddress3 = Text(h, "shiptoaddr3"),
+                shipToAddress4 = Text(h, "shiptoaddr4"),
+                shipToContact = Text(h, "shiptocontact"),
+                shipToCity = Text(h, "shiptocity"),
+                shipToState = Text(h, "shiptostate"),
+                shipToCountry = Text(h, "shiptocountry"),
+                shipToPostal = Text(h, "shiptopostal"),
+                shipToEmail = Text(h, "ShipToEmail"),
+                shipToPhone = Text(h, "SHPPHONE"),
+                shipToFax = Text(h, "SHPFAX"),
+                shipToContactPhone = Text(h, "SHPPHONEC"),
+                shipToContactFax = Text(h, "SHPFAXC"),
+                shipToContactEmail = Text(h, "SHPEMAILC"),
+                salesPersonCode1 = Text(h, "SALESPER1"),
+                salesPersonCode2 = Text(h, "SALESPER2"),
+                salesPersonCode3 = Text(h, "SALESPER3"),
+                salesPersonCode4 = Text(h, "SALESPER4"),
+                salesPersonCode5 = Text(h, "SALESPER5"),
+                salesPersonName1 = Text(h, "SALES1NAME"),
+                salesPersonName2 = Text(h, "SALES2NAME"),
+                salesPersonName3 = Text(h, "SALES3NAME"),
+                salesPersonName4 = Text(h, "SALES4NAME"),
+                salesPersonName5 = Text(h, "SALES5NAME"),
+                salesPersonPCT1 = Number(h, "SALESPLT1"),
+                salesPersonPCT2 = Number(h, "SALESPLT2"),
+                salesPersonPCT3 = Number(h, "SALESPLT3"),
+                salesPersonPCT4 = Number(h, "SALESPLT4"),
+                salesPersonPCT5 = Number(h, "SALESPLT5"),
+                payments = new ObservableCollection<PaymentInfo>()
+            };
+
+            foreach (DataRow r in tbl.Rows)
+            {
+                if (Number(r, "s_QTY") != -1 && Text(r, "item_no") != string.Empty)
+                {
+                    var item = new SaleItem
+                    {
+                        itemNo = Text(r, "item_no"),
+                        description = Text(r, "item_desc"),
+                        location = Text(r, "lbl_Location"),
+                        uom = Text(r, "uom"),
+                        puom = Text(r, "pricing_uom"),
+                        quantity = Number(r, "s_QTY"),
+                        discountAmt = Number(r, "disAmt").ToString(),
+                        discount = Number(r, "disPer").ToString(),
+                        unitPrice = Number(r, "u_px"),
+                        amount = Number(r, "ext_px"),
+                        convertFactor = Number(r, "convfactor"),
+                        lineNo = Text(r, "lineno"),
+                        ordUniq = Text(r, "orduniq"),
+                        detailNo = Text(r, "detailnum"),
+                        Override = Flag(r, "override"),
+                        itemType = Text(r, "lineType"),
+                        comment = Text(r, "item_comment"),
+                        LinePriceList = Text(r, "price_list"),
+                        KittingNo = Text(r, "KittingNo"),
+                        quantityCommit = Number(r, "qtyCommit"),
+                        outStandingQty = Number(r, "OriginalQty") - Number(r, "qtyShpToDt"),
+                        hasLot = Flag(r, "CheckIfLot"),
+                        hasSerial = Flag(r, "CheckIfSerial"),
+                        AllowNegative = Flag(r, "AllowNegative"),
+                        lineShipVia = Text(r, "lineShipVia"),
+                        lineExpectedShipDate = Date(r, "lineExpectedShipDate"),
+                        lotNo = new List<LotItem>(),
+                        serialNo = new List<string>()
+                    };
+                    item.subQuantity = item.quantity;
+                    info.saleItems.Add(item);
+                }
+                if (Text(r, "PaymentNo") != string.Empty)
+                    info.payments.Add(new PaymentInfo { paymentCode = Text(r, "PaymentCode"), paymentNo = Text(r, "PaymentNo"), amount = Number(r, "PaymentAmt") });
+            }
+            foreach (DataRow r in tbl.Rows)
+            {
+                var lotLine = info.saleItems.FirstOrDefault(x => x.detailNo == Text(r, "Ldetailnum"));
+                if (Text(r, "lotnum") != string.Empty && lotLine != null)
+                {
+                    lotLine.lotNo.Add(new LotItem(Text(r, "lotnum"), Number(r, "lotqty")));
+                    lotLine.lotTotal += Number(r, "lotqty");
+                }
+                var serialLine = info.saleItems.FirstOrDefault(x => x.detailNo == Text(r, "Sdetailnum"));
+                if (Text(r, "serialnum") != string.Empty && serialLine != null)
+                    serialLine.serialNo.Add(Text(r, "serialnum"));
+            }
+            return info;
+        }
+
         public static async Task<InvoiceInfo> GetCusInfoAndInvInfo(string invoiceNo, string cmpName)
         {
             InvoiceInfo resultInfo = null;

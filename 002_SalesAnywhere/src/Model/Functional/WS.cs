@@ -376,6 +376,10 @@ namespace SalesAnywhere.Model.Functional
             set { session.PHONEFMTED = value; }
         }
 
+        // Lot quantity model: with "1" a restored lot takes what the line still needs, otherwise
+        // what the line held. No setting fills it.
+        public static string lotQtyModel;
+
         public static bool OEQUOTV
         {
             get { return session.OEQUOTV; }

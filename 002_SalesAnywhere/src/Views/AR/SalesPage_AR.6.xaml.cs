@@ -9,6 +9,29 @@ namespace SalesAnywhere.Views.AR
     public partial class SalesPage_AR : CustContentPage
     {
         /// <summary>
+        /// Row templates of the phone and tablet item lists: both show the page's item cell.
+        /// </summary>
+        private sealed class PhoneSaleItemTemplate
+        {
+            internal SalesPage_AR root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreateItemCell();
+            }
+        }
+
+        private sealed class TabletSaleItemTemplate
+        {
+            internal SalesPage_AR root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreateItemCell();
+            }
+        }
+
+        /// <summary>
         /// Builds the cell shown for each item line of the sale
         /// </summary>
         private ViewCell CreateItemCell()

@@ -304,6 +304,52 @@ namespace SalesAnywhere.Views.OE
 
         }
 
+        /// <summary>
+        /// Ships one line at its outstanding quantity, or unships it. Unshipping a line that holds
+        /// lots or serials asks first and then clears them.
+        /// </summary>
+        private async System.Threading.Tasks.Task ShipSwitchChanged(bool SwitchIsToggled, SaleItem tappedtItem, bool IshasEditChanged)
+        {
+            try
+            {
+                if (IshasEditChanged)
+                    Sale.hasEdit = true;
+                if (!SwitchIsToggled)
+                {
+                    if ((tappedtItem.lotNo.Count == 0 && tappedtItem.serialNo.Count == 0) ||
+                        await DisplayAlert(StringResources.prompt_warn, StringResources.warn_unShipLine, StringResources.prompt_ok, StringResources.prompt_cancel))
+                    {
+                        tappedtItem.quantity = 0;
+                        tappedtItem.ShipAll = false;
+                        if (tappedtItem.hasLot)
+                        {
+                            tappedtItem.lotNo = new List<LotItem>();
+                            tappedtItem.lotTotal = 0;
+                        }
+                        if (tappedtItem.hasSerial)
+                            tappedtItem.serialNo = new List<string>();
+                    }
+                }
+                else
+                {
+                    tappedtItem.quantity = tappedtItem.outStandingQty;
+                    tappedtItem.ShipAll = true;
+                }
+                ShipAllButton.Text = Utility.saleItemCollection.All(x => x.ShipAll && x.quantity == x.outStandingQty) ? StringResources.lbl_UnshipAll : StringResources.lbl_ShipAll;
+                AutoAssignLotSerialButton.IsEnabled = !FullyAssignLotSerial();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+            }
+            finally
+            {
+                await CalcDocTax(false);
+                UpdateOrderTotals();
+                SetAutoCalcTaxTapped();
+            }
+        }
+
         private bool IsAutoAssignLotSerialVisible()
         {
             bool hasOnHoldMsg = false;

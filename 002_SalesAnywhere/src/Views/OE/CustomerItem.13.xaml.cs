@@ -210,7 +210,7 @@ namespace SalesAnywhere.Views.OE
                     List<SelectItem<SaleItem>> pendingGetKitting = needAdditems.Where(x => x.IsSelected == true).ToList();
                     foreach (SelectItem<SaleItem> pendingGetKit in pendingGetKitting)
                     {
-                        if (tempKittingItems.Where(x => x.ParentNumber == pendingGetKit.AnItem.itemNo).Count() == 0)
+                        if (tempKittingItems.Where(x => x.ItemNo == pendingGetKit.AnItem.itemNo).Count() == 0)
                         {
                             KittingItem kit = await WS.GetKittingItem(pendingGetKit.AnItem.itemNo, WS.currentDBID, WS.currentCompanyName);
                             // With no kit components the cached item info is removed so it is
@@ -239,21 +239,20 @@ namespace SalesAnywhere.Views.OE
                                 List<SaleItem> updatedButUnMergeableItem = new List<SaleItem>();
                                 if (!item.AnItem.IsKittingItem)
                                 {
-                                    // For a plain item, compare against lines with lineNumber 0
-                                    // and taxableFlag other than 3; for a kit, compare against
-                                    // lines whose ParentID is the kit number. Any price difference
-                                    // means the lines cannot be merged.
-                                    updatedButUnMergeableItem = Utility.saleItemCollection.Where(x => x.lineNumber == 0 && x.taxableFlag != 3 && x.itemNo == item.AnItem.itemNo && x.price != item.AnItem.price).ToList();
+                                    // A plain item or a kit is compared against the order lines
+                                    // of the same item. Any price difference means the lines
+                                    // cannot be merged.
+                                    updatedButUnMergeableItem = Utility.saleItemCollection.Where(x => x.itemNo == item.AnItem.itemNo && x.unitPrice != item.AnItem.unitPrice).ToList();
                                 }
                                 else
                                 {
-                                    updatedButUnMergeableItem = Utility.saleItemCollection.Where(x => x.ParentID == item.AnItem.itemNo && x.price != item.AnItem.price).ToList();
+                                    updatedButUnMergeableItem = Utility.saleItemCollection.Where(x => x.itemNo == item.AnItem.itemNo && x.unitPrice != item.AnItem.unitPrice).ToList();
                                 } 
                                 if (updatedButUnMergeableItem.Count() > 0)
                                 {
                                     // A price difference is ignored when an order line already has
-                                    // comment1 equal to the new item's comment.
-                                    var previousSaleItem = Utility.saleItemCollection.Where(x => x.comment1 == item.AnItem.comment).ToList();
+                                    // the new item's comment.
+                                    var previousSaleItem = Utility.saleItemCollection.Where(x => x.comment == item.AnItem.comment).ToList();
                                     if (previousSaleItem == null || previousSaleItem.Count() == 0)
                                     {
                                         unMergeableItems.Add(updatedButUnMergeableItem.First().itemNo);

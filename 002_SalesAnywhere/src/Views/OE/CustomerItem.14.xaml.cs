@@ -338,7 +338,7 @@ namespace SalesAnywhere.Views.OE
                             // The quantity is converted to the stocking unit using the conversion
                             // rate of the selected unit. For example 3 of a unit with rate 12
                             // needs 36.
-                            decimal result = (decimal)(item.oeuomListConv.Where(e => CheckUOM(e, item.unit))
+                            decimal result = (decimal)(item.oeuomListConv.Where(e => e.unit == item.uom)
                                 .First().convertRate * qty);
 
                             Tuple<bool, decimal> resultTuple = await HasEnoughInLocation(item.itemNo, item.location, result);
@@ -438,7 +438,7 @@ namespace SalesAnywhere.Views.OE
                                         // Required stock is the kit quantity times the component
                                         // quantity per kit times the component unit's conversion
                                         // rate. For example 2 kits x 3 per kit x rate 1 gives 6.
-                                        decimal result = (Convert.ToDecimal(qty) * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(e => e.code == component.UmCode).First().convertRate);
+                                        decimal result = (Convert.ToDecimal(qty) * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(e => e.unit == component.UoM).First().convertRate);
 
                                         Tuple<bool, decimal> resultTuple = await HasEnoughInLocation(component.ItemNo, item.location, result);
 

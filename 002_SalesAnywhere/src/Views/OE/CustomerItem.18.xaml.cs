@@ -106,7 +106,7 @@ namespace SalesAnywhere.Views.OE
                             // IndexOf(null) gives -1 when nothing matches, so a missing line falls
                             // through to adding a new one; lines are told apart by item, unit and
                             // promotion flag alike.
-                            int tempItemIndex = Utility.saleItemCollection.IndexOf(Utility.saleItemCollection.Where(p => { return (p.itemNo.Equals(tempItem.itemNo) && p.uom.Equals(tempItem.uom) && p.isPromotion == isPromotion); }).FirstOrDefault());
+                            int tempItemIndex = Utility.saleItemCollection.IndexOf(Utility.saleItemCollection.Where(p => { return (p.itemNo.Equals(tempItem.itemNo) && p.uom.Equals(tempItem.uom) && p.UsedPromotionExists == isPromotion); }).FirstOrDefault());
                             // When NewLineSwitch is on, a repeat scan always makes a separate line
                             // instead of raising the quantity of the match.
                             if (tempItemIndex >= 0 && !Utility.NewLineSwitch)

@@ -10,6 +10,8 @@ namespace SalesAnywhere.Views.OE
 	{
 		private sealed partial class mh
 		{
+			internal CustomerItem root;
+
 			/// <summary>
 			/// Builds one order-line row: a ViewCell with insert-before, insert-after and delete
 			/// context actions over three stacked rows, plus discount and comment/amount lines.

@@ -51,7 +51,7 @@ namespace SalesAnywhere.Views.OE
 						// entry.
 						var commitQty = (decimal)(item.quantityCommit *
 						  	item.oeuomListConv.Where(cik =>
-							cik.uomCode == item.quantityCommitUomCode && cik.itemNo == item.itemNo).First().convertRate);
+							cik.unit == item.uom && cik.itemNo == item.itemNo).First().convertRate);
 
 						Tuple<bool, decimal> commitQtyResult =
 							await SaleCollectionHasEnoughCommitQtyInLocation(item.itemNo, item.location.Trim(), commitQty);
@@ -62,7 +62,7 @@ namespace SalesAnywhere.Views.OE
 							CheckQtyMsg += string.Format(StringResources.msg_notEnoughStockInLocation,
 								item.itemNo, item.location.Trim(), commitQtyResult.Item2.ToString(),
 								item.oeuomListConv.Where(cik =>
-							cik.isBase == true).First().unit)
+							cik.convertRate == 1).First().unit)
 								+ Environment.NewLine;
 						}
 					}
@@ -118,9 +118,9 @@ namespace SalesAnywhere.Views.OE
 								// For example, 2 kits × 1 × 3 per kit × 6 = 36 base units of the
 								// component, checked at the kit line's location.
 								var commitQty = Convert.ToDecimal(item.quantityCommit) *
-							  Convert.ToDecimal(item.oeuomListConv.Where(cii => cii.uomCode == item.quantityCommitUomCode).First().convertRate) *
+							  Convert.ToDecimal(item.oeuomListConv.Where(cii => cii.unit == item.uom).First().convertRate) *
 							  Convert.ToDecimal(component.Qty) *
-							  Convert.ToDecimal(WS.OEItems.Where(civ => civ.itemNo == component.ItemNo).First().uomListConv.Where(ciw => ciw.uomCode == component.UOM).First().convertRate);
+							  Convert.ToDecimal(WS.OEItems.Where(civ => civ.itemNo == component.ItemNo).First().uomListConv.Where(ciw => ciw.unit == component.UoM).First().convertRate);
 								Tuple<bool, decimal> commitQtyResult =
 							await SaleCollectionHasEnoughCommitQtyInLocation(component.ItemNo, item.location.Trim(), commitQty);
 
@@ -138,7 +138,7 @@ namespace SalesAnywhere.Views.OE
                                 foreach (var componentFail in componentNotEnoughStock)
                                 {
 									temp=temp+Environment.NewLine+ string.Format(StringResources.msg_componentInStock,
-										componentFail.Item2.ToString()+ WS.OEItems.Where(cix => cix.itemNo == componentFail.Item1).First().uomListConv.Where(cia => cia.isBase == true).First().unit,
+										componentFail.Item2.ToString()+ WS.OEItems.Where(cix => cix.itemNo == componentFail.Item1).First().uomListConv.Where(cia => cia.convertRate == 1).First().unit,
 										componentFail.Item1);
 								}
 								CheckQtyMsg += temp+ Environment.NewLine;
@@ -153,7 +153,7 @@ namespace SalesAnywhere.Views.OE
 					{
 						var qty = (decimal)(item.quantity *
 						item.oeuomListConv.Where(cip =>
-						cip.uomCode == item.quantityUomCode && cip.itemNo == item.itemNo).First().convertRate);
+						cip.unit == item.uom && cip.itemNo == item.itemNo).First().convertRate);
 
 						Tuple<bool, decimal> qtyResult =
 							await SaleCollectionHasEnoughQtyInLocation(item.itemNo, item.location.Trim(), qty);
@@ -162,7 +162,7 @@ namespace SalesAnywhere.Views.OE
 							CheckQtyMsg += string.Format(StringResources.msg_notEnoughStockInLocation,
 								item.itemNo, item.location.Trim(), qtyResult.Item2.ToString(),
 								item.oeuomListConv.Where(cik =>
-							cik.isBase == true).First().unit)
+							cik.convertRate == 1).First().unit)
 								+ Environment.NewLine;
 						}
 					}
@@ -212,9 +212,9 @@ namespace SalesAnywhere.Views.OE
 								// Same chain as the commit check, using the ordered quantity and
 								// its UOM. For example, 2 × 1 × 3 × 6 = 36 base units.
 								var qty = Convert.ToDecimal(item.quantity) *
-							Convert.ToDecimal(item.oeuomListConv.Where(cij => cij.uomCode == item.quantityUomCode).First().convertRate) *
+							Convert.ToDecimal(item.oeuomListConv.Where(cij => cij.unit == item.uom).First().convertRate) *
 							Convert.ToDecimal(component.Qty) *
-							Convert.ToDecimal(WS.OEItems.Where(ciz => ciz.itemNo == component.ItemNo).First().uomListConv.Where(cja => cja.uomCode == component.UOM).First().convertRate);
+							Convert.ToDecimal(WS.OEItems.Where(ciz => ciz.itemNo == component.ItemNo).First().uomListConv.Where(cja => cja.unit == component.UoM).First().convertRate);
 								Tuple<bool, decimal> qtyResult =
 							await SaleCollectionHasEnoughQtyInLocation(component.ItemNo, item.location.Trim(), qty);
 
@@ -231,7 +231,7 @@ namespace SalesAnywhere.Views.OE
 								foreach (var componentFail in componentNotEnoughStock)
 								{
 									temp = temp + Environment.NewLine + string.Format(StringResources.msg_componentInStock,
-										componentFail.Item2.ToString() + WS.OEItems.Where(cjb => cjb.itemNo == componentFail.Item1).First().uomListConv.Where(cea => cea.isBase == true).First().unit,
+										componentFail.Item2.ToString() + WS.OEItems.Where(cjb => cjb.itemNo == componentFail.Item1).First().uomListConv.Where(cea => cea.convertRate == 1).First().unit,
 										componentFail.Item1);
 								}
 								CheckQtyMsg += temp + Environment.NewLine;

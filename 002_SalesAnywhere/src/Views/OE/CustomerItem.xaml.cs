@@ -27,6 +27,15 @@ namespace SalesAnywhere.Views.OE
 
         List<KittingItem> tempKittingItems = new List<KittingItem>();
         List<SaleItem> tempSaleItemList = new List<SaleItem>();
+        bool isEdit, isPaymentOnly, isViewOnly, isOE, isPortrait;
+        bool isAfterPostedProcessing, isGetDocShipViaBefore, scanProcessing, shipAllClicked;
+        int OnappearingTime;
+        decimal qtyInLocation;
+        string quotationNum, currUOM;
+        double width, height;
+        Scanner scanner, Docscanner;
+        ObservableCollection<string> actionPicker;
+        List<itemSameLocation> QtyAndCommitQtyinSalesCollection;
 
         /// <summary>
         /// Full-screen constructor for a new, edited, payment-only, copied or view-only document.

@@ -86,7 +86,7 @@ namespace SalesAnywhere.Views.OE
                     // rate. For example, 3 committed in a UOM with rate 12 gives 36. First()
                     // throws if the line's UOM is not in oeuomListConv.
                     decimal newStockCommit = (decimal)(Utility.temp_selectedItem.quantityCommit
-                        * Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate);
+                        * Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate);
 
                     // The original commitment uses the conversion factor stored with the original
                     // quantity. If the UOM changed since loading, the old amount is still measured
@@ -103,7 +103,7 @@ namespace SalesAnywhere.Views.OE
                         // override. Otherwise the user may accept going below zero.
                         if (!Utility.temp_selectedItem.AllowNegative)
                         {
-                            await DisplayAlert(StringResources.prompt_error, string.Format(StringResources.err_notEnoughStock, Utility.temp_selectedItem.itemNo, qtyInLocation.ToString(), Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().unit), StringResources.prompt_ok);
+                            await DisplayAlert(StringResources.prompt_error, string.Format(StringResources.err_notEnoughStock, Utility.temp_selectedItem.itemNo, qtyInLocation.ToString(), Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().unit), StringResources.prompt_ok);
                         }
                         else
                         {
@@ -125,7 +125,7 @@ namespace SalesAnywhere.Views.OE
                     if (!string.IsNullOrEmpty(Utility.temp_selectedItem.KittingNo) && tempKittingItem.Kits != null)
                     {
                         // First() throws if the kit code has no entry in tempKittingItem.Kits.
-                        var components = tempKittingItem.Kits.Where(k => k.KitCode == Utility.temp_selectedItem.itemNo).First().Component.ToList();
+                        var components = tempKittingItem.Kits.Where(k => k.KittingNo == Utility.temp_selectedItem.KittingNo).First().Component.ToList();
 
                         //调研kitting item 信息的时候本地的OEItems是不存在的
                         var newOEItemNeedGet = new List<string>();
@@ -134,7 +134,7 @@ namespace SalesAnywhere.Views.OE
                             // Component details must be in WS.OEItems before the loop below, whose
                             // First() lookups would throw for an unknown item. The missing ones
                             // are fetched in one call.
-                            if (WS.OEItems.Where(i => i.ItemNo == component.ItemNo).Count() == 0)
+                            if (WS.OEItems.Where(i => i.itemNo == component.ItemNo).Count() == 0)
                             {
                                 newOEItemNeedGet.Add(component.ItemNo);
                             }
@@ -156,17 +156,17 @@ namespace SalesAnywhere.Views.OE
 
                             // Components that allow negative stock are not checked at all, so only
                             // the others can fail the kit.
-                            if (WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().allowNegative == false)
+                            if (WS.OEItems.Where(i => i.itemNo == component.ItemNo).First().allowNegative == false)
                             {
 
 
                                 // Kit quantity in stocking units × component quantity per kit ×
                                 // component UOM rate. For example, 2 kits at rate 1 with 3
                                 // components each at rate 6 gives 36 component units.
-                                decimal newStockCommit = Convert.ToDecimal(Utility.temp_selectedItem.quantityCommit) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate
+                                decimal newStockCommit = Convert.ToDecimal(Utility.temp_selectedItem.quantityCommit) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate
                                     * Convert.ToDecimal(component.Qty)
-                                    * (decimal)(WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().uomListConv
-                                    .Where(u => u.itemUOM == WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().KitCompUOM).First().convertRate);
+                                    * (decimal)(WS.OEItems.Where(i => i.itemNo == component.ItemNo).First().uomListConv
+                                    .Where(u => u.unit == component.UoM).First().convertRate);
 
 
                                 // Same chain for the original commitment, using the stored
@@ -174,8 +174,8 @@ namespace SalesAnywhere.Views.OE
                                 // decimal.
                                 decimal originalStockCommit = (decimal)((Utility.temp_selectedItem.originalquantityCommit) * Utility.temp_selectedItem.originalconvertFactor
                                     * Convert.ToDouble(component.Qty)
-                                    * (WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().uomListConv
-                                    .Where(u => u.itemUOM == WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().KitCompUOM).First().convertRate)
+                                    * (WS.OEItems.Where(i => i.itemNo == component.ItemNo).First().uomListConv
+                                    .Where(u => u.unit == component.UoM).First().convertRate)
                                     );
 
                                 var checkResult = await HasEnoughCommitQtyInLocation(component.ItemNo, changeToLocation, newStockCommit, Utility.temp_selectedItem.originallocation, originalStockCommit);
@@ -200,7 +200,7 @@ namespace SalesAnywhere.Views.OE
                             string errMsg = string.Format(StringResources.msg_componentNotEnoughStock, Utility.temp_selectedItem.itemNo);
                             foreach (var componentFail in componentNotEnoughStock)
                             {
-                                errMsg += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(i => i.ItemNo == componentFail.Item1).First().uomListConv.Where(u => u.itemUOM == WS.OEItems.Where(i => i.ItemNo == componentFail.Item1).First().KitCompUOM).First().unit, componentFail.Item1);
+                                errMsg += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(i => i.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.unit == WS.OEItems.Where(i => i.itemNo == componentFail.Item1).First().puom).First().unit, componentFail.Item1);
                             }
 
                             // Whether negative stock is allowed is decided by the kit line itself,
@@ -245,7 +245,7 @@ namespace SalesAnywhere.Views.OE
                 if (!Utility.temp_selectedItem.IsKittingItem)
                 {
                     decimal newStock = (decimal)(Utility.temp_selectedItem.quantity *
-                        Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate);
+                        Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate);
                     Tuple<bool, decimal> hasStockResult = new Tuple<bool, decimal>(false, 0);
                     // For new lines the whole quantity must be available at the target location.
                     if (!OE_OrderToShipOrShipInv)
@@ -259,7 +259,7 @@ namespace SalesAnywhere.Views.OE
                         // The committed quantity, in stocking units, is passed as already held.
                         // This keeps it from being counted twice against the new location.
                         decimal originaltock = (decimal)(Utility.temp_selectedItem.quantityCommit *
-                        Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate);
+                        Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate);
                         hasStockResult = await HasEnoughQtyInLocation(Utility.temp_selectedItem.itemNo, changeToLocation
                         , newStock, originaltock);
 
@@ -269,7 +269,7 @@ namespace SalesAnywhere.Views.OE
                     {
                         if (!Utility.temp_selectedItem.AllowNegative)
                         {
-                            await DisplayAlert(StringResources.prompt_error, string.Format(StringResources.err_notEnoughStock, Utility.temp_selectedItem.itemNo, qtyInLocation.ToString(), Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().unit), StringResources.prompt_ok);
+                            await DisplayAlert(StringResources.prompt_error, string.Format(StringResources.err_notEnoughStock, Utility.temp_selectedItem.itemNo, qtyInLocation.ToString(), Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().unit), StringResources.prompt_ok);
                         }
                         else
                         {
@@ -289,12 +289,12 @@ namespace SalesAnywhere.Views.OE
                     // Same kit rules as the commit check above, applied to the on-hand quantity.
                     if (!string.IsNullOrEmpty(Utility.temp_selectedItem.KittingNo) && tempKittingItem.Kits != null)
                     {
-                        var components = tempKittingItem.Kits.Where(k => k.KitCode == Utility.temp_selectedItem.itemNo).First().Component.ToList();
+                        var components = tempKittingItem.Kits.Where(k => k.KittingNo == Utility.temp_selectedItem.KittingNo).First().Component.ToList();
 
                         List<string> newOEItemNeedGet = new List<string>();
                         foreach (KitComponent component in components)
                         {
-                            if (WS.OEItems.Where(i => i.ItemNo == component.ItemNo).Count() == 0)
+                            if (WS.OEItems.Where(i => i.itemNo == component.ItemNo).Count() == 0)
                             {
                                 newOEItemNeedGet.Add(component.ItemNo);
                             }
@@ -313,12 +313,12 @@ namespace SalesAnywhere.Views.OE
                         foreach (KitComponent component in components)
                         {
                         
-                            if (WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().allowNegative == false)
+                            if (WS.OEItems.Where(i => i.itemNo == component.ItemNo).First().allowNegative == false)
                             {
-                                decimal newStock = Convert.ToDecimal(Utility.temp_selectedItem.quantity) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate
+                                decimal newStock = Convert.ToDecimal(Utility.temp_selectedItem.quantity) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate
                                     * Convert.ToDecimal(component.Qty)
-                                    * (decimal)(WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().uomListConv
-                                    .Where(u => u.itemUOM == WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().KitCompUOM).First().convertRate);
+                                    * (decimal)(WS.OEItems.Where(i => i.itemNo == component.ItemNo).First().uomListConv
+                                    .Where(u => u.unit == component.UoM).First().convertRate);
                                 Tuple<bool, decimal> hasStockResult = new Tuple<bool, decimal>(false, 0);
 
                                 if (!OE_OrderToShipOrShipInv)
@@ -331,10 +331,10 @@ namespace SalesAnywhere.Views.OE
                                     // The committed kit quantity is exploded per component the
                                     // same way as newStock.
                                     decimal originalStock = (decimal)Utility.temp_selectedItem.quantityCommit
-                                    * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(u => u.itemUOM.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate
+                                    * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(u => u.unit.Trim() == Utility.temp_selectedItem.uom.Trim()).First().convertRate
                                     * Convert.ToDecimal(component.Qty)
-                                    * (decimal)(WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().uomListConv
-                                    .Where(u => u.itemUOM == WS.OEItems.Where(i => i.ItemNo == component.ItemNo).First().KitCompUOM).First().convertRate);
+                                    * (decimal)(WS.OEItems.Where(i => i.itemNo == component.ItemNo).First().uomListConv
+                                    .Where(u => u.unit == component.UoM).First().convertRate);
 
                                     hasStockResult = await HasEnoughQtyInLocation(component.ItemNo, changeToLocation
                                         , newStock, originalStock);
@@ -353,7 +353,7 @@ namespace SalesAnywhere.Views.OE
                             string errMsg = string.Format(StringResources.msg_componentNotEnoughStock, Utility.temp_selectedItem.itemNo);
                             foreach (var componentFail in componentNotEnoughStock)
                             {
-                                errMsg += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(i => i.ItemNo == componentFail.Item1).First().uomListConv.Where(u => u.itemUOM == WS.OEItems.Where(i => i.ItemNo == componentFail.Item1).First().KitCompUOM).First().unit, componentFail.Item1);
+                                errMsg += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(i => i.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.unit == WS.OEItems.Where(i => i.itemNo == componentFail.Item1).First().puom).First().unit, componentFail.Item1);
                             }
 
                             if (!Utility.temp_selectedItem.AllowNegative)

@@ -92,7 +92,7 @@ namespace SalesAnywhere.Views.OE
                         // First() throws if KittingNo has no matching kit. If KittingNo is empty
                         // or Kits is null, this whole block is skipped and CheckQty stays false,
                         // so the change is cancelled.
-                        List<KitComponent> components = tempKittingItem.Kits.Where(x => x.KitNo == Utility.temp_selectedItem.KittingNo).First().Component.ToList();
+                        List<KitComponent> components = tempKittingItem.Kits.Where(x => x.KittingNo == Utility.temp_selectedItem.KittingNo).First().Component.ToList();
                         List<String> missingIC = new List<String>();
 
                         foreach (KitComponent component in components)
@@ -214,7 +214,7 @@ namespace SalesAnywhere.Views.OE
                     //Check kit component qty
                     if (!String.IsNullOrEmpty(Utility.temp_selectedItem.KittingNo) && tempKittingItem.Kits != null)
                     {
-                        List<KitComponent> components = tempKittingItem.Kits.Where(x => x.KitNo == Utility.temp_selectedItem.KittingNo).First().Component.ToList();
+                        List<KitComponent> components = tempKittingItem.Kits.Where(x => x.KittingNo == Utility.temp_selectedItem.KittingNo).First().Component.ToList();
                         List<String> missingIC = new List<String>();
 
                         foreach (KitComponent component in components)

@@ -35,7 +35,7 @@ namespace SalesAnywhere.Views.OE
                 List<string> ComponentNotInReceiveControl = new List<string>();
                 foreach (KitComponent component in components)
                 {
-                    if (WS.OEItems.Where(a => a.ItemKey == component.ItemNo).Count() == 0)
+                    if (WS.OEItems.Where(a => a.itemNo == component.ItemNo).Count() == 0)
                     {
                         ComponentNotInReceiveControl.Add(component.ItemNo);
                     }
@@ -63,13 +63,13 @@ namespace SalesAnywhere.Views.OE
                 {
                     // Components that allow negative stock are skipped, so they never appear in
                     // the shortage list.
-                    if (!WS.OEItems.Where(a => a.ItemKey == component.ItemNo).First().allowNegative) // negative check
+                    if (!WS.OEItems.Where(a => a.itemNo == component.ItemNo).First().allowNegative) // negative check
                     {                        
                         // Requirement in component base units is line qty × line unit rate ×
                         // component qty × component unit rate. For example, 2 × 12 × 3 × 1 gives
                         // 72.
-                        decimal requirement = Convert.ToDecimal(Utility.temp_selectedItem.quantity) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(r => r.Key == Utility.temp_selectedItem.unit).First().convertRate
-                                               * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(a => a.ItemKey == component.ItemNo).First().uomListConv.Where(u => u.Key == component.Unit).First().convertRate;
+                        decimal requirement = Convert.ToDecimal(Utility.temp_selectedItem.quantity) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(r => r.unit == Utility.temp_selectedItem.uom).First().convertRate
+                                               * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(a => a.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate;
 
                         Tuple<bool, decimal> hasEnoughQty = new Tuple<bool, decimal>(false, decimal.Zero);
                         // IC will handle negative stock issue if not SHIP or SHIPINVOICE
@@ -82,8 +82,8 @@ namespace SalesAnywhere.Views.OE
                         {
                             // Same formula using the committed quantity. For example, committed 1
                             // with rates 12, 3 and 1 gives 36 reserved.
-                            decimal reserving = Convert.ToDecimal(Utility.temp_selectedItem.quantityCommit) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(r => r.Key == Utility.temp_selectedItem.unit).First().convertRate
-                                               * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(a => a.ItemKey == component.ItemNo).First().uomListConv.Where(u => u.Key == component.Unit).First().convertRate;
+                            decimal reserving = Convert.ToDecimal(Utility.temp_selectedItem.quantityCommit) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(r => r.unit == Utility.temp_selectedItem.uom).First().convertRate
+                                               * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(a => a.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate;
                             hasEnoughQty = await HasEnoughQtyInLocation(component.ItemNo, Utility.temp_selectedItem.location, requirement, reserving);
                         }
 
@@ -101,7 +101,7 @@ namespace SalesAnywhere.Views.OE
                     {
                         // The unit text is looked up in the component's UOM list by the line's
                         // unit key. A missing key throws and ends in the catch block.
-                        prompt1 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.ItemKey == componentFail.Item1).First().uomListConv.Where(uc => uc.Key == Utility.temp_selectedItem.unit).First().unit, componentFail.Item1);
+                        prompt1 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.itemNo == componentFail.Item1).First().uomListConv.Where(uc => uc.unit == Utility.temp_selectedItem.uom).First().unit, componentFail.Item1);
                     }
 
                     // If the line item forbids negative stock, a shortage is a hard error.
@@ -149,19 +149,19 @@ namespace SalesAnywhere.Views.OE
                 componentNotEnoughStock = new List<Tuple<String, decimal>>();
                 foreach (KitComponent component in components)
                 {
-                    if (!WS.OEItems.Where(a => a.ItemKey == component.ItemNo).First().allowNegative) // negative check
+                    if (!WS.OEItems.Where(a => a.itemNo == component.ItemNo).First().allowNegative) // negative check
                     {
                         // Here the requirement is based on the committed quantity, not the ordered
                         // quantity.
-                        decimal requirement = Convert.ToDecimal(Utility.temp_selectedItem.quantityCommit) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(r => r.Key == Utility.temp_selectedItem.unit).First().convertRate
-                                               * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(a => a.ItemKey == component.ItemNo).First().uomListConv.Where(u => u.Key == component.Unit).First().convertRate;
+                        decimal requirement = Convert.ToDecimal(Utility.temp_selectedItem.quantityCommit) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(r => r.unit == Utility.temp_selectedItem.uom).First().convertRate
+                                               * Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(a => a.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate;
 
                         // What this line already reserved before editing: original commit ×
                         // original conversion factor × component qty × component unit rate.
                         // Together with the original location, this lets the check credit back
                         // stock the line already holds.
                         decimal oldreserving = (decimal)((Utility.temp_selectedItem.originalquantityCommit * Utility.temp_selectedItem.originalconvertFactor) * Convert.ToDouble(component.Qty)
-                            * WS.OEItems.Where(a => a.ItemKey == component.ItemNo).First().uomListConv.Where(u => u.Key == component.Unit).First().convertRate);
+                            * WS.OEItems.Where(a => a.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate);
 
                         // available + reserving - requirement
                         Tuple<bool, decimal> hasEnoughQty = await HasEnoughCommitQtyInLocation(component.ItemNo, Utility.temp_selectedItem.location, requirement, Utility.temp_selectedItem.originallocation, oldreserving);
@@ -178,7 +178,7 @@ namespace SalesAnywhere.Views.OE
                     string prompt2 = string.Format(StringResources.msg_componentNotEnoughStock, Utility.temp_selectedItem.itemNo);
                     foreach (Tuple<String, decimal> componentFail in componentNotEnoughStock)
                     {
-                        prompt2 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.ItemKey == componentFail.Item1).First().uomListConv.Where(uc => uc.Key == Utility.temp_selectedItem.unit).First().unit, componentFail.Item1);
+                        prompt2 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.itemNo == componentFail.Item1).First().uomListConv.Where(uc => uc.unit == Utility.temp_selectedItem.uom).First().unit, componentFail.Item1);
                     }
 
                     if (!Utility.temp_selectedItem.AllowNegative)

@@ -62,7 +62,7 @@ namespace SalesAnywhere.Views.OE
 								// current unit rate. For example, 3 cases at a rate of 12 gives
 								// 36. First() throws if the current unit is missing from the list,
 								// and the catch below reports that as an error.
-								var temp_convRate = (decimal)((temp_qty) * Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().convertRate);
+								var temp_convRate = (decimal)((temp_qty) * Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().convertRate);
 								// The original commitment uses the original conversion factor, so
 								// a line whose unit changed still compares in consistent stock
 								// units.
@@ -82,7 +82,7 @@ namespace SalesAnywhere.Views.OE
 										await DisplayAlert(StringResources.prompt_error,
 															string.Format(StringResources.err_notEnoughStock,
 																Utility.temp_selectedItem.itemNo, qtyInLocation.ToString(),
-																Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().unit),
+																Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().unit),
 															StringResources.prompt_ok);
 									}
 									else
@@ -104,7 +104,7 @@ namespace SalesAnywhere.Views.OE
 								// The kit is the one whose components carry this line's kitting
 								// number. First() throws if none match, and the catch below
 								// reports it.
-								var currentKit = tempKittingItem.Kits.Where(x => x.Component.Select(c => c.KittingNo).Contains(Utility.temp_selectedItem.KittingNo)).First();
+								var currentKit = tempKittingItem.Kits.Where(x => x.KittingNo == Utility.temp_selectedItem.KittingNo).First();
 								List<KitComponent> components = currentKit.Component.ToList();
 								List<string> KitCompNoNeedRetrieve = new List<string>();
 								foreach (KitComponent component in components)
@@ -135,12 +135,12 @@ namespace SalesAnywhere.Views.OE
 										// Stock needed for one component is line qty × line unit
 										// rate × component qty per kit × component unit rate. For
 										// example, 2 × 1 × 3 × 1 gives 6.
-										var temp_convRate = Convert.ToDecimal(temp_qty) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().convertRate
+										var temp_convRate = Convert.ToDecimal(temp_qty) * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().convertRate
 																* Convert.ToDecimal(component.Qty)
-																* (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UOM).First().convertRate;
+																* (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate;
 										var original_convRate = Utility.temp_selectedItem.originalquantityCommit * Utility.temp_selectedItem.originalconvertFactor
 																* Convert.ToDouble(component.Qty)
-																* WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UOM).First().convertRate;
+																* WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate;
 										var returnInfo = await HasEnoughCommitQtyInLocation(component.ItemNo,
 																Utility.temp_selectedItem.location, temp_convRate,
 																Utility.temp_selectedItem.originallocation, (decimal)original_convRate);
@@ -162,7 +162,7 @@ namespace SalesAnywhere.Views.OE
 										// The shortage figure carries the unit of the parent kit
 										// item's default stocking UOM, looked up in the
 										// component's unit list.
-										msg = msg + Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(c => c.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.unit == WS.OEItems.Where(i => i.itemNo == Utility.temp_selectedItem.itemNo).First().defaultStkUOM).First().unit, componentFail.Item1);
+										msg = msg + Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(c => c.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.unit == WS.OEItems.Where(i => i.itemNo == Utility.temp_selectedItem.itemNo).First().puom).First().unit, componentFail.Item1);
 									}
 									// If the kit line does not allow negatives, any short
 									// component blocks the change. Otherwise the user may accept
@@ -202,7 +202,7 @@ namespace SalesAnywhere.Views.OE
 							bool OE_OrderToShipOrShipInv = (Sale.currentDocType != -1 && (Utility.nextPostDocType == Utility.INQ_STAGE_SHIP || Utility.nextPostDocType == Utility.INQ_STAGE_SHIP_INVOICE) && !Sale.isEdit);
 							if (!Utility.temp_selectedItem.IsKittingItem)
 							{
-								var temp_convRate = (decimal)((temp_qty) * Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().convertRate);
+								var temp_convRate = (decimal)((temp_qty) * Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().convertRate);
 								var returnInfo = new Tuple<bool, decimal>(false, 0);
 								if (!OE_OrderToShipOrShipInv)
 								{
@@ -212,7 +212,7 @@ namespace SalesAnywhere.Views.OE
 								{
 									// In this case the line's current commitment, in stock units,
 									// is passed along so the availability check can count it.
-									var orig_convRate = (decimal)(Utility.temp_selectedItem.quantityCommit * Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().convertRate);
+									var orig_convRate = (decimal)(Utility.temp_selectedItem.quantityCommit * Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().convertRate);
 									returnInfo = await HasEnoughQtyInLocation(Utility.temp_selectedItem.itemNo, Utility.temp_selectedItem.location, temp_convRate, orig_convRate);
 								}
 								bool EnoughQty = returnInfo.Item1;
@@ -223,7 +223,7 @@ namespace SalesAnywhere.Views.OE
 										await DisplayAlert(StringResources.prompt_error,
 															string.Format(StringResources.err_notEnoughStock,
 																Utility.temp_selectedItem.itemNo, qtyInLocation.ToString(),
-																Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().unit),
+																Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().unit),
 															StringResources.prompt_ok);
 									}
 									else
@@ -242,7 +242,7 @@ namespace SalesAnywhere.Views.OE
 							}
 							else if (!string.IsNullOrEmpty(Utility.temp_selectedItem.KittingNo) && tempKittingItem.Kits != null)
 							{
-								var currentKit = tempKittingItem.Kits.Where(x => x.Component.Select(c => c.KittingNo).Contains(Utility.temp_selectedItem.KittingNo)).First();
+								var currentKit = tempKittingItem.Kits.Where(x => x.KittingNo == Utility.temp_selectedItem.KittingNo).First();
 								List<KitComponent> components = currentKit.Component.ToList();
 								List<string> KitCompToBeRetrived = new List<string>();
 								foreach (KitComponent component in components)
@@ -265,9 +265,9 @@ namespace SalesAnywhere.Views.OE
 								{
 									if (WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().allowNegative == false)
 									{
-										var temp_convRate = (decimal)temp_qty * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().convertRate
+										var temp_convRate = (decimal)temp_qty * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().convertRate
 																* Convert.ToDecimal(component.Qty)
-																* (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UOM).First().convertRate;
+																* (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate;
 										var returnInfo = new Tuple<bool, decimal>(false, 0);
 										if (!OE_OrderToShipOrShipInv)
 										{
@@ -278,9 +278,9 @@ namespace SalesAnywhere.Views.OE
 										{
 											// The kit counterpart of the commitment figure uses
 											// the same four-factor product as the requirement.
-											var orig_convRate = (decimal)Utility.temp_selectedItem.quantityCommit * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.unit).First().convertRate
+											var orig_convRate = (decimal)Utility.temp_selectedItem.quantityCommit * (decimal)Utility.temp_selectedItem.oeuomListConv.Where(i => i.unit == Utility.temp_selectedItem.uom).First().convertRate
 																* Convert.ToDecimal(component.Qty)
-																* (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UOM).First().convertRate;
+																* (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(u => u.unit == component.UoM).First().convertRate;
 											returnInfo = await HasEnoughQtyInLocation(component.ItemNo,
 																Utility.temp_selectedItem.location, temp_convRate, orig_convRate);
 										}
@@ -298,7 +298,7 @@ namespace SalesAnywhere.Views.OE
 									string msg = string.Format(StringResources.msg_componentNotEnoughStock, Utility.temp_selectedItem.itemNo);
 									foreach (Tuple<string, decimal> componentFail in componentNotEnoughStock)
 									{
-										msg = msg + Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(c => c.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.unit == WS.OEItems.Where(i => i.itemNo == Utility.temp_selectedItem.itemNo).First().defaultStkUOM).First().unit, componentFail.Item1);
+										msg = msg + Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(c => c.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.unit == WS.OEItems.Where(i => i.itemNo == Utility.temp_selectedItem.itemNo).First().puom).First().unit, componentFail.Item1);
 									}
 									if (!Utility.temp_selectedItem.AllowNegative)
 									{

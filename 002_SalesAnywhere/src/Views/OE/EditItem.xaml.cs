@@ -41,6 +41,52 @@ namespace SalesAnywhere.Views.OE
         {
             InitializeComponent();
             progress = new ProgressHelper(this);
+            // The line being edited is the one the list page copied into temp_selectedItem.
+            selectedItemIndex = Utility.temp_selectedItemIndex;
+            originItem = Utility.saleItemCollection[selectedItemIndex];
+        }
+
+        /// <summary>
+        /// Takes the typed quantity, commit quantity, price, discount and comment into the edited
+        /// line and works out its amount again; a save asked for meanwhile runs after.
+        /// </summary>
+        private async void EntryUnfocused(object sender, FocusEventArgs e)
+        {
+            InUnfocus = true;
+            SaleItem item = Utility.temp_selectedItem;
+            if (double.TryParse(Quantity.Text, out double qty))
+                item.quantity = qty;
+            if (double.TryParse(CommitQuantity.Text, out double commitQty))
+                item.quantityCommit = commitQty;
+            if (double.TryParse(Unit_Price.Text, out double price))
+                item.unitPrice = price;
+            if (sender == Discount_Percentage && double.TryParse(Discount_Percentage.Text, out double percent))
+            {
+                item.discount = percent.ToString();
+                item.discountAmt = Math.Round(item.unitPrice * item.quantity * percent / 100, 2).ToString();
+            }
+            else if (sender == Discount_Amount && double.TryParse(Discount_Amount.Text, out double discountAmt))
+                item.discountAmt = discountAmt.ToString();
+            item.comment = Comment.Text;
+            item.amount = item.unitPrice * item.quantity - Double.Parse(item.discountAmt);
+            refreshAll();
+            InUnfocus = false;
+
+            if (OKButtonAsUnfocus)
+            {
+                OKButtonAsUnfocus = false;
+                await SaveThisPage();
+            }
+        }
+
+        /// <summary>
+        /// Puts the edited line back in place of the one it was copied from and leaves the page.
+        /// </summary>
+        public async Task SaveThisPage()
+        {
+            Utility.saleItemCollection[selectedItemIndex] = Utility.temp_selectedItem;
+            Sale.hasEdit = true;
+            await Navigation.PopAsync();
         }
 
         private async Task InitKittingItem()

@@ -220,6 +220,27 @@ namespace SalesAnywhere.Views.OE
             }
             setbtn(pendingNo);
         }
+        /// <summary>
+        /// Deletes this pending document with its lines, lots, serials and payments, after asking.
+        /// </summary>
+        async void OnclickDelete(object sender, EventArgs e)
+        {
+            if (!await DisplayAlert(StringResources.prompt_message, StringResources.msg_deletePendingDocAndRelatedPayment, StringResources.prompt_confirm, StringResources.prompt_cancel))
+                return;
+            conn = new SQLiteConnection(Pending.dbpath());
+            foreach (var item in conn.Table<Pending_item>().Where(x => x.pendingid == pendNo).ToList())
+                conn.Delete(item);
+            foreach (var lot in conn.Table<Pending_lot>().Where(x => x.pendingid == pendNo).ToList())
+                conn.Delete(lot);
+            foreach (var serial in conn.Table<Pending_serial>().Where(x => x.pendingid == pendNo).ToList())
+                conn.Delete(serial);
+            foreach (var payment in conn.Table<Pending_PaymentInfo>().Where(x => x.pendingid == pendNo).ToList())
+                conn.Delete(payment);
+            conn.Delete<Pending>(pendNo);
+            conn.Close();
+            await Navigation.PopAsync();
+        }
+
         async void OnclickPayment(object sender, EventArgs e)
         {
             progress.On();

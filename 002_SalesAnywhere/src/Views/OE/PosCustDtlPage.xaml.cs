@@ -310,6 +310,28 @@ namespace SalesAnywhere.Views.OE
             RefreshCustInfoAndCreditStatusScreen();
         }
 
+        /// <summary>
+        /// Shows the customer's address, phone and e-mails in the entries; the credit status
+        /// binds to the customer itself.
+        /// </summary>
+        void RefreshCustInfoAndCreditStatusScreen()
+        {
+            Address1Txt.Text = customer.address1;
+            Address2Txt.Text = customer.address2;
+            Address3Txt.Text = customer.address3;
+            Address4Txt.Text = customer.address4;
+            TelephoneTxt.Text = customer.telephone;
+            // The formatted phone is stored as 3 + 3 + rest characters, as SaveButtonClicked writes it.
+            string phone = (customer.telephone ?? "").PadRight(6);
+            Telephone1.Text = phone.Substring(0, 3).Trim();
+            Telephone2.Text = phone.Substring(3, 3).Trim();
+            Telephone3.Text = phone.Substring(6).Trim();
+            CompanyEmailTxt.Text = customer.companyEmail;
+            ContactTxt.Text = customer.contactName;
+            ContactEmailTxt.Text = customer.contactEmail;
+            CreditStatus.BindingContext = customer;
+        }
+
         async void EditButtonClicked(object sender, EventArgs e)
         {
             EditButton.IsEnabled = false;

@@ -361,7 +361,7 @@ namespace SalesAnywhere.Views.OE
                         }
                         else
                         {
-                            needAdditems = (Item_Listview.ItemsSource as ObservableCollection<SelectItem<SaleItem>>).Where(m => m.IsVisible == true).ToList();
+                            needAdditems = (Item_Listview.ItemsSource as ObservableCollection<SelectItem<SaleItem>>).Where(m => m.IsSelected == true).ToList();
                         }
                     }
 
@@ -392,7 +392,7 @@ namespace SalesAnywhere.Views.OE
                         var allowPendingItems = needAdditems.Where(x => !x.AnItem.IsKittingItem).ToList(); ;
                         foreach (var pendingGetKit in allowPendingItems)
                         {
-                            if (tempKittingItems.Where(m => m.OrigItemNo == pendingGetKit.AnItem.itemNo).Count() == 0)
+                            if (tempKittingItems.Where(m => m.ItemNo == pendingGetKit.AnItem.itemNo).Count() == 0)
                             {
                                 var kittingItem =
                                     await WS.GetKittingItem(pendingGetKit.AnItem.itemNo, WS.currentDBID, WS.currentCompanyName);

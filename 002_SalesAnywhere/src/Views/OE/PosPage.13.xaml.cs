@@ -271,6 +271,7 @@ namespace SalesAnywhere.Views.OE
         async void Entry_Focused(object sender, FocusEventArgs e)
         {
             Entry qtyBox = (Entry)sender;
+            currentEntry = qtyBox;
             qtyBox.Focused -= Entry_Focused;
             Item_Listview.ItemSelected -= Item_ListView_Selected;
             SaleItem target = null;

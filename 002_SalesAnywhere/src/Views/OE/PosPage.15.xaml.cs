@@ -68,7 +68,7 @@ namespace SalesAnywhere.Views.OE
                         {
                             // Only an edited sale or a Transaction document is recalculated. Any
                             // other unedited document keeps its stored tax.
-                            if (Sale.hasEdit || Sale.currentDocType == (int)Utility.Transactions.Transaction)
+                            if (Sale.hasEdit || Sale.currentDocType == Sale.DocType.Unkonw)
                             {
                                 // Values are matched to PostConfig.oeHeadersCols and
                                 // oeHeadersTypes by position. Adding, removing or reordering any
@@ -199,7 +199,7 @@ namespace SalesAnywhere.Views.OE
             {
                 // Transaction documents refresh the customer without recalculation. Every other
                 // type recalculates.
-                bool needCalculation = Sale.currentDocType != (int)Utility.Transactions.Transaction;
+                bool needCalculation = Sale.currentDocType != Sale.DocType.Unkonw;
                 await RefreshCustomer(needCalculation);
                 ReloadLeftPane();
                 // Search and group lists are replaced so results built for the previous customer

@@ -16,6 +16,70 @@ namespace SalesAnywhere.Views.OE
         public bool loadingInqDoc;
         bool shipAllClicked = false;
         bool isAfterPostedProcessing = false;
+        public bool isViewOnly = false;
+        public bool isPaymentOnly = false;
+        public bool isPosted = false;
+        public bool clickedPaymentButton = false;
+        public bool SearchingItem = false;
+        // The POS page only enters orders and quotations.
+        bool isOE = true;
+        bool needRenew = true;
+        bool check_download = false;
+        bool isGetDocShipViaBefore = false;
+        bool keepDisablePostButton = false;
+        bool AllItemsLoadedforImageView = false;
+        bool IsQtyDrillDown = false;
+        bool OKButtonForItem, OKButtonForMisc;
+        bool scanItemtoRight, scanItemtoSearch, scanProcessing;
+        bool passToEntryUnfocused = false;
+        int pendingChecking = 0;
+        int SearchCount = 0;
+        int lastItemKey = 0;
+        int lastMiscItem = 0;
+        decimal qtyInLocation = 0;
+        string lastCommitQty;
+        string searchItemID = "", searchItemDesc = "";
+        SaleItemGroup searchItemGroup;
+        string pdfFileName, pdfFullPath, reportFilePathOnLocal;
+        Interface.IOpenFile openfile;
+        Interface.IShare share;
+        Scanner scanner, Docscanner;
+        Entry currentEntry;
+        SaleItem DocSelectedItem, LocationItem, GridViewLastFocusedItem;
+        System.Collections.ObjectModel.ObservableCollection<string> actionPicker;
+        System.Collections.ObjectModel.ObservableCollection<ViewModel.SelectItemGroup<SaleItemGroup>> itemGroupList;
+        System.Collections.ObjectModel.ObservableCollection<ViewModel.SelectItem<SaleItem>> salePageDisplayItem = new System.Collections.ObjectModel.ObservableCollection<ViewModel.SelectItem<SaleItem>>();
+
+        /// <summary>
+        /// Empties the item search fields and the item list.
+        /// </summary>
+        void ClearSearchItem()
+        {
+            ItemNo.Text = "";
+            ItemDes.Text = "";
+            salePageDisplayItem.Clear();
+            Item_Listview.ItemsSource = null;
+        }
+
+        /// <summary>
+        /// Unship All when every line ships its whole outstanding quantity, Ship All otherwise.
+        /// </summary>
+        void UpdateShipAllButtonText()
+        {
+            ShipAllButton.Text = Utility.saleItemCollection.All(x => x.ShipAll && x.quantity == x.outStandingQty) ? StringResources.lbl_UnshipAll : StringResources.lbl_ShipAll;
+        }
+
+        /// <summary>
+        /// A grid tile's quantity lost focus: an add that OK passed on meanwhile goes on from here.
+        /// </summary>
+        void Entry_Unfocused(object sender, FocusEventArgs e)
+        {
+            if (passToEntryUnfocused)
+            {
+                passToEntryUnfocused = false;
+                OKButton_Clicked(OKButton, EventArgs.Empty);
+            }
+        }
 
         /// <summary>
         /// Fills or trims lot and serial assignments so each lot/serial line matches its quantity
@@ -411,7 +475,7 @@ namespace SalesAnywhere.Views.OE
                                         // toggle events from setting Sale.hasEdit.
                                         isAfterPostedProcessing = true;
                                         SaleItems.ItemsSource = null;
-                                        SaleItems.ItemsSource = Utility.filteredSaleItemCollection.Where(x => x.itemType == "1").ToList();
+                                        SaleItems.ItemsSource = Utility.saleItemCollection.Where(x => x.itemType == "1").ToList();
                                     }
                                 }
                             }

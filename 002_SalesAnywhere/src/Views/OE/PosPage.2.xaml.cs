@@ -122,8 +122,8 @@ namespace SalesAnywhere.Views.OE
 
         /// <summary>
         /// Loads a page of search results for list view. A true loadNextPage keeps the current
-        /// results and reuses the last search terms together with lastItemKey. A scan value longer
-        /// than WS.ItemNoMaxLength without the barcode header leaves searchItemID unchanged.
+        /// results and reuses the last search terms together with lastItemKey. A scan value, when
+        /// given, is searched as the item number.
         /// </summary>
         private async Task RefreshSearchListview(bool loadNextPage = false, String scaninput="")
         {
@@ -134,11 +134,8 @@ namespace SalesAnywhere.Views.OE
             try
             {
                 this.SearchingItem = true;
-                // Yields briefly so the UI can update before the network check and the search
-                // call.
+                // Yields briefly so the UI can update before the search call.
                 await Task.Delay(5);
-                if (!NetWorkHelper.IsConnected) { await _page.DisplayAlert(StringResources.alt_AlertNotice, StringResources.alt_lostInternet, "OK"); return; }
-
                 if (!loadNextPage)
                 {
                     // Detaching ItemsSource before clearing salePageDisplayItem avoids the list
@@ -146,37 +143,15 @@ namespace SalesAnywhere.Views.OE
                     Item_Listview.ItemsSource = null;
 
                     salePageDisplayItem.Clear();
-
-                    if (!string.IsNullOrEmpty(scaninput))
-                    {
-                        //check if is a barcode
-                        if (ItemNo.Text.Contains(xmlVariableName.barcodeHeader))
-                        {
-                            searchItemID = ItemNo.Text;
-                        }
-                        else if (scaninput.Length <= WS.ItemNoMaxLength) { searchItemID = scaninput; }//item no
-                    }
-                    else
-                    {
-                        if (ItemNo.Text.Contains(xmlVariableName.barcodeHeader))
-                        {
-                            searchItemID = ItemNo.Text;
-                        }
-                        else { searchItemID = ItemNo.Text ?? ""; }
-                    }
-
-
-                    
-
+                    searchItemID = string.IsNullOrEmpty(scaninput) ? ItemNo.Text ?? "" : scaninput;
                     searchItemDesc = ItemDes.Text ?? "";
-                    // Fired without await. The results arrive through the client's completion
-                    // handling, so this method returns before the list is filled.
-                    client.SearchItemsAsync(searchItemID, searchItemDesc, lastItemKey,10);
+                    lastItemKey = 0;
                 }
-                else
-                {
-                    client.SearchItemsAsync(searchItemID, searchItemDesc, lastItemKey, 10);
-                }
+                // The next page of the item search starts after the items already listed.
+                foreach (SaleItem item in await SearchActivity.SearchSaleItem(Utility.selectedCustomer.customerId, lastItemKey.ToString(), 0, searchItemID, searchItemDesc, isOE))
+                    salePageDisplayItem.Add(new SelectItem<SaleItem> { AnItem = item });
+                lastItemKey = salePageDisplayItem.Count;
+                Item_Listview.ItemsSource = salePageDisplayItem;
             }
             catch (Exception e) { }
 

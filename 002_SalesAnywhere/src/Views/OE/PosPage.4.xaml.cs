@@ -97,7 +97,7 @@ namespace SalesAnywhere.Views.OE
                             // before comparing with location stock. For example, 3 boxes at rate
                             // 12 checks 36 units. The first sales unit is used, and having none
                             // throws.
-                            decimal realQty = (decimal)(item.oeuomListConv.Where(x => x.isSale).First().convertRate * qty);
+                            decimal realQty = (decimal)(item.oeuomListConv.Where(x => x.unit == item.uom).First().convertRate * qty);
 
                             // 检查当前location的库存是否足够
                             if (!(await HasEnoughInLocation(item.itemNo, item.location, realQty)).Item1)
@@ -112,7 +112,7 @@ namespace SalesAnywhere.Views.OE
                                             StringResources.err_notEnoughStock,
                                             item.itemNo,
                                             qtyInLocation.ToString(),
-                                            item.oeuomListConv.Where(u => u.isSale.Equals(true)).First().unit), StringResources.prompt_ok);
+                                            item.oeuomListConv.Where(u => u.unit == item.uom).First().unit), StringResources.prompt_ok);
                                     progress.Off();
                                     return false;
                                 }
@@ -186,7 +186,7 @@ namespace SalesAnywhere.Views.OE
                                     {
                                         // qty: sale 的物料下的组件总需求量
                                         decimal QTY = (Convert.ToDecimal(qty) * Convert.ToDecimal(component.Qty)) * (decimal)WS.OEItems
-                                            .Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(x => x.isSale).First().convertRate;
+                                            .Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(x => x.unit == component.UoM).First().convertRate;
 
                                         // 判断 sale item 拆的单，对应的组件是否够用
                                         Tuple<bool, decimal> TupleObj = await HasEnoughInLocation(component.ItemNo, item.location, QTY);
@@ -200,7 +200,7 @@ namespace SalesAnywhere.Views.OE
                                 {
                                     string msg = string.Format(StringResources.msg_componentNotEnoughStock, item.itemNo);
                                     foreach (var componentFail in componentNotEnoughStock)
-                                        msg += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(c => c.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.isSale.Equals(true)).First().unit, componentFail.Item1);
+                                        msg += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(c => c.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.convertRate == 1).First().unit, componentFail.Item1);
                                     // Whether a component shortage is an error or just a warning
                                     // depends on the parent kit item's AllowNegative, not on the
                                     // component's.

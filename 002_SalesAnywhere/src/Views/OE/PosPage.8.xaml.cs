@@ -41,14 +41,14 @@ namespace SalesAnywhere.Views.OE
                         // Turns the line's commit quantity into base units through the rate of its
                         // chosen unit. For example, 3 boxes at a rate of 12 gives 36.
                         var chooseqty = (decimal)(item.quantityCommit *
-                                                  item.oeuomListConv.Where(x => x.unit == item.unitType).First().convertRate);
+                                                  item.oeuomListConv.Where(x => x.unit == item.uom).First().convertRate);
                         var checkcommintqty = await SaleCollectionHasEnoughCommitQtyInLocation(item.itemNo,
                             item.location.Trim(), chooseqty);
                         if (!checkcommintqty.Item1)
                         {
                             CheckQtyMsg = CheckQtyMsg + string.Format(StringResources.msg_notEnoughStockInLocation,
                                               item.itemNo, item.location.Trim(), checkcommintqty.Item2,
-                                              item.oeuomListConv.Where(x => x.unit == item.unitType).First().unit) +
+                                              item.oeuomListConv.Where(x => x.unit == item.uom).First().unit) +
                                           Environment.NewLine;
                         }
                     }
@@ -100,9 +100,9 @@ namespace SalesAnywhere.Views.OE
                             // kit × the component's rate for the same unit name. For example, 2 ×
                             // 12 × 3 × 1 = 72.
                             var qty = Convert.ToDecimal(item.quantityCommit) *
-                                      (decimal)item.oeuomListConv.Where(x => x.unit == item.unitType).First().convertRate *
+                                      (decimal)item.oeuomListConv.Where(x => x.unit == item.uom).First().convertRate *
                                       Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo)
-                                          .First().uomListConv.Where(x => x.unit == item.unitType)
+                                          .First().uomListConv.Where(x => x.unit == item.uom)
                                           .First().convertRate;
                             var checkit = await SaleCollectionHasEnoughCommitQtyInLocation(component.ItemNo,
                                 item.location.Trim(), qty);
@@ -125,7 +125,7 @@ namespace SalesAnywhere.Views.OE
                                 dr = dr + Environment.NewLine +
                                      string.Format(StringResources.msg_componentInStock,
                                          componentFail.Item2 + WS.OEItems.Where(x => x.itemNo == componentFail.Item1)
-                                             .First().uomListConv.Where(x => x.unit == item.unitType).First().unit,
+                                             .First().uomListConv.Where(x => x.unit == item.uom).First().unit,
                                          componentFail.Item1);
                             }
 
@@ -145,14 +145,14 @@ namespace SalesAnywhere.Views.OE
                         // The line quantity is converted to base units in the same way as the
                         // commit quantity above.
                         var chooseqty = (decimal)(item.quantity *
-                                                  item.oeuomListConv.Where(x => x.unit == item.unitType).First()
+                                                  item.oeuomListConv.Where(x => x.unit == item.uom).First()
                                                       .convertRate);
                         var check = await SaleCollectionHasEnoughQtyInLocation(item.itemNo, item.location.Trim(), chooseqty);
                         if (!check.Item1)
                         {
                             CheckQtyMsg = CheckQtyMsg + string.Format(StringResources.msg_notEnoughStockInLocation,
                                               item.itemNo, item.location.Trim(), check.Item2,
-                                              item.oeuomListConv.Where(x => x.unit == item.unitType).First().unit) +
+                                              item.oeuomListConv.Where(x => x.unit == item.uom).First().unit) +
                                           Environment.NewLine;
                         }
                     }
@@ -197,10 +197,10 @@ namespace SalesAnywhere.Views.OE
                             // Same formula as for the commit check, using quantity in place of
                             // quantityCommit.
                             var qty = Convert.ToDecimal(item.quantity) *
-                                      (decimal)item.oeuomListConv.Where(x => x.unit == item.unitType).First().convertRate *
+                                      (decimal)item.oeuomListConv.Where(x => x.unit == item.uom).First().convertRate *
                                       Convert.ToDecimal(component.Qty) *
                                       (decimal)WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv
-                                          .Where(x => x.unit == item.unitType).First()
+                                          .Where(x => x.unit == item.uom).First()
                                           .convertRate;
                             var checkit =
                                 await SaleCollectionHasEnoughQtyInLocation(component.ItemNo,
@@ -221,7 +221,7 @@ namespace SalesAnywhere.Views.OE
                                 dr = dr + Environment.NewLine +
                                      string.Format(StringResources.msg_componentInStock,
                                          componentFail.Item2 + WS.OEItems.Where(x => x.itemNo == componentFail.Item1)
-                                             .First().uomListConv.Where(x => x.unit == item.unitType).First().unit,
+                                             .First().uomListConv.Where(x => x.unit == item.uom).First().unit,
                                          componentFail.Item1);
                             }
 

@@ -122,7 +122,7 @@ namespace SalesAnywhere.Views.OE
             scanner.ScanResult += Scanner_ScanResult;
             
             CustomerName_phone.Text = Utility.selectedCustomer.customerName;
-            PostButton.Clicked += PostButtonClicked;
+            PostButton.Clicked += PostButton_Clicked;
             ViewButton.Clicked += ViewButtonClicked;
             ShareButton.Clicked += ShareButtonClicked;
             PaymentButton.Clicked += PaymentButtonClicked;

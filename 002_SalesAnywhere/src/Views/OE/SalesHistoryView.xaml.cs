@@ -110,10 +110,9 @@ namespace SalesAnywhere.Views.OE
         }
         private void ClearDropDown()
         {
-            // Suggestion views are found by their TagOrder value, so any view added as a dropdown
-            // must carry "DropDownView" there to be removed.
+            // The suggestion view is the DropDownStack that DropDownEvent adds.
             var contentToRemove = MainLayout.Children.Where(
-                x => GetOrDefaultExtension.GetValue<string>(x, "TagOrder", "") == "DropDownView");
+                x => x == DropDownStack);
 
             if (contentToRemove.Any())
             {

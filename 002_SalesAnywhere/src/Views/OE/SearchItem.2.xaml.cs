@@ -163,7 +163,7 @@ namespace SalesAnywhere.Views.OE
                                 // conversion rate) plus what the document already holds for this
                                 // item. Example: convertRate 12, 5 already on the document,
                                 // available 16 gives 16 < 17, so the warning or error shows.
-                                if (Convert.ToDouble(Utility.GetStockInfo(tempItem.itemNo).Where(x => x.location == WS.OEItems.First(y => y.itemNo == tempItem.itemNo).DefaultWarehouse).First().available_quantity) < 1.0 * (WS.OEItems.First(x => x.itemNo == tempItem.itemNo).uomListConv.Where(x => x.unit == tempItem.uom).First().convertRate + (QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == tempItem.itemNo).ToList().Count == 0 ? 0 : QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == tempItem.itemNo).First().quantity)))
+                                if (Convert.ToDouble(Utility.GetStockInfo(tempItem.itemNo).Where(x => x.location == Utility.defaultLocation).First().available_quantity) < 1.0 * (WS.OEItems.First(x => x.itemNo == tempItem.itemNo).uomListConv.Where(x => x.unit == tempItem.uom).First().convertRate + (QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == tempItem.itemNo).ToList().Count == 0 ? 0 : QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == tempItem.itemNo).First().quantity)))
                                 {
                                     // When negative stock is allowed the user may go on by
                                     // confirming; otherwise the line is refused.
@@ -230,13 +230,13 @@ namespace SalesAnywhere.Views.OE
 
                                         // Component stock is read at the kit item's default
                                         // warehouse, not the component's.
-                                        decimal availQty = Decimal.Parse(availStockInfo.Where(x => x.location == tempItem.DefaultWarehouse).FirstOrDefault().available_quantity);
+                                        decimal availQty = Decimal.Parse(availStockInfo.Where(x => x.location == tempItem.location).FirstOrDefault().available_quantity);
                                         // A component needs its kit quantity times its own UOM
                                         // rate times the kit's UOM rate, and then the quantity the
                                         // document already holds for the component is added on
                                         // top. Example: Qty 2, component rate 1, kit rate 6, 3 on
                                         // the document gives 2*1*6+3 = 15 needed.
-                                        if (availQty < Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.First(x => x.itemNo == component.ItemNo).uomListConv.Where(x => x.unit == WS.OEItems.First(y => y.itemNo == component.ItemNo).uom).First().convertRate * (decimal)WS.OEItems.First(x => x.itemNo == tempItem.itemNo).uomListConv.Where(x => x.unit == tempItem.uom).First().convertRate + (decimal)(QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == component.ItemNo).ToList().Count == 0 ? 0 : QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == component.ItemNo).First().quantity))
+                                        if (availQty < Convert.ToDecimal(component.Qty) * (decimal)WS.OEItems.First(x => x.itemNo == component.ItemNo).uomListConv.Where(x => x.unit == WS.OEItems.First(y => y.itemNo == component.ItemNo).oEPriceUom).First().convertRate * (decimal)WS.OEItems.First(x => x.itemNo == tempItem.itemNo).uomListConv.Where(x => x.unit == tempItem.uom).First().convertRate + (decimal)(QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == component.ItemNo).ToList().Count == 0 ? 0 : QtyAndCommitQtyinSalesCollection.Where(x => x.itemNo == component.ItemNo).First().quantity))
                                         {
                                             componentNotEnoughStock.Add(new Tuple<string, decimal>(component.ItemNo, availQty));
                                         }
@@ -253,7 +253,7 @@ namespace SalesAnywhere.Views.OE
                                     foreach (var componentFail in componentNotEnoughStock)
                                     {
                                         warnning += Environment.NewLine +
-                                            string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.First(y => y.itemNo == componentFail.Item1).uomListConv.Where(x => x.unit == WS.OEItems.First(y => y.itemNo == componentFail.Item1).uom).First().unit, componentFail.Item1);
+                                            string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.First(y => y.itemNo == componentFail.Item1).uomListConv.Where(x => x.unit == WS.OEItems.First(y => y.itemNo == componentFail.Item1).oEPriceUom).First().unit, componentFail.Item1);
                                     }
 
                                     // Here the kit's own AllowNegative decides, not the component

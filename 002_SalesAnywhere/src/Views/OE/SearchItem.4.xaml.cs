@@ -49,7 +49,7 @@ namespace SalesAnywhere.Views.OE
         }
         private void GoBack()
         {
-            BackButtonPressed();
+            OnBackButtonPressed();
         }
     }
 }

@@ -104,7 +104,7 @@ namespace SalesAnywhere.Views.OE
             // "imageUrl" by name without clashing with other cells.
             var nameScope = new NameScope();
             NameScope.SetNameScope(cell, nameScope);
-            nameScope.RegisterName("imageUrl", imageUrl);
+            ((INameScope)nameScope).RegisterName("imageUrl", imageUrl);
 
             cell.View = grid;
             return cell;

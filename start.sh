@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Starts the web-service stand-in on 127.0.0.1:8085 and the app in the Host (the screen, on stdin/stdout).
+# Usage: bash start.sh [--tablet] [--data DIR]
+set -euo pipefail
+cd "$(dirname "$0")"
+data=data; args=()
+while [ $# -gt 0 ]; do
+  case "$1" in
+    --data) data="$2"; shift 2 ;;
+    *) args+=("$1"); shift ;;
+  esac
+done
+mkdir -p "$data"
+dotnet build -v q -nologo stubs/Service1/Service1.csproj >&2
+dotnet build -v q -nologo stubs/Host/Host.csproj >&2
+mono stubs/Service1/bin/Debug/net48/Service1.exe 8085 "$data/service1.db" >"$data/service1.log" 2>&1 &
+service=$!
+trap 'kill -9 $service 2>/dev/null || true' EXIT
+mono stubs/Host/bin/Debug/net48/Host.exe --data "$data/app" "${args[@]}"

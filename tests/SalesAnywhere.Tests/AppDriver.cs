@@ -1,0 +1,149 @@
+// Test helper: runs the program as a user meets it. It starts the web-service stand-in (stubs/Service1) on a
+// free loopback port with a fresh database, and the app through the Host (stubs/Host) in a fresh data folder.
+// Jobs behind the licence check begin the way DESIGN.md sets: the test writes a session row into the
+// stand-in's database and the app's saved session property before the app starts.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Threading;
+using Microsoft.Data.Sqlite;
+using SalesAnywhere.Host;
+using SalesAnywhere.Model.Functional;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SalesAnywhere.Tests
+{
+    public sealed class AppDriver : IDisposable
+    {
+        static readonly string Root = FindRoot();
+        readonly Process service;
+        HostSession host;
+        public readonly int Port;
+        public readonly string Folder, DbFile, DataDir;
+        public string Last { get; private set; } = "";
+
+        public AppDriver()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "sa-test-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            DataDir = Path.Combine(Folder, "app");
+            DbFile = Path.Combine(Folder, "service1.db");
+            Directory.CreateDirectory(DataDir);
+            Port = FreePort();
+            var exe = Path.Combine(Root, "stubs", "Service1", "bin", "Debug", "net48", "Service1.exe");
+            if (!File.Exists(exe)) exe = exe.Replace(Path.Combine("bin", "Debug"), Path.Combine("bin", "Release"));
+            service = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {Port} \"{DbFile}\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            service.OutputDataReceived += (s, e) => { };
+            service.ErrorDataReceived += (s, e) => { };
+            service.BeginOutputReadLine();
+            service.BeginErrorReadLine();
+            for (int i = 0; i < 100 && !Listening(Port); i++) Thread.Sleep(100);
+        }
+
+        /// <summary>Saves what the settings page would: this machine's stand-in as the server.</summary>
+        public AppDriver PointAtService()
+        {
+            SetProperty("ip", "127.0.0.1");
+            SetProperty("port", Port);
+            SetProperty("isHttps", "False");
+            return this;
+        }
+
+        /// <summary>A user already logged in: a session row in the stand-in and the app's saved session.</summary>
+        public AppDriver LoggedIn(string user, string company = "SAMINC")
+        {
+            var key = Guid.NewGuid().ToString("N");
+            string permission;
+            using (var db = new SqliteConnection("Data Source=" + DbFile))
+            {
+                db.Open();
+                var insert = db.CreateCommand();
+                insert.CommandText = "INSERT INTO Sessions(userId, key, cmpName, dbID, uuid, loginTime) VALUES ($u, $k, $c, $c, NULL, '20260101000000')";
+                insert.Parameters.AddWithValue("$u", user);
+                insert.Parameters.AddWithValue("$k", key);
+                insert.Parameters.AddWithValue("$c", company);
+                insert.ExecuteNonQuery();
+                var read = db.CreateCommand();
+                read.CommandText = "SELECT Permission FROM Users WHERE userId = $u AND cmpName = $c";
+                read.Parameters.AddWithValue("$u", user);
+                read.Parameters.AddWithValue("$c", company);
+                permission = (string)read.ExecuteScalar();
+            }
+            var session = new SessionInfo { currentUser = user, currentUserKey = key, currentCompanyName = company, currentDBID = company, currentUserPermission = permission };
+            foreach (var field in typeof(SessionInfo).GetFields())
+                if (field.FieldType == typeof(bool) && field.Name.ToUpperInvariant() == field.Name && permission.Contains("|" + field.Name + "|"))
+                    field.SetValue(session, true);
+            SetProperty("sessionInfo", Newtonsoft.Json.JsonConvert.SerializeObject(session));
+            SetProperty("company", company);
+            SetProperty("salesanywhereuser", user);
+            return this;
+        }
+
+        /// <summary>Starts the app through the Host (as Android starts MainActivity) and returns the first screen.</summary>
+        public string Start(bool tablet = false)
+        {
+            host = new HostSession(DataDir, tablet);
+            host.Start();
+            return Last = host.Screen();
+        }
+
+        /// <summary>Runs Host commands, one a line, and returns the screen after the last.</summary>
+        public string Do(params string[] commands)
+        {
+            foreach (var command in commands) Last = host.Do(command);
+            return Last;
+        }
+
+        /// <summary>Ends the app as Android would when it goes away (Properties saved).</summary>
+        public void Stop()
+        {
+            host?.Dispose();
+            host = null;
+        }
+
+        void SetProperty(string key, object value)
+        {
+            var file = Path.Combine(DataDir, "PropertyStore.forms");
+            var serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
+            var properties = new Dictionary<string, object>();
+            if (File.Exists(file))
+                using (var stream = File.OpenRead(file)) properties = (Dictionary<string, object>)serializer.ReadObject(stream);
+            properties[key] = value;
+            using (var stream = File.Create(file)) serializer.WriteObject(stream, properties);
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            try { service.Kill(); service.WaitForExit(5000); } catch (InvalidOperationException) { }
+            try { Directory.Delete(Folder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        static bool Listening(int port)
+        {
+            try { using (var client = new TcpClient()) { client.Connect(IPAddress.Loopback, port); return true; } }
+            catch (SocketException) { return false; }
+        }
+
+        static string FindRoot()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (dir != null && !Directory.Exists(Path.Combine(dir, "stubs", "Service1"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+    }
+}
