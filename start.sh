@@ -10,7 +10,14 @@ while [ $# -gt 0 ]; do
     *) args+=("$1"); shift ;;
   esac
 done
-mkdir -p "$data"
+mkdir -p "$data/app"
+# The app's saved settings point it at this machine's stand-in (as the settings page would save them), so it never
+# falls back to the demo host the code names.
+if [ ! -f "$data/app/PropertyStore.forms" ]; then
+  cat > "$data/app/PropertyStore.forms" <<'XML'
+<ArrayOfKeyValueOfstringanyType xmlns:i="http://www.w3.org/2001/XMLSchema-instance" xmlns="http://schemas.microsoft.com/2003/10/Serialization/Arrays"><KeyValueOfstringanyType><Key>ip</Key><Value xmlns:d3p1="http://www.w3.org/2001/XMLSchema" i:type="d3p1:string">127.0.0.1</Value></KeyValueOfstringanyType><KeyValueOfstringanyType><Key>port</Key><Value xmlns:d3p1="http://www.w3.org/2001/XMLSchema" i:type="d3p1:int">8085</Value></KeyValueOfstringanyType><KeyValueOfstringanyType><Key>isHttps</Key><Value xmlns:d3p1="http://www.w3.org/2001/XMLSchema" i:type="d3p1:string">False</Value></KeyValueOfstringanyType></ArrayOfKeyValueOfstringanyType>
+XML
+fi
 dotnet build -v q -nologo stubs/Service1/Service1.csproj >&2
 dotnet build -v q -nologo stubs/Host/Host.csproj >&2
 mono stubs/Service1/bin/Debug/net48/Service1.exe 8085 "$data/service1.db" >"$data/service1.log" 2>&1 &

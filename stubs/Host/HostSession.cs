@@ -14,7 +14,8 @@
 //                        row index (a number) or row text (a whole row, one part of it, else a substring)
 //   toggle NAME          Switch, CheckBox or SwitchCell
 //   tab NAME|INDEX       select a tab of the TabbedPage shown
-//   toolbar NAME|TEXT    activate a toolbar item; `toolbar menu` opens the flyout (drawer) menu
+//   toolbar NAME|TEXT    activate a toolbar item; `toolbar menu` opens the flyout (drawer) menu, `toolbar up`
+//                        is the toolbar's Up arrow (pops the navigation page without asking the page)
 //   back                 Android's back key: cancels a dialog, closes a popup, else goes to the pages
 //   answer TEXT          an alert's button or an action sheet's item; for a prompt, the text entered
 //                        (the prompt's cancel text cancels it)
@@ -74,6 +75,8 @@ namespace SalesAnywhere.Host
                 HeadlessPlatform.Tablet = tablet;
                 HeadlessPlatform.Overlays = () => PopupNavigation.Instance.PopupStack;
                 while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync(false);
+                // Android creates the app's [Application] class before its launcher activity.
+                new SalesAnywhere.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
                 new SalesAnywhere.Droid.MainActivity().PerformCreate(null);
                 WaitIdle();
                 return 0;
@@ -353,6 +356,7 @@ namespace SalesAnywhere.Host
             if (PopupNavigation.Instance.PopupStack.Count > 0) throw new CommandError("a popup covers the toolbar");
             var flyout = Chain().OfType<FlyoutPage>().LastOrDefault();
             if (key == "menu" && flyout != null && !flyout.IsPresented) { flyout.IsPresented = true; return null; }
+            if (key == "up" && UpPage(Chain()) is NavigationPage nav) { nav.PopAsync(); return null; }
             var names = Names(Chain());
             var item = ToolbarItems().FirstOrDefault(t => names.TryGetValue(t, out var n) && n == key)
                 ?? ToolbarItems().FirstOrDefault(t => string.Equals(t.Text, key, StringComparison.OrdinalIgnoreCase))

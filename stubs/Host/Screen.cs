@@ -4,7 +4,8 @@
 //   Popups: (none)                             (popup stack; the last one is on top)
 //   Page: Login_Page "Login"                   (the top page: its type and title)
 //   Tabs: *Orders | Invoices                   (the TabbedPage shown; * marks the current tab)
-//   Toolbar: [Setting_ToolbarItem "Settings"]  (toolbar items: x:Name and text)
+//   Toolbar: [up] [tbSettings "Settings"]      (toolbar items: x:Name and text; [up] is the Up arrow
+//                                              of a navigation page, [menu] opens a flyout page's menu)
 //     Entry txtUserId: "" (placeholder "User ID")
 //     CustButton btnLogin: "Login"
 //     ListView lstCust: 2 rows
@@ -67,6 +68,10 @@ namespace SalesAnywhere.Host
                     if (!names.ContainsKey(pair.Value)) names[pair.Value] = pair.Key;
         }
 
+        /// <summary>The navigation page whose toolbar shows the Up arrow (its stack is deeper than one page).</summary>
+        static NavigationPage UpPage(List<Page> chain) => chain.OfType<NavigationPage>().LastOrDefault(n =>
+            n.CurrentPage.Navigation.NavigationStack.Count > 1 && NavigationPage.GetHasNavigationBar(n.CurrentPage) && NavigationPage.GetHasBackButton(n.CurrentPage));
+
         static List<ToolbarItem> ToolbarItems() => Chain().SelectMany(p => p.ToolbarItems).ToList();
 
         string Render()
@@ -87,6 +92,7 @@ namespace SalesAnywhere.Host
                 var names = Names(chain);
                 var tools = ToolbarItems().Select(t => "[" + (names.TryGetValue(t, out var n) ? n + " " : "") + Q(t.Text) + (t.IsEnabled ? "" : " disabled") + "]").ToList();
                 if (chain.OfType<FlyoutPage>().Any(f => !f.IsPresented)) tools.Insert(0, "[menu]");
+                if (UpPage(chain) != null) tools.Insert(0, "[up]");
                 if (tools.Count > 0) text.AppendLine("Toolbar: " + string.Join(" ", tools));
             }
             foreach (var item in Shown())
@@ -133,8 +139,7 @@ namespace SalesAnywhere.Host
         {
             var parts = new List<Seen>();
             if (cell is ViewCell viewCell) Walk(viewCell.View, names, parts);
-            var row = new Seen { Element = cell, Line = RowText(cell), Rows = parts };
-            return row;
+            return new Seen { Element = cell, Line = RowText(cell), Rows = parts };
         }
 
         static string RowText(Cell cell)
