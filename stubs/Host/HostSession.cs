@@ -42,7 +42,7 @@ namespace SalesAnywhere.Host
         Thread thread;
         MainLoop loop;
         bool stopped, asleep;
-        int callerOnPool;
+        int baselineWorkers;
         VisualElement focused;
 
         /// <summary>Longest wait for the app to become idle after a command.</summary>
@@ -122,7 +122,8 @@ namespace SalesAnywhere.Host
         {
             T result = default;
             Exception error = null;
-            callerOnPool = Thread.CurrentThread.IsThreadPoolThread ? 1 : 0;
+            // Pool threads busy before the command (the caller's own, a test runner's) are not the app's work.
+            baselineWorkers = PoolThreadsInUse();
             using (var done = new ManualResetEventSlim())
             {
                 loop.Post(_ => { try { result = work(); } catch (Exception e) { error = e; } finally { done.Set(); } }, null);
@@ -165,11 +166,13 @@ namespace SalesAnywhere.Host
             }
         }
 
-        int BusyWorkers()
+        int BusyWorkers() => PoolThreadsInUse() - baselineWorkers;
+
+        static int PoolThreadsInUse()
         {
             ThreadPool.GetMaxThreads(out var max, out _);
             ThreadPool.GetAvailableThreads(out var available, out _);
-            return max - available - callerOnPool;
+            return max - available;
         }
 
         string Execute(string line)

@@ -46,35 +46,20 @@ namespace SalesAnywhere.Tests
         }
 
         /// <summary>Saves what the settings page would: this machine's stand-in as the server.</summary>
-        public AppDriver PointAtService()
+        public AppDriver PointAtService(int? port = null)
         {
             SetProperty("ip", "127.0.0.1");
-            SetProperty("port", Port);
+            SetProperty("port", port ?? Port);
             SetProperty("isHttps", "False");
             return this;
         }
 
         /// <summary>A user already logged in: a session row in the stand-in and the app's saved session.</summary>
-        public AppDriver LoggedIn(string user, string company = "SAMINC")
+        public AppDriver LoggedIn(string user, string company = "SAMINC", string key = null)
         {
-            var key = Guid.NewGuid().ToString("N");
-            string permission;
-            using (var db = new SqliteConnection("Data Source=" + DbFile))
-            {
-                db.Open();
-                var insert = db.CreateCommand();
-                insert.CommandText = "INSERT INTO Sessions(userId, key, cmpName, dbID, uuid, loginTime) VALUES ($u, $k, $c, $c, NULL, '20260101000000')";
-                insert.Parameters.AddWithValue("$u", user);
-                insert.Parameters.AddWithValue("$k", key);
-                insert.Parameters.AddWithValue("$c", company);
-                insert.ExecuteNonQuery();
-                var read = db.CreateCommand();
-                read.CommandText = "SELECT Permission FROM Users WHERE userId = $u AND cmpName = $c";
-                read.Parameters.AddWithValue("$u", user);
-                read.Parameters.AddWithValue("$c", company);
-                permission = (string)read.ExecuteScalar();
-            }
-            var session = new SessionInfo { currentUser = user, currentUserKey = key, currentCompanyName = company, currentDBID = company, currentUserPermission = permission };
+            key = key ?? AddSession(user, company);
+            var permission = (string)Query("SELECT Permission FROM Users WHERE userId = $0 AND cmpName = $1", user, company);
+            var session = new SessionInfo { currentUser = user, currentUserKey = key, currentCompanyName = company, currentDBID = company, currentUserPermission = permission, customizations = new List<string>() };
             foreach (var field in typeof(SessionInfo).GetFields())
                 if (field.FieldType == typeof(bool) && field.Name.ToUpperInvariant() == field.Name && permission.Contains("|" + field.Name + "|"))
                     field.SetValue(session, true);
@@ -82,6 +67,27 @@ namespace SalesAnywhere.Tests
             SetProperty("company", company);
             SetProperty("salesanywhereuser", user);
             return this;
+        }
+
+        /// <summary>A live session of the user in the stand-in's database; returns its key.</summary>
+        public string AddSession(string user, string company = "SAMINC")
+        {
+            var key = Guid.NewGuid().ToString("N");
+            Query("INSERT INTO Sessions(userId, key, cmpName, dbID, uuid, loginTime) VALUES ($0, $1, $2, $2, NULL, '20260101000000')", user, key, company);
+            return key;
+        }
+
+        /// <summary>Runs SQL on the stand-in's database ($0, $1, ... are the values) and returns the first value.</summary>
+        public object Query(string sql, params object[] values)
+        {
+            using (var db = new SqliteConnection("Data Source=" + DbFile))
+            {
+                db.Open();
+                var command = db.CreateCommand();
+                command.CommandText = sql;
+                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("$" + i, values[i]);
+                return command.ExecuteScalar();
+            }
         }
 
         /// <summary>Starts the app through the Host (as Android starts MainActivity) and returns the first screen.</summary>
@@ -95,9 +101,19 @@ namespace SalesAnywhere.Tests
         /// <summary>Runs Host commands, one a line, and returns the screen after the last.</summary>
         public string Do(params string[] commands)
         {
-            foreach (var command in commands) Last = host.Do(command);
+            foreach (var command in commands)
+            {
+                Last = host.Do(command);
+                Log?.Invoke("> " + command + "\n" + Last);
+            }
             return Last;
         }
+
+        /// <summary>Where each command and the screen after it are written (a test's output).</summary>
+        public System.Action<string> Log;
+
+        /// <summary>A port on this machine where nothing listens.</summary>
+        public static int ClosedPort() => FreePort();
 
         /// <summary>Ends the app as Android would when it goes away (Properties saved).</summary>
         public void Stop()
