@@ -297,6 +297,7 @@ namespace SalesAnywhere.Views
             if(Utility.selectedContact != null)
             {
                 Contact.Text = Utility.selectedContact.Name;
+                Contact_Phone.Text = Utility.selectedContact.Name;
             }
 
             progress.Off();

@@ -77,8 +77,8 @@ namespace SalesAnywhere.Views
         {
             progress.On();
 
-            // Passes this page's own toGo, not the value given to the search view.
-            await Navigation.PushAsync(new AddCustomer(toGo));
+            // Passes the task given to the search view, as PosCustPage does.
+            await Navigation.PushAsync(new AddCustomer(searchCustomerDisplayView.toGo));
 
             progress.Off();
         }

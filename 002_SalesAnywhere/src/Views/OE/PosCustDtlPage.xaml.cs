@@ -24,6 +24,7 @@ namespace SalesAnywhere.Views.OE
         public PosCustDtlPage(Customer selectedCust, DataTable documentTable)
         {
             InitializeComponent();
+            DocumentList.ItemTemplate = new DataTemplate(new sy().LoadDataTemplate);
 
             // Credit status and documents tabs are shown only for the CREATIVE customization or a
             // web service at or above Ver6900, and then each also needs its own setting. The
@@ -311,8 +312,8 @@ namespace SalesAnywhere.Views.OE
         }
 
         /// <summary>
-        /// Shows the customer's address, phone and e-mails in the entries; the credit status
-        /// binds to the customer itself.
+        /// Shows the customer's address, phone and e-mails in the entries; the header and the
+        /// credit status bind to the customer itself.
         /// </summary>
         void RefreshCustInfoAndCreditStatusScreen()
         {
@@ -327,9 +328,9 @@ namespace SalesAnywhere.Views.OE
             Telephone2.Text = phone.Substring(3, 3).Trim();
             Telephone3.Text = phone.Substring(6).Trim();
             CompanyEmailTxt.Text = customer.companyEmail;
-            ContactTxt.Text = customer.contactName;
+            ContactTxt.Text = customer.contactPerson;
             ContactEmailTxt.Text = customer.contactEmail;
-            CreditStatus.BindingContext = customer;
+            BindingContext = customer;
         }
 
         async void EditButtonClicked(object sender, EventArgs e)
