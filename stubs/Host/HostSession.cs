@@ -3,7 +3,7 @@
 // and plays the user: each command acts on the top page through the elements' own handlers, then the
 // session waits until the app is idle and returns the screen as text (Screen.cs). Tests use it directly.
 //
-// Commands, one a line (NAME is an x:Name; TEXT a visible text, Entry placeholder or row text; a NAME or
+// Commands, one a line (NAME is an x:Name; TEXT a visible text or one line of it, Entry placeholder or row text; a NAME or
 // TEXT with spaces may be quoted where another argument follows):
 //   tap NAME|TEXT        Button/ImageButton click (pressed, released, clicked), tap gesture of the element
 //                        or its nearest ancestor, list row of a cell, Switch/CheckBox toggle, Entry/Picker focus

@@ -198,7 +198,7 @@ namespace SalesAnywhere.Host
         }
 
         /// <summary>The element on the top page (or in a list row) with this x:Name, else with this text
-        /// (or Entry placeholder), exact first, then ignoring case, else the first of this type.</summary>
+        /// (or Entry placeholder), exact first, then ignoring case, then one line of a text, else the first of this type.</summary>
         Element Find(string key)
         {
             var all = new List<Seen>();
@@ -207,6 +207,7 @@ namespace SalesAnywhere.Host
             return (all.FirstOrDefault(i => i.Name == key)
                 ?? all.FirstOrDefault(i => Text(i) == key)
                 ?? all.FirstOrDefault(i => string.Equals(Text(i), key, StringComparison.OrdinalIgnoreCase))
+                ?? all.FirstOrDefault(i => Text(i)?.Split('\n').Contains(key) == true)
                 ?? all.FirstOrDefault(i => i.Element.GetType().Name == key))?.Element
                 ?? throw new CommandError("nothing named or showing " + key);
         }

@@ -1253,11 +1253,11 @@ namespace SalesAnywhere.Service1StandIn
             return db.Table("DropDown", sql + " LIMIT @p2 OFFSET @p3", Trim(cmpName), "%" + Param(parameters, "Keyword") + "%", size, page * size);
         }
 
-        /// <summary>The lots and serials of an invoice line: Item, Type, Number, Qty, Uom.</summary>
+        /// <summary>The lots and serials of an invoice line: Item, Type (0 lot, 1 serial), Number, Qty, Uom.</summary>
         public DataTable GetInvoiceSerialLot(DataTable parameters, string cmpName)
         {
             return db.Table("InvoiceSerialLot",
-                "SELECT IFNULL(i.FMTITEMNO, l.ITEMNO) AS Item, CASE s.Kind WHEN 'L' THEN 'Lot' ELSE 'Serial' END AS Type, s.Number, CAST(s.Qty AS TEXT) AS Qty, l.UOM AS Uom " +
+                "SELECT IFNULL(i.FMTITEMNO, l.ITEMNO) AS Item, CASE s.Kind WHEN 'L' THEN '0' ELSE '1' END AS Type, s.Number, CAST(s.Qty AS TEXT) AS Qty, l.UOM AS Uom " +
                 "FROM OELotSerials s JOIN OELines l ON l.cmpName = s.cmpName AND l.DocNo = s.DocNo AND l.DetailNo = s.DetailNo " +
                 "LEFT JOIN Items i ON i.cmpName = l.cmpName AND i.ITEMNO = l.ITEMNO WHERE s.cmpName = @p0 AND s.DocNo = @p1 " +
                 "AND (l.ITEMNO = @p2 OR i.FMTITEMNO = @p2) AND (@p3 = '' OR l.LOCATION = @p3) ORDER BY l.LineNo, s.Kind, s.Number",
