@@ -19,6 +19,7 @@
 //   back                 Android's back key: cancels a dialog, closes a popup, else goes to the pages
 //   answer TEXT          an alert's button or an action sheet's item; for a prompt, the text entered
 //                        (the prompt's cancel text cancels it)
+//   scan TEXT            the scanner page shown (ZXing) reads a QR code holding TEXT
 //   show                 print the screen; quit: the app goes to sleep (Properties saved) and the Host ends
 //   # ...                comment
 using System;
@@ -193,6 +194,7 @@ namespace SalesAnywhere.Host
                 case "toolbar": Unfocus(); return Toolbar(rest);
                 case "back": Unfocus(); return Back();
                 case "answer": return Answer(rest);
+                case "scan": return Scan(rest);
                 default: throw new CommandError("unknown command " + verb);
             }
         }
@@ -389,6 +391,13 @@ namespace SalesAnywhere.Host
             var main = Application.Current?.MainPage ?? throw new CommandError("no page");
             var root = main.Navigation.ModalStack.LastOrDefault() ?? main;
             return root.SendBackButtonPressed() ? null : "(back not taken by the app: Android would close it)";
+        }
+
+        string Scan(string text)
+        {
+            var scanner = Top() as ZXing.Net.Mobile.Forms.ZXingScannerPage ?? throw new CommandError("no scanner page shown");
+            if (!scanner.DeliverScan(text)) throw new CommandError("the scanner is not scanning");
+            return null;
         }
 
         static string Answer(string text)

@@ -1,42 +1,117 @@
-// Issue 11: dunning letters and overdue invoices, sales history, promotion QR.
+// Issue 11: the dunning letter of chosen overdue invoices, the sales history of invoiced lines (tablet) and the
+// promotion QR scan from the home page.
+using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace SalesAnywhere.Tests
 {
     public class DunningHistoryPromotionTests
     {
+        static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyyMMdd");
+
+        static string File(AppDriver app, string pattern) => Directory.GetFiles(Path.Combine(app.DataDir, "Downloads"), pattern).Single();
+
         [Fact]
-        public void ExploreHistory()
+        public void DunningLetterListsTheChosenOverdueInvoices()
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            using (var app = new AppDriver().PointAtService().LoggedIn("AR1"))
             {
-                File.WriteAllText("/tmp/i11/history.txt", "");
-                app.Log = s => File.AppendAllText("/tmp/i11/history.txt", s + "\n");
-                app.Query("INSERT INTO OELines(cmpName, DocNo, LineNo, DetailNo, ITEMNO, DESC, LOCATION, UOM, PUOM, QTY, QTYSHIPPED, UNITPRICE, DISCPER, DISCAMT, AMOUNT, CONVFACTOR, PRICELIST, COMMENT, ITEMTYPE, KITTINGNO, TaxClass) " +
-                    "VALUES ('SAMINC', 'INV0001001', 3, 3, 'B2200', 'Sealant (lot)', 'WH1', 'EA', 'EA', 3, 3, 8, 0, 0, 24, 1, 'STD', '', 1, '', 1)");
-                app.Query("INSERT INTO OELotSerials VALUES ('SAMINC', 'INV0001001', 3, 'L', 'LOT-A', 2), ('SAMINC', 'INV0001001', 3, 'L', 'LOT-B', 1)");
-                app.Log(app.Start(tablet: true));
-                app.Do("tap salesHistoryButton", "toggle InvDateFrom", "tap Search", "pick OrderByPicker 2", "toggle DescendingCheckBox", "tap SearchButton", "tap B2-200", "back", "type CustomerId C12", "show", "type CustomerId C11", "tap PrintButton");
-                foreach (var f in Directory.GetFiles(app.DataDir, "*", SearchOption.AllDirectories)) app.Log(f + "\n" + File.ReadAllText(f));
+                app.Query("INSERT INTO ARDocs VALUES ('SAMINC', 'ARI0001005', 'C1200', 'IN', '', 2, $0, $1, 'CAD', 100, 13, 113, 113, 'AR1')", Day(-80), Day(-45));
+                app.Query("INSERT INTO ARDocs VALUES ('SAMINC', 'ARI0001006', 'C1200', 'IN', '', 2, $0, $1, 'CAD', 200, 26, 226, 150, 'AR1')", Day(-80), Day(-50));
+                app.Start();
+                app.Do("tab AR", "tap DunningButton");
+                var screen = app.Do("item Customer_List C1200", "tab 1");
+                Assert.Contains("Page: Overdue \"31 - 60\"", screen);
+                Assert.Contains("ListView Overdue_listview: 2 rows\n    [0] ARI0001006", screen);
+                Assert.Contains("[0] ARI0001001", app.Do("tap ARI0001005", "tap ARI0001006", "tab 3"));
+                screen = app.Do("tap ARI0001001", "toolbar OK");
+                Assert.Contains("Payment_listview: 3 rows", screen);
+                app.Do("type CommentEntry \"Please pay soon\"", "pick newDueDatePicker " + DateTime.Today.AddDays(14).ToString("yyyy-MM-dd"));
+                Assert.Contains(StringResources.msg_DunnSucc, app.Do("tap PostButton"));
+                screen = app.Do("answer " + StringResources.prompt_confirm, "tap ViewButton", "tap ShareButton");
+                Assert.Contains("PostButton: \"Post\" [disabled]", screen);
+
+                var letter = System.IO.File.ReadAllText(File(app, "DUNNING_C1200_*.PDF"));
+                Assert.Contains("(Blue Lake Wholesale)", letter);
+                Assert.Contains("(REMINDER 2: OVERDUE INVOICES)", letter);
+                Assert.Contains("(ARI0001005   due " + Day(-45), letter);
+                Assert.Contains("(ARI0001001   due 20250214", letter);
+                Assert.Contains("(Amount overdue: 828.00 CAD)", letter);
+                Assert.Contains("(Please pay by " + Day(14) + ".)", letter);
+                Assert.Contains("(Please pay soon)", letter);
+                var intents = System.IO.File.ReadAllText(Path.Combine(app.DataDir, "intents.log"));
+                Assert.Contains("VIEW | type=application/pdf | data=content://com.SalesAnywhere.fileprovider" + File(app, "DUNNING_*"), intents);
+                Assert.Contains("SEND_MULTIPLE", intents);
             }
         }
 
         [Fact]
-        public void Explore()
+        public void DunningRefusesADueDateBeforeToday()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("AR1"))
+            {
+                app.Start();
+                app.Do("tab AR", "tap DunningButton", "item Customer_List C1200", "tab 3", "tap ARI0001001", "toolbar OK");
+                Assert.Contains(StringResources.err_invalidDueDate, app.Do("pick newDueDatePicker " + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));
+                Assert.Contains("newDueDatePicker: " + DateTime.Today.ToString("yyyy-MM-dd"), app.Do("answer OK"));
+                app.Do("tap PostButton", "answer " + StringResources.prompt_confirm, "tap ViewButton");
+                Assert.Contains("(Please pay by " + Day(0) + ".)", System.IO.File.ReadAllText(File(app, "DUNNING_C1200_*.PDF")));
+            }
+        }
+
+        [Fact]
+        public void SalesHistorySearchesOrdersShowsLotsAndPrints()
         {
             using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
             {
-                File.WriteAllText("/tmp/i11/explore.txt", "");
-                app.Log = s => File.AppendAllText("/tmp/i11/explore.txt", s + "\n");
-                var today = System.DateTime.Today;
-                app.Query("INSERT INTO ARDocs VALUES ('SAMINC', 'ARI0001005', 'C1200', 'IN', '', 2, $0, $1, 'CAD', 100, 13, 113, 113, 'AR1')", today.AddDays(-80).ToString("yyyyMMdd"), today.AddDays(-45).ToString("yyyyMMdd"));
-                app.Query("INSERT INTO ARDocs VALUES ('SAMINC', 'ARI0001006', 'C1200', 'IN', '', 2, $0, $1, 'CAD', 200, 26, 226, 150, 'AR1')", today.AddDays(-80).ToString("yyyyMMdd"), today.AddDays(-50).ToString("yyyyMMdd"));
-                app.Log(app.Start());
-                app.Do("tab AR", "tap DunningButton", "item Customer_List C1200", "tab 1", "tap ARI0001005", "tap ARI0001006", "pick orderPicker 1", "tab 3", "tap ARI0001001", "toolbar OK");
-                app.Do("type CommentEntry \"Please pay soon\"", "pick newDueDatePicker " + today.AddDays(-3).ToString("yyyy-MM-dd"), "answer OK", "pick newDueDatePicker " + today.AddDays(14).ToString("yyyy-MM-dd"), "tap PostButton", "answer Confirm", "tap ViewButton", "tap ShareButton");
-                foreach (var f in Directory.GetFiles(app.DataDir, "*", SearchOption.AllDirectories)) app.Log(f);
-                foreach (var f in Directory.GetFiles(app.Folder, "*.PDF", SearchOption.AllDirectories)) app.Log(File.ReadAllText(f));
+                app.Query("INSERT INTO OELines(cmpName, DocNo, LineNo, DetailNo, ITEMNO, DESC, LOCATION, UOM, PUOM, QTY, QTYSHIPPED, UNITPRICE, DISCPER, DISCAMT, AMOUNT, " +
+                    "CONVFACTOR, PRICELIST, COMMENT, ITEMTYPE, KITTINGNO, TaxClass) VALUES ('SAMINC', 'INV0001001', 3, 3, 'B2200', 'Sealant (lot)', 'WH1', 'EA', 'EA', 3, 3, 8, 0, 0, 24, 1, 'STD', '', 1, '', 1)");
+                app.Query("INSERT INTO OELotSerials VALUES ('SAMINC', 'INV0001001', 3, 'L', 'LOT-A', 2), ('SAMINC', 'INV0001001', 3, 'L', 'LOT-B', 1)");
+                app.Start(tablet: true);
+                Assert.Contains("No results to show.", app.Do("tap salesHistoryButton", "tap SearchButton"));
+                var screen = app.Do("toggle InvDateFrom", "tap SearchButton");
+                Assert.Contains("ListView Result: 3 rows\n    [0] C1100\nNorthwind Traders | 03/03/2025 | INV0001001/ ORD0001001 | JS | A1-100\nHammer | WH1 | 2 | 0 | EA | CAD | 49.98", screen);
+                screen = app.Do("pick OrderByPicker " + StringResources.lbl_itemNo, "toggle DescendingCheckBox", "tap SearchButton");
+                Assert.Contains("[0] C1100\nNorthwind Traders | 03/03/2025 | INV0001001/ ORD0001001 | JS | B2-200\nSealant (lot) | WH1 | 3 | 0 | EA | CAD | 24.00", screen);
+                screen = app.Do("tap B2-200");
+                Assert.Contains("Page: SalesHistorySerialLotPopUp", screen);
+                Assert.Contains("ListView LotList: 2 rows\n    [0] LOT-A | 2 | EA\n    [1] LOT-B | 1 | EA", screen);
+                app.Do("tap " + StringResources.btn_done, "type ItemNo B2-1", "tap PrintButton");
+
+                var report = System.IO.File.ReadAllText(File(app, "SALESHISTORY_*.PDF"));
+                Assert.Contains("INV0001001 C1100      B2-100     Wood screws                10 BOX        100.00 CAD", report);
+                Assert.DoesNotContain("Hammer", report);
+                Assert.Contains("VIEW | type=application/pdf", System.IO.File.ReadAllText(Path.Combine(app.DataDir, "intents.log")));
+            }
+        }
+
+        [Fact]
+        public void SalesHistoryIsForTabletsWithTheRight()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+                Assert.DoesNotContain("salesHistoryButton", app.Start());
+            using (var app = new AppDriver().PointAtService().LoggedIn("SALES1"))
+                Assert.Contains("salesHistoryButton: \"Sales history\" [disabled]", app.Start(tablet: true));
+        }
+
+        [Fact]
+        public void PromotionScanStopsAtTheAppsOwnDecryption()
+        {
+            // The app decrypts the scanned text with its key before asking the server; that key is not decoded or
+            // re-created here, so a text stored as a promotion's QR data does not read as "<P>...</P>" and the scan
+            // ends in the app's own "not a promotion" message.
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Query("UPDATE Promotions SET QRDATA = '9F2C4A7B1E0D3C56' WHERE PMID = 'PM001'");
+                app.Start();
+                Assert.Contains("Page: ZXingScannerPage", app.Do("toolbar btnScanQRCode"));
+                var screen = app.Do("scan 9F2C4A7B1E0D3C56");
+                Assert.Contains("Page: TabbedPage_OE", screen);
+                Assert.Contains("Alert: \"" + StringResources.prompt_error + "\" \"" + StringResources.err_NotPromotion + "\"", screen);
+                Assert.Equal("Popups: (none)", app.Do("answer OK").Split('\n')[2]);
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM PromotionStats"));
             }
         }
     }
