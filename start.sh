@@ -23,4 +23,5 @@ dotnet build -v q -nologo stubs/Host/Host.csproj >&2
 mono stubs/Service1/bin/Debug/net48/Service1.exe 8085 "$data/service1.db" >"$data/service1.log" 2>&1 &
 service=$!
 trap 'kill -9 $service 2>/dev/null || true' EXIT
+for i in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/8085) 2>/dev/null && break; sleep 0.2; done
 mono stubs/Host/bin/Debug/net48/Host.exe --data "$data/app" "${args[@]}"
