@@ -460,6 +460,7 @@ namespace SalesAnywhere.Model.Functional
                 {
                     DataTableHelper.GetAllColumnNames(detailTbl);
                     resultInfo = new InvoiceInfo();
+                    resultInfo.invoiceNo = invoiceNo;
                     var headerRow = detailTbl.Rows[0];
                     // The header fields come from the first row and the money totals from the
                     // second. The table therefore needs at least two rows, not just the one the
