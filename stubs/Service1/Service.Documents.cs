@@ -911,13 +911,21 @@ namespace SalesAnywhere.Service1StandIn
         }
 
         /// <summary>
-        /// The card-payment request carries amounts encrypted with the app's own hidden key and expects the
-        /// gateway key back encrypted the same way; this stand-in reads and writes neither, so it refuses
-        /// (one value: the message the app shows).
+        /// A card payment through the company's gateway '0' (Stripe): [amount, currency, "2"], the first two encrypted
+        /// with the app's own hidden key. The stand-in has no such key and reads neither: it keeps them as sent with a
+        /// new payment intent and answers [intent id, client secret, publishable key]. That key would come encrypted
+        /// with the hidden key too; random bytes stand in for it, so the app's decryption gives a meaningless key,
+        /// which the Stripe stand-in does not check. Another gateway or request is refused (one value: the message).
         /// </summary>
         public string[] PaymentRequest(string[] parameters, string cmpName)
         {
-            return new[] { "The payment gateway is not available: card payments are refused by this server." };
+            string cmp = Trim(cmpName);
+            if (Convert.ToString(db.Scalar("SELECT PAYGATE FROM PaymentGateways WHERE cmpName = @p0", cmp)) != "0" || parameters == null || parameters.Length != 3)
+                return new[] { "The payment gateway is not available: card payments are refused by this server." };
+            string id = "pi_" + Guid.NewGuid().ToString("N");
+            string secret = id + "_secret_" + Guid.NewGuid().ToString("N");
+            Insert("PaymentIntents", new Rec { { "cmpName", cmp }, { "IntentId", id }, { "ClientSecret", secret }, { "Amount", parameters[0] }, { "Currency", parameters[1] }, { "Created", TodayText } });
+            return new[] { id, secret, Guid.NewGuid().ToString("N") };
         }
         #endregion
 

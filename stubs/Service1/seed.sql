@@ -317,3 +317,8 @@ CREATE TABLE PriceChecks (cmpName TEXT, PRICLIST TEXT, CURRENCY TEXT, ITEMNO TEX
 INSERT INTO PriceChecks VALUES ('SAMINC', 'STD', 'CAD', 'A1100', '', 1, 15, 40, 'EA'), ('SAMINC', 'STD', 'CAD', 'C3100', '', 2, 120, 200, 'EA');
 -- The text a promotion's QR code scans as (matched as it is: the stand-in decodes nothing). None is seeded.
 ALTER TABLE Promotions ADD COLUMN QRDATA TEXT;
+-- issue 10
+-- The app knows payment gateway '0' (Stripe): it sends the card request and shows Stripe's logo only for it.
+UPDATE PaymentGateways SET PAYGATE = '0' WHERE cmpName = 'SAMINC';
+-- Card payment requests (PaymentRequest): Amount and Currency are kept as the app sent them, encrypted.
+CREATE TABLE PaymentIntents (cmpName TEXT, IntentId TEXT PRIMARY KEY, ClientSecret TEXT, Amount TEXT, Currency TEXT, Created TEXT);

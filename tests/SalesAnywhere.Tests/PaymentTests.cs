@@ -10,14 +10,17 @@ namespace SalesAnywhere.Tests
         public void Explore()
         {
             var cmds = File.ReadAllLines("/tmp/i10/cmds.txt");
-            using (var app = new AppDriver().PointAtService().LoggedIn(cmds[0].Split(' ')[1]))
+            using (var app = new AppDriver().PointAtService())
             {
+                if (cmds[0].Contains("trial")) { app.Start(); app.Stop(); }
+                app.LoggedIn(cmds[0].Split(' ')[1]);
                 var log = new System.Text.StringBuilder();
                 app.Log = s => { log.AppendLine(s); File.WriteAllText("/tmp/i10/out.txt", log.ToString()); };
                 OpenOrderAndShipment(app);
                 log.AppendLine(app.Start(cmds[0].StartsWith("tablet")));
-                foreach (var c in cmds) if (c != cmds[0]) app.Do(c);
+                foreach (var c in cmds) if (c.StartsWith("stripe ")) Stripe.StripeStandIn.NextConfirmStatus = c.Substring(7); else if (c != cmds[0]) app.Do(c);
                 File.WriteAllText("/tmp/i10/out.txt", log.ToString());
+                foreach (var f in Directory.GetFiles(app.DataDir, "*.log")) File.Copy(f, "/tmp/i10/" + Path.GetFileName(f), true);
             }
         }
 

@@ -139,7 +139,23 @@ namespace Xamarin.Forms.Platform.Android
                 if (page.Width <= 0) page.Layout(new Rectangle(Point.Zero, ScreenSize));
                 ((IPageController)page).SendAppearing();
                 if (page is ContentPage) ShowRows(page);
+                LoadWebViews(page);
             }
+        }
+
+        static readonly ConditionalWeakTable<WebView, string> pagesLoaded = new ConditionalWeakTable<WebView, string>();
+
+        /// <summary>A visible WebView loads its URL: nothing is drawn, the page counts as loaded (Navigated) once.</summary>
+        static void LoadWebViews(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible) return;
+            if (element is WebView web && web.Source is UrlWebViewSource source && !(pagesLoaded.TryGetValue(web, out var url) && url == source.Url))
+            {
+                pagesLoaded.Remove(web);
+                pagesLoaded.Add(web, source.Url);
+                web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, WebNavigationResult.Success));
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren) LoadWebViews(child);
         }
 
         /// <summary>A list shows the rows that fit on the screen (about 50 units each) at its top: those
