@@ -19,6 +19,7 @@
 //   back                 Android's back key: cancels a dialog, closes a popup, else goes to the pages
 //   answer TEXT          an alert's button or an action sheet's item; for a prompt, the text entered
 //                        (the prompt's cancel text cancels it)
+//   scan TEXT            the camera of the scanner page shown reads a code holding TEXT
 //   show                 print the screen; quit: the app goes to sleep (Properties saved) and the Host ends
 //   # ...                comment
 using System;
@@ -193,6 +194,7 @@ namespace SalesAnywhere.Host
                 case "toolbar": Unfocus(); return Toolbar(rest);
                 case "back": Unfocus(); return Back();
                 case "answer": return Answer(rest);
+                case "scan": return Top() is ZXing.Net.Mobile.Forms.ZXingScannerPage scanner && scanner.DeliverScan(rest) ? null : throw new CommandError("no scanner page is scanning");
                 default: throw new CommandError("unknown command " + verb);
             }
         }

@@ -2024,9 +2024,9 @@ namespace SalesAnywhere.Model.Class
                 // Record the loaded price as the base price before the amount is worked out.
                 BasePrice = unitPrice;
                 unitPriceDecimals = pricingInfo.unitPriceDecimals;
-                // For example, a unit price of 5, subQuantity 4 and discountAmt "2" give 18.
+                // For example, a unit price of 5, quantity 4 and discountAmt "2" give 18.
                 // Double.Parse throws when discountAmt is not a number.
-                amount = unitPrice * subQuantity - Double.Parse(discountAmt);
+                amount = unitPrice * quantity - Double.Parse(discountAmt);
             }
             catch
             {

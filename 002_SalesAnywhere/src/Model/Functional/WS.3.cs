@@ -545,6 +545,7 @@ namespace SalesAnywhere.Model.Functional
             resultItem.uom = resultItem.arUomList[1].uom;
             resultItem.priceListInstalled = resultItem.arUomList[0].priceListInstalled;
             resultItem.quantity = 1;
+            resultItem.convertFactor = 1;
 
             try
             {

@@ -205,6 +205,8 @@ namespace SalesAnywhere.Model.Functional
                         // The discount is kept as the server's raw text, which may or may not
                         // carry a percent sign.
                         resultInfo.discount = dataRow[2].ToString();
+                        // Prices show in the decimals of the customer's currency.
+                        resultInfo.unitPriceDecimals = Convert.ToInt32(Utility.selectedCustomer.decimals);
                     }
                 }
             }
@@ -253,6 +255,7 @@ namespace SalesAnywhere.Model.Functional
                 postedSalesOrder.tax = (double)d;
                 decimal.TryParse(dataRow["AMTNETTOT"].ToString(), out d);
                 postedSalesOrder.netTotal = (double)d;
+                postedSalesOrder.subTotal = postedSalesOrder.netTotal - postedSalesOrder.tax;
                 postedSalesOrder.amountDue = dataRow["AMTDUEHC"].ToString();
                 // The server's error text travels in the same row as a successful posting and is
                 // handed to the sales page through a static field. An empty value is still

@@ -291,6 +291,7 @@ namespace SalesAnywhere.Views.AR
                     return;
 
                 Sale.invInfo.invoiceNo = Sale.invoice.invoiceNo;
+                Sale.invInfo.total = Sale.invoice.netTotal;
 
                 OnAppearing();
                 Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
