@@ -1598,14 +1598,14 @@ namespace SalesAnywhere.Droid
 
                 try
                 {
-                    SalesAnywhere.Views.OE.CustomerItem.errMsg = string.Empty;
-                    SalesAnywhere.Views.OE.PosPage.errMsg = string.Empty;
+                    SalesAnywhere.Views.AR.SalesPage_AR.errMsg = string.Empty;
+                    SalesAnywhere.Views.AR.DocumentInquiry_AR.errMsg = string.Empty;
                     result = webService.VoidARInvoice(custNo, itemTable, invoiceNo, cmpName);
                 }
                 catch (Exception ex)
                 {
-                    SalesAnywhere.Views.OE.CustomerItem.errMsg = ParseErrorEx(ex).ToString();
-                    SalesAnywhere.Views.OE.PosPage.errMsg = ParseErrorEx(ex).ToString();
+                    SalesAnywhere.Views.AR.SalesPage_AR.errMsg = ParseErrorEx(ex).ToString();
+                    SalesAnywhere.Views.AR.DocumentInquiry_AR.errMsg = ParseErrorEx(ex).ToString();
                 }
 
                 return result;

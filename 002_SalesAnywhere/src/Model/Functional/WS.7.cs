@@ -468,6 +468,7 @@ namespace SalesAnywhere.Model.Functional
                     // second. The table therefore needs at least two rows, not just the one the
                     // check above ensures.
                     var moneyRow = detailTbl.Rows[1];
+                    resultInfo.invoiceNo = invoiceNo;
                     resultInfo.customerNo = headerRow["CustNo"].ToString();
                     resultInfo.customerName = headerRow["CustName"].ToString();
                     resultInfo.customerAddress1 = headerRow["CustAddr1"].ToString();
@@ -507,6 +508,9 @@ namespace SalesAnywhere.Model.Functional
                             item.itemNo = row["item_no"].ToString();
                             item.description = row["item_desc"].ToString();
                             item.uom = row["uom"].ToString();
+                            // A/R lines are priced in their own unit, in the decimals of the invoice's currency.
+                            item.convertFactor = 1;
+                            item.unitPriceDecimals = Convert.ToInt32(resultInfo.decimals);
                             double qty;
                             // The qty variable is reused for price and amount. A value that fails
                             // to parse becomes 0 rather than keeping the previous field's number.

@@ -42,6 +42,7 @@ namespace SalesAnywhere.Views.AR
             Sale.invoice = null;
             Sale.invInfo = new InvoiceInfo();
             Sale.isVoided = false;
+            Sale.tax = 0;
             errMsg = "";
 
             // start the scanner timer
