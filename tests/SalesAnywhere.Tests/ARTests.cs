@@ -51,6 +51,19 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void ARInvoiceOnALandscapeTabletShowsItsLinesAndPostsOnce()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start(tablet: true);
+                var screen = app.Do("tab 0", "tap salesButton", "item Customer_List C1100", "toolbar Scan", "scan A1-100");
+                Assert.Contains("ListView: 1 rows\n    [0] A1-100 | Hammer | UOM: EA | Unit Price | 1.0000 | 24.99 | 24.99", screen);
+                Assert.Contains("Label: \"Total\"\n  Label: \"28.24\"", app.Do("tap Post", "answer Confirm", "answer OK"));
+                Assert.Contains("Button: \"Post\" [disabled]", app.Last);
+            }
+        }
+
+        [Fact]
         public void ARInquiryReadsBackTheUsersInvoiceAndVoidsIt()
         {
             using (var app = new AppDriver().PointAtService().LoggedIn("AR1"))

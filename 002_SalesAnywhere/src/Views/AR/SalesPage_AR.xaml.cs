@@ -123,8 +123,8 @@ namespace SalesAnywhere.Views.AR
             PaymentButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_PAYMENT());
             VoidButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_VOID());
             PrintButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_PRINT());
-            Tablet_PostButton.IsEnabled = ButtonController.CheckEnable(ButtonController.GetBTN_POST());
-            Tablet_ViewButton.IsEnabled = ButtonController.CheckEnable(ButtonController.GetBTN_VIEW());
+            Tablet_PostButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_POST());
+            Tablet_ViewButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_VIEW());
             Tablet_ShareButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_SHARE());
             Tablet_PaymentButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_PAYMENT());
             Tablet_VoidButton.IsEnabled = ButtonController.CheckEnable_salesAR(ButtonController.GetBTN_VOID());
@@ -148,6 +148,19 @@ namespace SalesAnywhere.Views.AR
                     SaleItemList_tablet.ItemSelected += DummyEvent;
                 }
             }
+        }
+
+        // A tablet shows the tablet layout in landscape and the phone layout in portrait.
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            if (Device.Idiom == TargetIdiom.Phone || (width == this.width && height == this.height))
+                return;
+            this.width = width;
+            this.height = height;
+            Phone_Layout.IsVisible = width <= height;
+            Tablet_Layout.IsVisible = Tablet_ButtonGrid.IsVisible = width > height;
+            OnAppearing();
         }
 
         public async void OnDelete(object sender, EventArgs e)
