@@ -205,6 +205,8 @@ namespace SalesAnywhere.Model.Functional
                         // The discount is kept as the server's raw text, which may or may not
                         // carry a percent sign.
                         resultInfo.discount = dataRow[2].ToString();
+                        // Prices show in the decimals of the customer's currency.
+                        resultInfo.unitPriceDecimals = Convert.ToInt32(Utility.selectedCustomer.decimals);
                     }
                 }
             }
@@ -253,6 +255,7 @@ namespace SalesAnywhere.Model.Functional
                 postedSalesOrder.tax = (double)d;
                 decimal.TryParse(dataRow["AMTNETTOT"].ToString(), out d);
                 postedSalesOrder.netTotal = (double)d;
+                postedSalesOrder.subTotal = postedSalesOrder.netTotal - postedSalesOrder.tax;
                 postedSalesOrder.amountDue = dataRow["AMTDUEHC"].ToString();
                 // The server's error text travels in the same row as a successful posting and is
                 // handed to the sales page through a static field. An empty value is still
@@ -466,6 +469,7 @@ namespace SalesAnywhere.Model.Functional
                     // second. The table therefore needs at least two rows, not just the one the
                     // check above ensures.
                     var moneyRow = detailTbl.Rows[1];
+                    resultInfo.invoiceNo = invoiceNo;
                     resultInfo.customerNo = headerRow["CustNo"].ToString();
                     resultInfo.customerName = headerRow["CustName"].ToString();
                     resultInfo.customerAddress1 = headerRow["CustAddr1"].ToString();
@@ -505,6 +509,9 @@ namespace SalesAnywhere.Model.Functional
                             item.itemNo = row["item_no"].ToString();
                             item.description = row["item_desc"].ToString();
                             item.uom = row["uom"].ToString();
+                            // A/R lines are priced in their own unit, in the decimals of the invoice's currency.
+                            item.convertFactor = 1;
+                            item.unitPriceDecimals = Convert.ToInt32(resultInfo.decimals);
                             double qty;
                             // The qty variable is reused for price and amount. A value that fails
                             // to parse becomes 0 rather than keeping the previous field's number.
