@@ -202,8 +202,8 @@ namespace Xamarin.Forms.Platform.Android
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 Task.Run(() => System.Net.WebRequest.Create(uri).GetResponse().GetResponseStream(), cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() =>
-                throw new NotSupportedException("no isolated storage on the headless platform");
+            /// <summary>The app's isolated storage (the image cache of UriImageSource): a folder in the data folder.</summary>
+            public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStore();
 
             /// <summary>Android opens the URI in another app (ACTION_VIEW): recorded in intents.log.</summary>
             public void OpenUriAction(Uri uri) => global::Android.StandInData.Log("intents.log", "OpenUri " + uri);
@@ -225,6 +225,18 @@ namespace Xamarin.Forms.Platform.Android
 
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
                 new SizeRequest(new Size(Math.Min(100, widthConstraint), 40));
+        }
+
+        class IsolatedStore : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(global::Android.StandInData.Folder, "IsolatedStorage", path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(System.IO.File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(System.IO.File.GetLastWriteTime(Full(path))));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         /// <summary>Nothing is drawn: animations are off, so they end at once with their final values.</summary>

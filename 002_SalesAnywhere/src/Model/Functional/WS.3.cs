@@ -182,6 +182,7 @@ namespace SalesAnywhere.Model.Functional
                             // with a different decimal separator throws or misreads.
                             var convRate = double.Parse(UOMConv);
                             UOM tempUom = new UOM();
+                            tempUom.itemNo = resultItem.itemNo;
                             tempUom.unit = tempUOM;
                             tempUom.convertRate = convRate;
                             resultItem.uomListConv.Add(tempUom);

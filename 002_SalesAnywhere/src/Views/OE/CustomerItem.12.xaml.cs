@@ -288,6 +288,9 @@ namespace SalesAnywhere.Views.OE
         private async void ShipSwitchChange(object sender, ToggledEventArgs e)
         {
             Switch isToggledOrNot = (Switch)sender;
+            // The binding also toggles the switch of a row being bound or unbound; only a shown switch ships or unships.
+            if (!((isToggledOrNot.BindingContext as SaleItem)?.isShipAllToggle ?? false))
+                return;
 
             // Detached while the change is applied so any change made to the switch during the
             // await does not call this handler again.
