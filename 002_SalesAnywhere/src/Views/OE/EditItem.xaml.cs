@@ -119,6 +119,7 @@ namespace SalesAnywhere.Views.OE
             // does not run LocationChanged as if the user had picked it; it is attached again
             // right after.
             locationPicker.SelectedIndexChanged -= LocationChanged;
+            locationPicker.ItemsSource = Utility.temp_selectedItem.oeLocationList;
             locationPicker.SelectedIndex = Utility.temp_selectedItem.oeLocationList.IndexOf(Utility.temp_selectedItem.location);
             locationPicker.SelectedIndexChanged += LocationChanged;
 
@@ -136,6 +137,7 @@ namespace SalesAnywhere.Views.OE
             // Same pattern as for location: restoring the saved unit must not go through
             // UOMChanged.
             UOMPicker.SelectedIndexChanged -= UOMChanged;
+            UOMPicker.ItemsSource = Utility.temp_selectedItem.oeUomList;
             UOMPicker.SelectedIndex = Utility.temp_selectedItem.oeUomList.IndexOf(Utility.temp_selectedItem.uom);
             UOMPicker.SelectedIndexChanged += UOMChanged;
 
