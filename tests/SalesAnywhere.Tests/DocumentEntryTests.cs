@@ -1,5 +1,5 @@
-// Issue 6: entering and posting a document on the phone (CustomerItem) and viewing, sharing and printing it.
-using System;
+// Issue 6: entering and posting a quotation, order, shipment or invoice on the phone (CustomerItem), and viewing,
+// sharing and printing the posted document.
 using System.IO;
 using Xunit;
 
@@ -7,19 +7,85 @@ namespace SalesAnywhere.Tests
 {
     public class DocumentEntryTests
     {
-        [Fact]
-        public void Explore()
+        /// <summary>ADMIN (with the order-and-ship right OEPOORD when asked) behind the licence check.</summary>
+        static AppDriver Admin(bool orderAndShip = false)
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            var app = new AppDriver().PointAtService();
+            if (orderAndShip) app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
+            return app.LoggedIn("ADMIN");
+        }
+
+        static string Posted(string docNo) => string.Format(StringResources.prompt_successPost_ord, docNo);
+
+        [Fact]
+        public void OrderOfTwoItemsIsPricedTaxedAndPosted()
+        {
+            using (var app = Admin())
             {
-                var log = new StringWriter();
-                app.Log = s => { log.WriteLine(s); File.WriteAllText("/tmp/i6/explore.log", log.ToString()); };
-                log.WriteLine(app.Start());
-                foreach (var line in File.ReadAllLines("/tmp/i6/cmds.txt"))
-                    if (line.StartsWith("sql ")) log.WriteLine("SQL " + line + " => " + app.Query(line.Substring(4)));
-                    else if (line.StartsWith("files")) log.WriteLine(string.Join("\n", Directory.GetFiles(app.Folder, "*", SearchOption.AllDirectories)));
-                    else if (line.Trim().Length > 0) app.Do(line);
-                File.WriteAllText("/tmp/i6/explore.log", log.ToString());
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap B2-100");
+                var screen = app.Do("tap MutiSelectButton");
+                Assert.Contains("[0] A1-100 | Hammer | 1 | EA | 24.99 | EA | 24.99", screen);
+                Assert.Contains("[1] B2-100 | Wood screws | 1 | BOX | 10.00 | BOX | 10.00", screen);
+                app.Do("item SaleItemList_phone 0", "type Quantity 3");
+                Assert.Contains("Sub_Total_BeforeDisc_phone_Item_Tab: \"84.97\"", app.Do("tap OKButton"));
+                Assert.Contains("Tax_phone: \"11.05\"", app.Do("tap TotalTabLabel", "tap AutoCalcTaxFrame_phone"));
+                app.Do("tap ItemTotalTabLabel", "tap PostButton");
+                Assert.Contains(Posted("ORD0001002"), app.Do("answer " + StringResources.prompt_confirm));
+                Assert.Contains("CurrentDocNo: \"ORD0001002\"", app.Do("answer OK"));
+                Assert.Equal("C1100|84.97|11.05|96.02", app.Query("SELECT CUSTOMER||'|'||SUBTOTAL||'|'||TAX||'|'||TOTAL FROM OEDocs WHERE DocNo = 'ORD0001002' AND DocType = 'O'"));
+                Assert.Equal("A1100|3|74.97;B2100|1|10", app.Query("SELECT group_concat(ITEMNO||'|'||QTY||'|'||AMOUNT, ';') FROM (SELECT * FROM OELines WHERE DocNo = 'ORD0001002' ORDER BY LineNo)"));
+            }
+        }
+
+        [Fact]
+        public void QuotationIsPostedThenViewedAndShared()
+        {
+            using (var app = Admin())
+            {
+                app.Start();
+                app.Do("tap quotationButton", "item Customer_List C1200", "tap SearchButton", "tap A1-100", "tap C3-100");
+                Assert.Contains("[0] A1-100 | Hammer | 1 | EA | 19.99 | EA | 19.99", app.Do("tap MutiSelectButton"));
+                app.Do("tap PostButton");
+                Assert.Contains(Posted("QUO0001002"), app.Do("answer " + StringResources.prompt_confirm));
+                app.Do("answer OK", "tap ViewButton", "tap ShareButton");
+                Assert.Equal("Q|168.99|21.97|190.96", app.Query("SELECT DocType||'|'||SUBTOTAL||'|'||TAX||'|'||TOTAL FROM OEDocs WHERE DocNo = 'QUO0001002'"));
+                var download = Path.Combine(app.DataDir, "Downloads", "QUO0001002.PDF");
+                Assert.True(File.Exists(download));
+                var intents = File.ReadAllText(Path.Combine(app.DataDir, "intents.log"));
+                Assert.Contains(download, intents);
+                Assert.Contains("action.SEND_MULTIPLE | type=application/pdf", intents);
+            }
+        }
+
+        [Fact]
+        public void LotItemIsShippedOnlyWithItsLots()
+        {
+            using (var app = Admin(orderAndShip: true))
+            {
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 1", "toolbar addItemButton", "tap SearchButton", "tap B2-200", "tap MutiSelectButton");
+                Assert.Contains(StringResources.err_lotNotMatch, app.Do("tap PostButton"));
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE DocNo LIKE 'SHI%' AND DocNo > 'SHI0001001'"));
+                app.Do("answer OK", "back", "answer " + StringResources.prompt_yes);
+                app.Do("item SaleItemList_phone 0", "tab 1", "tap SelectLot", "tap btn_AutoAssign", "tap btn_Add", "tab 0", "tap OKButton", "tap PostButton");
+                Assert.Contains(Posted("SHI0001002"), app.Do("answer " + StringResources.prompt_confirm));
+                Assert.Equal("LOT-0001|1", app.Query("SELECT Number||'|'||Qty FROM OELotSerials WHERE DocNo = 'SHI0001002' AND Kind = 'L'"));
+            }
+        }
+
+        [Fact]
+        public void ShipmentOverStockIsRefusedWhereStockMayNotGoNegative()
+        {
+            using (var app = Admin(orderAndShip: true))
+            {
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 1", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap MutiSelectButton");
+                app.Do("item SaleItemList_phone 0", "type Quantity 500", "tap OKButton", "tap PostButton");
+                var screen = app.Do("answer " + StringResources.prompt_confirm);
+                Assert.Contains(StringResources.err_followingItemNotEnoughStock, screen);
+                Assert.Contains("A1-100", screen);
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE DocNo > 'ORD0001001' AND DocType = 'O'"));
             }
         }
     }
