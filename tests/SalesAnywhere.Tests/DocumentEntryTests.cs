@@ -88,5 +88,29 @@ namespace SalesAnywhere.Tests
                 Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE DocNo > 'ORD0001001' AND DocType = 'O'"));
             }
         }
+
+        [Fact]
+        public void PostedOrderIsViewedSharedAndPrintedOverBluetooth()
+        {
+            using (var app = Admin())
+            {
+                app.Start();
+                app.Do("toolbar SettingsItem", "pick PrinterConnection Bluetooth", "tap SelectPrinterButton", "item DeviceList BT-Printer",
+                    "toggle UsePrinterWithoutAsking", "back");
+                app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap B2-100",
+                    "tap MutiSelectButton", "tap PostButton", "answer " + StringResources.prompt_confirm, "answer OK");
+                Assert.Contains("Popups: PosPrintSendPopup", app.Do("tap PrintButton"));
+                app.Do("tap butView", "tap butSend", "tap butPrint", "tap butPrintReceipt");
+                var downloads = Path.Combine(app.DataDir, "Downloads");
+                Assert.True(File.Exists(Path.Combine(downloads, "ORD0001002_RECEIPT.PDF")));
+                Assert.True(File.Exists(Path.Combine(downloads, "ORD0001002.PDF")));
+                var intents = File.ReadAllText(Path.Combine(app.DataDir, "intents.log"));
+                Assert.Contains("action.VIEW | type=application/pdf | data=content://com.SalesAnywhere.fileprovider" + Path.Combine(downloads, "ORD0001002_RECEIPT.PDF"), intents);
+                Assert.Contains("android.intent.extra.STREAM=[file://" + Path.Combine(downloads, "ORD0001002.PDF") + "]", intents);
+                var printed = File.ReadAllText(Path.Combine(app.DataDir, "bluetooth.out"));
+                Assert.Contains("ORDER ORD0001002", printed);
+                Assert.Contains("Total CAD                            39.54", printed);
+            }
+        }
     }
 }
