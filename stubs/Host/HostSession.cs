@@ -8,7 +8,7 @@
 //   tap NAME|TEXT        Button/ImageButton click (pressed, released, clicked), tap gesture of the element
 //                        or its nearest ancestor, list row of a cell, Switch/CheckBox toggle, Entry/Picker focus
 //   type NAME TEXT       Entry/Editor/SearchBar: focus, set Text, Completed (the keyboard's Done key;
-//                        SearchBar: search button), unfocus
+//                        SearchBar: search button), unfocus; signature pad: TEXT is one stroke ("x,y x,y ...")
 //   pick NAME ITEM|INDEX Picker item (text or index); DatePicker date (yyyy-MM-dd); TimePicker time (hh:mm)
 //   item LIST ROW        tap a ListView row (ItemSelected, ItemTapped); LIST is a name or list index, ROW a
 //                        row index (a number) or row text (a whole row, one part of it, else a substring)
@@ -265,6 +265,12 @@ namespace SalesAnywhere.Host
 
         string TypeText(Element e, string text)
         {
+            if (e is SignaturePad.Forms.SignaturePadView pad)
+            {
+                pad.Strokes.Add(text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(','))
+                    .Select(p => new Point(double.Parse(p[0], CultureInfo.InvariantCulture), double.Parse(p[1], CultureInfo.InvariantCulture))).ToArray());
+                return null;
+            }
             if (!(e is InputView input)) throw new CommandError("not a text field: " + Who(e));
             if (!input.IsEnabled || input.IsReadOnly) throw new CommandError("read-only: " + Who(e));
             if (input.MaxLength >= 0 && text.Length > input.MaxLength) text = text.Substring(0, input.MaxLength);

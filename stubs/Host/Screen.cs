@@ -173,6 +173,7 @@ namespace SalesAnywhere.Host
                     return kind + ": " + Value(e) + off;
                 case ActivityIndicator x: return x.IsRunning ? kind + ": running" : null;
                 case ImageButton _: return kind + off;
+                case SignaturePad.Forms.SignaturePadView x: return kind + ": " + x.Strokes.Count + " strokes";
                 case View x when x.GestureRecognizers.OfType<TapGestureRecognizer>().Any(): return kind + " (tap)" + off;
                 case Image _ when name != null: return kind;
                 default: return null;

@@ -7,11 +7,11 @@ namespace SalesAnywhere.Tests
 {
     public class DocumentEntryTests
     {
-        /// <summary>ADMIN (with the order-and-ship right OEPOORD when asked) behind the licence check.</summary>
-        static AppDriver Admin(bool orderAndShip = false)
+        /// <summary>ADMIN (with the order-and-ship right OEPOORD and more rights when asked) behind the licence check.</summary>
+        static AppDriver Admin(bool orderAndShip = false, string more = "")
         {
             var app = new AppDriver().PointAtService();
-            if (orderAndShip) app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
+            if (orderAndShip) app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' || $0 WHERE userId = 'ADMIN'", more);
             return app.LoggedIn("ADMIN");
         }
 
@@ -110,6 +110,23 @@ namespace SalesAnywhere.Tests
                 var printed = File.ReadAllText(Path.Combine(app.DataDir, "bluetooth.out"));
                 Assert.Contains("ORDER ORD0001002", printed);
                 Assert.Contains("Total CAD                            39.54", printed);
+            }
+        }
+
+        [Fact]
+        public void ScannedItemsAreInvoicedWithTheSignature()
+        {
+            using (var app = Admin(orderAndShip: true, more: "REQSIGN|"))
+            {
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 2", "type entScan A1-100");
+                var screen = app.Do("type entScan 0012345678912");
+                Assert.Contains("[1] B2-100 | Wood screws | 1 | BOX | 10.00 | BOX | 10.00", screen);
+                Assert.Contains("Popups: SignaturePage", app.Do("tap PostButton"));
+                app.Do("type signatureView 10,10 60,40 120,15", "tap ConfirmButton");
+                Assert.Contains(Posted("INV0001002"), app.Do("answer " + StringResources.prompt_confirm));
+                Assert.Equal("I|34.99|4.55|39.54", app.Query("SELECT DocType||'|'||SUBTOTAL||'|'||TAX||'|'||TOTAL FROM OEDocs WHERE DocNo = 'INV0001002'"));
+                Assert.StartsWith("iVBORw0KGgo", (string)app.Query("SELECT SIGNATURE FROM OEDocs WHERE DocNo = 'INV0001002'"));
             }
         }
     }
