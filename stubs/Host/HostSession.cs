@@ -12,6 +12,8 @@
 //   pick NAME ITEM|INDEX Picker item (text or index); DatePicker date (yyyy-MM-dd); TimePicker time (hh:mm)
 //   item LIST ROW        tap a ListView row (ItemSelected, ItemTapped); LIST is a name or list index, ROW a
 //                        row index (a number) or row text (a whole row, one part of it, else a substring)
+//   hold LIST ROW TEXT   long press on a ListView row, then its context action TEXT (ROW as for item; a ROW
+//                        text with spaces is quoted)
 //   toggle NAME          Switch, CheckBox or SwitchCell
 //   tab NAME|INDEX       select a tab of the TabbedPage shown
 //   toolbar NAME|TEXT    activate a toolbar item; `toolbar menu` opens the flyout (drawer) menu, `toolbar up`
@@ -188,6 +190,7 @@ namespace SalesAnywhere.Host
                 case "type": { var (name, text) = Split(rest); return TypeText(Find(name), text); }
                 case "pick": { var (name, item) = Split(rest); return Pick(Find(name), item); }
                 case "item": { var (list, row) = Split(rest); return Item(list, row); }
+                case "hold": { var (list, row) = Split(rest); return Hold(list, row); }
                 case "toggle": Unfocus(); return Toggle(Find(rest));
                 case "tab": Unfocus(); return Tab(rest);
                 case "toolbar": Unfocus(); return Toolbar(rest);
@@ -304,7 +307,19 @@ namespace SalesAnywhere.Host
             return null;
         }
 
-        string Item(string listKey, string row)
+        string Item(string listKey, string row) => TapRow(Row(listKey, row));
+
+        /// <summary>Long press on a row: the cell's context action with that text.</summary>
+        string Hold(string listKey, string rest)
+        {
+            var (row, action) = Split(rest);
+            var item = Row(listKey, row).ContextActions.FirstOrDefault(m => string.Equals(m.Text, action, StringComparison.OrdinalIgnoreCase))
+                ?? throw new CommandError("no context action " + action);
+            ((IMenuItemController)item).Activate();
+            return null;
+        }
+
+        Cell Row(string listKey, string row)
         {
             Unfocus();
             var lists = Shown().Where(s => s.Element is ListView).ToList();
@@ -316,7 +331,7 @@ namespace SalesAnywhere.Host
             if (!int.TryParse(row, out var index)) index = rows.FindIndex(r => r == row || r.Split(new[] { " | " }, StringSplitOptions.None).Contains(row));
             if (index < 0) index = rows.FindIndex(r => r.IndexOf(row, StringComparison.OrdinalIgnoreCase) >= 0);
             if (index < 0 || index >= cells.Count) throw new CommandError("no row " + row + " in " + listKey);
-            return TapRow(cells[index]);
+            return cells[index];
         }
 
         static string TapRow(Cell cell)

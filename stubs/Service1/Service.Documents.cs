@@ -579,7 +579,9 @@ namespace SalesAnywhere.Service1StandIn
                     }
                     else
                     {
-                        foreach (var pair in item.Where(p => !p.Key.StartsWith("_") && p.Key != "QTY"))
+                        // the sent amount is for the sent (outstanding or shipped) quantity: the line's is for its whole quantity
+                        decimal oldQty = l.D("QTY"), oldAmount = l.D("AMOUNT");
+                        foreach (var pair in item.Where(p => !p.Key.StartsWith("_") && p.Key != "QTY" && p.Key != "AMOUNT"))
                             l[pair.Key] = pair.Value;
                         if (Lots(item).Count + Serials(item).Count > 0)
                         {
@@ -588,6 +590,7 @@ namespace SalesAnywhere.Service1StandIn
                         }
                         if (shipping) { if (l.D("QTYSHIPPED") + qty > l.D("QTY")) l["QTY"] = l.D("QTYSHIPPED") + qty; }
                         else l["QTY"] = l.D("QTYSHIPPED") + qty;
+                        l["AMOUNT"] = qty != 0 ? Math.Round(item.D("AMOUNT") * l.D("QTY") / qty, 2) : oldQty == 0 ? 0 : Math.Round(oldAmount * l.D("QTY") / oldQty, 2);
                     }
                     if (shipping && qty > 0)
                     {

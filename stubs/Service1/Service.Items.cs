@@ -664,10 +664,10 @@ namespace SalesAnywhere.Service1StandIn
             "WHERE l.cmpName = @p0 AND IFNULL(l.ITEMTYPE, 1) = 1 AND i.IsStockItem = 1) ";
 
         // ItemLoc holds the figures before the documents: a chain has moved out the most that its order (shipped),
-        // shipments or invoices say; open orders add their unshipped quantities to sales orders (committed when not on hold).
+        // shipments or invoices say, less what its credit notes (voided invoices) took back; open orders add their unshipped quantities to sales orders (committed when not on hold).
         const string StockSql = LinesSql + ", moved AS (SELECT ITEMNO, LOCATION, SUM(m) AS qty FROM (SELECT ITEMNO, LOCATION, " +
-            "MAX(SUM(CASE DocType WHEN 'O' THEN shipped ELSE 0 END), SUM(CASE DocType WHEN 'S' THEN qty ELSE 0 END), SUM(CASE DocType WHEN 'I' THEN qty ELSE 0 END)) AS m " +
-            "FROM ln GROUP BY ITEMNO, LOCATION, chain) GROUP BY ITEMNO, LOCATION), " +
+            "MAX(SUM(CASE DocType WHEN 'O' THEN shipped ELSE 0 END), SUM(CASE DocType WHEN 'S' THEN qty ELSE 0 END), SUM(CASE DocType WHEN 'I' THEN qty ELSE 0 END)) " +
+            "- SUM(CASE DocType WHEN 'C' THEN qty ELSE 0 END) AS m FROM ln GROUP BY ITEMNO, LOCATION, chain) GROUP BY ITEMNO, LOCATION), " +
             "pend AS (SELECT ITEMNO, LOCATION, SUM(MAX(qty - shipped, 0)) AS so, SUM(CASE WHEN hold = 0 THEN MAX(qty - shipped, 0) ELSE 0 END) AS cm " +
             "FROM ln WHERE DocType = 'O' AND done = 0 GROUP BY ITEMNO, LOCATION), " +
             "st AS (SELECT i.ITEMNO, i.FMTITEMNO, i.[DESC] AS ItemDesc, k.LOCATION, IFNULL(s.QtyOnHand, 0) - IFNULL(m.qty, 0) AS onhand, IFNULL(s.QtyOnPO, 0) AS onpo, " +
@@ -730,13 +730,13 @@ namespace SalesAnywhere.Service1StandIn
         #endregion
 
         #region Lots and serials
-        // Lots (@p1 = 'L') or serials ('S') the documents took: per item, location and number, the most any document of a chain took.
+        // Lots (@p1 = 'L') or serials ('S') the documents took: per item, location and number, the most any document of a chain took, less what its credit notes took back.
         const string TakenSql = "WITH taken AS (SELECT ITEMNO, LOCATION, Number, SUM(m) AS qty FROM (SELECT i.ITEMNO, l.LOCATION, x.Number, " +
             "MAX(SUM(CASE d.DocType WHEN 'O' THEN IFNULL(x.Qty, 1) ELSE 0 END), SUM(CASE d.DocType WHEN 'S' THEN IFNULL(x.Qty, 1) ELSE 0 END), " +
-            "SUM(CASE d.DocType WHEN 'I' THEN IFNULL(x.Qty, 1) ELSE 0 END)) AS m FROM OELotSerials x JOIN OEDocs d ON d.cmpName = x.cmpName AND d.DocNo = x.DocNo " +
+            "SUM(CASE d.DocType WHEN 'I' THEN IFNULL(x.Qty, 1) ELSE 0 END)) - SUM(CASE d.DocType WHEN 'C' THEN IFNULL(x.Qty, 1) ELSE 0 END) AS m FROM OELotSerials x JOIN OEDocs d ON d.cmpName = x.cmpName AND d.DocNo = x.DocNo " +
             "JOIN OELines l ON l.cmpName = x.cmpName AND l.DocNo = x.DocNo AND l.DetailNo = x.DetailNo " +
             "JOIN Items i ON i.cmpName = l.cmpName AND (i.ITEMNO = l.ITEMNO OR i.FMTITEMNO = l.ITEMNO) WHERE x.cmpName = @p0 AND x.Kind = @p1 " +
-            "GROUP BY i.ITEMNO, l.LOCATION, x.Number, COALESCE(NULLIF(d.ORDNUMBER, ''), d.DocNo)) GROUP BY ITEMNO, LOCATION, Number) ";
+            "GROUP BY i.ITEMNO, l.LOCATION, x.Number, COALESCE(NULLIF(d.ORDNUMBER, ''), d.DocNo)) GROUP BY ITEMNO, LOCATION, Number HAVING SUM(m) > 0) ";
 
         /// <summary>The item's lots (@p2 item, @p3 location) with what is left of them, filtered and sorted by the tail.</summary>
         DataTable Lots(string cmpName, string itemNo, string location, string tail, params object[] more)

@@ -294,8 +294,9 @@ namespace SalesAnywhere.Views.OE
             isToggledOrNot.Toggled -= ShipSwitchChange;
 
             SaleItem tappedtItem = (isToggledOrNot).BindingContext as SaleItem;
-            // A row the list lets go of (new ItemsSource) loses its item and turns its switch off: no line to change.
-            if (tappedtItem == null)
+            // A row the list lets go of (new ItemsSource) loses its item and turns its switch off, and a hidden switch
+            // only follows its binding when the row is bound: no line to change.
+            if (tappedtItem == null || !tappedtItem.isShipAllToggle)
             {
                 isToggledOrNot.Toggled += ShipSwitchChange;
                 return;
