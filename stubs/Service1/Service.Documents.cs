@@ -520,6 +520,11 @@ namespace SalesAnywhere.Service1StandIn
                 foreach (var item in items)
                 {
                     var l = ship.L.FirstOrDefault(x => x.I("DetailNo") == item.I("_detail"));
+                    if (l == null && item.D("QTY") == 0) // an order line this shipment left out: answered as it is
+                    {
+                        rows.Add(ord.L.FirstOrDefault(x => x.I("DetailNo") == item.I("_detail")) ?? new Rec { { "DetailNo", item.I("_detail") } });
+                        continue;
+                    }
                     if (l == null) throw Fault("Error: shipment " + ship.No + " has no line " + item.I("_detail") + ".");
                     foreach (string key in new[] { "DESC", "UNITPRICE", "DISCPER", "DISCAMT", "AMOUNT", "COMMENT", "PRICEOVER" })
                         l[key] = item[key];

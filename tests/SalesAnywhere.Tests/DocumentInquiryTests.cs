@@ -1,0 +1,151 @@
+// Issue 8: the O/E document inquiry (phone and tablet) and the actions on a chosen document: ship, invoice, edit,
+// copy, delete a quotation, void an invoice; the user condition of the search and the action popup's own check.
+using SalesAnywhere.Model.Functional;
+using Xunit;
+
+namespace SalesAnywhere.Tests
+{
+    public class DocumentInquiryTests
+    {
+        static readonly string[] OpenInquiry = { "tap documentButton", "toggle IncludedDateRangeCheckBox" };
+
+        [Fact]
+        public void InquiryFiltersDocumentsAndOpensAnInvoice()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start();
+                app.Do(OpenInquiry);
+                var screen = app.Do("pick completePicker Order", "toggle IncludeCompletedCheckBox", "tap Search_Button");
+                Assert.Contains("ListView Document_List: 3 rows", screen);
+                Assert.Contains("ORD0001001 | Northwind warehouse | C1100 | Northwind Traders", screen);
+                Assert.Contains("ListView Document_List: 1 rows\n    [0] ORD0000801", app.Do("type Order_No 0801", "tap Search_Button"));
+                screen = app.Do("pick completePicker Invoiced", "type Customer_No C1100", "tap Search_Button");
+                Assert.Contains("ListView Document_List_NewForShipInv: 2 rows", screen);
+                screen = app.Do("item Document_List_NewForShipInv INV0001001");
+                Assert.Contains("Label CurrentDocNo: \"INV0001001\"", screen);
+                Assert.Contains("MyPicker picker: \"" + StringResources.sale_picker_paymentOnly + "\"", screen);
+                Assert.Contains("[0] A1-100 | Hammer | 2 | EA | 24.99 | EA | 49.98", screen);
+                Assert.Contains("[1] B2-100 | Wood screws | 10 | BOX | 10.00 | BOX | 100.00", screen);
+                Assert.Contains("Sub_Total_BeforeDisc_phone_Item_Tab: \"149.98\"", screen);
+            }
+        }
+
+        [Fact]
+        public void UserWithoutAllUsersSeesOnlyOwnDocuments()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("SALES1"))
+            {
+                app.Start();
+                app.Do(OpenInquiry);
+                Assert.Contains("ListView Document_List: 1 rows\n    [0] QUO0001001", app.Do("tap Search_Button"));
+                Assert.Contains("ListView Document_List: 0 rows", app.Do("pick completePicker Order", "tap Search_Button"));
+            }
+        }
+
+        [Fact]
+        public void ShipPartOfAnOrderThenInvoiceTheShipment()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start();
+                app.Do(OpenInquiry);
+                app.Do("pick completePicker Order", "tap Search_Button", "item Document_List ORD0000801", "toggle ShipmentCheckbox", "tap OK");
+                app.Do("tap ShipAllButton", "item SaleItemList_phone 0", "type Quantity 2", "tap OKButton", "tap PostButton");
+                Assert.Contains("SHI0001002", app.Do("answer " + StringResources.prompt_confirm));
+                Assert.Equal(2.0, System.Convert.ToDouble(app.Query("SELECT QTYSHIPPED FROM OELines WHERE DocNo = 'ORD0000801' AND LineNo = 1")));
+                Assert.Equal(0.0, System.Convert.ToDouble(app.Query("SELECT QTYSHIPPED FROM OELines WHERE DocNo = 'ORD0000801' AND LineNo = 2")));
+                Assert.Equal(107.32, System.Convert.ToDouble(app.Query("SELECT TOTAL FROM OEDocs WHERE DocNo = 'ORD0000801'")));
+                Assert.Equal(56.48, System.Convert.ToDouble(app.Query("SELECT TOTAL FROM OEDocs WHERE DocNo = 'SHI0001002'")));
+                var screen = app.Do("answer OK");
+                Assert.Contains("Label CurrentDocNo: \"SHI0001002\"", screen);
+                app.Do("tap PostButton");
+                Assert.Contains("INV0001002", app.Do("answer " + StringResources.prompt_confirm));
+                Assert.Equal("SHI0001002", app.Query("SELECT SOURCEDOC FROM OEDocs WHERE DocNo = 'INV0001002'"));
+                Assert.Equal(56.48, System.Convert.ToDouble(app.Query("SELECT BALANCE FROM ARDocs WHERE IDINVC = 'INV0001002'")));
+            }
+        }
+
+        [Fact]
+        public void TabletInquiryOpensAnOrderToShip()
+        {
+            using (var app = new AppDriver().PointAtService())
+            {
+                app.Query("UPDATE OEDocs SET DOCDATE = strftime('%Y%m%d', 'now') WHERE DocNo = 'ORD0000801'");
+                app.LoggedIn("ADMIN").Start(tablet: true);
+                var screen = app.Do("tap documentButton", "pick Quotation Order", "tap Search");
+                Assert.Contains("[0] ORD0000801 | C1100 | Northwind Traders | PO-801", screen);
+                screen = app.Do("item 0 ORD0000801", "toggle ShipmentCheckbox", "tap OK");
+                Assert.Contains("Page: CustomerItem", screen);
+                Assert.Contains("[1] B2-100 | Wood screws | on | 2 | BOX | 10.00 | BOX | 20.00", screen);
+            }
+        }
+
+        [Fact]
+        public void EditOrderStoresChangedRemovedAndAddedLines()
+        {
+            using (var app = new AppDriver().PointAtService())
+            {
+                app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
+                app.LoggedIn("ADMIN").Start();
+                app.Do(OpenInquiry);
+                app.Do("pick completePicker Order", "tap Search_Button", "item Document_List ORD0000801", "toggle EditCheckbox", "tap OK");
+                app.Do("item SaleItemList_phone 0", "type Quantity 5", "type Unit_Price 22.50", "tap OKButton");
+                app.Do("hold SaleItemList_phone B2-100 " + StringResources.mi_delete, "answer OK", "type entScan A1-200", "tap PostButton");
+                Assert.Contains(StringResources.prompt_message, app.Do("answer " + StringResources.prompt_yes));
+                Assert.Equal(2L, app.Query("SELECT COUNT(*) FROM OELines WHERE DocNo = 'ORD0000801'"));
+                Assert.Equal(112.5, System.Convert.ToDouble(app.Query("SELECT AMOUNT FROM OELines WHERE DocNo = 'ORD0000801' AND ITEMNO = 'A1100' AND QTY = 5")));
+                Assert.Equal(1.0, System.Convert.ToDouble(app.Query("SELECT QTY FROM OELines WHERE DocNo = 'ORD0000801' AND ITEMNO = 'A1200'")));
+                Assert.Null(app.Query("SELECT QTY FROM OELines WHERE DocNo = 'ORD0000801' AND ITEMNO = 'B2100'"));
+            }
+        }
+
+        [Fact]
+        public void QuotationIsCopiedToANewOneOrDeleted()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start();
+                app.Do(OpenInquiry);
+                var screen = app.Do("tap Search_Button", "item Document_List QUO0001001", "toggle CopyCheckbox", "tap OK");
+                Assert.Contains("[0] A1-100 | Hammer | 10 | EA | 19.99 | EA | 199.90", screen);
+                Assert.Contains("QUO0001002", app.Do("tap PostButton", "answer " + StringResources.prompt_confirm));
+                Assert.Equal(225.89, System.Convert.ToDouble(app.Query("SELECT TOTAL FROM OEDocs WHERE DocNo = 'QUO0001002' AND CUSTOMER = 'C1200'")));
+                app.Do("answer OK", "toolbar up");
+                app.Do("tap Search_Button", "item Document_List QUO0001001", "toggle DeleteCheckbox", "tap OK", "answer OK");
+                Assert.Contains("ListView Document_List: 1 rows\n    [0] QUO0001002", app.Do("answer OK"));
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE DocNo = 'QUO0001001'"));
+            }
+        }
+
+        [Fact]
+        public void VoidInvoiceWritesACreditNote()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start();
+                app.Do(OpenInquiry);
+                var screen = app.Do("pick completePicker Invoiced", "tap Search_Button", "item Document_List_NewForShipInv INV0000802");
+                Assert.Contains("Button VoidButton: \"Void\"\n", screen);
+                app.Do("tap VoidButton");
+                Assert.Contains(StringResources.msg_voidSucc + "CRN0001001", app.Do("answer OK"));
+                Assert.Equal("INV0000802", app.Query("SELECT SOURCEDOC FROM OEDocs WHERE DocNo = 'CRN0001001' AND DocType = 'C'"));
+                Assert.Equal(0.0, System.Convert.ToDouble(app.Query("SELECT BALANCE FROM ARDocs WHERE IDINVC = 'INV0000802'")));
+            }
+        }
+
+        [Fact]
+        public void ActionPopupRefusesNoChoice()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start();
+                app.Do(OpenInquiry);
+                var screen = app.Do("pick completePicker Order", "tap Search_Button", "item Document_List ORD0000801", "tap OK");
+                Assert.Contains(StringResources.msg_nothingHaveChoose, screen);
+                Assert.Contains("Popups: ChooseOEOrderAction", app.Do("answer OK"));
+                Assert.Equal(0.0, System.Convert.ToDouble(app.Query("SELECT QTYSHIPPED FROM OELines WHERE DocNo = 'ORD0000801' AND LineNo = 1")));
+            }
+        }
+    }
+}
