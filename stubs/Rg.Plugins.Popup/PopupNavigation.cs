@@ -18,8 +18,8 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            // Parented to the main page as on a device (Rg.Plugins.Popup on Android), so its Navigation is the app's.
-            page.Parent = Application.Current.MainPage;
+            // Parented to the main page as on a device, so resources resolve and the popup's Navigation is the app's.
+            page.Parent = (Element)Application.Current.MainPage ?? Application.Current;
             stack.Add(page);
             ((IPageController)page).SendAppearing();
             return Task.CompletedTask;

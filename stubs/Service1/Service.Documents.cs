@@ -520,6 +520,11 @@ namespace SalesAnywhere.Service1StandIn
                 foreach (var item in items)
                 {
                     var l = ship.L.FirstOrDefault(x => x.I("DetailNo") == item.I("_detail"));
+                    if (l == null && item.D("QTY") == 0) // an order line this shipment left out: answered as it is
+                    {
+                        rows.Add(ord.L.FirstOrDefault(x => x.I("DetailNo") == item.I("_detail")) ?? new Rec { { "DetailNo", item.I("_detail") } });
+                        continue;
+                    }
                     if (l == null) throw Fault("Error: shipment " + ship.No + " has no line " + item.I("_detail") + ".");
                     foreach (string key in new[] { "DESC", "UNITPRICE", "DISCPER", "DISCAMT", "AMOUNT", "COMMENT", "PRICEOVER" })
                         l[key] = item[key];
@@ -579,7 +584,9 @@ namespace SalesAnywhere.Service1StandIn
                     }
                     else
                     {
-                        foreach (var pair in item.Where(p => !p.Key.StartsWith("_") && p.Key != "QTY"))
+                        // the sent amount is for the sent (outstanding or shipped) quantity: the line's is for its whole quantity
+                        decimal oldQty = l.D("QTY"), oldAmount = l.D("AMOUNT");
+                        foreach (var pair in item.Where(p => !p.Key.StartsWith("_") && p.Key != "QTY" && p.Key != "AMOUNT"))
                             l[pair.Key] = pair.Value;
                         if (Lots(item).Count + Serials(item).Count > 0)
                         {
@@ -588,6 +595,7 @@ namespace SalesAnywhere.Service1StandIn
                         }
                         if (shipping) { if (l.D("QTYSHIPPED") + qty > l.D("QTY")) l["QTY"] = l.D("QTYSHIPPED") + qty; }
                         else l["QTY"] = l.D("QTYSHIPPED") + qty;
+                        l["AMOUNT"] = qty != 0 ? Math.Round(item.D("AMOUNT") * l.D("QTY") / qty, 2) : oldQty == 0 ? 0 : Math.Round(oldAmount * l.D("QTY") / oldQty, 2);
                     }
                     if (shipping && qty > 0)
                     {
