@@ -138,6 +138,7 @@ namespace SalesAnywhere.Host
         static Seen Row(Cell cell, Dictionary<object, string> names)
         {
             var parts = new List<Seen>();
+            AddNames(cell, names);
             if (cell is ViewCell viewCell) Walk(viewCell.View, names, parts);
             return new Seen { Element = cell, Line = RowText(cell), Rows = parts };
         }

@@ -161,5 +161,25 @@ namespace SalesAnywhere.Tests
             while (dir != null && !Directory.Exists(Path.Combine(dir, "stubs", "Service1"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
+
+        /// <summary>What login also keeps from the stand-in's GetVariousSettingValue (issue 7): the default POS
+        /// customer and document type and isAutoCreatInv, added to the saved session of LoggedIn.</summary>
+        public AppDriver WithPosSettings(string company = "SAMINC")
+        {
+            var file = Path.Combine(DataDir, "PropertyStore.forms");
+            var serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
+            Dictionary<string, object> properties;
+            using (var stream = File.OpenRead(file)) properties = (Dictionary<string, object>)serializer.ReadObject(stream);
+            var session = Newtonsoft.Json.JsonConvert.DeserializeObject<SessionInfo>((string)properties["sessionInfo"]);
+            var row = ((string)Query("SELECT defaultPOSCustomer || '|' || DEFPOSQ || DEFPOSO || DEFPOSS || DEFPOSI || isAutoCreatInv FROM Companies WHERE LTDNAME = $0", company)).Split('|');
+            session.defaultCustomerCode = row[0];
+            session.defaultPOSQuot = row[1][0] == '1';
+            session.defaultPOSOrder = row[1][1] == '1';
+            session.defaultPOSShip = row[1][2] == '1';
+            session.defaultPOSInv = row[1][3] == '1';
+            session.isAutoCreateInvoice = row[1][4] == '1';
+            SetProperty("sessionInfo", Newtonsoft.Json.JsonConvert.SerializeObject(session));
+            return this;
+        }
     }
 }

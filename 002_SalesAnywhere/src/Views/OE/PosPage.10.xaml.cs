@@ -287,7 +287,7 @@ namespace SalesAnywhere.Views.OE
                 // Matches only against the first entry of the list source, so index points at an
                 // existing order line for that one item number or stays -1; the null-conditional
                 // guards only a null source, and an empty list would throw here.
-                var canadd = Utility.saleItemCollection.Where(x => x.itemNo == ((List<SaleItem>)Item_Listview.ItemsSource)?[0].itemNo);
+                var canadd = Utility.saleItemCollection.Where(x => x.itemNo == (Item_Listview.ItemsSource as ObservableCollection<SelectItem<SaleItem>>)?.FirstOrDefault()?.AnItem.itemNo);
                 int index = -1;
                 if (canadd.Any())
                 {
@@ -361,7 +361,7 @@ namespace SalesAnywhere.Views.OE
                         }
                         else
                         {
-                            needAdditems = (Item_Listview.ItemsSource as ObservableCollection<SelectItem<SaleItem>>).Where(m => m.IsSelected == true).ToList();
+                            needAdditems = (Item_Listview.ItemsSource as ObservableCollection<SelectItem<SaleItem>>).ToList();
                         }
                     }
 
@@ -389,7 +389,7 @@ namespace SalesAnywhere.Views.OE
                         }
 
                         //issue where kitting item displays qty on left creates problems after commit. need to exclude
-                        var allowPendingItems = needAdditems.Where(x => !x.AnItem.IsKittingItem).ToList(); ;
+                        var allowPendingItems = needAdditems.Where(x => x.AnItem.IsKittingItem).ToList(); ;
                         foreach (var pendingGetKit in allowPendingItems)
                         {
                             if (tempKittingItems.Where(m => m.ItemNo == pendingGetKit.AnItem.itemNo).Count() == 0)

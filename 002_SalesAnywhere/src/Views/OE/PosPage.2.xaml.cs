@@ -228,6 +228,7 @@ namespace SalesAnywhere.Views.OE
                     if (ItemMiscSwitch.Text == StringResources.lbl_miscellaneousCharge)
                     {
                         needRenew = true;
+                        SearchingItem = false;
                         if (scanItemtoSearch == true && !string.IsNullOrEmpty(scanneddata))
                         { 
                             await RefreshSearchListview(false, scanneddata); 
