@@ -18,8 +18,9 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            // Parented to the application so resources and bindings resolve as on a device.
-            page.Parent = Application.Current;
+            // Parented to the main page as on a device, so resources and bindings resolve and the popup's
+            // Navigation is the main page's (its NavigationStack is the pages under the popup).
+            page.Parent = Application.Current.MainPage;
             stack.Add(page);
             ((IPageController)page).SendAppearing();
             return Task.CompletedTask;

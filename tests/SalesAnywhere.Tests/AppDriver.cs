@@ -162,8 +162,8 @@ namespace SalesAnywhere.Tests
             return dir;
         }
 
-        /// <summary>What login also keeps from the stand-in's GetVariousSettingValue (issue 7): the default POS
-        /// customer and document type and isAutoCreatInv, added to the saved session of LoggedIn.</summary>
+        /// <summary>What login also keeps from the stand-in (issue 7): GetVariousSettingValue's default POS customer,
+        /// document type and isAutoCreatInv, and GetPaymCodes' payment codes, added to the saved session of LoggedIn.</summary>
         public AppDriver WithPosSettings(string company = "SAMINC")
         {
             var file = Path.Combine(DataDir, "PropertyStore.forms");
@@ -178,6 +178,9 @@ namespace SalesAnywhere.Tests
             session.defaultPOSShip = row[1][2] == '1';
             session.defaultPOSInv = row[1][3] == '1';
             session.isAutoCreateInvoice = row[1][4] == '1';
+            session.currentPaymCodeList = new List<SalesAnywhere.Model.Class.PaymCode>();
+            foreach (var code in ((string)Query("SELECT group_concat(PaymCode || ':' || PaymType) FROM PaymentCodes WHERE cmpName = $0", company)).Split(','))
+                session.currentPaymCodeList.Add(new SalesAnywhere.Model.Class.PaymCode { paymCode = code.Split(':')[0], paymType = code.Split(':')[1] });
             SetProperty("sessionInfo", Newtonsoft.Json.JsonConvert.SerializeObject(session));
             return this;
         }

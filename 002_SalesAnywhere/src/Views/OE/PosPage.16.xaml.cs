@@ -425,7 +425,9 @@ namespace SalesAnywhere.Views.OE
             // Edits caused by post-processing or by loading an inquiry document must not mark the
             // sale as edited.
             bool IshasEditChanged = !isAfterPostedProcessing && !loadingInqDoc;
-            await ShipSwitchChanged(isToggledOrNot.IsToggled, tappedtItem, IshasEditChanged);
+            // A row being unbound (its list rebound) turns its switch off with no line behind it.
+            if (tappedtItem != null)
+                await ShipSwitchChanged(isToggledOrNot.IsToggled, tappedtItem, IshasEditChanged);
             isToggledOrNot.Toggled += ShipSwitchChange;
         }
 
