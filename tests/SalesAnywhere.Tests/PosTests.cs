@@ -1,5 +1,11 @@
-// Issue 7: tablet POS sale, stock inquiry, printer setup and receipt printing.
+// Issue 7: the tablet POS sale, the stock inquiry, printer setup and receipt printing, through the Host with --tablet.
+// The session carries what login keeps from the stand-in (WithPosSettings): SAMINC's default POS customer C1000
+// and its default document type, an order.
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using SalesAnywhere.Model.Functional;
 using Xunit;
 
@@ -7,18 +13,117 @@ namespace SalesAnywhere.Tests
 {
     public class PosTests
     {
-        [Fact]
-        public void Explore()
+        static AppDriver Pos() { var a = new AppDriver().PointAtService().LoggedIn("ADMIN").WithPosSettings(); a.Log = t => File.AppendAllText("/tmp/i7/log.txt", t + "\n"); return a; } // DEBUG-I7
+
+        /// <summary>From the home page straight into POS with the default customer, two items added by search.</summary>
+        static void SaleOfTwoItems(AppDriver app)
         {
-            var lines = File.ReadAllLines("/tmp/i7/cmds.txt");
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN").WithPosSettings())
+            app.Start(tablet: true);
+            Assert.Contains("Label ActionLabel: \"Action • Order\"", app.Do("tap posButton"));
+            app.Do("type ItemNo A1-100", "tap SearchButton", "type InputQty 2", "tap OKButton");
+            var screen = app.Do("type ItemNo B2-100", "tap SearchButton", "type InputQty 3", "tap OKButton");
+            Assert.Contains("[1] B2-100 | Wood screws | Comment | 3 | BOX | 10.00 | BOX | 30.00", screen);
+            Assert.Contains("Label Sub_Total_phone: \"79.98\"", screen);
+        }
+
+        /// <summary>Post, confirm: the number of the stored order is shown, then the payment popup.</summary>
+        static string Post(AppDriver app)
+        {
+            app.Do("tap PostButton");
+            Assert.Contains("Document ORD0001002 was posted.", app.Do("answer Confirm"));
+            return app.Do("answer OK");
+        }
+
+        [Fact]
+        public void PosSaleIsPostedAndPaid()
+        {
+            using (var app = Pos())
             {
-                var log = new System.Text.StringBuilder();
-                app.Log = s => { log.Append(s).Append("\n"); File.WriteAllText("/tmp/i7/out.txt", log.ToString()); };
-                log.Append(app.Start(true));
-                foreach (var l in lines) if (l.Trim().Length > 0 && !l.StartsWith("#")) app.Do(l);
-                File.WriteAllText("/tmp/i7/out.txt", log.ToString());
+                SaleOfTwoItems(app);
+                var screen = Post(app);
+                Assert.Contains("Page: PaymentPage", screen);
+                Assert.Contains("Label PaymentPage_Total: \"90.38\"", screen);
+                Assert.Equal("O|C1000|90.38", app.Query("SELECT DocType || '|' || CUSTOMER || '|' || TOTAL FROM OEDocs WHERE DocNo = 'ORD0001002'"));
+                Assert.Equal("A1100 2,B2100 3", app.Query("SELECT group_concat(ITEMNO || ' ' || QTY) FROM (SELECT * FROM OELines WHERE DocNo = 'ORD0001002' ORDER BY LineNo)"));
+                app.Do("tap PostButton");
+                Assert.Contains("Payment_List: 1 rows", app.Do("answer Confirm"));
+                Assert.Equal(90.38, app.Query("SELECT Amount FROM Payments WHERE DocNo = 'ORD0001002' AND PaymCode = 'CASH'"));
+                Assert.Contains("Page: PosPrintSendPopup", app.Do("tap btnClose"));
             }
+        }
+
+        [Fact]
+        public void StockInquiryFollowsAPostedOrder()
+        {
+            using (var app = Pos())
+            {
+                app.Start(tablet: true);
+                app.Do("tap posButton", "type ItemNo A1-100", "tap SearchButton");
+                var screen = app.Do("item Item_Listview 0");
+                Assert.Contains("Label CurrentQtySalesOrder: \"0\"", screen);
+                Assert.Contains("Label AllQoH: \"148\"", screen);
+                Assert.Contains("[1] WH2 | 30 | 30", app.Do("tap LocationLabel"));
+                Assert.Contains("[0] 04/15/2025 | WH1 | 50 | PO0000101 | 02/20/2025 | V100 | Acme Tool Supply", app.Do("tap Done", "tap CurQtyPurchaseOrderDrillDownButton"));
+                app.Do("back", "type InputQty 2", "tap OKButton", "tap PostButton", "answer Confirm", "answer OK", "tap btnClose", "answer Yes", "tap Done");
+                screen = app.Do("tap SearchButton", "item Item_Listview 0");
+                Assert.Contains("Label CurrentQtySalesOrder: \"2\"", screen);
+                Assert.Contains("Label AllQtyAvailable: \"146\"", screen);
+                Assert.Contains("| WH1 | 2 | ORD0001002 |", app.Do("tap AllQtyCommittedDrillDownButton"));
+            }
+        }
+
+        [Fact]
+        public void BluetoothPrinterIsChosenAndPrintsTheReceipt()
+        {
+            using (var app = Pos())
+            {
+                app.Start(tablet: true);
+                app.Do("toolbar Settings", "pick PrinterConnection Bluetooth", "toggle UsePrinterWithoutAsking", "tap SelectPrinterButton");
+                Assert.Contains("Button SelectPrinterButton: \"BT-Printer\"", app.Do("item DeviceList BT-Printer"));
+                app.Do("toolbar up");
+                SaleOfTwoItems(app);
+                Post(app);
+                app.Do("tap btnClose", "answer Yes", "tap butPrintReceipt");
+                var receipt = File.ReadAllText(Path.Combine(app.DataDir, "bluetooth.out"));
+                Assert.Contains("ORDER ORD0001002", receipt);
+                Assert.Contains("B2-100 Wood screws", receipt);
+            }
+        }
+
+        [Fact]
+        public void WifiPrinterIsTestedSavedAndGetsTheReceiptImage()
+        {
+            var printer = new TcpListener(IPAddress.Loopback, 0);
+            printer.Start();
+            try
+            {
+                using (var app = Pos())
+                {
+                    var port = ((IPEndPoint)printer.LocalEndpoint).Port.ToString();
+                    app.Start(tablet: true);
+                    app.Do("toolbar Settings", "pick PrinterConnection 0", "toggle UsePrinterWithoutAsking", "type IPInput 127.0.0.1", "type PortInput " + port);
+                    Assert.Contains(StringResources.prompt_PrinterConnectionOK, app.Do("tap " + StringResources.lbl_testPrinter));
+                    printer.AcceptTcpClient().Dispose();
+                    app.Do("answer OK", "tap " + StringResources.lbl_save, "answer OK", "toolbar up");
+                    SaleOfTwoItems(app);
+                    Post(app);
+                    app.Do("tap btnClose", "answer Yes");
+                    // The popup checks the printer (one connection), downloads the receipt image, then prints (another).
+                    var check = Task.Run(() => printer.AcceptTcpClient());
+                    app.Do("tap butPrintReceipt");
+                    check.Wait(10000);
+                    check.Result.Dispose();
+                    var job = printer.AcceptTcpClientAsync();
+                    Assert.True(job.Wait(10000));
+                    var bytes = new MemoryStream();
+                    using (var client = job.Result) client.GetStream().CopyTo(bytes);
+                    var data = bytes.ToArray();
+                    // ESC @, ESC 3 24, then the image bands (ESC * 33 and 570 columns) and the cut (GS V 1)
+                    Assert.Equal(new byte[] { 0x1B, 0x40, 0x1B, 0x33, 24, 0x1B, 0x2A, 33, 0x3A, 0x02 }, data.Take(10));
+                    Assert.Equal(new byte[] { 0x1D, 0x56, 0x01 }, data.Skip(data.Length - 9).Take(3));
+                }
+            }
+            finally { printer.Stop(); }
         }
     }
 }

@@ -84,8 +84,8 @@ namespace SalesAnywhere.Views
                     await PopupNavigation.Instance.PopAsync(true);
                 }
             }
-            catch (Exception ddd)
-            { System.IO.File.AppendAllText("/tmp/i7/trace.txt", ddd + "\n"); // DEBUG-I7
+            catch (Exception)
+            { 
             
             }
         }
