@@ -125,5 +125,20 @@ namespace SalesAnywhere.Tests
             }
             finally { printer.Stop(); }
         }
+
+        [Fact]
+        public void NewDocumentNeedsADocumentType()
+        {
+            using (var app = Pos())
+            {
+                app.Start(tablet: true);
+                app.Do("tap posButton", "toolbar addItemButton");
+                Assert.Contains(StringResources.msg_nothingHaveChoose, app.Do("tap OrderCheckbox", "tap OK"));
+                app.Do("answer OK", "tap QuotationCheckbox");
+                var screen = app.Do("tap OK");
+                Assert.Contains("Label ActionLabel: \"Action • Quotation\"", screen);
+                Assert.Contains("Popups: (none)", screen);
+            }
+        }
     }
 }

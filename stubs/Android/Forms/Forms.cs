@@ -202,8 +202,20 @@ namespace Xamarin.Forms.Platform.Android
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 Task.Run(() => System.Net.WebRequest.Create(uri).GetResponse().GetResponseStream(), cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() =>
-                throw new NotSupportedException("no isolated storage on the headless platform");
+            /// <summary>The app's private storage (image cache of UriImageSource): the folder isolated in the data folder.</summary>
+            public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
+
+            sealed class Store : IIsolatedStorageFile
+            {
+                static string Full(string path) => Path.Combine(global::Android.StandInData.Folder, "isolated", path.TrimStart('/'));
+                public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+                public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+                public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+                public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+                public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+                public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                    Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+            }
 
             /// <summary>Android opens the URI in another app (ACTION_VIEW): recorded in intents.log.</summary>
             public void OpenUriAction(Uri uri) => global::Android.StandInData.Log("intents.log", "OpenUri " + uri);

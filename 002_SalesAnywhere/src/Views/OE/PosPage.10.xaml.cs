@@ -285,8 +285,8 @@ namespace SalesAnywhere.Views.OE
             {
                 leftToRightNoKitNoItem = string.Empty;
                 // Matches only against the first entry of the list source, so index points at an
-                // existing order line for that one item number or stays -1; the null-conditional
-                // guards only a null source, and an empty list would throw here.
+                // existing order line for that one item number or stays -1 (also for a null or
+                // empty source).
                 var canadd = Utility.saleItemCollection.Where(x => x.itemNo == (Item_Listview.ItemsSource as ObservableCollection<SelectItem<SaleItem>>)?.FirstOrDefault()?.AnItem.itemNo);
                 int index = -1;
                 if (canadd.Any())

@@ -155,6 +155,7 @@ namespace SalesAnywhere.Views.OE
                     var Label4 = new Label { Text = s.unitPriceFMT, FontSize = 12, HorizontalOptions = LayoutOptions.EndAndExpand };
                     var tapScanItemDetailView = new TapGestureRecognizer();
                     frame.Content = stackLayout2;
+                    tapScanItemDetailView.Tapped += CreateQtyToggleHandler(Image, qtyLabel, qtyInput);
                     stackLayout2.GestureRecognizers.Add(tapScanItemDetailView);
                     originalStackLayout.Children.Add(Image);
                     originalStackLayout.Children.Add(qtyLabel);
