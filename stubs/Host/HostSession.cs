@@ -141,7 +141,7 @@ namespace SalesAnywhere.Host
         }
 
         static string Describe(Exception e) =>
-            "! exception " + e.ToString() + " " + // DEBUG-I7
+            "! exception " + e.GetType().Name + ": " + e.Message + " " +
             (e.StackTrace ?? "").Split('\n').FirstOrDefault(l => l.Contains(" at "))?.Trim();
 
         /// <summary>Runs the main loop until the app is idle: no queued work, and either no async handler

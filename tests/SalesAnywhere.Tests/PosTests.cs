@@ -13,7 +13,7 @@ namespace SalesAnywhere.Tests
 {
     public class PosTests
     {
-        static AppDriver Pos() { var a = new AppDriver().PointAtService().LoggedIn("ADMIN").WithPosSettings(); a.Log = t => File.AppendAllText("/tmp/i7/log.txt", t + "\n"); return a; } // DEBUG-I7
+        static AppDriver Pos() => new AppDriver().PointAtService().LoggedIn("ADMIN").WithPosSettings();
 
         /// <summary>From the home page straight into POS with the default customer, two items added by search.</summary>
         static void SaleOfTwoItems(AppDriver app)
@@ -138,6 +138,23 @@ namespace SalesAnywhere.Tests
                 var screen = app.Do("tap OK");
                 Assert.Contains("Label ActionLabel: \"Action • Quotation\"", screen);
                 Assert.Contains("Popups: (none)", screen);
+            }
+        }
+
+        [Fact]
+        public void PostedOrderIsLoadedForShipmentAndInvoice()
+        {
+            using (var app = Pos())
+            {
+                SaleOfTwoItems(app);
+                Post(app);
+                app.Do("tap btnClose", "answer Yes", "tap Done", "toolbar loadDocButton", "pick MyPicker Order");
+                Assert.Contains("[0] ORD0001002 | C1000 | Cash Sales | Cash Sales | 0 | 10.40 | $ 90.38 | ADMIN", app.Do("tap Search"));
+                app.Do("item 0 ORD0001002", "tap InvoiceCheckbox");
+                var screen = app.Do("tap OK");
+                Assert.Contains("Label ActionLabel: \"Action • Shipment ▸ Invoice\"", screen);
+                Assert.Contains("SaleItemList_phone: 2 rows", screen);
+                Assert.Contains("[0] A1-100 | Hammer | on | Comment | 2 | EA |", screen);
             }
         }
     }

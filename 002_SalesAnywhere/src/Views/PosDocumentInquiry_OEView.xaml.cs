@@ -43,8 +43,8 @@ namespace SalesAnywhere.Views
 			initPicker();
 			// The page on top of the navigation stack at construction time is kept for showing
 			// error alerts.
-			contentPageIndex = ((ContentPage)Application.Current.MainPage).Navigation.NavigationStack.Count - 1;
-			currContentPage = ((ContentPage)Application.Current.MainPage).Navigation.NavigationStack[contentPageIndex];
+			contentPageIndex = Application.Current.MainPage.Navigation.NavigationStack.Count - 1;
+			currContentPage = Application.Current.MainPage.Navigation.NavigationStack[contentPageIndex];
 
 			if (!WS.customizations.Contains("CYROTOR"))
 			{

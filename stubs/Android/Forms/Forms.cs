@@ -202,7 +202,7 @@ namespace Xamarin.Forms.Platform.Android
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
                 Task.Run(() => System.Net.WebRequest.Create(uri).GetResponse().GetResponseStream(), cancellationToken);
 
-            /// <summary>The app's private storage (image cache of UriImageSource): the folder isolated in the data folder.</summary>
+            /// <summary>The app's private storage (the image cache of UriImageSource): the folder "isolated" in the data folder.</summary>
             public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
 
             sealed class Store : IIsolatedStorageFile

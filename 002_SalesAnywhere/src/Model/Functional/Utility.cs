@@ -94,7 +94,7 @@ namespace SalesAnywhere.Model.Functional
 
         internal static string ParseError(Exception ex)
         {
-            System.IO.File.AppendAllText("/tmp/i7/trace.txt", ex + "\n----\n"); return ShowAlert(ex); // DEBUG-I7
+            return ShowAlert(ex);
         }
 
         internal static string ParseError(string msg)
