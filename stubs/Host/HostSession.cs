@@ -6,7 +6,8 @@
 // Commands, one a line (NAME is an x:Name; TEXT a visible text, Entry placeholder or row text; a NAME or
 // TEXT with spaces may be quoted where another argument follows):
 //   tap NAME|TEXT        Button/ImageButton click (pressed, released, clicked), tap gesture of the element
-//                        or its nearest ancestor, list row of a cell, Switch/CheckBox toggle, Entry/Picker focus
+//                        or its nearest ancestor, list row of a cell, a row's context action (by its text),
+//                        Switch/CheckBox toggle, Entry/Picker focus
 //   type NAME TEXT       Entry/Editor/SearchBar: focus, set Text, Completed (the keyboard's Done key;
 //                        SearchBar: search button), unfocus
 //   pick NAME ITEM|INDEX Picker item (text or index); DatePicker date (yyyy-MM-dd); TimePicker time (hh:mm)
@@ -217,6 +218,7 @@ namespace SalesAnywhere.Host
                 case Switch _: case CheckBox _: Unfocus(); return Toggle(e);
                 case InputView _: case Picker _: case DatePicker _: case TimePicker _: Focus((VisualElement)e); return null;
                 case Button _: case ImageButton _: Unfocus(); Click(e); return null;
+                case MenuItem m: Unfocus(); ((IMenuItemController)m).Activate(); return null;
             }
             Unfocus();
             for (var x = e; x != null && !(x is Page); x = x.Parent)

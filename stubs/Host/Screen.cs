@@ -140,6 +140,8 @@ namespace SalesAnywhere.Host
             var parts = new List<Seen>();
             AddNames(cell, names);
             if (cell is ViewCell viewCell) Walk(viewCell.View, names, parts);
+            // The row's context actions (a long press on Android), found by `tap TEXT` but not shown.
+            parts.AddRange(cell.ContextActions.Select(m => new Seen { Element = m, Line = Q(m.Text) }));
             return new Seen { Element = cell, Line = RowText(cell), Rows = parts };
         }
 
@@ -185,6 +187,7 @@ namespace SalesAnywhere.Host
             switch (e)
             {
                 case Label x: return x.Text ?? x.FormattedText?.ToString();
+                case MenuItem x: return x.Text;
                 case Button x: return x.Text;
                 case InputView x: return x.Text;
                 case Switch x: return x.IsToggled ? "on" : "off";

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading.Tasks;
 using SalesAnywhere.Model.Functional;
 using Xunit;
 
@@ -40,14 +39,18 @@ namespace SalesAnywhere.Tests
             using (var app = Pos())
             {
                 SaleOfTwoItems(app);
+                // a miscellaneous charge, and an item from the image view of its item group
+                app.Do("tap ItemMiscSwitch", "tap SearchButton", "item Misc_Listview FREIGHT", "tap OKButton", "tap ItemMiscSwitch");
+                app.Do("tap GridViewButton", "tap PARTS", "tap B2-200", "type 0 4");
+                Assert.Contains("] B2-200 | Sealant (lot) | Comment | 4 | EA | 8.75 | EA | 35.00", app.Do("tap OKButton"));
                 var screen = Post(app);
                 Assert.Contains("Page: PaymentPage", screen);
-                Assert.Contains("Label PaymentPage_Total: \"90.38\"", screen);
-                Assert.Equal("O|C1000|90.38", app.Query("SELECT DocType || '|' || CUSTOMER || '|' || TOTAL FROM OEDocs WHERE DocNo = 'ORD0001002'"));
-                Assert.Equal("A1100 2,B2100 3", app.Query("SELECT group_concat(ITEMNO || ' ' || QTY) FROM (SELECT * FROM OELines WHERE DocNo = 'ORD0001002' ORDER BY LineNo)"));
+                Assert.Contains("Label PaymentPage_SubTotal: \"129.98\"", screen);
+                Assert.Equal("O|C1000|129.98", app.Query("SELECT DocType || '|' || CUSTOMER || '|' || SUBTOTAL FROM OEDocs WHERE DocNo = 'ORD0001002'"));
+                Assert.Equal("A1100 2,B2100 3,B2200 4,FREIGHT 1", app.Query("SELECT group_concat(ITEMNO || ' ' || QTY) FROM (SELECT * FROM OELines WHERE DocNo = 'ORD0001002' ORDER BY ITEMNO)"));
                 app.Do("tap PostButton");
                 Assert.Contains("Payment_List: 1 rows", app.Do("answer Confirm"));
-                Assert.Equal(90.38, app.Query("SELECT Amount FROM Payments WHERE DocNo = 'ORD0001002' AND PaymCode = 'CASH'"));
+                Assert.Equal(app.Query("SELECT TOTAL FROM OEDocs WHERE DocNo = 'ORD0001002'"), app.Query("SELECT Amount FROM Payments WHERE DocNo = 'ORD0001002' AND PaymCode = 'CASH'"));
                 Assert.Contains("Page: PosPrintSendPopup", app.Do("tap btnClose"));
             }
         }
@@ -69,6 +72,9 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("Label CurrentQtySalesOrder: \"2\"", screen);
                 Assert.Contains("Label AllQtyAvailable: \"146\"", screen);
                 Assert.Contains("| WH1 | 2 | ORD0001002 |", app.Do("tap AllQtyCommittedDrillDownButton"));
+                screen = app.Do("back", "tap Detail");
+                Assert.Contains("Page: ItemDetailPage \"A1-100\"", screen);
+                Assert.Contains("[0] WH1 | Qty on Hand | 118 | Qty on Sales Order | 2 |", screen);
             }
         }
 
@@ -109,9 +115,9 @@ namespace SalesAnywhere.Tests
                     Post(app);
                     app.Do("tap btnClose", "answer Yes");
                     // The popup checks the printer (one connection), downloads the receipt image, then prints (another).
-                    var check = Task.Run(() => printer.AcceptTcpClient());
+                    var check = printer.AcceptTcpClientAsync();
                     app.Do("tap butPrintReceipt");
-                    check.Wait(10000);
+                    Assert.True(check.Wait(10000));
                     check.Result.Dispose();
                     var job = printer.AcceptTcpClientAsync();
                     Assert.True(job.Wait(10000));
