@@ -165,5 +165,28 @@ namespace SalesAnywhere.Tests
             while (dir != null && !Directory.Exists(Path.Combine(dir, "stubs", "Service1"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
+
+        /// <summary>What login also keeps from the stand-in (issue 7): GetVariousSettingValue's default POS customer,
+        /// document type and isAutoCreatInv, and GetPaymCodes' payment codes, added to the saved session of LoggedIn.</summary>
+        public AppDriver WithPosSettings(string company = "SAMINC")
+        {
+            var file = Path.Combine(DataDir, "PropertyStore.forms");
+            var serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
+            Dictionary<string, object> properties;
+            using (var stream = File.OpenRead(file)) properties = (Dictionary<string, object>)serializer.ReadObject(stream);
+            var session = Newtonsoft.Json.JsonConvert.DeserializeObject<SessionInfo>((string)properties["sessionInfo"]);
+            var row = ((string)Query("SELECT defaultPOSCustomer || '|' || DEFPOSQ || DEFPOSO || DEFPOSS || DEFPOSI || isAutoCreatInv FROM Companies WHERE LTDNAME = $0", company)).Split('|');
+            session.defaultCustomerCode = row[0];
+            session.defaultPOSQuot = row[1][0] == '1';
+            session.defaultPOSOrder = row[1][1] == '1';
+            session.defaultPOSShip = row[1][2] == '1';
+            session.defaultPOSInv = row[1][3] == '1';
+            session.isAutoCreateInvoice = row[1][4] == '1';
+            session.currentPaymCodeList = new List<SalesAnywhere.Model.Class.PaymCode>();
+            foreach (var code in ((string)Query("SELECT group_concat(PaymCode || ':' || PaymType) FROM PaymentCodes WHERE cmpName = $0", company)).Split(','))
+                session.currentPaymCodeList.Add(new SalesAnywhere.Model.Class.PaymCode { paymCode = code.Split(':')[0], paymType = code.Split(':')[1] });
+            SetProperty("sessionInfo", Newtonsoft.Json.JsonConvert.SerializeObject(session));
+            return this;
+        }
     }
 }
