@@ -323,28 +323,3 @@ UPDATE PaymentGateways SET PAYGATE = '0' WHERE cmpName = 'SAMINC';
 -- Card payment requests (PaymentRequest): Amount and Currency are kept as the app sent them, encrypted.
 CREATE TABLE PaymentIntents (cmpName TEXT, IntentId TEXT PRIMARY KEY, ClientSecret TEXT, Amount TEXT, Currency TEXT, Created TEXT);
 
--- issue 8
--- SAMINC: open order ORD0000801 for Northwind (two lines, nothing shipped), to ship, invoice, edit or copy from the
--- document inquiry; order ORD0000802, shipped and invoiced in full (SHI0000802, INV0000802), unpaid, to void.
-INSERT INTO OEDocs (cmpName, DocNo, DocType, ORDNUMBER, CUSTOMER, BILNAME, SHPNAME, SHPLOCN, SHPADDR1, SHPCITY, SHPSTATE, SHPZIP, SHPCOUNTRY,
-  REFERENCE, PONUMBER, COMMENT, SHIPVIA, PRICELIST, LOCATION, TRANUSER, CURRENCY, DOCDATE, EXPDATE, SUBTOTAL, DISCPER, DISCAMT, TAX, TOTAL,
-  ONHOLD, COMPLETED, SIGNATURE, SALESPER1, SALESPLT1, SOURCEDOC) VALUES
- ('SAMINC', 'ORD0000801', 'O', 'ORD0000801', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
-  'Summer stock', 'PO-801', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250320', '20250325', 94.97, 0, 0, 12.35, 107.32, 0, 0, '', 'JS', 100, ''),
- ('SAMINC', 'ORD0000802', 'O', 'ORD0000802', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
-  'Tools', '', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250322', '20250322', 39.50, 0, 0, 5.14, 44.64, 0, 1, '', 'JS', 100, ''),
- ('SAMINC', 'SHI0000802', 'S', 'ORD0000802', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
-  'Tools', '', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250322', '20250322', 39.50, 0, 0, 5.14, 44.64, 0, 1, '', 'JS', 100, ''),
- ('SAMINC', 'INV0000802', 'I', 'ORD0000802', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
-  'Tools', '', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250322', '20250322', 39.50, 0, 0, 5.14, 44.64, 0, 1, '', 'JS', 100, 'SHI0000802');
-INSERT INTO OELines (cmpName, DocNo, LineNo, DetailNo, ITEMNO, DESC, LOCATION, UOM, PUOM, QTY, QTYSHIPPED, UNITPRICE, DISCPER, DISCAMT, AMOUNT,
-  CONVFACTOR, PRICELIST, COMMENT, ITEMTYPE, KITTINGNO, TaxClass) VALUES
- ('SAMINC', 'ORD0000801', 1, 1, 'A1100', 'Hammer', 'WH1', 'EA', 'EA', 3, 0, 24.99, 0, 0, 74.97, 1, 'STD', '', 1, '', 1),
- ('SAMINC', 'ORD0000801', 2, 2, 'B2100', 'Wood screws', 'WH1', 'BOX', 'BOX', 2, 0, 10.00, 0, 0, 20.00, 100, 'STD', '', 1, '', 1),
- ('SAMINC', 'ORD0000802', 1, 1, 'A1200', 'Screwdriver set', 'WH1', 'EA', 'EA', 1, 1, 39.50, 0, 0, 39.50, 1, 'STD', '', 1, '', 1),
- ('SAMINC', 'SHI0000802', 1, 1, 'A1200', 'Screwdriver set', 'WH1', 'EA', 'EA', 1, 1, 39.50, 0, 0, 39.50, 1, 'STD', '', 1, '', 1),
- ('SAMINC', 'INV0000802', 1, 1, 'A1200', 'Screwdriver set', 'WH1', 'EA', 'EA', 1, 1, 39.50, 0, 0, 39.50, 1, 'STD', '', 1, '', 1);
-INSERT INTO ARDocs VALUES
- ('SAMINC', 'INV0000802', 'C1100', 'IN', 'ORD0000802', 3, '20250322', '20250421', 'CAD', 39.50, 5.14, 44.64, 44.64, 'ADMIN');
-INSERT INTO ARLines VALUES
- ('SAMINC', 'INV0000802', 1, 'A1200', 'Screwdriver set', 'EA', 1, 39.50, 0, 39.50);

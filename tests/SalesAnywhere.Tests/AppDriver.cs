@@ -81,6 +81,18 @@ namespace SalesAnywhere.Tests
             return key;
         }
 
+        /// <summary>Runs SQL statements on the stand-in's database.</summary>
+        public void Execute(string sql)
+        {
+            using (var db = new SqliteConnection("Data Source=" + DbFile))
+            {
+                db.Open();
+                var command = db.CreateCommand();
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
+        }
+
         /// <summary>Runs SQL on the stand-in's database ($0, $1, ... are the values) and returns the first value.</summary>
         public object Query(string sql, params object[] values)
         {

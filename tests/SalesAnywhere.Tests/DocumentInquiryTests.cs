@@ -9,10 +9,42 @@ namespace SalesAnywhere.Tests
     {
         static readonly string[] OpenInquiry = { "tap documentButton", "toggle IncludedDateRangeCheckBox" };
 
+        // SAMINC: open order ORD0000801 for Northwind (two lines, nothing shipped), to ship, invoice, edit or copy from the
+        // document inquiry; order ORD0000802, shipped and invoiced in full (SHI0000802, INV0000802), unpaid, to void.
+        const string Documents = @"
+INSERT INTO OEDocs (cmpName, DocNo, DocType, ORDNUMBER, CUSTOMER, BILNAME, SHPNAME, SHPLOCN, SHPADDR1, SHPCITY, SHPSTATE, SHPZIP, SHPCOUNTRY,
+  REFERENCE, PONUMBER, COMMENT, SHIPVIA, PRICELIST, LOCATION, TRANUSER, CURRENCY, DOCDATE, EXPDATE, SUBTOTAL, DISCPER, DISCAMT, TAX, TOTAL,
+  ONHOLD, COMPLETED, SIGNATURE, SALESPER1, SALESPLT1, SOURCEDOC) VALUES
+ ('SAMINC', 'ORD0000801', 'O', 'ORD0000801', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
+  'Summer stock', 'PO-801', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250320', '20250325', 94.97, 0, 0, 12.35, 107.32, 0, 0, '', 'JS', 100, ''),
+ ('SAMINC', 'ORD0000802', 'O', 'ORD0000802', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
+  'Tools', '', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250322', '20250322', 39.50, 0, 0, 5.14, 44.64, 0, 1, '', 'JS', 100, ''),
+ ('SAMINC', 'SHI0000802', 'S', 'ORD0000802', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
+  'Tools', '', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250322', '20250322', 39.50, 0, 0, 5.14, 44.64, 0, 1, '', 'JS', 100, ''),
+ ('SAMINC', 'INV0000802', 'I', 'ORD0000802', 'C1100', 'Northwind Traders', 'Northwind warehouse', 'WAREHOUSE', '300 Dock Street', 'Toronto', 'ON', 'M5A 1B2', 'Canada',
+  'Tools', '', '', 'COURIER', 'STD', 'WH1', 'ADMIN', 'CAD', '20250322', '20250322', 39.50, 0, 0, 5.14, 44.64, 0, 1, '', 'JS', 100, 'SHI0000802');
+INSERT INTO OELines (cmpName, DocNo, LineNo, DetailNo, ITEMNO, DESC, LOCATION, UOM, PUOM, QTY, QTYSHIPPED, UNITPRICE, DISCPER, DISCAMT, AMOUNT,
+  CONVFACTOR, PRICELIST, COMMENT, ITEMTYPE, KITTINGNO, TaxClass) VALUES
+ ('SAMINC', 'ORD0000801', 1, 1, 'A1100', 'Hammer', 'WH1', 'EA', 'EA', 3, 0, 24.99, 0, 0, 74.97, 1, 'STD', '', 1, '', 1),
+ ('SAMINC', 'ORD0000801', 2, 2, 'B2100', 'Wood screws', 'WH1', 'BOX', 'BOX', 2, 0, 10.00, 0, 0, 20.00, 100, 'STD', '', 1, '', 1),
+ ('SAMINC', 'ORD0000802', 1, 1, 'A1200', 'Screwdriver set', 'WH1', 'EA', 'EA', 1, 1, 39.50, 0, 0, 39.50, 1, 'STD', '', 1, '', 1),
+ ('SAMINC', 'SHI0000802', 1, 1, 'A1200', 'Screwdriver set', 'WH1', 'EA', 'EA', 1, 1, 39.50, 0, 0, 39.50, 1, 'STD', '', 1, '', 1),
+ ('SAMINC', 'INV0000802', 1, 1, 'A1200', 'Screwdriver set', 'WH1', 'EA', 'EA', 1, 1, 39.50, 0, 0, 39.50, 1, 'STD', '', 1, '', 1);
+INSERT INTO ARDocs VALUES
+ ('SAMINC', 'INV0000802', 'C1100', 'IN', 'ORD0000802', 3, '20250322', '20250421', 'CAD', 39.50, 5.14, 44.64, 44.64, 'ADMIN');
+INSERT INTO ARLines VALUES
+ ('SAMINC', 'INV0000802', 1, 'A1200', 'Screwdriver set', 'EA', 1, 39.50, 0, 39.50);";
+
+        static AppDriver WithDocuments(AppDriver app)
+        {
+            app.Execute(Documents);
+            return app;
+        }
+
         [Fact]
         public void InquiryFiltersDocumentsAndOpensAnInvoice()
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("ADMIN"))
             {
                 app.Start();
                 app.Do(OpenInquiry);
@@ -34,7 +66,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void UserWithoutAllUsersSeesOnlyOwnDocuments()
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("SALES1"))
+            using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("SALES1"))
             {
                 app.Start();
                 app.Do(OpenInquiry);
@@ -46,7 +78,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void ShipPartOfAnOrderThenInvoiceTheShipment()
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("ADMIN"))
             {
                 app.Start();
                 app.Do(OpenInquiry);
@@ -69,7 +101,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void TabletInquiryOpensAnOrderToShip()
         {
-            using (var app = new AppDriver().PointAtService())
+            using (var app = WithDocuments(new AppDriver()).PointAtService())
             {
                 app.Query("UPDATE OEDocs SET DOCDATE = strftime('%Y%m%d', 'now') WHERE DocNo = 'ORD0000801'");
                 app.LoggedIn("ADMIN").Start(tablet: true);
@@ -84,7 +116,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void EditOrderStoresChangedRemovedAndAddedLines()
         {
-            using (var app = new AppDriver().PointAtService())
+            using (var app = WithDocuments(new AppDriver()).PointAtService())
             {
                 app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
                 app.LoggedIn("ADMIN").Start();
@@ -103,7 +135,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void QuotationIsCopiedToANewOneOrDeleted()
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("ADMIN"))
             {
                 app.Start();
                 app.Do(OpenInquiry);
@@ -121,7 +153,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void VoidInvoiceWritesACreditNote()
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("ADMIN"))
             {
                 app.Start();
                 app.Do(OpenInquiry);
@@ -137,7 +169,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void ActionPopupRefusesNoChoice()
         {
-            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("ADMIN"))
             {
                 app.Start();
                 app.Do(OpenInquiry);
