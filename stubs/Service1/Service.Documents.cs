@@ -1485,13 +1485,92 @@ namespace SalesAnywhere.Service1StandIn
         }
         #endregion
 
-        #region Offline data requests (bundles under offline/{cmp}/{dbName}.zip)
-        static readonly string[] BundleTables = { "Customers", "CustSalespersons", "ShipTo", "Items", "ItemUoms", "ItemPrices", "ItemLoc", "Lots", "Serials", "Kits",
-            "MiscCharges", "PaymentCodes", "ShipVias", "TaxGroups", "PriceLists", "Locations", "Currencies", "OEDocs", "OELines", "OELotSerials", "ARDocs", "Payments" };
+        #region Offline data requests (bundles under output/{cmp}/{dbName}.zip, where the app fetches them)
+        // The app's offline tables (the columns sqlite-net maps from Model/OfflineClass and those Localfunction's SQL reads),
+        // each filled from the service's tables (src) of the company @cmp.
+        static readonly string[] BundleTables = {
+            "OfflineCustomer (customerId TEXT PRIMARY KEY, customerName TEXT, custType TEXT, averageDaysPay TEXT, cityName TEXT, acctSet TEXT, address1 TEXT, address2 TEXT, address3 TEXT, address4 TEXT, state TEXT, postal TEXT, country TEXT, contactName TEXT, telephone TEXT, fax TEXT, currency TEXT, decimals TEXT, priceList TEXT, defaultList TEXT, thousandSeparator TEXT, decimalSeparator TEXT, currencySymbol TEXT, terms TEXT, Territory TEXT, companyEmail TEXT, contactEmail TEXT, hasSetCreditLimit INTEGER, amtOfCreditLimit REAL, shipmentName TEXT, shipmentAddress1 TEXT, shipmentAddress2 TEXT, shipmentAddress3 TEXT, shipmentAddress4 TEXT, shipmentCity TEXT, shipmentState TEXT, shipmentPostal TEXT, shipmentCountry TEXT, description TEXT, IDTAXREGI1 TEXT, AMTBALDUET REAL, AMTBALDUEH REAL, AMTTOTCUST REAL, taxGroup TEXT, defShipVia TEXT, TaxClassCode1 INTEGER, TaxClassCode2 INTEGER, TaxClassCode3 INTEGER, TaxClassCode4 INTEGER, TaxClassCode5 INTEGER, SWHOLD INTEGER, IDNATACCT TEXT, AMTBALCUST REAL, AMTARPEND REAL, AMTOEPEND REAL, AMTXXPEND REAL, AMTTOTACCT REAL, CTACPHONE TEXT, CTACFAX TEXT, CODESLSP1 TEXT, CODESLSP2 TEXT, CODESLSP3 TEXT, CODESLSP4 TEXT, CODESLSP5 TEXT, SALESNAME1 TEXT, SALESNAME2 TEXT, SALESNAME3 TEXT, SALESNAME4 TEXT, SALESNAME5 TEXT, PCTSASPLT1 REAL, PCTSASPLT2 REAL, PCTSASPLT3 REAL, PCTSASPLT4 REAL, PCTSASPLT5 REAL, defaultPaymentCode TEXT)",
+            "INSERT INTO OfflineCustomer (customerId, customerName, custType, averageDaysPay, cityName, acctSet, address1, address2, address3, address4, state, postal, country, contactName, telephone, fax, currency, decimals, priceList, defaultList, thousandSeparator, decimalSeparator, currencySymbol, terms, Territory, companyEmail, contactEmail, hasSetCreditLimit, amtOfCreditLimit, taxGroup, defShipVia, TaxClassCode1, SWHOLD, IDNATACCT, CTACPHONE, CTACFAX, CODESLSP1, SALESNAME1, PCTSASPLT1, defaultPaymentCode, AMTBALDUET, AMTBALDUEH) " +
+            "SELECT c.IDCUST, c.NAMECUST, c.CUSTTYPE, c.AVGDAYSPAY, c.NAMECITY, c.IDACCTSET, c.TEXTSTRE1, c.TEXTSTRE2, c.TEXTSTRE3, c.TEXTSTRE4, c.CODESTTE, c.CODEPSTL, c.CODECTRY, c.NAMECTAC, c.TEXTPHON1, c.TEXTPHON2, c.CODECURN, y.Decimals, c.PRICLIST, c.PRICLIST, y.ThouSep, y.DecSep, y.Symbol, c.CODETERM, c.CODETERR, c.EMAIL1, c.EMAIL2, c.SWCHKLIMIT, c.AMTCRLIMT, c.CODETAXGRP, c.DEFSHIPVIA, c.TAXSTTS1, c.SWHOLD, c.IDNATACCT, c.CTACPHONE, c.CTACFAX, s.Code, p.Name, s.Pct, c.PAYMCODE, " +
+            "(SELECT IFNULL(SUM(BALANCE), 0) FROM src.ARDocs a WHERE a.cmpName = c.cmpName AND a.IDCUST = c.IDCUST), (SELECT IFNULL(SUM(BALANCE), 0) FROM src.ARDocs a WHERE a.cmpName = c.cmpName AND a.IDCUST = c.IDCUST) " +
+            "FROM src.Customers c LEFT JOIN src.Currencies y ON y.cmpName = c.cmpName AND y.Code = c.CODECURN LEFT JOIN src.CustSalespersons s ON s.cmpName = c.cmpName AND s.IDCUST = c.IDCUST AND s.Seq = 1 " +
+            "LEFT JOIN src.Salespersons p ON p.cmpName = c.cmpName AND p.Code = s.Code WHERE c.cmpName = @cmp",
+            "OffLocDetail (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, customerId TEXT, locCode TEXT, address1 TEXT, address2 TEXT, address3 TEXT, address4 TEXT, city TEXT, state TEXT, postalCode TEXT, country TEXT, description TEXT, telephone TEXT, fax TEXT, email TEXT, contactName TEXT, contactPhone TEXT, contactFax TEXT, contactEmail TEXT)",
+            "INSERT INTO OffLocDetail (customerId, locCode, address1, address2, address3, address4, city, state, postalCode, country, description, telephone, fax, email, contactName, contactPhone, contactFax, contactEmail) " +
+            "SELECT IDCUST, LocCode, addressA, addressB, addressC, addressD, city, State, PostalCode, Country, description, telephone, fax, email, contactName, contactPhone, contactFax, contactEmail FROM src.ShipTo WHERE cmpName = @cmp",
+            "OffCSCCD (CURID TEXT PRIMARY KEY, CURNAME TEXT, SYMBOL TEXT, DECIMALS INTEGER, SYMBOLPOS INTEGER, THOUSSEP TEXT, DECSEP TEXT, NEGDISP INTEGER)",
+            "INSERT INTO OffCSCCD SELECT Code, Code, Symbol, Decimals, 0, ThouSep, DecSep, 0 FROM src.Currencies WHERE cmpName = @cmp",
+            "OffARPTP (PAYMCODE TEXT PRIMARY KEY, PAYMTYPE INTEGER)",
+            "INSERT INTO OffARPTP SELECT PaymCode, PaymType FROM src.PaymentCodes WHERE cmpName = @cmp",
+            "OffOEVIA (CODE TEXT PRIMARY KEY, NAME TEXT)",
+            "INSERT INTO OffOEVIA SELECT Code, Name FROM src.ShipVias WHERE cmpName = @cmp",
+            "OffOEItem (itemNo TEXT PRIMARY KEY, itemNoNumberFormat TEXT, category TEXT, description TEXT, stockUnit TEXT, oEPriceUom TEXT, imageurl TEXT, hasLot INTEGER, hasSerial INTEGER, stockItem INTEGER, AllowNegative INTEGER, display INTEGER, isKittingItem INTEGER, DefaultKittingNo TEXT)",
+            "INSERT INTO OffOEItem SELECT ITEMNO, FMTITEMNO, idgrp, [DESC], StockUnit, DefaultUOM, url, IsLot, IsSerial, IsStockItem, AllowNegative, 1, IsKit, DefaultKitNo FROM src.Items WHERE cmpName = @cmp",
+            "Offitemuom (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, uom TEXT)",
+            "INSERT INTO Offitemuom (itemNo, uom) SELECT ITEMNO, UOM FROM src.ItemUoms WHERE cmpName = @cmp",
+            "Offitemuomconv (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, unit TEXT, convertRate REAL)",
+            "INSERT INTO Offitemuomconv (itemNo, unit, convertRate) SELECT ITEMNO, UOM, CONVFACTOR FROM src.ItemUoms WHERE cmpName = @cmp",
+            "Offitemmanu (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, manItemNo TEXT, itemDesc TEXT, unit TEXT)",
+            "Offitemloc (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, location TEXT)",
+            "INSERT INTO Offitemloc (itemNo, location) SELECT ITEMNO, LOCATION FROM src.ItemLoc WHERE cmpName = @cmp",
+            "Offitemlocdtl (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, location TEXT, QtytAvailableToShip REAL, QtyOnHand REAL, QtyOnOrder REAL, QTYSALORDR REAL, QTYCOMMIT REAL, ErrorMsg TEXT)",
+            "INSERT INTO Offitemlocdtl (itemNo, location, QtytAvailableToShip, QtyOnHand, QtyOnOrder, QTYSALORDR, QTYCOMMIT, ErrorMsg) " +
+            "SELECT ITEMNO, LOCATION, QtyOnHand - QtyCommit, QtyOnHand, QtyOnPO, QtySalOrdr, QtyCommit, '' FROM src.ItemLoc WHERE cmpName = @cmp",
+            "OffItemLotInfo (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, lotNum TEXT, itemNum TEXT, location TEXT, quartRelDT TEXT, stockDate TEXT, expiryDate TEXT, lotNumF TEXT, qtyAvail REAL, QTYORDED REAL)",
+            "INSERT INTO OffItemLotInfo (lotNum, itemNum, location, quartRelDT, stockDate, expiryDate, lotNumF, qtyAvail, QTYORDED) " +
+            "SELECT LotNo, ITEMNO, LOCATION, '0', StockDate, IFNULL(NULLIF(ExpireDate, ''), '0'), LotNo, QtyAvail, 0 FROM src.Lots WHERE cmpName = @cmp",
+            "OffItemSerialInfo (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, serialNum TEXT, itemNum TEXT, location TEXT, stockDate TEXT, expiryDate TEXT, status INTEGER, serialNumF TEXT, RESVFORORD INTEGER)",
+            "INSERT INTO OffItemSerialInfo (serialNum, itemNum, location, stockDate, expiryDate, status, serialNumF, RESVFORORD) " +
+            "SELECT SerialNo, ITEMNO, LOCATION, StockDate, IFNULL(NULLIF(ExpireDate, ''), '0'), Available, SerialNo, 0 FROM src.Serials WHERE cmpName = @cmp",
+            "OffKitInfo (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, ITEMNO TEXT, KITNO TEXT, LINENO INTEGER, ITEMDESC TEXT, COMPONENT TEXT, COMPONENTFMTNO TEXT, COMDDESC TEXT, QTY REAL, UNIT TEXT, DEFKITNO TEXT)",
+            "INSERT INTO OffKitInfo (ITEMNO, KITNO, LINENO, ITEMDESC, COMPONENT, COMPONENTFMTNO, COMDDESC, QTY, UNIT, DEFKITNO) " +
+            "SELECT k.ITEMNO, k.KittingNo, k.rowid, k.KitDescription, k.Component, i.FMTITEMNO, i.[DESC], k.CompQty, k.CompUom, t.DefaultKitNo FROM src.Kits k " +
+            "LEFT JOIN src.Items i ON i.cmpName = k.cmpName AND i.ITEMNO = k.Component LEFT JOIN src.Items t ON t.cmpName = k.cmpName AND t.ITEMNO = k.ITEMNO WHERE k.cmpName = @cmp",
+            "OffOEMISC (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, CURRENCY TEXT, MISCCHARGE TEXT, AUDTDATE INTEGER, AUDTTIME INTEGER, AUDTUSER TEXT, AUDTORG TEXT, [DESC] TEXT, MISCACCT TEXT, AMOUNT REAL, [VALUES] INTEGER, HASJOB INTEGER, EXTCOST REAL, MCCOSTEXP TEXT, MCCLEARING TEXT)",
+            "INSERT INTO OffOEMISC (CURRENCY, MISCCHARGE, [DESC], AMOUNT) SELECT Currency, Code, Description, Amount FROM src.MiscCharges WHERE cmpName = @cmp",
+            "OffICPRIC (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, CURRENCY TEXT, ITEMNO TEXT, PRICELIST TEXT, DSALESTART TEXT, DSALEEND TEXT, SPRICETYPE INTEGER, DSALEUNIT TEXT, DEFSUNIT TEXT, STOCKUNIT TEXT, BPRICETYPE INTEGER, DBASEUNIT TEXT, DEFBUNIT TEXT, PRICEDESC INTEGER)",
+            "INSERT INTO OffICPRIC (CURRENCY, ITEMNO, PRICELIST, DSALESTART, DSALEEND, SPRICETYPE, DSALEUNIT, DEFSUNIT, STOCKUNIT, BPRICETYPE, DBASEUNIT, DEFBUNIT, PRICEDESC) " +
+            "SELECT DISTINCT p.CURRENCY, p.ITEMNO, p.PRICLIST, '0', '0', 0, i.DefaultUOM, i.DefaultUOM, i.StockUnit, 1, i.DefaultUOM, i.DefaultUOM, 2 FROM src.ItemPrices p JOIN src.Items i ON i.cmpName = p.cmpName AND i.ITEMNO = p.ITEMNO WHERE p.cmpName = @cmp",
+            "OffICPRICC (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, CURRENCY TEXT, ITEMNO TEXT, PRICELIST TEXT, USERID TEXT, LOCATION TEXT, CBASE INTEGER, CPRICETYPE INTEGER, CCHECK INTEGER, CCHECKBASE INTEGER, MARKUPCOST REAL, MARKUPUNIT TEXT, STOCKUNIT TEXT, [EXISTS] INTEGER, CGTPERCENT REAL, CLTPERCENT REAL, CGTAMOUNT REAL, CLTAMOUNT REAL, STDCOST REAL, RECENTCOST REAL, TOTALCOST REAL, QTYONHAND REAL, LASTCOST REAL, COST1 REAL, COST2 REAL, COSTUNIT TEXT)",
+            "OffICPRICP (itemNo TEXT, QTYUNIT TEXT, currency TEXT, priceList TEXT, DPRICETYPE INTEGER, unitprice REAL)",
+            "INSERT INTO OffICPRICP SELECT ITEMNO, UOM, CURRENCY, PRICLIST, 1, UNITPRICE FROM src.ItemPrices WHERE cmpName = @cmp",
+            "OffICITMTX (ITEMNO TEXT, AUTHORITY TEXT, PURCHTAXCL INTEGER, SALESTAXCL INTEGER)",
+            "INSERT INTO OffICITMTX SELECT DISTINCT i.ITEMNO, t.Authority, 1, i.TaxClass FROM src.Items i JOIN src.TaxGroups t ON t.cmpName = i.cmpName WHERE i.cmpName = @cmp",
+            "OffICOPT (LSORTBY INTEGER, LFIRST INTEGER, SSORTBY INTEGER, SFIRST INTEGER, LALCQTYORD INTEGER, SALCQTYORD INTEGER, CheckIfLot INTEGER)",
+            "INSERT INTO OffICOPT VALUES (0, 0, 0, 0, 0, 0, 0)",
+            "OffYWOPT (DEFPRICE TEXT)",
+            "INSERT INTO OffYWOPT SELECT MIN(PRICLIST) FROM src.PriceLists WHERE cmpName = @cmp",
+            "OffYWHIST (DOCNUM TEXT, TRANUSER TEXT)",
+            "INSERT INTO OffYWHIST SELECT DocNo, TRANUSER FROM src.OEDocs WHERE cmpName = @cmp",
+            "OffOEORDH (ORDUNIQ INTEGER PRIMARY KEY, ORDNUMBER TEXT, CUSTOMER TEXT, INVNETNOTX REAL, INVNETWTX REAL, INVETAXTOT REAL, ORDDATE INTEGER, INVDISCPER REAL, INVDISCAMT REAL, INVSUBTOT REAL, IDISONMISC INTEGER, DISAMTOVER INTEGER, BILNAME TEXT, SHIPTO TEXT, SHPNAME TEXT, LASTINVNUM TEXT, LASTSHINUM TEXT, AUDTDATE INTEGER, AUDTTIME INTEGER, LOCATION TEXT, TYPE INTEGER, ONHOLD INTEGER, COMPLETE INTEGER, SHPADDR1 TEXT, SHPADDR2 TEXT, SHPADDR3 TEXT, SHPADDR4 TEXT, SHPCITY TEXT, SHPSTATE TEXT, SHPZIP TEXT, SHPCOUNTRY TEXT, COMMENT TEXT, SHPEMAIL TEXT, EXPDATE TEXT, REFERENCE TEXT, PONUMBER TEXT, ORSOURCURR TEXT, ORDTOTAL REAL, SHIPVIA TEXT, SHPCONTACT TEXT, SALESPER1 TEXT, SALESPER2 TEXT, SALESPER3 TEXT, SALESPER4 TEXT, SALESPER5 TEXT, SALES1NAME TEXT, SALES2NAME TEXT, SALES3NAME TEXT, SALES4NAME TEXT, SALES5NAME TEXT, SALESPLT1 REAL, SALESPLT2 REAL, SALESPLT3 REAL, SALESPLT4 REAL, SALESPLT5 REAL, SHPPHONE TEXT, SHPFAX TEXT, SHPPHONEC TEXT, SHPFAXC TEXT, SHPEMAILC TEXT, Posted INTEGER)",
+            "INSERT INTO OffOEORDH (ORDUNIQ, ORDNUMBER, CUSTOMER, INVNETNOTX, INVNETWTX, INVETAXTOT, ORDDATE, INVDISCPER, INVDISCAMT, INVSUBTOT, BILNAME, SHPNAME, LASTSHINUM, LASTINVNUM, LOCATION, TYPE, ONHOLD, COMPLETE, SHPADDR1, SHPADDR2, SHPADDR3, SHPADDR4, SHPCITY, SHPSTATE, SHPZIP, SHPCOUNTRY, COMMENT, SHPEMAIL, EXPDATE, REFERENCE, PONUMBER, ORSOURCURR, ORDTOTAL, SHIPVIA, SHPCONTACT, SALESPER1, SALESPLT1, SHPPHONE, SHPFAX, Posted) " +
+            "SELECT o.rowid, o.DocNo, o.CUSTOMER, o.SUBTOTAL - o.DISCAMT, o.TOTAL, o.TAX, o.DOCDATE, o.DISCPER, o.DISCAMT, o.SUBTOTAL, o.BILNAME, o.SHPNAME, " +
+            "(SELECT MAX(DocNo) FROM src.OEDocs s WHERE s.cmpName = o.cmpName AND s.ORDNUMBER = o.DocNo AND s.DocType = 'S'), (SELECT MAX(DocNo) FROM src.OEDocs s WHERE s.cmpName = o.cmpName AND s.ORDNUMBER = o.DocNo AND s.DocType = 'I'), " +
+            "o.LOCATION, CASE o.DocType WHEN 'Q' THEN 4 ELSE 1 END, o.ONHOLD, o.COMPLETED, o.SHPADDR1, o.SHPADDR2, o.SHPADDR3, o.SHPADDR4, o.SHPCITY, o.SHPSTATE, o.SHPZIP, o.SHPCOUNTRY, o.COMMENT, o.SHPEMAIL, o.EXPDATE, o.REFERENCE, o.PONUMBER, o.CURRENCY, o.TOTAL, o.SHIPVIA, o.SHPCONTACT, o.SALESPER1, o.SALESPLT1, o.SHPPHONE, o.SHPFAX, 1 " +
+            "FROM src.OEDocs o WHERE o.cmpName = @cmp AND o.DocType IN ('Q', 'O')",
+            "OffOESHIH (SHIUNIQ INTEGER PRIMARY KEY, SHINUMBER TEXT, ORDNUMBER TEXT, SHINETNOTX REAL, SHINETWTX REAL, SHIETAXTOT REAL, SHIDATE INTEGER, SHIDISCPER REAL, SHIDISCAMT REAL, SHISUBTOT REAL, SDISONMISC INTEGER, DISAMTOVER INTEGER, LOCATION TEXT, CUSTOMER TEXT, EXPDATE TEXT, REFERENCE TEXT, COMPLETE INTEGER, LASTINVNUM TEXT, SHIPTO TEXT, SHPNAME TEXT, SHPADDR1 TEXT, SHPADDR2 TEXT, SHPADDR3 TEXT, SHPADDR4 TEXT, SHPCITY TEXT, SHPSTATE TEXT, SHPZIP TEXT, SHPCOUNTRY TEXT, COMMENT TEXT, SHPEMAIL TEXT, SHIPVIA TEXT, PONUMBER TEXT, SALESPER1 TEXT, SALESPER2 TEXT, SALESPER3 TEXT, SALESPER4 TEXT, SALESPER5 TEXT, SALES1NAME TEXT, SALES2NAME TEXT, SALES3NAME TEXT, SALES4NAME TEXT, SALES5NAME TEXT, SALESPLT1 REAL, SALESPLT2 REAL, SALESPLT3 REAL, SALESPLT4 REAL, SALESPLT5 REAL, SHPPHONE TEXT, SHPFAX TEXT, SHPPHONEC TEXT, SHPFAXC TEXT, SHPEMAILC TEXT, Posted INTEGER)",
+            "INSERT INTO OffOESHIH (SHIUNIQ, SHINUMBER, ORDNUMBER, SHINETNOTX, SHINETWTX, SHIETAXTOT, SHIDATE, SHIDISCPER, SHIDISCAMT, SHISUBTOT, LOCATION, CUSTOMER, REFERENCE, COMPLETE, SHPNAME, COMMENT, SHIPVIA, PONUMBER, Posted) " +
+            "SELECT rowid, DocNo, ORDNUMBER, SUBTOTAL - DISCAMT, TOTAL, TAX, DOCDATE, DISCPER, DISCAMT, SUBTOTAL, LOCATION, CUSTOMER, REFERENCE, COMPLETED, SHPNAME, COMMENT, SHIPVIA, PONUMBER, 1 FROM src.OEDocs WHERE cmpName = @cmp AND DocType = 'S'",
+            "OffOEINVH (INVUNIQ INTEGER PRIMARY KEY, INVNUMBER TEXT, SHINUMBER TEXT, ORDNUMBER TEXT, INVNETNOTX REAL, INVNETWTX REAL, INVETAXTOT REAL, INVDATE INTEGER, INVDISCPER REAL, INVDISCAMT REAL, INVSUBTOT REAL, IDISONMISC INTEGER, DISAMTOVER INTEGER, LOCATION TEXT, CUSTOMER TEXT, REFERENCE TEXT, TRXTYPEID INTEGER, SRCEAPPL TEXT, SWPAID INTEGER, SHIPTO TEXT, SHPNAME TEXT, SHPADDR1 TEXT, SHPADDR2 TEXT, SHPADDR3 TEXT, SHPADDR4 TEXT, SHPCITY TEXT, SHPSTATE TEXT, SHPZIP TEXT, SHPCOUNTRY TEXT, COMMENT TEXT, SHPEMAIL TEXT, SHIPVIA TEXT, SHPCONTACT TEXT, PONUMBER TEXT, SALESPER1 TEXT, SALESPER2 TEXT, SALESPER3 TEXT, SALESPER4 TEXT, SALESPER5 TEXT, SALES1NAME TEXT, SALES2NAME TEXT, SALES3NAME TEXT, SALES4NAME TEXT, SALES5NAME TEXT, SALESPLT1 REAL, SALESPLT2 REAL, SALESPLT3 REAL, SALESPLT4 REAL, SALESPLT5 REAL, SHPPHONE TEXT, SHPFAX TEXT, SHPPHONEC TEXT, SHPFAXC TEXT, SHPEMAILC TEXT)",
+            "INSERT INTO OffOEINVH (INVUNIQ, INVNUMBER, ORDNUMBER, INVNETNOTX, INVNETWTX, INVETAXTOT, INVDATE, INVDISCPER, INVDISCAMT, INVSUBTOT, LOCATION, CUSTOMER, REFERENCE, SHPNAME, COMMENT, SHIPVIA, PONUMBER) " +
+            "SELECT rowid, DocNo, ORDNUMBER, SUBTOTAL - DISCAMT, TOTAL, TAX, DOCDATE, DISCPER, DISCAMT, SUBTOTAL, LOCATION, CUSTOMER, REFERENCE, SHPNAME, COMMENT, SHIPVIA, PONUMBER FROM src.OEDocs WHERE cmpName = @cmp AND DocType = 'I'",
+            "OffAllDocHead (ORDNUMBER TEXT PRIMARY KEY, CUSTOMER TEXT, INVNETNOTX REAL, INVNETWTX REAL, INVETAXTOT REAL, ORDUNIQ INTEGER, ORDDATE INTEGER, INVDISCAMT REAL, BILNAME TEXT, SHPNAME TEXT, LASTSHINUM TEXT, LASTINVNUM TEXT, AUDTDATE INTEGER, AUDTTIME INTEGER, LOCATION TEXT, TYPE INTEGER, ONHOLD INTEGER, COMPLETE INTEGER, Posted INTEGER)",
+            "OffInvPaymentInfo (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, CODEPYMTYP TEXT, CNTBTCH INTEGER, CNTITEM INTEGER, CNTLINE INTEGER, CODEPAYM TEXT, DOCNBR TEXT, AMTRMITTC REAL, DATERMIT INTEGER, IDINVCMTCH TEXT, IDCUST TEXT, IDRMIT TEXT, IDINVC TEXT)",
+            "INSERT INTO OffInvPaymentInfo (CODEPYMTYP, CNTBTCH, CNTITEM, CNTLINE, CODEPAYM, DOCNBR, AMTRMITTC, DATERMIT, IDINVCMTCH, IDCUST, IDRMIT, IDINVC) " +
+            "SELECT 'CA', BatchNo, rowid, 1, PaymCode, PaymentNo, Amount, PayDate, DocNo, IDCUST, CheckReceipt, DocNo FROM src.Payments WHERE cmpName = @cmp AND Source = 'OE'",
+            "OffNonInvPaymentInfo (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, CODEPYMTYP TEXT, CNTBTCH INTEGER, CNTITEM INTEGER, CODEPAYM TEXT, DOCNBR TEXT, AMTRMITTC REAL, DATERMIT INTEGER, IDINVCMTCH TEXT, IDCUST TEXT, IDRMIT TEXT)",
+            "OEPriceInfo (puom TEXT, unitPrice REAL, amount REAL, locInStock TEXT, discount TEXT, convertFactor REAL, pricing INTEGER, uomUnitPrice REAL, priceDecimals INTEGER, priceList TEXT, basePrice REAL, dPLbasePrice REAL, dPLUOM TEXT, uom TEXT)",
+            "Offitemprice (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, customerId TEXT, itemNo TEXT, currency TEXT, priceList TEXT, pxdate INTEGER, location TEXT, uom TEXT, qty REAL, discount TEXT, stockUnit TEXT, priceBase INTEGER, unitprice REAL, pxuom TEXT, DEFBUNIT TEXT, priceDecs INTEGER, baseprice REAL, taxStatus TEXT, dPLbasePrice REAL, dPLUOM TEXT)" };
+
+        // One price row per day of the period (pxdate = that day's ticks, as sqlite-net stores DateTime), customer, item unit and location.
+        const string BundlePrices = "INSERT INTO Offitemprice (customerId, itemNo, currency, priceList, pxdate, location, uom, qty, discount, stockUnit, priceBase, unitprice, pxuom, DEFBUNIT, priceDecs, baseprice, taxStatus, dPLbasePrice, dPLUOM) " +
+            "SELECT c.IDCUST, p.ITEMNO, p.CURRENCY, p.PRICLIST, @day, l.LOCATION, p.UOM, 0, '0', i.StockUnit, 1, p.UNITPRICE, p.UOM, i.DefaultUOM, 2, p.UNITPRICE, CAST(c.TAXSTTS1 AS TEXT), p.UNITPRICE, p.UOM " +
+            "FROM src.Customers c JOIN src.ItemPrices p ON p.cmpName = c.cmpName AND p.PRICLIST = c.PRICLIST AND p.CURRENCY = c.CODECURN " +
+            "JOIN src.Items i ON i.cmpName = p.cmpName AND i.ITEMNO = p.ITEMNO JOIN src.ItemLoc l ON l.cmpName = p.cmpName AND l.ITEMNO = p.ITEMNO WHERE c.cmpName = @cmp";
 
         /// <summary>
-        /// Records the request and builds its bundle at once: a zip holding {cmp}-{user}.db, a copy of the company's
-        /// rows of the service's tables. Answers [request id or "Error: ...", request time].
+        /// Records the request and builds its bundle at once: a zip holding {cmp}-{user}.db, the app's offline tables
+        /// filled from the company's rows of the service's tables. Answers [request id or "Error: ...", request time].
         /// </summary>
         public DataTable PrepareOfflineData(string strUser, string cmpName, string DBID, int period, string FBToken)
         {
@@ -1503,12 +1582,13 @@ namespace SalesAnywhere.Service1StandIn
                 AddRow(result, "Error: user " + user + " of " + cmp + " (" + Trim(DBID) + ") does not exist.", now);
                 return result;
             }
-            string uuid = Guid.NewGuid().ToString("N"), dbName = cmp + "-" + user + "-" + now.ToString("yyyyMMddHHmmss", Invariant);
+            // the app names the bundle by its request id (UserDbInfo.Uuid): the push tag and CheckDBCanDownload carry it as dbName
+            string uuid = Guid.NewGuid().ToString("N"), dbName = uuid;
             db.Exec("INSERT INTO OfflineRequests (Uuid, cmpName, userId, DBID, period, RequestTime, Status, dbName, fileSize, FBToken, PushLast, Notified, Downloaded) " +
                 "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 0, @p6, 0, @p7, 0, 0, 0)", uuid, cmp, user, Trim(DBID), period, now.ToString("yyyyMMddHHmmss", Invariant), dbName, FBToken ?? "");
             try
             {
-                string dir = Path.Combine(FilesRoot, "offline", cmp), copy = Path.Combine(dir, dbName + ".db"), zip = Path.Combine(dir, dbName + ".zip");
+                string dir = Path.Combine(FilesRoot, "output", cmp), copy = Path.Combine(dir, dbName + ".db"), zip = Path.Combine(dir, dbName + ".zip");
                 Directory.CreateDirectory(dir);
                 using (var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = copy, Pooling = false }.ToString()))
                 {
@@ -1519,9 +1599,16 @@ namespace SalesAnywhere.Service1StandIn
                     command.ExecuteNonQuery();
                     command.Parameters.Clear();
                     command.Parameters.AddWithValue("@cmp", cmp);
-                    foreach (string table in BundleTables)
+                    foreach (string sql in BundleTables)
                     {
-                        command.CommandText = "CREATE TABLE main." + table + " AS SELECT * FROM src." + table + " WHERE cmpName = @cmp";
+                        command.CommandText = sql.StartsWith("INSERT") ? sql : "CREATE TABLE main." + sql;
+                        command.ExecuteNonQuery();
+                    }
+                    command.CommandText = BundlePrices;
+                    var day = command.Parameters.Add("@day", SqliteType.Integer);
+                    for (int i = 0; i < Math.Max(period, 1); i++)
+                    {
+                        day.Value = now.Date.AddDays(i).Ticks;
                         command.ExecuteNonQuery();
                     }
                     command.Parameters.Clear();
@@ -1578,7 +1665,7 @@ namespace SalesAnywhere.Service1StandIn
             {
                 var r = One("SELECT dbName FROM OfflineRequests WHERE Uuid = @p0 AND cmpName = @p1 AND userId = @p2", old, cmp, user);
                 if (r == null) continue;
-                File.Delete(Path.Combine(FilesRoot, "offline", cmp, r.S("dbName") + ".zip"));
+                File.Delete(Path.Combine(FilesRoot, "output", cmp, r.S("dbName") + ".zip"));
                 db.Exec("DELETE FROM OfflineRequests WHERE Uuid = @p0", old);
             }
             return db.Exec("UPDATE OfflineRequests SET Downloaded = 1 WHERE (Uuid = @p0 OR dbName = @p0) AND cmpName = @p1 AND userId = @p2", Uuid ?? "", cmp, user) > 0;

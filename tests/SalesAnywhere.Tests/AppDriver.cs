@@ -161,5 +161,24 @@ namespace SalesAnywhere.Tests
             while (dir != null && !Directory.Exists(Path.Combine(dir, "stubs", "Service1"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
+
+        /// <summary>What logging in with Enable offline on leaves (issue 12): the saved switch and the user's
+        /// UserDbVension row (Localfunction.setcurrent) in the app's UserDbInfo.db, no download yet.</summary>
+        public AppDriver OfflineEnabled(string user, string company = "SAMINC")
+        {
+            SetProperty("isEnableOffline", "True");
+            using (var db = new SqliteConnection("Data Source=" + Path.Combine(DataDir, "UserDbInfo.db")))
+            {
+                db.Open();
+                var command = db.CreateCommand();
+                command.CommandText = "CREATE TABLE UserDbVension (UuId varchar PRIMARY KEY NOT NULL, cmpName varchar, userId varchar, period integer, DownloadDate bigint); " +
+                    "INSERT INTO UserDbVension VALUES ($id, $cmp, $user, 0, 0)";
+                command.Parameters.AddWithValue("$id", company + user);
+                command.Parameters.AddWithValue("$cmp", company);
+                command.Parameters.AddWithValue("$user", user);
+                command.ExecuteNonQuery();
+            }
+            return this;
+        }
     }
 }

@@ -245,7 +245,11 @@ namespace SalesAnywhere.Views
 
                 UserDbInfo lastRequest = SalesAnywhere.Model.Functional.Localfunction.getLastRequest();
                 SalesAnywhere.Model.Functional.Localfunction.SetDownloadTime(lastRequest.RequestTime, DBperiod);
-                await WS.ZipDownloaded(lastRequest.Uuid, new List<string>(), WS.currentCompanyName, WS.currentUser);
+                lastRequest.Downloaded = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss");
+                SQLObjBase.Update(UserDbInfo.dbpath(), lastRequest);
+                // the server may drop this user's older bundles
+                List<string> older = UserDbInfo.Query(UserDbInfo.dbpath(), "select * from UserDbInfo").Where(x => x.cmpName == WS.currentCompanyName && x.userId == WS.currentUser && x.Uuid != null && x.Uuid != lastRequest.Uuid).Select(x => x.Uuid).ToList();
+                await WS.ZipDownloaded(lastRequest.Uuid, older, WS.currentCompanyName, WS.currentUser);
                 OfflineReady.Text = StringResources.lbl_OfflineDBisReady;
             }
             catch (Exception ex)

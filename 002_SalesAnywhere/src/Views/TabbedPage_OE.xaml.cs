@@ -402,8 +402,8 @@ namespace SalesAnywhere.Views
             // Read again after TextChange so the home page hides the AR tab and sets the logout
             // item from the stored state, not from e.Value, which may have been refused above.
             bool isOffline = GetofflineOrOnlineData.getoffline();
-            (Parent as HomePage).HiddenARTab(isOffline);
-            (Parent as HomePage).EnableLogoutItem(isOffline);
+            (Parent as HomePage)?.HiddenARTab(isOffline);
+            (Parent as HomePage)?.EnableLogoutItem(isOffline);
             switch1.Toggled += OnToggled;
 
         }
