@@ -59,6 +59,8 @@ namespace SalesAnywhere.Host
             this.tablet = tablet;
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("SALESANYWHERE_DATA", DataDir);
+            // the app's own files folder (LocalApplicationData: UserDbInfo.db, the offline databases), as on Android per app
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDir);
         }
 
         /// <summary>Starts the main thread, creates MainActivity, runs OnCreate and waits until the app is idle.</summary>
