@@ -19,6 +19,8 @@
 //   back                 Android's back key: cancels a dialog, closes a popup, else goes to the pages
 //   answer TEXT          an alert's button or an action sheet's item; for a prompt, the text entered
 //                        (the prompt's cancel text cancels it)
+//   push TAG BODY        a push message (Firebase data title, body, tag, click_action) arrives and the user taps
+//                        the notification the app posts (the activity gets its intent)
 //   show                 print the screen; quit: the app goes to sleep (Properties saved) and the Host ends
 //   # ...                comment
 using System;
@@ -44,6 +46,7 @@ namespace SalesAnywhere.Host
         bool stopped, asleep;
         int baselineWorkers;
         VisualElement focused;
+        SalesAnywhere.Droid.MainActivity activity;
 
         /// <summary>Longest wait for the app to become idle after a command.</summary>
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(30);
@@ -79,7 +82,8 @@ namespace SalesAnywhere.Host
                 while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync(false);
                 // Android creates the app's [Application] class before its launcher activity.
                 new SalesAnywhere.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
-                new SalesAnywhere.Droid.MainActivity().PerformCreate(null);
+                activity = new SalesAnywhere.Droid.MainActivity();
+                activity.PerformCreate(null);
                 WaitIdle();
                 return 0;
             });
@@ -195,11 +199,23 @@ namespace SalesAnywhere.Host
                 case "toolbar": Unfocus(); return Toolbar(rest);
                 case "back": Unfocus(); return Back();
                 case "answer": return Answer(rest);
+                case "push": { var (tag, body) = Split(rest); return Push(tag, body); }
                 default: throw new CommandError("unknown command " + verb);
             }
         }
 
         /// <summary>First word (or "quoted words") and the rest (unquoted if it is quoted as a whole).</summary>
+        string Push(string tag, string body)
+        {
+            Android.App.NotificationManager.LastContentIntent = null;
+            Plugin.FirebasePushNotification.FirebasePushNotificationManager.Deliver(new System.Collections.Generic.Dictionary<string, object>
+                { { "title", "SalesAnywhere" }, { "body", body }, { "tag", tag }, { "click_action", "OPEN_ACTIVITY" } });
+            var intent = Android.App.NotificationManager.LastContentIntent;
+            if (intent == null) return "(no notification)";
+            activity.PerformNewIntent(intent);
+            return null;
+        }
+
         static (string, string) Split(string text)
         {
             text = text.Trim();

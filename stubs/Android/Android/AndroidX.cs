@@ -34,7 +34,7 @@ namespace AndroidX.Core.App
             readonly Android.App.Notification notification = new Android.App.Notification();
 
             public Builder(Android.Content.Context context, string channelId) { }
-            public Builder SetContentIntent(Android.App.PendingIntent intent) => this;
+            public Builder SetContentIntent(Android.App.PendingIntent intent) { notification.ContentIntent = intent; return this; }
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetLargeIcon(Android.Graphics.Bitmap icon) => this;

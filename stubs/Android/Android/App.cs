@@ -36,6 +36,9 @@ namespace Android.App
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
 
         protected virtual void OnNewIntent(Android.Content.Intent intent) { }
+
+        /// <summary>Android hands the running activity a new intent (a tapped notification).</summary>
+        public void PerformNewIntent(Android.Content.Intent intent) => OnNewIntent(intent);
     }
 
     public partial class Application : Android.Content.Context
@@ -51,6 +54,7 @@ namespace Android.App
     public partial class Notification : Java.Lang.Object
     {
         internal string Title, Text;
+        internal PendingIntent ContentIntent;
     }
 
     public enum NotificationImportance { Default = 3 }
@@ -74,14 +78,21 @@ namespace Android.App
         public virtual void CancelAll() { }
 
         /// <summary>Records the notification in notifications.log: id, title and text, tab-separated.</summary>
-        public virtual void Notify(int id, Notification notification) =>
+        public virtual void Notify(int id, Notification notification)
+        {
             StandInData.Log("notifications.log", id + "\t" + notification.Title + "\t" + notification.Text);
+            LastContentIntent = notification.ContentIntent?.Intent;
+        }
+
+        /// <summary>The intent the last notification starts when the user taps it (the Host's push command).</summary>
+        public static Android.Content.Intent LastContentIntent { get; set; }
 
         public virtual void CreateNotificationChannel(NotificationChannel channel) { }
     }
 
     public sealed partial class PendingIntent : Java.Lang.Object
     {
-        public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags) => new PendingIntent();
+        internal Android.Content.Intent Intent;
+        public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
     }
 }
