@@ -18,8 +18,8 @@ namespace Rg.Plugins.Popup.Services
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            // Parented to the application so resources and bindings resolve as on a device.
-            page.Parent = Application.Current;
+            // Parented to the main page as on a device, so resources resolve and the popup's Navigation is the app's.
+            page.Parent = (Element)Application.Current.MainPage ?? Application.Current;
             stack.Add(page);
             ((IPageController)page).SendAppearing();
             return Task.CompletedTask;

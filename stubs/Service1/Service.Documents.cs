@@ -174,12 +174,12 @@ namespace SalesAnywhere.Service1StandIn
         #region Reading the tables the app sends (PostConfig column names)
         static readonly string[,] HeaderMap =
         {
-            { "price_list", "PRICELIST" }, { "ship_name", "SHPNAME" }, { "ship_addr1", "SHPADDR1" }, { "ship_addr2", "SHPADDR2" },
-            { "ship_addr3", "SHPADDR3" }, { "ship_addr4", "SHPADDR4" }, { "ship_city", "SHPCITY" }, { "ship_state", "SHPSTATE" },
-            { "ship_postal", "SHPZIP" }, { "ship_country", "SHPCOUNTRY" }, { "comment", "COMMENT" }, { "exp_ship_date", "EXPDATE" },
-            { "reference", "REFERENCE" }, { "po_number", "PONUMBER" }, { "ship_via", "SHIPVIA" }, { "ship_loc_code", "SHPLOCN" },
-            { "doc_location", "LOCATION" }, { "ship_contact", "SHPCONTACT" }, { "ship_phone", "SHPPHONE" }, { "ship_fax", "SHPFAX" },
-            { "ship_email", "SHPEMAIL" }, { "contact_phone", "SHPPHONEC" }, { "contact_fax", "SHPFAXC" }, { "contact_email", "SHPEMAILC" }
+            { "price_list", "PRICELIST" }, { "shipment_name", "SHPNAME" }, { "shipment_address_1", "SHPADDR1" }, { "shipment_address_2", "SHPADDR2" },
+            { "shipment_address_3", "SHPADDR3" }, { "shipment_address_4", "SHPADDR4" }, { "shipment_city", "SHPCITY" }, { "shipment_state", "SHPSTATE" },
+            { "shipment_postal", "SHPZIP" }, { "shipment_country", "SHPCOUNTRY" }, { "comment", "COMMENT" }, { "expected_ship_date", "EXPDATE" },
+            { "reference", "REFERENCE" }, { "po_no", "PONUMBER" }, { "shipVia", "SHIPVIA" }, { "shipToCode", "SHPLOCN" },
+            { "docLocation", "LOCATION" }, { "shipment_contact", "SHPCONTACT" }, { "shipment_phone", "SHPPHONE" }, { "shipment_fax", "SHPFAX" },
+            { "shipment_email", "SHPEMAIL" }, { "shipment_contactphone", "SHPPHONEC" }, { "shipment_contactfax", "SHPFAXC" }, { "shipment_contactemail", "SHPEMAILC" }
         };
 
         /// <summary>"HeaderList" as OEDocs columns (empty when no header was sent).</summary>
@@ -188,18 +188,18 @@ namespace SalesAnywhere.Service1StandIn
             var h = new Rec();
             var row = header != null && header.Rows.Count > 0 ? header.Rows[0] : null;
             if (row == null) return h;
-            h["CUSTOMER"] = CellText(row, "customer_no");
+            h["CUSTOMER"] = CellText(row, "customer_id");
             for (int i = 0; i < HeaderMap.GetLength(0); i++)
                 h[HeaderMap[i, 1]] = CellText(row, HeaderMap[i, 0]);
-            h["DISAMTOVER"] = Flag(CellText(row, "dis_amt_over"));
-            h["DISCINCLMISC"] = Flag(CellText(row, "disc_incl_misc"));
-            h["DISCPER"] = Num(CellText(row, "doc_disc_per"));
-            h["DISCAMT"] = Num(CellText(row, "doc_disc_amt"));
-            if (CellText(row, "add_salesperson") == "1")
+            h["DISAMTOVER"] = Flag(CellText(row, "docDiscAmtOver"));
+            h["DISCINCLMISC"] = Flag(CellText(row, "docDiscIncludedMisc"));
+            h["DISCPER"] = Num(CellText(row, "docDiscPer"));
+            h["DISCAMT"] = Num(CellText(row, "docDiscAmt"));
+            if (CellText(row, "IsAddDocSalesPerInfo") == "1")
                 for (int i = 1; i <= 5; i++)
                 {
-                    h["SALESPER" + i] = CellText(row, "salesperson" + i);
-                    h["SALESPLT" + i] = Num(CellText(row, "salesperson_pct" + i));
+                    h["SALESPER" + i] = CellText(row, "salesPersonCode" + i);
+                    h["SALESPLT" + i] = Num(CellText(row, "salesPersonPCT" + i));
                 }
             return h;
         }

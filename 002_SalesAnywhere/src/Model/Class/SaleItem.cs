@@ -2068,6 +2068,10 @@ namespace SalesAnywhere.Model.Class
                 }
 
                 puom = priceInfo.puom;
+                convertFactor = priceInfo.convertFactor;
+                unitPrice = priceInfo.unitPrice;
+                amount = priceInfo.amount - Double.Parse(discountAmt);
+                isPriced = priceInfo.pricing;
 
                 arUomList = priceInfo.arUomList;
             }

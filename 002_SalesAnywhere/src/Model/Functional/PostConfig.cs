@@ -11,16 +11,17 @@ namespace SalesAnywhere.Model.Functional
     /// </summary>
     public static class PostConfig
     {
-        /// <summary>"HeaderList": the document header of the OE posts and edits.</summary>
+        /// <summary>"HeaderList": the document header of the OE posts and edits (the names Localfunction reads
+        /// when it keeps a document offline).</summary>
         public static readonly List<string> oeHeadersCols = new List<string>
         {
-            "customer_no", "price_list", "ship_name", "ship_addr1", "ship_addr2", "ship_addr3", "ship_addr4",
-            "ship_city", "ship_state", "ship_postal", "ship_country", "comment", "exp_ship_date", "reference",
-            "po_number", "ship_via", "dis_amt_over", "disc_incl_misc", "doc_disc_per", "doc_disc_amt",
-            "doc_ship_date", "ship_loc_code", "doc_location", "addr_override", "ship_contact", "ship_phone",
-            "ship_fax", "ship_email", "contact_phone", "contact_fax", "contact_email", "add_salesperson",
-            "salesperson1", "salesperson2", "salesperson3", "salesperson4", "salesperson5",
-            "salesperson_pct1", "salesperson_pct2", "salesperson_pct3", "salesperson_pct4", "salesperson_pct5"
+            "customer_id", "price_list", "shipment_name", "shipment_address_1", "shipment_address_2", "shipment_address_3", "shipment_address_4",
+            "shipment_city", "shipment_state", "shipment_postal", "shipment_country", "comment", "expected_ship_date", "reference",
+            "po_no", "shipVia", "docDiscAmtOver", "docDiscIncludedMisc", "docDiscPer", "docDiscAmt",
+            "docShipDate", "shipToCode", "docLocation", "isQuotToOrder", "shipment_contact", "shipment_phone",
+            "shipment_fax", "shipment_email", "shipment_contactphone", "shipment_contactfax", "shipment_contactemail", "IsAddDocSalesPerInfo",
+            "salesPersonCode1", "salesPersonCode2", "salesPersonCode3", "salesPersonCode4", "salesPersonCode5",
+            "salesPersonPCT1", "salesPersonPCT2", "salesPersonPCT3", "salesPersonPCT4", "salesPersonPCT5"
         };
         public static readonly List<Type> oeHeadersTypes = Strings(oeHeadersCols);
 
