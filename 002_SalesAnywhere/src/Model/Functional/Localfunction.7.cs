@@ -442,6 +442,7 @@ namespace SalesAnywhere.Model.Functional
             Pending_item.CreateTables(Pending_item.dbpath());
             Pending_serial.CreateTables(Pending_serial.dbpath());
             Pending_lot.CreateTables(Pending_lot.dbpath());
+            Pending_PaymentInfo.CreateTables(Pending_PaymentInfo.dbpath());
             ObservableCollection<Pending_item> pitems = new ObservableCollection<Pending_item>();
             foreach (Model.Class.SaleItem item in items)
             {

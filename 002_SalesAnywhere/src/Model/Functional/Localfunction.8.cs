@@ -215,6 +215,7 @@ namespace SalesAnywhere.Model.Functional
             Pending_item.CreateTables(Pending_item.dbpath());
             Pending_serial.CreateTables(Pending_serial.dbpath());
             Pending_lot.CreateTables(Pending_lot.dbpath());
+            Pending_PaymentInfo.CreateTables(Pending_PaymentInfo.dbpath());
 
             // Lines are written one by one, so a failure partway leaves the earlier lines, lots
             // and serials, along with the relinked header and payments, already saved under this
