@@ -50,6 +50,32 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void OrderKeptOfflineIsPostedBackOnlineAndCleared()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                // offline: customer, two items priced from the downloaded database, posted as a pending order
+                var screen = app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap B2-100", "tap MutiSelectButton");
+                Assert.Contains("A1-100 | Hammer | 1 | EA | 24.99 | EA | 24.99", screen);
+                Assert.Contains("Sub_Total_BeforeDisc_phone_Item_Tab: \"34.99\"", screen);
+                screen = app.Do("tap PostButton", "tap No", "tap PostButton", "answer Confirm");
+                Assert.Contains("Document ADMIN_O", screen);
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE REFERENCE LIKE 'ADMIN_O%'"));
+                // the offline stock of the lines' locations is reduced in stocking units (a BOX of B2-100 is 100 EA)
+                Assert.Equal(4900.0, Local(app, "SAMINC-ADMIN.db", "SELECT QtytAvailableToShip FROM Offitemlocdtl WHERE itemNo = 'B2100' AND location = 'WH1'"));
+
+                // back online: the pending order is posted with the usual web method, then cleared
+                app.Do("answer OK", "toolbar up", "toolbar up", "toggle switch1", "tap pendingDocButton", "tab Order");
+                Assert.Contains("Northwind Traders", app.Do("item view 0"));
+                Assert.Contains("was posted", app.Do("tap Post", "answer Confirm"));
+                Assert.Equal(2L, app.Query("SELECT COUNT(*) FROM OELines l JOIN OEDocs d ON d.cmpName = l.cmpName AND d.DocNo = l.DocNo WHERE d.CUSTOMER = 'C1100' AND d.DocType = 'O' AND d.REFERENCE LIKE 'ADMIN_O%'"));
+                Assert.Contains("ListView view: 0 rows", app.Do("answer OK", "toolbar up", "tap clearAllPost", "answer Confirm"));
+            }
+        }
+
+        [Fact]
         public void OfflineWithoutADownloadedDatabaseIsRefused()
         {
             using (var app = OfflineUser())
