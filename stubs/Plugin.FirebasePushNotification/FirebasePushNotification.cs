@@ -21,6 +21,9 @@ namespace Plugin.FirebasePushNotification
         /// <summary>Nothing to clear: this stand-in shows no notifications itself.</summary>
         public void ClearAllNotifications() { }
 
+        /// <summary>A new app process (each Host session) starts with no handlers.</summary>
+        internal void Reset() => OnNotificationReceived = null;
+
         internal void Receive(IDictionary<string, object> data)
             => OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
     }
@@ -39,6 +42,7 @@ namespace Plugin.FirebasePushNotification
 
         public static void Initialize(object context, bool resetToken, bool createDefaultNotificationChannel)
         {
+            CrossFirebasePushNotification.Current.Reset();
             if (resetToken || CrossFirebasePushNotification.Current.Token == null)
                 CrossFirebasePushNotification.Current.Token = "local-" + Guid.NewGuid().ToString("N");
         }
