@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
@@ -60,6 +61,9 @@ namespace SalesAnywhere.Tests
             key = key ?? AddSession(user, company);
             var permission = (string)Query("SELECT Permission FROM Users WHERE userId = $0 AND cmpName = $1", user, company);
             var session = new SessionInfo { currentUser = user, currentUserKey = key, currentCompanyName = company, currentDBID = company, currentUserPermission = permission, customizations = new List<string>() };
+            // the payment codes a login loads (GetPaymCodes)
+            var codes = (string)Query("SELECT group_concat(PaymCode || ':' || PaymType) FROM (SELECT * FROM PaymentCodes WHERE cmpName = $0 ORDER BY PaymCode)", company);
+            session.currentPaymCodeList = codes.Split(',').Select(c => new SalesAnywhere.Model.Class.PaymCode { paymCode = c.Split(':')[0], paymType = c.Split(':')[1] }).ToList();
             foreach (var field in typeof(SessionInfo).GetFields())
                 if (field.FieldType == typeof(bool) && field.Name.ToUpperInvariant() == field.Name && permission.Contains("|" + field.Name + "|"))
                     field.SetValue(session, true);

@@ -66,11 +66,16 @@ namespace SalesAnywhere.Tests
                 // the offline stock of the lines' locations is reduced in stocking units (a BOX of B2-100 is 100 EA)
                 Assert.Equal(4900.0, Local(app, "SAMINC-ADMIN.db", "SELECT QtytAvailableToShip FROM Offitemlocdtl WHERE itemNo = 'B2100' AND location = 'WH1'"));
 
-                // back online: the pending order is posted with the usual web method, then cleared
-                app.Do("answer OK", "toolbar up", "toolbar up", "toggle switch1", "tap pendingDocButton", "tab Order");
+                // a payment taken offline on the pending order
+                app.Do("answer OK", "tap pendingDocButton", "tab Order", "item view 0", "tap Payment", "pick PaymentCodePicker CASH", "type AmountEntry 20", "tap AddButton");
+                Assert.Contains("CASH | Document No. | Check receipt | Receipt amount | 20.00", app.Do("answer Confirm"));
+
+                // back online: the pending order and its payment are posted with the usual web methods, then cleared
+                app.Do("back", "toolbar up", "toolbar up", "toggle switch1", "tap pendingDocButton", "tab Order");
                 Assert.Contains("Northwind Traders", app.Do("item view 0"));
                 Assert.Contains("was posted", app.Do("tap Post", "answer Confirm"));
                 Assert.Equal(2L, app.Query("SELECT COUNT(*) FROM OELines l JOIN OEDocs d ON d.cmpName = l.cmpName AND d.DocNo = l.DocNo WHERE d.CUSTOMER = 'C1100' AND d.DocType = 'O' AND d.REFERENCE LIKE 'ADMIN_O%'"));
+                Assert.Equal("CASH 20", app.Query("SELECT p.PaymCode || ' ' || p.Amount FROM Payments p JOIN OEDocs d ON d.cmpName = p.cmpName AND d.DocNo = p.DocNo WHERE d.REFERENCE LIKE 'ADMIN_O%'"));
                 Assert.Contains("ListView view: 0 rows", app.Do("answer OK", "toolbar up", "tap clearAllPost", "answer Confirm"));
             }
         }
