@@ -80,6 +80,11 @@ namespace SalesAnywhere.Host
                 HeadlessPlatform.Tablet = tablet;
                 HeadlessPlatform.Overlays = () => PopupNavigation.Instance.PopupStack;
                 while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync(false);
+                // A new app process: no DependencyService instance (the notification manager with its handlers) survives
+                // from an earlier session in this process.
+                foreach (var data in ((System.Collections.IDictionary)typeof(DependencyService).GetField("DependencyImplementations",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Values.OfType<object>())
+                    data.GetType().GetProperty("GlobalInstance", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(data, null);
                 // Android creates the app's [Application] class before its launcher activity.
                 new SalesAnywhere.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
                 activity = new SalesAnywhere.Droid.MainActivity();
