@@ -23,6 +23,8 @@
 //   answer TEXT          an alert's button or an action sheet's item; for a prompt, the text entered
 //                        (the prompt's cancel text cancels it)
 //   scan TEXT            the scanner page shown (ZXing) reads a QR code holding TEXT
+//   push TAG BODY        a push message (Firebase data title, body, tag, click_action) arrives and the user taps
+//                        the notification the app posts (the activity gets its intent)
 //   show                 print the screen; quit: the app goes to sleep (Properties saved) and the Host ends
 //   # ...                comment
 using System;
@@ -48,6 +50,7 @@ namespace SalesAnywhere.Host
         bool stopped, asleep;
         int baselineWorkers;
         VisualElement focused;
+        SalesAnywhere.Droid.MainActivity activity;
 
         /// <summary>Longest wait for the app to become idle after a command.</summary>
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(30);
@@ -63,6 +66,8 @@ namespace SalesAnywhere.Host
             this.tablet = tablet;
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("SALESANYWHERE_DATA", DataDir);
+            // the app's own files folder (LocalApplicationData: UserDbInfo.db, the offline databases), as on Android per app
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDir);
         }
 
         /// <summary>Starts the main thread, creates MainActivity, runs OnCreate and waits until the app is idle.</summary>
@@ -79,9 +84,15 @@ namespace SalesAnywhere.Host
                 HeadlessPlatform.Tablet = tablet;
                 HeadlessPlatform.Overlays = () => PopupNavigation.Instance.PopupStack;
                 while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync(false);
+                // A new app process: no DependencyService instance (the notification manager with its handlers) survives
+                // from an earlier session in this process.
+                foreach (var data in ((System.Collections.IDictionary)typeof(DependencyService).GetField("DependencyImplementations",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Values.OfType<object>())
+                    data.GetType().GetProperty("GlobalInstance", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(data, null);
                 // Android creates the app's [Application] class before its launcher activity.
                 new SalesAnywhere.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
-                new SalesAnywhere.Droid.MainActivity().PerformCreate(null);
+                activity = new SalesAnywhere.Droid.MainActivity();
+                activity.PerformCreate(null);
                 WaitIdle();
                 return 0;
             });
@@ -199,11 +210,23 @@ namespace SalesAnywhere.Host
                 case "back": Unfocus(); return Back();
                 case "answer": return Answer(rest);
                 case "scan": return Scan(rest);
+                case "push": { var (tag, body) = Split(rest); return Push(tag, body); }
                 default: throw new CommandError("unknown command " + verb);
             }
         }
 
         /// <summary>First word (or "quoted words") and the rest (unquoted if it is quoted as a whole).</summary>
+        string Push(string tag, string body)
+        {
+            Android.App.NotificationManager.LastContentIntent = null;
+            Plugin.FirebasePushNotification.FirebasePushNotificationManager.Deliver(new System.Collections.Generic.Dictionary<string, object>
+                { { "title", "SalesAnywhere" }, { "body", body }, { "tag", tag }, { "click_action", "OPEN_ACTIVITY" } });
+            var intent = Android.App.NotificationManager.LastContentIntent;
+            if (intent == null) return "(no notification)";
+            activity.PerformNewIntent(intent);
+            return null;
+        }
+
         static (string, string) Split(string text)
         {
             text = text.Trim();

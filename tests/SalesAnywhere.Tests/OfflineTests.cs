@@ -1,0 +1,123 @@
+// Issue 12: offline data (request, check, download, go offline), working offline on the downloaded database,
+// the push token and the "offline data prepared" notice.
+using System.IO;
+using Microsoft.Data.Sqlite;
+using Plugin.FirebasePushNotification;
+using Xunit;
+
+namespace SalesAnywhere.Tests
+{
+    public class OfflineTests
+    {
+        static AppDriver OfflineUser() => new AppDriver().PointAtService().LoggedIn("ADMIN").OfflineEnabled("ADMIN");
+
+        static object Local(AppDriver app, string file, string sql, params object[] values)
+        {
+            using (var db = new SqliteConnection("Data Source=" + Path.Combine(app.DataDir, file)))
+            {
+                db.Open();
+                var command = db.CreateCommand();
+                command.CommandText = sql;
+                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("$" + i, values[i]);
+                return command.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void DownloadedDataTurnsOfflineOnAndServesTheCustomerSearch()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton");
+                Assert.Contains("\"Offline database status: 100\"", app.Do("tap checkButton"));
+                var screen = app.Do("answer OK", "tap downloadButton");
+                Assert.Contains("OfflineReady: \"" + StringResources.lbl_OfflineDBisReady + "\"", screen);
+                Assert.Equal(1L, app.Query("SELECT COUNT(*) FROM OfflineRequests WHERE Downloaded = 1 AND userId = 'ADMIN'"));
+                Assert.Equal(app.Query("SELECT COUNT(*) FROM Customers WHERE cmpName = 'SAMINC'"), Local(app, "SAMINC-ADMIN.db", "SELECT COUNT(*) FROM OfflineCustomer"));
+
+                screen = app.Do("back", "toggle switch1");
+                Assert.Contains("Switch switch1: on", screen);
+                Assert.Contains("CustButton offlineData: \"Offline data\" [disabled]", screen);
+                Assert.Contains("[LogoutItem \"Logout\" disabled]", screen);
+
+                // offline, the customer search reads the downloaded database: a customer added on the server since is not there
+                app.Query("INSERT INTO Customers (cmpName, IDCUST, NAMECUST, CODECURN, PRICLIST) VALUES ('SAMINC', 'C9999', 'Added Later', 'CAD', 'STD')");
+                screen = app.Do("tap salesButton");
+                Assert.Contains("C1100 | Northwind Traders", screen);
+                Assert.DoesNotContain("C9999", screen);
+            }
+        }
+
+        [Fact]
+        public void OrderKeptOfflineIsPostedBackOnlineAndCleared()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                // offline: customer, two items priced from the downloaded database, posted as a pending order
+                var screen = app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap B2-100", "tap MutiSelectButton");
+                Assert.Contains("A1-100 | Hammer | 1 | EA | 24.99 | EA | 24.99", screen);
+                Assert.Contains("Sub_Total_BeforeDisc_phone_Item_Tab: \"34.99\"", screen);
+                screen = app.Do("tap PostButton", "tap No", "tap PostButton", "answer Confirm");
+                Assert.Contains("Document ADMIN_O", screen);
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE REFERENCE LIKE 'ADMIN_O%'"));
+                // the offline stock of the lines' locations is reduced in stocking units (a BOX of B2-100 is 100 EA)
+                Assert.Equal(4900.0, Local(app, "SAMINC-ADMIN.db", "SELECT QtytAvailableToShip FROM Offitemlocdtl WHERE itemNo = 'B2100' AND location = 'WH1'"));
+
+                // a payment taken offline on the pending order
+                app.Do("answer OK", "tap pendingDocButton", "tab Order", "item view 0", "tap Payment", "pick PaymentCodePicker CASH", "type AmountEntry 20", "tap AddButton");
+                Assert.Contains("CASH | Document No. | Check receipt | Receipt amount | 20.00", app.Do("answer Confirm"));
+
+                // back online: the pending order and its payment are posted with the usual web methods, then cleared
+                app.Do("back", "toolbar up", "toolbar up", "toggle switch1", "tap pendingDocButton", "tab Order");
+                Assert.Contains("Northwind Traders", app.Do("item view 0"));
+                Assert.Contains("was posted", app.Do("tap Post", "answer Confirm"));
+                Assert.Equal(2L, app.Query("SELECT COUNT(*) FROM OELines l JOIN OEDocs d ON d.cmpName = l.cmpName AND d.DocNo = l.DocNo WHERE d.CUSTOMER = 'C1100' AND d.DocType = 'O' AND d.REFERENCE LIKE 'ADMIN_O%'"));
+                Assert.Equal("CASH 20", app.Query("SELECT p.PaymCode || ' ' || p.Amount FROM Payments p JOIN OEDocs d ON d.cmpName = p.cmpName AND d.DocNo = p.DocNo WHERE d.REFERENCE LIKE 'ADMIN_O%'"));
+                Assert.Contains("ListView view: 0 rows", app.Do("answer OK", "toolbar up", "tap clearAllPost", "answer Confirm"));
+            }
+        }
+
+        [Fact]
+        public void OfflineWithoutADownloadedDatabaseIsRefused()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                Assert.Contains(StringResources.NoDatabase_error, app.Do("toggle switch1"));
+                var screen = app.Do("answer OK");
+                Assert.Contains("Switch switch1: off", screen);
+                Assert.Contains("CustButton offlineData: \"Offline data\"\n", screen.Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void HomePageSendsTheNewTokenAndThePreparedNoticeOpensTheBundle()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "back");
+                var uuid = (string)app.Query("SELECT Uuid FROM OfflineRequests");
+                var token = "a" + CrossFirebasePushNotification.Current.Token.Replace(":", "");
+                Assert.Equal(token, app.Query("SELECT FBToken FROM OfflineRequests"));
+
+                // the request was made with an older token: the home page sends the current one
+                app.Stop();
+                Local(app, "UserDbInfo.db", "UPDATE UserDbInfo SET FBToken = 'aold'");
+                app.Query("UPDATE OfflineRequests SET FBToken = 'aold'");
+                app.Start();
+                Assert.Equal(token, app.Query("SELECT FBToken FROM OfflineRequests"));
+
+                var tag = uuid + "|" + app.Query("SELECT fileSize FROM OfflineRequests") + "|1";
+                var screen = app.Do("push " + tag + " \"" + StringResources.msg_offlineDataPrepared + ": SAMINC|ADMIN|" + uuid + "|1\"");
+                Assert.Contains("Page: OfflineData_Page", screen);
+                Assert.Contains("OfflineReady: \"" + StringResources.lbl_OfflineDBisReady + "\"", screen);
+                Assert.Equal(1L, app.Query("SELECT Notified FROM OfflineRequests"));
+                Assert.NotNull(Local(app, "UserDbInfo.db", "SELECT NoteReceived FROM UserDbInfo WHERE Uuid = $0", uuid));
+            }
+        }
+    }
+}
