@@ -42,7 +42,7 @@ using Xamarin.Forms.Platform.Android;
 
 namespace SalesAnywhere.Host
 {
-    public sealed partial class HostSession : IDisposable
+    public sealed partial class HostSession : MarshalByRefObject, IDisposable
     {
         readonly bool tablet;
         Thread thread;

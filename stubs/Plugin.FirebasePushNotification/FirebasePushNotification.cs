@@ -43,8 +43,14 @@ namespace Plugin.FirebasePushNotification
         public static void Initialize(object context, bool resetToken, bool createDefaultNotificationChannel)
         {
             CrossFirebasePushNotification.Current.Reset();
+            // The device keeps its token across starts (a file in the data folder) until the app asks for a new one.
+            var data = Environment.GetEnvironmentVariable("SALESANYWHERE_DATA");
+            var file = string.IsNullOrEmpty(data) ? null : System.IO.Path.Combine(data, "firebase.token");
+            if (!resetToken && file != null && System.IO.File.Exists(file))
+                CrossFirebasePushNotification.Current.Token = System.IO.File.ReadAllText(file);
             if (resetToken || CrossFirebasePushNotification.Current.Token == null)
                 CrossFirebasePushNotification.Current.Token = "local-" + Guid.NewGuid().ToString("N");
+            if (file != null) System.IO.File.WriteAllText(file, CrossFirebasePushNotification.Current.Token);
         }
 
         /// <summary>The package reads a tapped notification out of the intent; here no intent carries one.</summary>

@@ -25,6 +25,7 @@ namespace SalesAnywhere.Tests
         static readonly string Root = FindRoot();
         readonly Process service;
         HostSession host;
+        AppDomain domain;
         public readonly int Port;
         public readonly string Folder, DbFile, DataDir;
         public string Last { get; private set; } = "";
@@ -109,7 +110,10 @@ namespace SalesAnywhere.Tests
         /// <summary>Starts the app through the Host (as Android starts MainActivity) and returns the first screen.</summary>
         public string Start(bool tablet = false)
         {
-            host = new HostSession(DataDir, tablet);
+            // Each start is a fresh app process, as on a device: its own AppDomain, so the app's statics start anew.
+            domain = AppDomain.CreateDomain("app", null, AppDomain.CurrentDomain.SetupInformation);
+            host = (HostSession)domain.CreateInstanceAndUnwrap(typeof(HostSession).Assembly.FullName, typeof(HostSession).FullName,
+                false, 0, null, new object[] { DataDir, tablet }, null, null);
             host.Start();
             return Last = host.Screen();
         }
@@ -125,6 +129,9 @@ namespace SalesAnywhere.Tests
             return Last;
         }
 
+        /// <summary>Runs a test's own call inside the running app (a stand-in's test switch).</summary>
+        public void InApp(CrossAppDomainDelegate call) => domain.DoCallBack(call);
+
         /// <summary>Where each command and the screen after it are written (a test's output).</summary>
         public System.Action<string> Log;
 
@@ -136,6 +143,7 @@ namespace SalesAnywhere.Tests
         {
             host?.Dispose();
             host = null;
+            domain = null; // not unloaded: Mono fails to unload a domain whose threads are still parked
         }
 
         void SetProperty(string key, object value)

@@ -101,7 +101,7 @@ namespace SalesAnywhere.Tests
                 app.Start();
                 app.Do("tap offlineData", "tap requestButton", "back");
                 var uuid = (string)app.Query("SELECT Uuid FROM OfflineRequests");
-                var token = "a" + CrossFirebasePushNotification.Current.Token.Replace(":", "");
+                var token = "a" + File.ReadAllText(Path.Combine(app.DataDir, "firebase.token")).Replace(":", "");
                 Assert.Equal(token, app.Query("SELECT FBToken FROM OfflineRequests"));
 
                 // the request was made with an older token: the home page sends the current one

@@ -86,7 +86,7 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("CreditCardNumber: \"4242-4242-4242-4242\"", app.Do("type CreditCardNumber 4242424242424242", "type ExpiryDate 1230"));
                 Assert.Contains("Popups: (none)", app.Do("tap \"Pay now\""));
                 Assert.Equal(1L, app.Query("SELECT COUNT(*) FROM Payments"));
-                Stripe.StripeStandIn.NextConfirmStatus = "succeeded";
+                app.InApp(() => Stripe.StripeStandIn.NextConfirmStatus = "succeeded");
                 Assert.Contains(StringResources.lbl_paymentSuccessful, app.Do("tap \"Pay now\""));
                 Assert.Contains("| RCP0001002 | VISA |", app.Do("tap OK"));
                 Assert.Equal("INV0001001 VISA 40 OE", app.Query("SELECT DocNo || ' ' || PaymCode || ' ' || Amount || ' ' || Source FROM Payments WHERE PaymentNo = 'RCP0001002'"));
@@ -101,7 +101,7 @@ namespace SalesAnywhere.Tests
                 app.Do(OEInvoicePayment);
                 app.Do("pick PaymentCodePicker VISA", "tap ChargePayment");
                 Assert.Contains("CreditCardNumber: \"3782-822463-10005\"", app.Do("type CreditCardNumber 378282246310005", "type ExpiryDate 1230"));
-                Stripe.StripeStandIn.NextConfirmStatus = "requires_action";
+                app.InApp(() => Stripe.StripeStandIn.NextConfirmStatus = "requires_action");
                 var screen = app.Do("tap \"Pay now\"");
                 Assert.Contains("Popups: CreditCardPopupPage", screen);
                 Assert.Contains(StringResources.lbl_paymentUnsuccessful, screen);
