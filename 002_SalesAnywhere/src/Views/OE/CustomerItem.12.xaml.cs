@@ -297,13 +297,6 @@ namespace SalesAnywhere.Views.OE
             isToggledOrNot.Toggled -= ShipSwitchChange;
 
             SaleItem tappedtItem = (isToggledOrNot).BindingContext as SaleItem;
-            // A row the list lets go of (new ItemsSource) loses its item and turns its switch off, and a hidden switch
-            // only follows its binding when the row is bound: no line to change.
-            if (tappedtItem == null || !tappedtItem.isShipAllToggle)
-            {
-                isToggledOrNot.Toggled += ShipSwitchChange;
-                return;
-            }
 
             // The change counts as an edit only outside post processing and after the page's first
             // appearance, so the initial binding does not flag the sale as edited.
