@@ -127,7 +127,7 @@ INSERT INTO ARLines VALUES
                 Assert.Contains(StringResources.prompt_message, app.Do("answer " + StringResources.prompt_yes));
                 Assert.Equal(2L, app.Query("SELECT COUNT(*) FROM OELines WHERE DocNo = 'ORD0000801'"));
                 Assert.Equal(112.5, System.Convert.ToDouble(app.Query("SELECT AMOUNT FROM OELines WHERE DocNo = 'ORD0000801' AND ITEMNO = 'A1100' AND QTY = 5")));
-                Assert.Equal(1.0, System.Convert.ToDouble(app.Query("SELECT QTY FROM OELines WHERE DocNo = 'ORD0000801' AND ITEMNO = 'A1200'")));
+                Assert.Equal("1 39.5", app.Query("SELECT QTY || ' ' || UNITPRICE FROM OELines WHERE DocNo = 'ORD0000801' AND ITEMNO = 'A1200'"));
                 Assert.Null(app.Query("SELECT QTY FROM OELines WHERE DocNo = 'ORD0000801' AND ITEMNO = 'B2100'"));
             }
         }

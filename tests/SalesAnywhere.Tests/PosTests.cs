@@ -168,23 +168,5 @@ namespace SalesAnywhere.Tests
                 Assert.Equal("A1100 2 49.98,B2100 3 30", app.Query("SELECT group_concat(ITEMNO || ' ' || QTY || ' ' || AMOUNT) FROM (SELECT * FROM OELines WHERE DocNo = 'INV0001002' ORDER BY ITEMNO)"));
             }
         }
-
-        /// <summary>Document inquiry, edit the seeded order (reopened): a scanned item gets its price list's price, stored with the order.</summary>
-        [Fact]
-        public void LineScannedIntoALoadedOrderGetsItsPrice()
-        {
-            using (var app = new AppDriver().PointAtService())
-            {
-                app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
-                app.Query("UPDATE OEDocs SET COMPLETED = 0 WHERE DocNo = 'ORD0001001'");
-                app.LoggedIn("ADMIN").Start();
-                app.Do("tap documentButton", "toggle IncludedDateRangeCheckBox", "pick completePicker Order", "tap Search_Button");
-                app.Do("item Document_List ORD0001001", "toggle EditCheckbox", "tap OK");
-                Assert.Contains("[2] A1-200 | Screwdriver set | 1 | EA | 39.50 | EA | 39.50", app.Do("type entScan A1-200"));
-                app.Do("tap PostButton");
-                Assert.Contains("The order was edited.", app.Do("answer " + StringResources.prompt_yes));
-                Assert.Equal("39.5 39.5", app.Query("SELECT UNITPRICE || ' ' || AMOUNT FROM OELines WHERE DocNo = 'ORD0001001' AND ITEMNO = 'A1200'"));
-            }
-        }
     }
 }
