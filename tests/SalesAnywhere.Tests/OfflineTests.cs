@@ -81,6 +81,21 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void DownloadedQuotationIsFoundAndOpenedOffline()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                var screen = app.Do("tap documentButton", "toggle IncludedDateRangeCheckBox", "pick completePicker Quotation", "tap Search_Button");
+                Assert.Contains("ListView Document_List: 1 rows\n    [0] QUO0001001 | Blue Lake main store | C1200 | Blue Lake Wholesale", screen.Replace("\r", ""));
+                screen = app.Do("item Document_List QUO0001001", "toggle OrderCheckbox", "tap OK");
+                Assert.Contains("Label CustomerName_phone: \"Blue Lake Wholesale\"", screen);
+                Assert.Contains("[0] A1-100 | Hammer | 10 | EA | 19.99 | EA | 199.90", screen);
+            }
+        }
+
+        [Fact]
         public void OfflineWithoutADownloadedDatabaseIsRefused()
         {
             using (var app = OfflineUser())
