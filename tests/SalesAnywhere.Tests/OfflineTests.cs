@@ -96,6 +96,21 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void PostAllSendsEveryPendingOrderBackOnline()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap MutiSelectButton", "tap PostButton", "tap No", "tap PostButton", "answer Confirm", "answer OK");
+                app.Do("tap salesButton", "item Customer_List C1200", "toolbar addItemButton", "tap SearchButton", "tap B2-100", "tap MutiSelectButton", "tap PostButton", "tap No", "tap PostButton", "answer Confirm", "answer OK");
+                Assert.Contains("ListView view: 2 rows", app.Do("toggle switch1", "tap pendingDocButton", "tab Order"));
+                Assert.Contains(StringResources.msg_postAllSucc, app.Do("tap postAll", "answer Confirm"));
+                Assert.Equal("C1100 A1100;C1200 B2100", app.Query("SELECT group_concat(x, ';') FROM (SELECT d.CUSTOMER || ' ' || l.ITEMNO AS x FROM OEDocs d JOIN OELines l ON l.cmpName = d.cmpName AND l.DocNo = d.DocNo WHERE d.DocType = 'O' AND d.REFERENCE LIKE 'ADMIN_O%' ORDER BY d.REFERENCE)"));
+            }
+        }
+
+        [Fact]
         public void OfflineWithoutADownloadedDatabaseIsRefused()
         {
             using (var app = OfflineUser())
