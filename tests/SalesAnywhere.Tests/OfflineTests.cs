@@ -111,6 +111,25 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void ReceiptTakenOfflineOnADownloadedInvoiceIsPostedFromItsDetails()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                app.Do("tap documentButton", "toggle IncludedDateRangeCheckBox", "pick completePicker Invoiced", "tap Search_Button", "item Document_List_NewForShipInv INV0001001",
+                    "tap PaymentButton", "pick PaymentCodePicker CASH", "type AmountEntry 30", "tap PostButton", "answer Confirm");
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM Payments WHERE PaymCode = 'CASH'"));
+
+                // back online: the standalone pending payment is listed on its own tab and posted from its details
+                var screen = app.Do("tap btnClose", "toolbar up", "toolbar up", "toggle switch1", "tap pendingDocButton", "tab Pymt");
+                Assert.Contains("ADMIN_P", screen);
+                Assert.Contains("was posted", app.Do("item view 0", "tap Btn_post", "answer Confirm"));
+                Assert.Equal("INV0001001 CASH 30 OE", app.Query("SELECT DocNo || ' ' || PaymCode || ' ' || Amount || ' ' || Source FROM Payments WHERE PaymCode = 'CASH'"));
+            }
+        }
+
+        [Fact]
         public void OfflineWithoutADownloadedDatabaseIsRefused()
         {
             using (var app = OfflineUser())

@@ -453,6 +453,7 @@ namespace SalesAnywhere.Model.Functional
                         dt.Load(rs);
                         Connection.Close();
 
+                        Pending_PaymentInfo.CreateTables(Pending_PaymentInfo.dbpath());
                         foreach (DataRow dr in dt.Rows)
                         {
                             var conn1 = new SQLiteConnection(Pending_PaymentInfo.dbpath(), true);

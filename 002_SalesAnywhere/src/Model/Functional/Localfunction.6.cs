@@ -404,6 +404,7 @@ namespace SalesAnywhere.Model.Functional
 
             // Unlike NewOEPrepayment, this opens Pending before CreateTables, so the table must
             // already exist when no header is present.
+            Pending.CreateTables(Pending.dbpath());
             var db = new SQLite.SQLiteConnection(Pending.dbpath(), true);
             Pending unPostPendingData = db.Table<Pending>().Where(x => x.DocNo == docNo).FirstOrDefault();
             string pendingNo = string.Empty;
