@@ -81,6 +81,55 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void DownloadedQuotationIsFoundAndOpenedOffline()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                var screen = app.Do("tap documentButton", "toggle IncludedDateRangeCheckBox", "pick completePicker Quotation", "tap Search_Button");
+                Assert.Contains("ListView Document_List: 1 rows\n    [0] QUO0001001 | Blue Lake main store | C1200 | Blue Lake Wholesale", screen.Replace("\r", ""));
+                screen = app.Do("item Document_List QUO0001001", "toggle OrderCheckbox", "tap OK");
+                Assert.Contains("Label CustomerName_phone: \"Blue Lake Wholesale\"", screen);
+                Assert.Contains("[0] A1-100 | Hammer | 10 | EA | 19.99 | EA | 199.90", screen);
+            }
+        }
+
+        [Fact]
+        public void PostAllSendsEveryPendingOrderBackOnline()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap MutiSelectButton", "tap PostButton", "tap No", "tap PostButton", "answer Confirm", "answer OK");
+                app.Do("tap salesButton", "item Customer_List C1200", "toolbar addItemButton", "tap SearchButton", "tap B2-100", "tap MutiSelectButton", "tap PostButton", "tap No", "tap PostButton", "answer Confirm", "answer OK");
+                Assert.Contains("ListView view: 2 rows", app.Do("toggle switch1", "tap pendingDocButton", "tab Order"));
+                Assert.Contains(StringResources.msg_postAllSucc, app.Do("tap postAll", "answer Confirm"));
+                Assert.Equal("C1100 A1100;C1200 B2100", app.Query("SELECT group_concat(x, ';') FROM (SELECT d.CUSTOMER || ' ' || l.ITEMNO AS x FROM OEDocs d JOIN OELines l ON l.cmpName = d.cmpName AND l.DocNo = d.DocNo WHERE d.DocType = 'O' AND d.REFERENCE LIKE 'ADMIN_O%' ORDER BY d.REFERENCE)"));
+            }
+        }
+
+        [Fact]
+        public void ReceiptTakenOfflineOnADownloadedInvoiceIsPostedFromItsDetails()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                app.Do("tap documentButton", "toggle IncludedDateRangeCheckBox", "pick completePicker Invoiced", "tap Search_Button", "item Document_List_NewForShipInv INV0001001",
+                    "tap PaymentButton", "pick PaymentCodePicker CASH", "type AmountEntry 30", "tap PostButton", "answer Confirm");
+                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM Payments WHERE PaymCode = 'CASH'"));
+
+                // back online: the standalone pending payment is listed on its own tab and posted from its details
+                var screen = app.Do("tap btnClose", "toolbar up", "toolbar up", "toggle switch1", "tap pendingDocButton", "tab Pymt");
+                Assert.Contains("ADMIN_P", screen);
+                Assert.Contains("was posted", app.Do("item view 0", "tap Btn_post", "answer Confirm"));
+                Assert.Equal("INV0001001 CASH 30 OE", app.Query("SELECT DocNo || ' ' || PaymCode || ' ' || Amount || ' ' || Source FROM Payments WHERE PaymCode = 'CASH'"));
+            }
+        }
+
+        [Fact]
         public void OfflineWithoutADownloadedDatabaseIsRefused()
         {
             using (var app = OfflineUser())
