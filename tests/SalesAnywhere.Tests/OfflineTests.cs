@@ -2,7 +2,6 @@
 // the push token and the "offline data prepared" notice.
 using System.IO;
 using Microsoft.Data.Sqlite;
-using Plugin.FirebasePushNotification;
 using Xunit;
 
 namespace SalesAnywhere.Tests
