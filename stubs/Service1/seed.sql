@@ -315,8 +315,10 @@ INSERT INTO POLines VALUES
 CREATE TABLE PriceChecks (cmpName TEXT, PRICLIST TEXT, CURRENCY TEXT, ITEMNO TEXT, LOCATION TEXT, CheckType INTEGER,
   MinPrice DECIMAL, MaxPrice DECIMAL, UOM TEXT);
 INSERT INTO PriceChecks VALUES ('SAMINC', 'STD', 'CAD', 'A1100', '', 1, 15, 40, 'EA'), ('SAMINC', 'STD', 'CAD', 'C3100', '', 2, 120, 200, 'EA');
--- The text a promotion's QR code scans as (matched as it is: the stand-in decodes nothing). None is seeded.
+-- The text a promotion's QR code scans as (matched as it is: the stand-in decodes nothing). PM001's is "<P>PM001</P>"
+-- run through the app's own EncryptionHelper.EncryptRC4 with the key bytes Utility.GetPromotion passes, as hex.
 ALTER TABLE Promotions ADD COLUMN QRDATA TEXT;
+UPDATE Promotions SET QRDATA = '129C58DA7E36A2F9F0ABBB3C' WHERE PMID = 'PM001';
 -- issue 10
 -- The app knows payment gateway '0' (Stripe): it sends the card request and shows Stripe's logo only for it.
 UPDATE PaymentGateways SET PAYGATE = '0' WHERE cmpName = 'SAMINC';

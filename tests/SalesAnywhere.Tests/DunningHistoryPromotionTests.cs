@@ -97,21 +97,24 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
-        public void PromotionScanStopsAtTheAppsOwnDecryption()
+        public void PromotionScanOpensThePopupAndCountsTheOrder()
         {
-            // The app decrypts the scanned text with its key before asking the server; that key is not decoded or
-            // re-created here, so a text stored as a promotion's QR data does not read as "<P>...</P>" and the scan
-            // ends in the app's own "not a promotion" message.
+            // The seed stores PM001's QR text; a text that does not decrypt to "<P>...</P>" is not a promotion.
             using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
             {
-                app.Query("UPDATE Promotions SET QRDATA = '9F2C4A7B1E0D3C56' WHERE PMID = 'PM001'");
                 app.Start();
-                Assert.Contains("Page: ZXingScannerPage", app.Do("toolbar btnScanQRCode"));
-                var screen = app.Do("scan 9F2C4A7B1E0D3C56");
-                Assert.Contains("Page: TabbedPage_OE", screen);
+                var screen = app.Do("toolbar btnScanQRCode", "scan 9F2C4A7B1E0D3C56");
                 Assert.Contains("Alert: \"" + StringResources.prompt_error + "\" \"" + StringResources.err_NotPromotion + "\"", screen);
-                Assert.Equal("Popups: (none)", app.Do("answer OK").Split('\n')[2]);
-                Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM PromotionStats"));
+                app.Do("answer OK");
+                screen = app.Do("toolbar btnScanQRCode", "scan 129C58DA7E36A2F9F0ABBB3C");
+                Assert.Contains("Page: PromotionPopupPage", screen);
+                Assert.Contains("Hammer week", screen);
+                Assert.Contains("Page: SearchCustomer_Page", app.Do("tap " + StringResources.lbl_order_now));
+                screen = app.Do("item Customer_List C1200");
+                Assert.Contains("A1-100", screen);
+                screen = app.Do("tap PostButton", "answer " + StringResources.prompt_confirm);
+                Assert.Contains("ORD0001002", screen);
+                Assert.Equal("PM001|C1200|ORD0001002", app.Query("SELECT PromoID || '|' || IDCUST || '|' || DocNo FROM PromotionStats"));
             }
         }
     }
