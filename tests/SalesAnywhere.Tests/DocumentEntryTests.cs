@@ -114,6 +114,17 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void ScanButtonOpensTheScannerAndAddsTheScannedItem()
+        {
+            using (var app = Admin())
+            {
+                app.Start();
+                Assert.Contains("Page: ZXingScannerPage", app.Do("tap salesButton", "item Customer_List C1300", "tap Button"));
+                Assert.Contains("[0] A1-100 | Hammer | 1 | EA | 18.99 | EA | 18.99", app.Do("scan A1-100"));
+            }
+        }
+
+        [Fact]
         public void ScannedItemsAreInvoicedWithTheSignature()
         {
             using (var app = Admin(orderAndShip: true, more: "REQSIGN|"))

@@ -43,6 +43,9 @@ namespace SalesAnywhere.Tests
                 app.Do("tap ItemMiscSwitch", "tap SearchButton", "item Misc_Listview FREIGHT", "tap OKButton", "tap ItemMiscSwitch");
                 app.Do("tap GridViewButton", "tap PARTS", "tap B2-200", "type 0 4");
                 Assert.Contains("] B2-200 | Sealant (lot) | Comment | 4 | EA | 8.75 | EA | 35.00", app.Do("tap OKButton"));
+                // the QR code scanner opens from the sale
+                Assert.Contains("Page: ZXingScannerPage", app.Do("tap \"Scan QR code\""));
+                app.Do("toolbar up");
                 var screen = Post(app);
                 Assert.Contains("Page: PaymentPage", screen);
                 Assert.Contains("Label PaymentPage_SubTotal: \"129.98\"", screen);

@@ -157,6 +157,8 @@ namespace SalesAnywhere.Views.OE
 
             scanner = new Scanner(this);
             scanner.ScanResult += Scanner_ScanResult;
+            Docscanner = new Scanner(this);
+            Docscanner.ScanResult += Scanner_ScanResult;
 
             keepQuotCheckBox.IsChecked = false;
             initPicker();
@@ -283,6 +285,8 @@ namespace SalesAnywhere.Views.OE
 
             scanner = new Scanner(this);
             scanner.ScanResult += Scanner_ScanResult;
+            Docscanner = new Scanner(this);
+            Docscanner.ScanResult += Scanner_ScanResult;
 
             initPicker();
             SaleItemList_tablet.ItemSelected += SaleItemList_ItemSelected;

@@ -120,6 +120,8 @@ namespace SalesAnywhere.Views.OE
 
             scanner = new Scanner(this);
             scanner.ScanResult += Scanner_ScanResult;
+            Docscanner = new Scanner(this);
+            Docscanner.ScanResult += Scanner_ScanResult;
             
             CustomerName_phone.Text = Utility.selectedCustomer.customerName;
             PostButton.Clicked += PostButton_Clicked;
