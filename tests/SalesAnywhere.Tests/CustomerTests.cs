@@ -59,12 +59,15 @@ namespace SalesAnywhere.Tests
                 app.Do("tap salesButton");
                 var screen = app.Do(NewCustomer("C2000", "Lakeside Foods"));
                 Assert.Contains("TermsCodePicker_Phone: \"COD\"", screen);
+                // A 60/40 split: JS alone first (an only pick is 100%), so its row's entry shows a value to type over.
+                app.Do("tap btn_AddModifySalesPerson_Phone", "toggle unchecked", "toggle unchecked", "toggle checked", "tap btn_OK");
+                app.Do("tap btn_AddModifySalesPerson_Phone", "toggle unchecked", "type Entry 60", "type 100.00000 40", "tap btn_OK");
                 Assert.Contains(StringResources.msg_addCust_succ, app.Do("tap SaveButton"));
                 screen = app.Do("answer OK");
                 Assert.Contains("Navigation: HomePage > SearchCustomer_Page > CustomerItem", screen);
                 Assert.Contains("CustomerName_phone: \"Lakeside Foods\"", screen);
-                Assert.Equal("Lakeside Foods|Pat Green|416-555-0200|RETAIL|COD|ONTARIO|BL,JS", app.Query("SELECT NAMECUST || '|' || NAMECTAC || '|' || TEXTPHON1 || '|' || IDGRP || '|' || " +
-                    "CODETERM || '|' || CODETAXGRP || '|' || (SELECT group_concat(Code) FROM CustSalespersons s WHERE s.IDCUST = c.IDCUST) FROM Customers c WHERE IDCUST = 'C2000'"));
+                Assert.Equal("Lakeside Foods|Pat Green|416-555-0200|RETAIL|COD|ONTARIO|BL 60,JS 40", app.Query("SELECT NAMECUST || '|' || NAMECTAC || '|' || TEXTPHON1 || '|' || IDGRP || '|' || " +
+                    "CODETERM || '|' || CODETAXGRP || '|' || (SELECT group_concat(Code || ' ' || Pct) FROM CustSalespersons s WHERE s.IDCUST = c.IDCUST) FROM Customers c WHERE IDCUST = 'C2000'"));
                 Assert.Contains("[0] C2000 | Lakeside Foods | 416-555-0200", app.Do("toolbar up", "type Customer_Name lakeside", "tap Search"));
             }
         }

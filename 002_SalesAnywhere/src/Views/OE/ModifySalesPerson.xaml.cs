@@ -47,6 +47,7 @@ namespace SalesAnywhere.Views.OE
             {
                 if (double.TryParse(Percentage.Text, out percent))
                 {
+                    (Percentage.BindingContext as SelectItem<SalesPerson>).AnItem.PercentageInputed = percent;
                 }
             }
             else
