@@ -138,5 +138,19 @@ namespace SalesAnywhere.Tests
                 Assert.Equal("416-555-0999|Mary Jones", app.Query("SELECT TEXTPHON1 || '|' || NAMECTAC FROM Customers WHERE IDCUST = 'C1100'"));
             }
         }
+
+        [Fact]
+        public void TabletSaleDetailShowsAndKeepsTheContactAndFormatsTheBalance()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start(tablet: true);
+                var screen = app.Do("tap salesButton", "type Cust_ID C1200", "tap SearchButton", "item Customer_List 0", "tap OK", "tap CustomerInfoStack_tablet");
+                Assert.Contains("ContactTxt: \"Tom Brown\"", screen);
+                Assert.Contains("Label: \"Outstanding AR balance\"\n  Label: \"565.00\"", app.Do("tap CreditStatusTab"));
+                app.Do("tap CustomerInfoTab", "tap EditButton", "type Address2Txt Unit 4", "tap SaveButton");
+                Assert.Equal("Unit 4|Tom Brown", app.Query("SELECT TEXTSTRE2 || '|' || NAMECTAC FROM Customers WHERE IDCUST = 'C1200'"));
+            }
+        }
     }
 }

@@ -46,6 +46,7 @@ namespace SalesAnywhere.Model.Functional
                     resultCustomer.address3 = row["CustAddr3"].ToString();
                     resultCustomer.address4 = row["CustAddr4"].ToString();
                     resultCustomer.contactName = row["ContactName"].ToString();
+                    resultCustomer.contactPerson = row["ContactName"].ToString();
                     // The shipment contact starts as a copy of the customer contact so a ship-to
                     // form is filled in before any address is chosen.
                     resultCustomer.shipmentContact = row["ContactName"].ToString();
