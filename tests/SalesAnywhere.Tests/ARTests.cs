@@ -47,6 +47,10 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("Entry Unit_Price: \"0.08\"", screen);
                 Assert.Contains("Entry Ext_Amount: \"4.00\"", screen);
                 Assert.Contains("B2-100 | Wood screws | UOM: EA | Unit Price | 50.0000 | 0.08 | 4.00", app.Do("tap OK"));
+                // A price typed over the list price (ARPXEDIT) is kept and posted.
+                Assert.Contains("Entry Ext_Amount: \"3.50\"", app.Do("item 0 B2-100", "type Unit_Price 0.07"));
+                app.Do("tap OK", "tap Post", "answer Confirm");
+                Assert.Equal("0.07|3.5", app.Query("SELECT UNITPRICE || '|' || AMOUNT FROM ARLines WHERE IDINVC = 'ARI0001002'"));
             }
         }
 

@@ -2020,9 +2020,12 @@ namespace SalesAnywhere.Model.Class
                     throw new Exception(StringResources.err_invalid_customer_cur_promotion);
                 }
 
-                unitPrice = (double)pricingInfo.unitPrice;
-                // Record the loaded price as the base price before the amount is worked out.
-                BasePrice = unitPrice;
+                if (!editUnitPrice)
+                {
+                    unitPrice = (double)pricingInfo.unitPrice;
+                    // Record the loaded price as the base price before the amount is worked out.
+                    BasePrice = unitPrice;
+                }
                 unitPriceDecimals = pricingInfo.unitPriceDecimals;
                 // For example, a unit price of 5, quantity 4 and discountAmt "2" give 18.
                 // Double.Parse throws when discountAmt is not a number.
