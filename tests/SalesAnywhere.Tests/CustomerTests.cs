@@ -59,12 +59,15 @@ namespace SalesAnywhere.Tests
                 app.Do("tap salesButton");
                 var screen = app.Do(NewCustomer("C2000", "Lakeside Foods"));
                 Assert.Contains("TermsCodePicker_Phone: \"COD\"", screen);
+                // A 60/40 split: JS alone first (an only pick is 100%), so its row's entry shows a value to type over.
+                app.Do("tap btn_AddModifySalesPerson_Phone", "toggle unchecked", "toggle unchecked", "toggle checked", "tap btn_OK");
+                app.Do("tap btn_AddModifySalesPerson_Phone", "toggle unchecked", "type Entry 60", "type 100.00000 40", "tap btn_OK");
                 Assert.Contains(StringResources.msg_addCust_succ, app.Do("tap SaveButton"));
                 screen = app.Do("answer OK");
                 Assert.Contains("Navigation: HomePage > SearchCustomer_Page > CustomerItem", screen);
                 Assert.Contains("CustomerName_phone: \"Lakeside Foods\"", screen);
-                Assert.Equal("Lakeside Foods|Pat Green|416-555-0200|RETAIL|COD|ONTARIO|BL,JS", app.Query("SELECT NAMECUST || '|' || NAMECTAC || '|' || TEXTPHON1 || '|' || IDGRP || '|' || " +
-                    "CODETERM || '|' || CODETAXGRP || '|' || (SELECT group_concat(Code) FROM CustSalespersons s WHERE s.IDCUST = c.IDCUST) FROM Customers c WHERE IDCUST = 'C2000'"));
+                Assert.Equal("Lakeside Foods|Pat Green|416-555-0200|RETAIL|COD|ONTARIO|BL 60,JS 40", app.Query("SELECT NAMECUST || '|' || NAMECTAC || '|' || TEXTPHON1 || '|' || IDGRP || '|' || " +
+                    "CODETERM || '|' || CODETAXGRP || '|' || (SELECT group_concat(Code || ' ' || Pct) FROM CustSalespersons s WHERE s.IDCUST = c.IDCUST) FROM Customers c WHERE IDCUST = 'C2000'"));
                 Assert.Contains("[0] C2000 | Lakeside Foods | 416-555-0200", app.Do("toolbar up", "type Customer_Name lakeside", "tap Search"));
             }
         }
@@ -133,6 +136,20 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("TelephoneTxt: \"416-555-0999\" [disabled]", app.Do("tap SaveButton"));
                 // The contact shown is the one searched, so saving keeps it.
                 Assert.Equal("416-555-0999|Mary Jones", app.Query("SELECT TEXTPHON1 || '|' || NAMECTAC FROM Customers WHERE IDCUST = 'C1100'"));
+            }
+        }
+
+        [Fact]
+        public void TabletSaleDetailShowsAndKeepsTheContactAndFormatsTheBalance()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("ADMIN"))
+            {
+                app.Start(tablet: true);
+                var screen = app.Do("tap salesButton", "type Cust_ID C1200", "tap SearchButton", "item Customer_List 0", "tap OK", "tap CustomerInfoStack_tablet");
+                Assert.Contains("ContactTxt: \"Tom Brown\"", screen);
+                Assert.Contains("Label: \"Outstanding AR balance\"\n  Label: \"565.00\"", app.Do("tap CreditStatusTab"));
+                app.Do("tap CustomerInfoTab", "tap EditButton", "type Address2Txt Unit 4", "tap SaveButton");
+                Assert.Equal("Unit 4|Tom Brown", app.Query("SELECT TEXTSTRE2 || '|' || NAMECTAC FROM Customers WHERE IDCUST = 'C1200'"));
             }
         }
     }
