@@ -656,11 +656,16 @@ namespace SalesAnywhere.Service1StandIn
 
         #region Stock
         // Item lines of the O/E documents in stocking units, with their chain (the order a shipment or invoice belongs to).
+        // A kit line stands for its kit's components (kit number of the line, else the kit item's default): component quantity in its unit × kit quantity.
         const string LinesSql = "WITH ln AS (SELECT i.ITEMNO, i.StockUnit, l.LOCATION, d.DocType, d.DocNo, d.CUSTOMER, d.BILNAME, d.DOCDATE, d.EXPDATE, " +
             "COALESCE(NULLIF(d.ORDNUMBER, ''), d.DocNo) AS chain, IFNULL(d.COMPLETED, 0) AS done, IFNULL(d.ONHOLD, 0) AS hold, " +
-            "IFNULL(l.QTY, 0) * IFNULL(NULLIF(l.CONVFACTOR, 0), 1) AS qty, IFNULL(l.QTYSHIPPED, 0) * IFNULL(NULLIF(l.CONVFACTOR, 0), 1) AS shipped " +
+            "IFNULL(l.QTY, 0) * IFNULL(NULLIF(l.CONVFACTOR, 0), 1) * IFNULL(k.CompQty * IFNULL(NULLIF(u.CONVFACTOR, 0), 1), 1) AS qty, " +
+            "IFNULL(l.QTYSHIPPED, 0) * IFNULL(NULLIF(l.CONVFACTOR, 0), 1) * IFNULL(k.CompQty * IFNULL(NULLIF(u.CONVFACTOR, 0), 1), 1) AS shipped " +
             "FROM OELines l JOIN OEDocs d ON d.cmpName = l.cmpName AND d.DocNo = l.DocNo " +
-            "JOIN Items i ON i.cmpName = l.cmpName AND (i.ITEMNO = l.ITEMNO OR i.FMTITEMNO = l.ITEMNO) " +
+            "LEFT JOIN Items t ON t.cmpName = l.cmpName AND t.IsKit = 1 AND (t.ITEMNO = l.ITEMNO OR t.FMTITEMNO = l.ITEMNO) " +
+            "LEFT JOIN Kits k ON k.cmpName = t.cmpName AND k.ITEMNO = t.ITEMNO AND k.KittingNo = IFNULL(NULLIF(l.KITTINGNO, ''), t.DefaultKitNo) " +
+            "LEFT JOIN ItemUoms u ON u.cmpName = k.cmpName AND u.ITEMNO = k.Component AND u.UOM = k.CompUom " +
+            "JOIN Items i ON i.cmpName = l.cmpName AND (k.Component IS NULL AND (i.ITEMNO = l.ITEMNO OR i.FMTITEMNO = l.ITEMNO) OR i.ITEMNO = k.Component) " +
             "WHERE l.cmpName = @p0 AND IFNULL(l.ITEMTYPE, 1) = 1 AND i.IsStockItem = 1) ";
 
         // ItemLoc holds the figures before the documents: a chain has moved out the most that its order (shipped),
@@ -674,7 +679,7 @@ namespace SalesAnywhere.Service1StandIn
             "IFNULL(s.QtySalOrdr, 0) + IFNULL(p.so, 0) AS so, IFNULL(s.QtyCommit, 0) + IFNULL(p.cm, 0) AS cm FROM Items i JOIN Locations k ON k.cmpName = i.cmpName " +
             "LEFT JOIN ItemLoc s ON s.cmpName = i.cmpName AND s.ITEMNO = i.ITEMNO AND s.LOCATION = k.LOCATION " +
             "LEFT JOIN moved m ON m.ITEMNO = i.ITEMNO AND m.LOCATION = k.LOCATION LEFT JOIN pend p ON p.ITEMNO = i.ITEMNO AND p.LOCATION = k.LOCATION " +
-            "WHERE i.cmpName = @p0 AND i.IsStockItem = 1 AND (s.ITEMNO IS NOT NULL OR m.ITEMNO IS NOT NULL OR p.ITEMNO IS NOT NULL)) " +
+            "WHERE i.cmpName = @p0) " +
             "SELECT FMTITEMNO, ItemDesc AS [DESC], LOCATION AS Location, CAST(onhand - cm AS REAL) AS QtytAvailableToShip, CAST(onhand AS REAL) AS QtyOnHand, " +
             "CAST(onpo AS REAL) AS QtyOnOrder, CAST(so AS REAL) AS QTYSALORDR, CAST(cm AS REAL) AS QTYCOMMIT FROM st WHERE ";
 

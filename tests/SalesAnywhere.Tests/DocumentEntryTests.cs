@@ -90,6 +90,20 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void ServiceItemIsInvoicedAfterTheNegativeStockWarnings()
+        {
+            using (var app = Admin(orderAndShip: true))
+            {
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 2", "toolbar addItemButton", "tap SearchButton", "tap S9-100");
+                Assert.Contains(string.Format(StringResources.warn_ShipItemWithNoQtyBelowZero, "S9-100"), app.Do("tap MutiSelectButton"));
+                Assert.Contains(StringResources.warn_followingItemWillbeNegative, app.Do("answer OK", "tap PostButton", "answer " + StringResources.prompt_confirm));
+                Assert.Contains(Posted("INV0001002"), app.Do("answer OK"));
+                Assert.Equal("S9100|1|85", app.Query("SELECT ITEMNO||'|'||QTY||'|'||AMOUNT FROM OELines WHERE DocNo = 'INV0001002'"));
+            }
+        }
+
+        [Fact]
         public void PostedOrderIsViewedSharedAndPrintedOverBluetooth()
         {
             using (var app = Admin())

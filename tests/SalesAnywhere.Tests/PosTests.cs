@@ -67,14 +67,16 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("Label AllQoH: \"148\"", screen);
                 Assert.Contains("[1] WH2 | 30 | 30", app.Do("tap LocationLabel"));
                 Assert.Contains("[0] 04/15/2025 | WH1 | 50 | PO0000101 | 02/20/2025 | V100 | Acme Tool Supply", app.Do("tap Done", "tap CurQtyPurchaseOrderDrillDownButton"));
-                app.Do("back", "type InputQty 2", "tap OKButton", "tap PostButton", "answer Confirm", "answer OK", "tap btnClose", "answer Yes", "tap Done");
-                screen = app.Do("tap SearchButton", "item Item_Listview 0");
-                Assert.Contains("Label CurrentQtySalesOrder: \"2\"", screen);
-                Assert.Contains("Label AllQtyAvailable: \"146\"", screen);
-                Assert.Contains("| WH1 | 2 | ORD0001002 |", app.Do("tap AllQtyCommittedDrillDownButton"));
+                // the order's kit K4-100 holds one A1-100 too
+                app.Do("back", "type InputQty 2", "tap OKButton", "type ItemNo K4-100", "tap SearchButton", "type InputQty 1", "tap OKButton",
+                    "tap PostButton", "answer Confirm", "answer OK", "tap btnClose", "answer Yes", "tap Done");
+                screen = app.Do("type ItemNo A1-100", "tap SearchButton", "item Item_Listview 0");
+                Assert.Contains("Label CurrentQtySalesOrder: \"3\"", screen);
+                Assert.Contains("Label AllQtyAvailable: \"145\"", screen);
+                Assert.Contains("| WH1 | 3 | ORD0001002 |", app.Do("tap AllQtyCommittedDrillDownButton"));
                 screen = app.Do("back", "tap Detail");
                 Assert.Contains("Page: ItemDetailPage \"A1-100\"", screen);
-                Assert.Contains("[0] WH1 | Qty on Hand | 118 | Qty on Sales Order | 2 |", screen);
+                Assert.Contains("[0] WH1 | Qty on Hand | 118 | Qty on Sales Order | 3 |", screen);
             }
         }
 
@@ -144,6 +146,20 @@ namespace SalesAnywhere.Tests
                 var screen = app.Do("tap OK");
                 Assert.Contains("Label ActionLabel: \"Action • Quotation\"", screen);
                 Assert.Contains("Popups: (none)", screen);
+            }
+        }
+
+        [Fact]
+        public void ServiceItemIsInvoicedAfterTheNegativeStockWarnings()
+        {
+            using (var app = Pos())
+            {
+                app.Start(tablet: true);
+                app.Do("tap posButton", "toolbar addItemButton", "tap InvoiceCheckbox", "tap OK", "type ItemNo S9-100", "tap SearchButton", "type InputQty 1");
+                Assert.Contains("[0] S9-100 | Installation service | Comment | 1 | HR | 85.00 | HR | 85.00", app.Do("tap OKButton"));
+                Assert.Contains(StringResources.warn_followingItemWillbeNegative, app.Do("tap PostButton", "answer Confirm"));
+                Assert.Contains("Document INV0001002 was posted.", app.Do("answer OK"));
+                Assert.Equal("S9100|1|85", app.Query("SELECT ITEMNO||'|'||QTY||'|'||AMOUNT FROM OELines WHERE DocNo = 'INV0001002'"));
             }
         }
 
