@@ -426,7 +426,7 @@ namespace SalesAnywhere.Service1StandIn
                 { "cmpName", cmp }, { "IDINVC", no }, { "IDCUST", cust.S("IDCUST") }, { "DocType", type }, { "SourceDoc", source },
                 { "BatchNo", Convert.ToInt32(db.Scalar("SELECT IFNULL(MAX(BatchNo), 0) + 1 FROM ARDocs WHERE cmpName = @p0", cmp)) },
                 { "DocDate", TodayText }, { "DueDate", DateTime.Now.AddDays(days.Success ? int.Parse(days.Value) : 0).ToString("yyyyMMdd") },
-                { "CURRENCY", cust.S("CODECURN") }, { "AMTNOTAX", net }, { "TAX", tax }, { "TOTAL", net + tax }, { "BALANCE", balance }, { "TRANUSER", Trim(user) }
+                { "CURRENCY", cust.S("CODECURN") }, { "AMTNOTAX", net }, { "TAX", tax }, { "TOTAL", net + tax }, { "BALANCE", Math.Round(balance, Decimals(cmp, cust.S("CODECURN"))) }, { "TRANUSER", Trim(user) }
             };
             Insert("ARDocs", rec);
             return rec;
@@ -876,7 +876,7 @@ namespace SalesAnywhere.Service1StandIn
             }
             string no = NextNo(cmp, "RECEIPT");
             int batch = AddPayment(cmp, no, ar.S("IDINVC"), custNo, paym.S("PaymCode"), checkReceipt, amount, custCurrency, user, oearFlag == 4 ? "AR" : "OE", ar.S("IDINVC"));
-            db.Exec("UPDATE ARDocs SET BALANCE = BALANCE - @p2 WHERE cmpName = @p0 AND IDINVC = @p1", cmp, ar.S("IDINVC"), (double)amount);
+            db.Exec("UPDATE ARDocs SET BALANCE = ROUND(BALANCE - @p2, @p3) WHERE cmpName = @p0 AND IDINVC = @p1", cmp, ar.S("IDINVC"), (double)amount, Decimals(cmp, ar.S("CURRENCY")));
             var result = Shape("PostReceipt", "rcpBatchNo:i,rcpDocNo,ErrorMsg,rcpIDRMIT");
             AddRow(result, batch, no, "", string.IsNullOrEmpty(checkReceipt) ? no : checkReceipt);
             return result;

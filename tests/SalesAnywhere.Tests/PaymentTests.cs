@@ -26,6 +26,9 @@ namespace SalesAnywhere.Tests
                 var screen = app.Do(OEInvoicePayment);
                 Assert.Contains("lbl_Balance: \"39.48\"", screen);
                 Assert.Contains("| RCP0001002 | CHECK |", screen);
+                // the rest pays it off: the balance is 0, not a rounding remainder
+                app.Do("type AmountEntry 39.48", "type CheckReceipt CHQ-10", "tap PostButton", "answer " + StringResources.prompt_confirm);
+                Assert.Equal(0.0, System.Convert.ToDouble(app.Query("SELECT BALANCE FROM ARDocs WHERE IDINVC = 'INV0001001'")));
             }
         }
 
