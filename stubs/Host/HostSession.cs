@@ -301,6 +301,12 @@ namespace SalesAnywhere.Host
                     .Select(p => new Point(double.Parse(p[0], CultureInfo.InvariantCulture), double.Parse(p[1], CultureInfo.InvariantCulture))).ToArray());
                 return null;
             }
+            if (e is Slider slider)
+            {
+                if (!slider.IsEnabled) throw new CommandError("disabled: " + Who(e));
+                slider.Value = double.Parse(text, CultureInfo.InvariantCulture);
+                return null;
+            }
             if (!(e is InputView input)) throw new CommandError("not a text field: " + Who(e));
             if (!input.IsEnabled || input.IsReadOnly) throw new CommandError("read-only: " + Who(e));
             if (input.MaxLength >= 0 && text.Length > input.MaxLength) text = text.Substring(0, input.MaxLength);

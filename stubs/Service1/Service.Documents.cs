@@ -1555,7 +1555,7 @@ namespace SalesAnywhere.Service1StandIn
             "OffICOPT (LSORTBY INTEGER, LFIRST INTEGER, SSORTBY INTEGER, SFIRST INTEGER, LALCQTYORD INTEGER, SALCQTYORD INTEGER, CheckIfLot INTEGER)",
             "INSERT INTO OffICOPT VALUES (0, 0, 0, 0, 0, 0, 0)",
             "OffYWOPT (DEFPRICE TEXT)",
-            "INSERT INTO OffYWOPT SELECT MIN(PRICLIST) FROM src.PriceLists WHERE cmpName = @cmp",
+            "INSERT INTO OffYWOPT SELECT DEFPRICE FROM src.Companies WHERE LTDNAME = @cmp",
             "OffYWHIST (DOCNUM TEXT, TRANUSER TEXT)",
             "INSERT INTO OffYWHIST SELECT DocNo, TRANUSER FROM src.OEDocs WHERE cmpName = @cmp",
             "OffOEORDH (ORDUNIQ INTEGER PRIMARY KEY, ORDNUMBER TEXT, CUSTOMER TEXT, INVNETNOTX REAL, INVNETWTX REAL, INVETAXTOT REAL, ORDDATE INTEGER, INVDISCPER REAL, INVDISCAMT REAL, INVSUBTOT REAL, IDISONMISC INTEGER DEFAULT 0, DISAMTOVER INTEGER DEFAULT 0, BILNAME TEXT, SHIPTO TEXT, SHPNAME TEXT, LASTINVNUM TEXT, LASTSHINUM TEXT, AUDTDATE INTEGER, AUDTTIME INTEGER, LOCATION TEXT, TYPE INTEGER, ONHOLD INTEGER, COMPLETE INTEGER, SHPADDR1 TEXT, SHPADDR2 TEXT, SHPADDR3 TEXT, SHPADDR4 TEXT, SHPCITY TEXT, SHPSTATE TEXT, SHPZIP TEXT, SHPCOUNTRY TEXT, COMMENT TEXT, SHPEMAIL TEXT, EXPDATE TEXT, REFERENCE TEXT, PONUMBER TEXT, ORSOURCURR TEXT, ORDTOTAL REAL, SHIPVIA TEXT, SHPCONTACT TEXT, SALESPER1 TEXT, SALESPER2 TEXT, SALESPER3 TEXT, SALESPER4 TEXT, SALESPER5 TEXT, SALES1NAME TEXT, SALES2NAME TEXT, SALES3NAME TEXT, SALES4NAME TEXT, SALES5NAME TEXT, SALESPLT1 REAL, SALESPLT2 REAL DEFAULT 0, SALESPLT3 REAL DEFAULT 0, SALESPLT4 REAL DEFAULT 0, SALESPLT5 REAL DEFAULT 0, SHPPHONE TEXT, SHPFAX TEXT, SHPPHONEC TEXT, SHPFAXC TEXT, SHPEMAILC TEXT, Posted INTEGER)",
@@ -1621,10 +1621,11 @@ namespace SalesAnywhere.Service1StandIn
             "OEPriceInfo (puom TEXT, unitPrice REAL, amount REAL, locInStock TEXT, discount TEXT, convertFactor REAL, pricing INTEGER, uomUnitPrice REAL, priceDecimals INTEGER, priceList TEXT, basePrice REAL, dPLbasePrice REAL, dPLUOM TEXT, uom TEXT)",
             "Offitemprice (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, customerId TEXT, itemNo TEXT, currency TEXT, priceList TEXT, pxdate INTEGER, location TEXT, uom TEXT, qty REAL, discount TEXT, stockUnit TEXT, priceBase INTEGER, unitprice REAL, pxuom TEXT, DEFBUNIT TEXT, priceDecs INTEGER, baseprice REAL, taxStatus TEXT, dPLbasePrice REAL, dPLUOM TEXT)" };
 
-        // One price row per day of the period (pxdate = that day's ticks, as sqlite-net stores DateTime), customer, item unit and location.
+        // One price row per day of the period (pxdate = that day's ticks, as sqlite-net stores DateTime), customer, item unit and location,
+        // of the customer's list and of the company's default list (the app's fallback, OffYWOPT.DEFPRICE).
         const string BundlePrices = "INSERT INTO Offitemprice (customerId, itemNo, currency, priceList, pxdate, location, uom, qty, discount, stockUnit, priceBase, unitprice, pxuom, DEFBUNIT, priceDecs, baseprice, taxStatus, dPLbasePrice, dPLUOM) " +
             "SELECT c.IDCUST, p.ITEMNO, p.CURRENCY, p.PRICLIST, @day, l.LOCATION, p.UOM, 0, '0', i.StockUnit, 1, p.UNITPRICE, p.UOM, i.DefaultUOM, 2, p.UNITPRICE, CAST(c.TAXSTTS1 AS TEXT), p.UNITPRICE, p.UOM " +
-            "FROM src.Customers c JOIN src.ItemPrices p ON p.cmpName = c.cmpName AND p.PRICLIST = c.PRICLIST AND p.CURRENCY = c.CODECURN " +
+            "FROM src.Customers c JOIN src.Companies o ON o.LTDNAME = c.cmpName JOIN src.ItemPrices p ON p.cmpName = c.cmpName AND p.PRICLIST IN (c.PRICLIST, o.DEFPRICE) AND p.CURRENCY = c.CODECURN " +
             "JOIN src.Items i ON i.cmpName = p.cmpName AND i.ITEMNO = p.ITEMNO JOIN src.ItemLoc l ON l.cmpName = p.cmpName AND l.ITEMNO = p.ITEMNO WHERE c.cmpName = @cmp";
 
         /// <summary>

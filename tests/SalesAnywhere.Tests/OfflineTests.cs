@@ -28,12 +28,13 @@ namespace SalesAnywhere.Tests
             using (var app = OfflineUser())
             {
                 app.Start();
-                app.Do("tap offlineData", "tap requestButton");
+                app.Do("tap offlineData", "type dateLength 3", "tap requestButton");
                 Assert.Contains("\"Offline database status: 100\"", app.Do("tap checkButton"));
                 var screen = app.Do("answer OK", "tap downloadButton");
                 Assert.Contains("OfflineReady: \"" + StringResources.lbl_OfflineDBisReady + "\"", screen);
                 Assert.Equal(1L, app.Query("SELECT COUNT(*) FROM OfflineRequests WHERE Downloaded = 1 AND userId = 'ADMIN'"));
                 Assert.Equal(app.Query("SELECT COUNT(*) FROM Customers WHERE cmpName = 'SAMINC'"), Local(app, "SAMINC-ADMIN.db", "SELECT COUNT(*) FROM OfflineCustomer"));
+                Assert.Equal(3L, Local(app, "SAMINC-ADMIN.db", "SELECT COUNT(DISTINCT pxdate) FROM Offitemprice"));
 
                 screen = app.Do("back", "toggle switch1");
                 Assert.Contains("Switch switch1: on", screen);
@@ -45,6 +46,9 @@ namespace SalesAnywhere.Tests
                 screen = app.Do("tap salesButton");
                 Assert.Contains("C1100 | Northwind Traders", screen);
                 Assert.DoesNotContain("C9999", screen);
+                // A1-200 is not on Blue Lake's list WHS: it is priced from the company's default list STD
+                screen = app.Do("item Customer_List C1200", "toolbar addItemButton", "tap SearchButton", "tap A1-200", "tap MutiSelectButton");
+                Assert.Contains("A1-200 | Screwdriver set | 1 | EA | 39.50 | EA | 39.50", screen);
             }
         }
 
