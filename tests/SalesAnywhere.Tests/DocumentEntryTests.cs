@@ -68,7 +68,9 @@ namespace SalesAnywhere.Tests
                 Assert.Contains(StringResources.err_lotNotMatch, app.Do("tap PostButton"));
                 Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE DocNo LIKE 'SHI%' AND DocNo > 'SHI0001001'"));
                 app.Do("answer OK", "back", "answer " + StringResources.prompt_yes);
-                app.Do("item SaleItemList_phone 0", "tab 1", "tap SelectLot", "tap btn_AutoAssign", "tap btn_Add", "tab 0", "tap OKButton", "tap PostButton");
+                var screen = app.Do("item SaleItemList_phone 0", "tab 1", "tap SelectLot", "tap btn_AutoAssign", "tap btn_Add", "tap Save_Button");
+                Assert.Contains("CustomerItem > Lot_Serial_TabbedPage\nModal: (none)\nPopups: (none)\nPage: EditItem", screen);
+                app.Do("tap OKButton", "tap PostButton");
                 Assert.Contains(Posted("SHI0001002"), app.Do("answer " + StringResources.prompt_confirm));
                 Assert.Equal("LOT-0001|1", app.Query("SELECT Number||'|'||Qty FROM OELotSerials WHERE DocNo = 'SHI0001002' AND Kind = 'L'"));
             }

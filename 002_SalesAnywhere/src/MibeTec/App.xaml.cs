@@ -3,6 +3,7 @@ using SalesAnywhere.Interface;
 using SalesAnywhere.Model.Functional;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using static SalesAnywhere.Model.Functional.PropertyHelper;
@@ -49,6 +50,15 @@ namespace SalesAnywhere
             {
                 MainPage = new NavigationPage(new Views.Login_Page());
             }
+        }
+        /// <summary>
+        /// Shows the edit page of the line (item, at index in saleItemCollection): the EditItem tab of the
+        /// line's page on top of the navigation stack, as SerialPage finds its EditItem.
+        /// </summary>
+        public void GotoEditPage(Model.Class.SaleItem item, int index)
+        {
+            var linePage = (TabbedPage)MainPage.Navigation.NavigationStack[MainPage.Navigation.NavigationStack.Count - 1];
+            linePage.CurrentPage = linePage.Children.Where(a => a is Views.OE.EditItem).First();
         }
         // Change Localization
         const string keyLanguage = "language";

@@ -128,6 +128,10 @@ namespace SalesAnywhere.Model.Class
         /// </summary>
         public bool isOwnLot { get; set; }
 
+        // The item and location the server listed the lot for (WS.CheckLotList).
+        public string itemno { get; set; }
+        public string location { get; set; }
+
         public LotItem()
         { }
 

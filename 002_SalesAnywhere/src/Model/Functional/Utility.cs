@@ -68,6 +68,8 @@ namespace SalesAnywhere.Model.Functional
         public static Dictionary<string, Dictionary<string, List<string>>> serialCacheAssignedDictionary = new Dictionary<string, Dictionary<string, List<string>>>();
         static Dictionary<string, Dictionary<string, List<LotItem>>> lotCacheOriginDictionary = new Dictionary<string, Dictionary<string, List<LotItem>>>();
         public static Dictionary<string, Dictionary<string, List<LotItem>>> lotCacheAssignedDictionary = new Dictionary<string, Dictionary<string, List<LotItem>>>();
+        // Server lots that LotPage's restore found valid, each with its item and location.
+        public static List<LotItem> lotInfoWebCache = new List<LotItem>();
 
         //cache for stock information that related with item
         public static Dictionary<string, List<StockInfo>> StockInfoDict = new Dictionary<string, List<StockInfo>>();
@@ -80,6 +82,7 @@ namespace SalesAnywhere.Model.Functional
 
         public static SaleItem temp_selectedItem { get; set; }
         public static int temp_selectedItemIndex { get; set; }
+        public static App App { get { return (App)Application.Current; } }
 
         public static bool AdjustedIsHttps { get; set; }
         public static Promotion LastPromotion { get; set; }
@@ -365,6 +368,8 @@ namespace SalesAnywhere.Model.Functional
                     item.quantity = 0;
                     item.lot = templot.lot;
                     item.qtyAvail = templot.quantity;
+                    item.itemno = itemNo;
+                    item.location = location;
                     item.StockDate = templot.StockDate;
                     item.ExpireDate = templot.ExpireDate;
                     tmpLotListWeb.Add(item);
@@ -407,6 +412,15 @@ namespace SalesAnywhere.Model.Functional
             }
 
             return DisplayLotList;
+        }
+
+        /// <summary>
+        /// The entries of lotInfoWebCache for the lot of the item at the location; item and location
+        /// are matched case-insensitively after trimming.
+        /// </summary>
+        public static List<LotItem> IsLotValid(string itemNo, string location, string lot)
+        {
+            return lotInfoWebCache.Where(x => x.lot == lot && x.itemno.ToUpper().Trim() == itemNo.ToUpper().Trim() && x.location.ToUpper().Trim() == location.ToUpper().Trim()).ToList();
         }
 
         public static List<SerialItem> CheckSerialVaildList(string itemNo, string location, List<SerialItem> SerialListWeb, SaleItem CurrentLineItem)

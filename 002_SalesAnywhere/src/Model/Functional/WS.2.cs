@@ -939,6 +939,8 @@ namespace SalesAnywhere.Model.Functional
                 {
                     var lotNum = new LotItem();
                     lotNum.lot = row["LotNo"].ToString();
+                    lotNum.itemno = strItemCode;
+                    lotNum.location = Location;
                     // ExpireDate follows the same rule as the other dates: "0" becomes MinValue,
                     // and anything else must match SageDateFormat.
                     lotNum.ExpireDate = row["ExpireDate"].ToString() == "0" ? DateTime.MinValue : DateTime.ParseExact(row["ExpireDate"].ToString(), SageDateFormat, CultureInfo.InvariantCulture);

@@ -422,7 +422,7 @@ namespace SalesAnywhere.Views.OE
             if (editItemPage.Count() > 0)
                 await Navigation.PopAsync();
             else
-                await Navigation.PushAsync(new Lot_Serial_TabbedPage());
+                Utility.App.GotoEditPage(Utility.temp_selectedItem,Utility.temp_selectedItemIndex);
 
 
         }
@@ -675,12 +675,25 @@ namespace SalesAnywhere.Views.OE
                     }
 
                     var temp = new LotItem();
+                    var current = Utility.IsLotValid(Utility.temp_selectedItem.itemNo, Utility.temp_selectedItem.location, lotInfo.lot);
+
                     var lotInfoFromWeb = await WS.CheckLotList(Utility.temp_selectedItem.itemNo, Utility.temp_selectedItem.location, WS.currentCompanyName,WS.currentDBID);
 
                     var lotInfoFromWebValid = Utility.CheckLotVaildList(Utility.temp_selectedItem.itemNo, Utility.temp_selectedItem.location, lotInfoFromWeb, Utility.temp_selectedItem);
 
-                    // The lot is still valid when the server still lists it for this item and location.
-                    var current = lotInfoFromWebValid.Where(x => x.lot == lotInfo.lot).ToList();
+                    // Seeds lotInfoWebCache with the item's first valid server lot when the cache
+                    // has no valid entry for this lot, item and location. Item and location are
+                    // matched case-insensitively after trimming.
+                    List<LotItem> ExistingLotInfos = Utility.lotInfoWebCache.Where(x => x.lot == lotInfo.lot
+                        && x.itemno.ToUpper().Trim() == Utility.temp_selectedItem.itemNo.ToUpper().Trim()
+                        && x.location.ToUpper().Trim() == Utility.temp_selectedItem.location.ToUpper().Trim()).ToList();
+
+                    var lotInfoFromWebOrigin = Utility.CheckLotVaildList(Utility.temp_selectedItem.itemNo, Utility.temp_selectedItem.location,ExistingLotInfos, Utility.temp_selectedItem);
+
+                    if(lotInfoFromWebOrigin.Count == 0 && lotInfoFromWebValid.Count > 0)
+                    {
+                        Utility.lotInfoWebCache.Add(lotInfoFromWebValid.First());
+                    }
 
 
                     temp.lot = lotInfo.lot;
