@@ -402,8 +402,7 @@ namespace SalesAnywhere.Model.Functional
             OfflineCustomer offcustomer = ocustdb.Table<OfflineCustomer>().Where(x => x.customerId == custNo).FirstOrDefault();
             ocustdb.Close();
 
-            // Unlike NewOEPrepayment, this opens Pending before CreateTables, so the table must
-            // already exist when no header is present.
+            // CreateTables runs before Pending is opened, so the lookup works on a fresh database.
             Pending.CreateTables(Pending.dbpath());
             var db = new SQLite.SQLiteConnection(Pending.dbpath(), true);
             Pending unPostPendingData = db.Table<Pending>().Where(x => x.DocNo == docNo).FirstOrDefault();

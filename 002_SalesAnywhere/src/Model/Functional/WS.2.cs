@@ -906,9 +906,6 @@ namespace SalesAnywhere.Model.Functional
         }
 
         /// <summary>
-        /// Reads the lots available for an item at a location, from the server or offline data.
-        /// </summary>
-        /// <summary>
         /// The lots the line can restore to: the lots of the item at the location.
         /// </summary>
         public async static Task<List<LotItem>> RetrieveLotItems(string quantity, string location, string itemNo, string cmpName, string dbName)
@@ -916,6 +913,9 @@ namespace SalesAnywhere.Model.Functional
             return await CheckLotList(itemNo, location, cmpName, dbName);
         }
 
+        /// <summary>
+        /// Reads the lots available for an item at a location, from the server or offline data.
+        /// </summary>
         public async static Task<List<LotItem>> CheckLotList(String strItemCode, String Location, String cmpName, String dbName)
         {
 

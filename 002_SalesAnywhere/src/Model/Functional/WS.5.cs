@@ -386,10 +386,10 @@ namespace SalesAnywhere.Model.Functional
                 pending_deleted_item_value.Add(item.hasSerial ? "1" : "0");//10
                 pending_deleted_item_value.Add(item.convertFactor.ToString());//11
                 pending_deleted_item_value.Add(item.lineNo);//12
-                pending_deleted_item_value.Add(item.detailNo);
-                pending_deleted_item_value.Add(item.ordUniq);//13
-                pending_deleted_item_value.Add(item.discount);//14
-                pending_deleted_item_value.Add(item.comment);//15
+                pending_deleted_item_value.Add(item.detailNo);//13
+                pending_deleted_item_value.Add(item.ordUniq);//14
+                pending_deleted_item_value.Add(item.discount);//15
+                pending_deleted_item_value.Add(item.comment);//16
                 pending_deleted_item_value.Add(item.itemType);
                 pending_deleted_item_value.AddRange(new[] { item.lineExpectedShipDate.ToString(SageDateFormat), item.lineShipVia, item.quantityCommit.ToString(), item.LinePriceList, item.lineDisAmtOver ? "1" : "0", item.KittingNo });
                 DataTableHelper.AddRowToTable(ItemInfo, PostConfig.docInq_itemCols, PostConfig.docInq_itemTypes, pending_deleted_item_value);
@@ -503,10 +503,10 @@ namespace SalesAnywhere.Model.Functional
                 pending_deleted_item_value.Add(item.hasSerial ? "1" : "0");// 10
                 pending_deleted_item_value.Add(item.convertFactor.ToString());// 11
                 pending_deleted_item_value.Add(item.lineNo);// 12
-                pending_deleted_item_value.Add(item.detailNo);
-                pending_deleted_item_value.Add(item.ordUniq);// 13
-                pending_deleted_item_value.Add(item.discount);// 14
-                pending_deleted_item_value.Add(item.comment);// 15
+                pending_deleted_item_value.Add(item.detailNo);// 13
+                pending_deleted_item_value.Add(item.ordUniq);// 14
+                pending_deleted_item_value.Add(item.discount);// 15
+                pending_deleted_item_value.Add(item.comment);// 16
                 pending_deleted_item_value.Add(item.itemType);
                 pending_deleted_item_value.AddRange(new[] { item.lineExpectedShipDate.ToString(SageDateFormat), item.lineShipVia, item.quantityCommit.ToString(), item.LinePriceList, item.lineDisAmtOver ? "1" : "0", item.KittingNo });
                 DataTableHelper.AddRowToTable(ItemInfo, PostConfig.docInq_itemCols, PostConfig.docInq_itemTypes, pending_deleted_item_value);

@@ -160,7 +160,7 @@ namespace SalesAnywhere.Views.OE
 									foreach (Tuple<string, decimal> componentFail in componentNotEnoughStock)
 									{
 										// The shortage figure carries the unit of the parent kit
-										// item's default stocking UOM, looked up in the
+										// item's pricing UOM (puom), looked up in the
 										// component's unit list.
 										msg = msg + Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(c => c.itemNo == componentFail.Item1).First().uomListConv.Where(u => u.unit == WS.OEItems.Where(i => i.itemNo == Utility.temp_selectedItem.itemNo).First().puom).First().unit, componentFail.Item1);
 									}

@@ -388,7 +388,7 @@ namespace SalesAnywhere.Views.OE
                             }
                         }
 
-                        //issue where kitting item displays qty on left creates problems after commit. need to exclude
+                        // The kitting items among them get their kits loaded, unless already in tempKittingItems.
                         var allowPendingItems = needAdditems.Where(x => x.AnItem.IsKittingItem).ToList(); ;
                         foreach (var pendingGetKit in allowPendingItems)
                         {

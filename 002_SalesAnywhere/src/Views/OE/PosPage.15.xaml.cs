@@ -66,8 +66,8 @@ namespace SalesAnywhere.Views.OE
                         }
                         if (!GetofflineOrOnlineData.getoffline())
                         {
-                            // Only an edited sale or a Transaction document is recalculated. Any
-                            // other unedited document keeps its stored tax.
+                            // Only an edited sale or a new document (DocType.Unkonw) is
+                            // recalculated. Any other unedited document keeps its stored tax.
                             if (Sale.hasEdit || Sale.currentDocType == Sale.DocType.Unkonw)
                             {
                                 // Values are matched to PostConfig.oeHeadersCols and
@@ -197,8 +197,8 @@ namespace SalesAnywhere.Views.OE
             var success = true;
             try
             {
-                // Transaction documents refresh the customer without recalculation. Every other
-                // type recalculates.
+                // A new document (DocType.Unkonw) refreshes the customer without recalculation.
+                // Every other type recalculates.
                 bool needCalculation = Sale.currentDocType != Sale.DocType.Unkonw;
                 await RefreshCustomer(needCalculation);
                 ReloadLeftPane();

@@ -158,8 +158,8 @@ namespace SalesAnywhere.Views.OE
                                 }
 
 
-                                // Stock check for a plain item: available quantity at the item's
-                                // default warehouse must cover one unit of the chosen UOM (its
+                                // Stock check for a plain item: available quantity at the OE
+                                // default location must cover one unit of the chosen UOM (its
                                 // conversion rate) plus what the document already holds for this
                                 // item. Example: convertRate 12, 5 already on the document,
                                 // available 16 gives 16 < 17, so the warning or error shows.
@@ -228,8 +228,8 @@ namespace SalesAnywhere.Views.OE
                                             availStockInfo = Utility.GetStockInfo(component.ItemNo);
                                         }
 
-                                        // Component stock is read at the kit item's default
-                                        // warehouse, not the component's.
+                                        // Component stock is read at the kit line's location,
+                                        // not the component's.
                                         decimal availQty = Decimal.Parse(availStockInfo.Where(x => x.location == tempItem.location).FirstOrDefault().available_quantity);
                                         // A component needs its kit quantity times its own UOM
                                         // rate times the kit's UOM rate, and then the quantity the
