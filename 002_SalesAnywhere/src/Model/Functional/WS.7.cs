@@ -314,155 +314,221 @@ namespace SalesAnywhere.Model.Functional
         /// </summary>
         public static async Task<InvoiceInfo> GetCusAndOECommentInvoiceInfoWithTRANTP(string invNo, int trantp, string ShipOrInvNum, bool isEdit, string cmpName, string DBID)
         {
-            var tbl = await GetofflineOrOnlineData.GetCusAndOECommentInvoiceInfoWithTRANTP(invNo, trantp, ShipOrInvNum, isEdit, cmpName, DBID);
-            if (tbl == null || tbl.Rows.Count == 0)
-                return null;
-
-            DataRow h = tbl.Rows[0];
-            string Text(DataRow r, string col) => tbl.Columns.Contains(col) ? r[col].ToString().Trim() : string.Empty;
-            double Number(DataRow r, string col) { double.TryParse(Text(r, col), out double v); return v; }
-            bool Flag(DataRow r, string col) => Text(r, col) == "1" || Text(r, col).ToLower() == "true";
-            DateTime Date(DataRow r, string col) => DateTime.TryParseExact(Text(r, col), SageDateFormat, null, System.Globalization.DateTimeStyles.None, out DateTime d) ? d : DateTime.Today;
-
-            var info = new InvoiceInfo
+            InvoiceInfo resultInfo = null;
+            try
             {
-                type = trantp,
-                orderNo = invNo,
-                invoiceNo = trantp == (int)TranTypeCode.OE_ORDER || trantp == 3 ? invNo : ShipOrInvNum,
-                shipNo = Text(h, "ShipNo"),
-                customerNo = Text(h, "CustNo"),
-                customerName = Text(h, "CustName"),
-                customerAddress1 = Text(h, "CustAddr1"),
-                customerAddress2 = Text(h, "CustAddr2"),
-                customerAddress3 = Text(h, "CustAddr3"),
-                customerAddress4 = Text(h, "CustAddr4"),
-                contactName = Text(h, "ContactName"),
-                telephone = Text(h, "Telephone"),
-                currency = Text(h, "Currency"),
-                decimals = Text(h, "Decimals"),
-                netTotal = Number(h, "INVNETNOTX"),
-                total = Number(h, "INVNETWTX"),
-                taxTotal = Number(h, "Taxtotal"),
-                netTotalAll = Number(h, "NETNOTXTotal"),
-                taxTotalAll = Number(h, "ETAXTOTTotal"),
-                totalAll = Number(h, "NETWTXTotal"),
-                postFlag = (int)Number(h, "PostFlag"),
-                currencySymbol = Text(h, "cursymbol"),
-                decimalSeparator = Text(h, "decsep"),
-                thousandSeparator = Text(h, "thousep"),
-                comment = Text(h, "comment"),
-                creditNoteFlag = Flag(h, "creditnoteflag"),
-                docDiscPer = Number(h, "INVDISCPER"),
-                docDiscAmt = Number(h, "INVDISCAMT"),
-                subTotalBeforeDisc = Number(h, "INVSUBTOT"),
-                docDiscIncludedMisc = Flag(h, "IDISONMISC"),
-                disAmtOver = Flag(h, "DISAMTOVER"),
-                onHold = Flag(h, "onHold"),
-                reference = Text(h, "reference"),
-                poNumber = Text(h, "poNumber"),
-                shipVia = Text(h, "shipVia"),
-                expectedShipDate = Date(h, "expectedShipDate"),
-                shipToCode = Text(h, "shipToCode"),
-                shipToName = Text(h, "shiptoname"),
-                shipToAddress1 = Text(h, "shiptoaddr1"),
-                shipToAddress2 = Text(h, "shiptoaddr2"),
-                shipToAddress3 = Text(h, "shiptoaddr3"),
-                shipToAddress4 = Text(h, "shiptoaddr4"),
-                shipToContact = Text(h, "shiptocontact"),
-                shipToCity = Text(h, "shiptocity"),
-                shipToState = Text(h, "shiptostate"),
-                shipToCountry = Text(h, "shiptocountry"),
-                shipToPostal = Text(h, "shiptopostal"),
-                shipToEmail = Text(h, "ShipToEmail"),
-                shipToPhone = Text(h, "SHPPHONE"),
-                shipToFax = Text(h, "SHPFAX"),
-                shipToContactPhone = Text(h, "SHPPHONEC"),
-                shipToContactFax = Text(h, "SHPFAXC"),
-                shipToContactEmail = Text(h, "SHPEMAILC"),
-                salesPersonCode1 = Text(h, "SALESPER1"),
-                salesPersonCode2 = Text(h, "SALESPER2"),
-                salesPersonCode3 = Text(h, "SALESPER3"),
-                salesPersonCode4 = Text(h, "SALESPER4"),
-                salesPersonCode5 = Text(h, "SALESPER5"),
-                salesPersonName1 = Text(h, "SALES1NAME"),
-                salesPersonName2 = Text(h, "SALES2NAME"),
-                salesPersonName3 = Text(h, "SALES3NAME"),
-                salesPersonName4 = Text(h, "SALES4NAME"),
-                salesPersonName5 = Text(h, "SALES5NAME"),
-                salesPersonPCT1 = Number(h, "SALESPLT1"),
-                salesPersonPCT2 = Number(h, "SALESPLT2"),
-                salesPersonPCT3 = Number(h, "SALESPLT3"),
-                salesPersonPCT4 = Number(h, "SALESPLT4"),
-                salesPersonPCT5 = Number(h, "SALESPLT5"),
-                payments = new ObservableCollection<PaymentInfo>()
-            };
-
-            foreach (DataRow r in tbl.Rows)
-            {
-                if (Number(r, "s_QTY") != -1 && Text(r, "item_no") != string.Empty)
+                var detailTbl = await GetofflineOrOnlineData.GetCusAndOECommentInvoiceInfoWithTRANTP(invNo, trantp, ShipOrInvNum, isEdit, cmpName, DBID);
+                if (detailTbl != null && detailTbl.Rows.Count > 0)
                 {
-                    var item = new SaleItem
+                    resultInfo = new InvoiceInfo();
+                    var headerRow = detailTbl.Rows[0];
+                    double d;
+                    bool b;
+                    DateTime date;
+                    resultInfo.type = trantp;
+                    resultInfo.orderNo = invNo;
+                    // Orders and quotations are known by the order number, shipments and invoices by their own.
+                    resultInfo.invoiceNo = trantp == (int)TranTypeCode.OE_ORDER || trantp == 3 ? invNo : ShipOrInvNum;
+                    resultInfo.shipNo = headerRow["ShipNo"].ToString().Trim();
+                    resultInfo.customerNo = headerRow["CustNo"].ToString().Trim();
+                    resultInfo.customerName = headerRow["CustName"].ToString().Trim();
+                    resultInfo.customerAddress1 = headerRow["CustAddr1"].ToString().Trim();
+                    resultInfo.customerAddress2 = headerRow["CustAddr2"].ToString().Trim();
+                    resultInfo.customerAddress3 = headerRow["CustAddr3"].ToString().Trim();
+                    resultInfo.customerAddress4 = headerRow["CustAddr4"].ToString().Trim();
+                    resultInfo.contactName = headerRow["ContactName"].ToString().Trim();
+                    resultInfo.telephone = headerRow["Telephone"].ToString().Trim();
+                    resultInfo.currency = headerRow["Currency"].ToString().Trim();
+                    resultInfo.decimals = headerRow["Decimals"].ToString().Trim();
+                    double.TryParse(headerRow["INVNETNOTX"].ToString(), out d);
+                    resultInfo.netTotal = d;
+                    double.TryParse(headerRow["INVNETWTX"].ToString(), out d);
+                    resultInfo.total = d;
+                    double.TryParse(headerRow["Taxtotal"].ToString(), out d);
+                    resultInfo.taxTotal = d;
+                    double.TryParse(headerRow["NETNOTXTotal"].ToString(), out d);
+                    resultInfo.netTotalAll = d;
+                    double.TryParse(headerRow["ETAXTOTTotal"].ToString(), out d);
+                    resultInfo.taxTotalAll = d;
+                    double.TryParse(headerRow["NETWTXTotal"].ToString(), out d);
+                    resultInfo.totalAll = d;
+                    double.TryParse(headerRow["PostFlag"].ToString(), out d);
+                    resultInfo.postFlag = (int)d;
+                    resultInfo.currencySymbol = headerRow["cursymbol"].ToString().Trim();
+                    resultInfo.decimalSeparator = headerRow["decsep"].ToString().Trim();
+                    resultInfo.thousandSeparator = headerRow["thousep"].ToString().Trim();
+                    resultInfo.comment = headerRow["comment"].ToString().Trim();
+                    bool.TryParse(headerRow["creditnoteflag"].ToString(), out b);
+                    resultInfo.creditNoteFlag = b;
+                    double.TryParse(headerRow["INVDISCPER"].ToString(), out d);
+                    resultInfo.docDiscPer = d;
+                    double.TryParse(headerRow["INVDISCAMT"].ToString(), out d);
+                    resultInfo.docDiscAmt = d;
+                    double.TryParse(headerRow["INVSUBTOT"].ToString(), out d);
+                    resultInfo.subTotalBeforeDisc = d;
+                    resultInfo.docDiscIncludedMisc = headerRow["IDISONMISC"].ToString().Trim() == "1";
+                    resultInfo.disAmtOver = headerRow["DISAMTOVER"].ToString().Trim() == "1";
+                    bool.TryParse(headerRow["onHold"].ToString(), out b);
+                    resultInfo.onHold = b;
+                    resultInfo.reference = headerRow["reference"].ToString().Trim();
+                    resultInfo.poNumber = headerRow["poNumber"].ToString().Trim();
+                    resultInfo.shipVia = headerRow["shipVia"].ToString().Trim();
+                    resultInfo.expectedShipDate = DateTime.TryParseExact(headerRow["expectedShipDate"].ToString().Trim(), SageDateFormat, null, System.Globalization.DateTimeStyles.None, out date) ? date : DateTime.Today;
+                    resultInfo.shipToCode = headerRow["shipToCode"].ToString().Trim();
+                    resultInfo.shipToName = headerRow["shiptoname"].ToString().Trim();
+                    resultInfo.shipToAddress1 = headerRow["shiptoaddr1"].ToString().Trim();
+                    resultInfo.shipToAddress2 = headerRow["shiptoaddr2"].ToString().Trim();
+                    resultInfo.shipToAddress3 = headerRow["shiptoaddr3"].ToString().Trim();
+                    resultInfo.shipToAddress4 = headerRow["shiptoaddr4"].ToString().Trim();
+                    resultInfo.shipToContact = headerRow["shiptocontact"].ToString().Trim();
+                    resultInfo.shipToCity = headerRow["shiptocity"].ToString().Trim();
+                    resultInfo.shipToState = headerRow["shiptostate"].ToString().Trim();
+                    resultInfo.shipToCountry = headerRow["shiptocountry"].ToString().Trim();
+                    resultInfo.shipToPostal = headerRow["shiptopostal"].ToString().Trim();
+                    resultInfo.shipToEmail = headerRow["ShipToEmail"].ToString().Trim();
+                    resultInfo.shipToPhone = headerRow["SHPPHONE"].ToString().Trim();
+                    resultInfo.shipToFax = headerRow["SHPFAX"].ToString().Trim();
+                    resultInfo.shipToContactPhone = headerRow["SHPPHONEC"].ToString().Trim();
+                    resultInfo.shipToContactFax = headerRow["SHPFAXC"].ToString().Trim();
+                    resultInfo.shipToContactEmail = headerRow["SHPEMAILC"].ToString().Trim();
+                    resultInfo.salesPersonCode1 = headerRow["SALESPER1"].ToString().Trim();
+                    resultInfo.salesPersonCode2 = headerRow["SALESPER2"].ToString().Trim();
+                    resultInfo.salesPersonCode3 = headerRow["SALESPER3"].ToString().Trim();
+                    resultInfo.salesPersonCode4 = headerRow["SALESPER4"].ToString().Trim();
+                    resultInfo.salesPersonCode5 = headerRow["SALESPER5"].ToString().Trim();
+                    resultInfo.salesPersonName1 = headerRow["SALES1NAME"].ToString().Trim();
+                    resultInfo.salesPersonName2 = headerRow["SALES2NAME"].ToString().Trim();
+                    resultInfo.salesPersonName3 = headerRow["SALES3NAME"].ToString().Trim();
+                    resultInfo.salesPersonName4 = headerRow["SALES4NAME"].ToString().Trim();
+                    resultInfo.salesPersonName5 = headerRow["SALES5NAME"].ToString().Trim();
+                    double.TryParse(headerRow["SALESPLT1"].ToString(), out d);
+                    resultInfo.salesPersonPCT1 = d;
+                    double.TryParse(headerRow["SALESPLT2"].ToString(), out d);
+                    resultInfo.salesPersonPCT2 = d;
+                    double.TryParse(headerRow["SALESPLT3"].ToString(), out d);
+                    resultInfo.salesPersonPCT3 = d;
+                    double.TryParse(headerRow["SALESPLT4"].ToString(), out d);
+                    resultInfo.salesPersonPCT4 = d;
+                    double.TryParse(headerRow["SALESPLT5"].ToString(), out d);
+                    resultInfo.salesPersonPCT5 = d;
+                    resultInfo.payments = new ObservableCollection<PaymentInfo>();
+
+                    foreach (DataRow row in detailTbl.Rows)
                     {
-                        itemNo = Text(r, "item_no"),
-                        description = Text(r, "item_desc"),
-                        location = Text(r, "lbl_Location"),
-                        uom = Text(r, "uom"),
-                        puom = Text(r, "pricing_uom"),
-                        quantity = Number(r, "s_QTY"),
-                        discountAmt = Number(r, "disAmt").ToString(),
-                        discount = Number(r, "disPer").ToString(),
-                        unitPrice = Number(r, "u_px"),
-                        amount = Number(r, "ext_px"),
-                        convertFactor = Number(r, "convfactor"),
-                        lineNo = Text(r, "lineno"),
-                        ordUniq = Text(r, "orduniq"),
-                        detailNo = Text(r, "detailnum"),
-                        Override = Flag(r, "override"),
-                        itemType = Text(r, "lineType"),
-                        comment = Text(r, "item_comment"),
-                        LinePriceList = Text(r, "price_list"),
-                        KittingNo = Text(r, "KittingNo"),
-                        quantityCommit = Number(r, "qtyCommit"),
-                        outStandingQty = Number(r, "s_QTY"),
-                        qtyShpToDt = Number(r, "qtyShpToDt"),
-                        OrigQty = Number(r, "OriginalQty"),
-                        isCompleted = Flag(r, "LineComplete"),
-                        unitPriceDecimals = (int)Number(r, "PriceDecimals"),
-                        IsStockItem = Flag(r, "isStockItem"),
-                        taxStatus = Text(r, "taxStatus"),
-                        dPLbasePrice = Number(r, "dPLbasePrice"),
-                        dPLUOM = Text(r, "dPLUOM"),
-                        ori_u_px = Number(r, "ori_u_px"),
-                        oeUomList = tbl.Rows.Cast<DataRow>().Where(u => Text(u, "UOMItem") == Text(r, "item_no")).Select(u => Text(u, "UOMList")).ToList(),
-                        oeuomListConv = tbl.Rows.Cast<DataRow>().Where(u => Text(u, "UOMItem") == Text(r, "item_no"))
-                            .Select(u => new UOM { itemNo = Text(u, "UOMItem"), unit = Text(u, "UOMList"), convertRate = Number(u, "UOMConv") }).ToList(),
-                        hasLot = Flag(r, "CheckIfLot"),
-                        hasSerial = Flag(r, "CheckIfSerial"),
-                        AllowNegative = Flag(r, "AllowNegative"),
-                        lineShipVia = Text(r, "lineShipVia"),
-                        lineExpectedShipDate = Date(r, "lineExpectedShipDate"),
-                        lotNo = new List<LotItem>(),
-                        serialNo = new List<string>()
-                    };
-                    item.subQuantity = item.quantity;
-                    info.saleItems.Add(item);
+                        double.TryParse(row["s_QTY"].ToString(), out d);
+                        if (d != -1 && row["item_no"].ToString().Trim() != string.Empty)
+                        {
+                            var item = new SaleItem();
+                            item.itemNo = row["item_no"].ToString().Trim();
+                            item.description = row["item_desc"].ToString().Trim();
+                            item.location = row["lbl_Location"].ToString().Trim();
+                            item.uom = row["uom"].ToString().Trim();
+                            item.puom = row["pricing_uom"].ToString().Trim();
+                            double.TryParse(row["s_QTY"].ToString(), out d);
+                            item.quantity = d;
+                            double.TryParse(row["disAmt"].ToString(), out d);
+                            item.discountAmt = d.ToString();
+                            double.TryParse(row["disPer"].ToString(), out d);
+                            item.discount = d.ToString();
+                            double.TryParse(row["u_px"].ToString(), out d);
+                            item.unitPrice = d;
+                            double.TryParse(row["ext_px"].ToString(), out d);
+                            item.amount = d;
+                            double.TryParse(row["convfactor"].ToString(), out d);
+                            item.convertFactor = d;
+                            item.lineNo = row["lineno"].ToString().Trim();
+                            item.ordUniq = row["orduniq"].ToString().Trim();
+                            item.detailNo = row["detailnum"].ToString().Trim();
+                            bool.TryParse(row["override"].ToString(), out b);
+                            item.Override = b;
+                            item.itemType = row["lineType"].ToString().Trim();
+                            item.comment = row["item_comment"].ToString().Trim();
+                            item.LinePriceList = row["price_list"].ToString().Trim();
+                            item.KittingNo = row["KittingNo"].ToString().Trim();
+                            double.TryParse(row["qtyCommit"].ToString(), out d);
+                            item.quantityCommit = d;
+                            double.TryParse(row["s_QTY"].ToString(), out d);
+                            item.outStandingQty = d;
+                            double.TryParse(row["qtyShpToDt"].ToString(), out d);
+                            item.qtyShpToDt = d;
+                            double.TryParse(row["OriginalQty"].ToString(), out d);
+                            item.OrigQty = d;
+                            item.isCompleted = row["LineComplete"].ToString().Trim() == "1";
+                            double.TryParse(row["PriceDecimals"].ToString(), out d);
+                            item.unitPriceDecimals = (int)d;
+                            bool.TryParse(row["isStockItem"].ToString(), out b);
+                            item.IsStockItem = b;
+                            item.taxStatus = row["taxStatus"].ToString().Trim();
+                            double.TryParse(row["dPLbasePrice"].ToString(), out d);
+                            item.dPLbasePrice = d;
+                            item.dPLUOM = row["dPLUOM"].ToString().Trim();
+                            double.TryParse(row["ori_u_px"].ToString(), out d);
+                            item.ori_u_px = d;
+                            // The item's units are the rows whose UOMItem is the line's item.
+                            item.oeUomList = new List<string>();
+                            item.oeuomListConv = new List<UOM>();
+                            foreach (DataRow uomRow in detailTbl.Rows)
+                            {
+                                if (uomRow["UOMItem"].ToString().Trim() == item.itemNo)
+                                {
+                                    item.oeUomList.Add(uomRow["UOMList"].ToString().Trim());
+                                    var uom = new UOM();
+                                    uom.itemNo = uomRow["UOMItem"].ToString().Trim();
+                                    uom.unit = uomRow["UOMList"].ToString().Trim();
+                                    double.TryParse(uomRow["UOMConv"].ToString(), out d);
+                                    uom.convertRate = d;
+                                    item.oeuomListConv.Add(uom);
+                                }
+                            }
+                            item.hasLot = row["CheckIfLot"].ToString().Trim() == "1";
+                            item.hasSerial = row["CheckIfSerial"].ToString().Trim() == "1";
+                            bool.TryParse(row["AllowNegative"].ToString(), out b);
+                            item.AllowNegative = b;
+                            item.lineShipVia = row["lineShipVia"].ToString().Trim();
+                            item.lineExpectedShipDate = DateTime.TryParseExact(row["lineExpectedShipDate"].ToString().Trim(), SageDateFormat, null, System.Globalization.DateTimeStyles.None, out date) ? date : DateTime.Today;
+                            item.lotNo = new List<LotItem>();
+                            item.serialNo = new List<string>();
+                            item.subQuantity = item.quantity;
+                            resultInfo.saleItems.Add(item);
+                        }
+                        if (row["PaymentNo"].ToString().Trim() != string.Empty)
+                        {
+                            var p = new PaymentInfo();
+                            p.paymentCode = row["PaymentCode"].ToString().Trim();
+                            p.paymentNo = row["PaymentNo"].ToString().Trim();
+                            double.TryParse(row["PaymentAmt"].ToString(), out d);
+                            p.amount = d;
+                            resultInfo.payments.Add(p);
+                        }
+                    }
+
+                    // A lot or serial belongs to the first line with its detail number.
+                    foreach (DataRow row in detailTbl.Rows)
+                    {
+                        var lotLine = resultInfo.saleItems.FirstOrDefault(x => x.detailNo == row["Ldetailnum"].ToString().Trim());
+                        if (row["lotnum"].ToString().Trim() != string.Empty && lotLine != null)
+                        {
+                            double.TryParse(row["lotqty"].ToString(), out d);
+                            lotLine.lotNo.Add(new LotItem(row["lotnum"].ToString().Trim(), d));
+                            lotLine.lotTotal += d;
+                        }
+                        var serialLine = resultInfo.saleItems.FirstOrDefault(x => x.detailNo == row["Sdetailnum"].ToString().Trim());
+                        if (row["serialnum"].ToString().Trim() != string.Empty && serialLine != null)
+                        {
+                            serialLine.serialNo.Add(row["serialnum"].ToString().Trim());
+                        }
+                    }
                 }
-                if (Text(r, "PaymentNo") != string.Empty)
-                    info.payments.Add(new PaymentInfo { paymentCode = Text(r, "PaymentCode"), paymentNo = Text(r, "PaymentNo"), amount = Number(r, "PaymentAmt") });
             }
-            foreach (DataRow r in tbl.Rows)
+            catch (SoapException ex)
             {
-                var lotLine = info.saleItems.FirstOrDefault(x => x.detailNo == Text(r, "Ldetailnum"));
-                if (Text(r, "lotnum") != string.Empty && lotLine != null)
-                {
-                    lotLine.lotNo.Add(new LotItem(Text(r, "lotnum"), Number(r, "lotqty")));
-                    lotLine.lotTotal += Number(r, "lotqty");
-                }
-                var serialLine = info.saleItems.FirstOrDefault(x => x.detailNo == Text(r, "Sdetailnum"));
-                if (Text(r, "serialnum") != string.Empty && serialLine != null)
-                    serialLine.serialNo.Add(Text(r, "serialnum"));
+                throw ex;
             }
-            return info;
+            catch (Exception e)
+            {
+                throw e;
+            }
+            return resultInfo;
         }
 
         public static async Task<InvoiceInfo> GetCusInfoAndInvInfo(string invoiceNo, string cmpName)
@@ -475,7 +541,6 @@ namespace SalesAnywhere.Model.Functional
                 {
                     DataTableHelper.GetAllColumnNames(detailTbl);
                     resultInfo = new InvoiceInfo();
-                    resultInfo.invoiceNo = invoiceNo;
                     var headerRow = detailTbl.Rows[0];
                     // The header fields come from the first row and the money totals from the
                     // second. The table therefore needs at least two rows, not just the one the
