@@ -128,7 +128,7 @@ namespace SalesAnywhere.Model.Class
         /// </summary>
         public bool isOwnLot { get; set; }
 
-        // The item and location the server listed the lot for (WS.CheckLotList).
+        // The item and location the lot is listed for (WS.CheckLotList, Utility.CheckLotVaildList).
         public string itemno { get; set; }
         public string location { get; set; }
 
