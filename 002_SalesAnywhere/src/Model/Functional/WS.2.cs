@@ -907,9 +907,6 @@ namespace SalesAnywhere.Model.Functional
         }
 
         /// <summary>
-        /// Reads the lots available for an item at a location, from the server or offline data.
-        /// </summary>
-        /// <summary>
         /// The lots the line can restore to: the lots of the item at the location.
         /// </summary>
         public async static Task<List<LotItem>> RetrieveLotItems(string quantity, string location, string itemNo, string cmpName, string dbName)
@@ -917,6 +914,9 @@ namespace SalesAnywhere.Model.Functional
             return await CheckLotList(itemNo, location, cmpName, dbName);
         }
 
+        /// <summary>
+        /// Reads the lots available for an item at a location, from the server or offline data.
+        /// </summary>
         public async static Task<List<LotItem>> CheckLotList(String strItemCode, String Location, String cmpName, String dbName)
         {
 
@@ -940,6 +940,8 @@ namespace SalesAnywhere.Model.Functional
                 {
                     var lotNum = new LotItem();
                     lotNum.lot = row["LotNo"].ToString();
+                    lotNum.itemno = strItemCode;
+                    lotNum.location = Location;
                     // ExpireDate follows the same rule as the other dates: "0" becomes MinValue,
                     // and anything else must match SageDateFormat.
                     lotNum.ExpireDate = row["ExpireDate"].ToString() == "0" ? DateTime.MinValue : DateTime.ParseExact(row["ExpireDate"].ToString(), SageDateFormat, CultureInfo.InvariantCulture);
