@@ -4,7 +4,8 @@
 // session waits until the app is idle and returns the screen as text (Screen.cs). Tests use it directly.
 //
 // Commands, one a line (NAME is an x:Name; TEXT a visible text or one line of it, Entry placeholder or row text; a NAME or
-// TEXT with spaces may be quoted where another argument follows):
+// TEXT with spaces may be quoted where another argument follows; NAME/TYPE or TEXT/TYPE is the first element of that
+// type from the one named or showing TEXT on, e.g. `Hammer/Entry` the entry in Hammer's row):
 //   tap NAME|TEXT        Button/ImageButton click (pressed, released, clicked), tap gesture of the element
 //                        or its nearest ancestor, list row of a cell, a row's context action (by its text),
 //                        Switch/CheckBox toggle, Entry/Picker focus

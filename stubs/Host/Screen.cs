@@ -203,12 +203,21 @@ namespace SalesAnywhere.Host
         }
 
         /// <summary>The element on the top page (or in a list row) with this x:Name, else with this text
-        /// (or Entry placeholder), exact first, then ignoring case, then one line of a text, else the first of this type.</summary>
+        /// (or Entry placeholder), exact first, then ignoring case, then one line of a text, else the first of this type.
+        /// KEY/TYPE is the first element of that type from the one KEY finds on (a row's entry, the box after a label).</summary>
         Element Find(string key)
         {
             var all = new List<Seen>();
             foreach (var item in Shown()) { all.Add(item); if (item.Rows != null) foreach (var row in item.Rows) { all.Add(row); all.AddRange(row.Rows); } }
             string Text(Seen i) => i.Element is Entry en && string.IsNullOrEmpty(en.Text) ? en.Placeholder : i.Element is Cell c ? RowText(c) : Value(i.Element);
+            int slash = key.LastIndexOf('/');
+            var type = slash > 0 ? key.Substring(slash + 1) : null;
+            if (type != null && all.Any(i => i.Element.GetType().Name == type))
+            {
+                var from = Find(key.Substring(0, slash));
+                return all.Skip(all.FindIndex(i => i.Element == from)).FirstOrDefault(i => i.Element.GetType().Name == type)?.Element
+                    ?? throw new CommandError("no " + type + " from " + key.Substring(0, slash));
+            }
             return (all.FirstOrDefault(i => i.Name == key)
                 ?? all.FirstOrDefault(i => Text(i) == key)
                 ?? all.FirstOrDefault(i => string.Equals(Text(i), key, StringComparison.OrdinalIgnoreCase))

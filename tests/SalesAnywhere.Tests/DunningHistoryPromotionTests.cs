@@ -70,15 +70,15 @@ namespace SalesAnywhere.Tests
                     "CONVFACTOR, PRICELIST, COMMENT, ITEMTYPE, KITTINGNO, TaxClass) VALUES ('SAMINC', 'INV0001001', 3, 3, 'B2200', 'Sealant (lot)', 'WH1', 'EA', 'EA', 3, 3, 8, 0, 0, 24, 1, 'STD', '', 1, '', 1)");
                 app.Query("INSERT INTO OELotSerials VALUES ('SAMINC', 'INV0001001', 3, 'L', 'LOT-A', 2), ('SAMINC', 'INV0001001', 3, 'L', 'LOT-B', 1)");
                 app.Start(tablet: true);
-                Assert.Contains("No results to show.", app.Do("tap salesHistoryButton", "tap SearchButton"));
-                var screen = app.Do("toggle InvDateFrom", "tap SearchButton");
-                Assert.Contains("ListView Result: 3 rows\n    [0] C1100\nNorthwind Traders | 03/03/2025 | INV0001001/ ORD0001001 | JS | A1-100\nHammer | WH1 | 2 | 0 | EA | CAD | 49.98", screen);
-                screen = app.Do("pick OrderByPicker " + StringResources.lbl_itemNo, "toggle DescendingCheckBox", "tap SearchButton");
+                Assert.Contains("No results to show.", app.Do("tap salesHistoryButton", "tap Search"));
+                var screen = app.Do("toggle CheckBox", "tap Search");
+                Assert.Contains("ListView: 3 rows\n    [0] C1100\nNorthwind Traders | 03/03/2025 | INV0001001/ ORD0001001 | JS | A1-100\nHammer | WH1 | 2 | 0 | EA | CAD | 49.98", screen);
+                screen = app.Do("pick Picker " + StringResources.lbl_itemNo, "toggle Order by/CheckBox", "tap Search");
                 Assert.Contains("[0] C1100\nNorthwind Traders | 03/03/2025 | INV0001001/ ORD0001001 | JS | B2-200\nSealant (lot) | WH1 | 3 | 0 | EA | CAD | 24.00", screen);
                 screen = app.Do("tap B2-200");
                 Assert.Contains("Page: SalesHistorySerialLotPopUp", screen);
                 Assert.Contains("ListView LotList: 2 rows\n    [0] LOT-A | 2 | EA\n    [1] LOT-B | 1 | EA", screen);
-                app.Do("tap " + StringResources.btn_done, "type ItemNo B2-1", "tap PrintButton");
+                app.Do("tap " + StringResources.btn_done, "type \"Item No.\" B2-1", "tap Print");
 
                 var report = System.IO.File.ReadAllText(File(app, "SALESHISTORY_*.PDF"));
                 Assert.Contains("INV0001001 C1100      B2-100     Wood screws                10 BOX        100.00 CAD", report);

@@ -193,15 +193,6 @@ namespace SalesAnywhere.Views.OE
                 Constraint.Constant(0),
                 Constraint.RelativeToParent(parent => parent.Width),
                 Constraint.RelativeToParent(parent => parent.Height));
-
-            // The names these elements would have as x:Name in a XAML view.
-            var nameScope = new Xamarin.Forms.Internals.NameScope();
-            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
-            foreach (var named in new Dictionary<string, Element> { { "CustomerId", CustomerId }, { "CustomerName", CustomerName }, { "ItemNo", ItemNo },
-                { "ItemDesc", ItemDesc }, { "InvDateFrom", InvDateFrom }, { "InvDateFromPicker", InvDateFromPicker }, { "InvDateTo", InvDateTo },
-                { "InvDateToPicker", InvDateToPicker }, { "OrderByPicker", OrderByPicker }, { "DescendingCheckBox", DescendingCheckBox },
-                { "SearchButton", SearchButton }, { "ClearButton", ClearButton }, { "PrintButton", PrintButton }, { "Result", Result }, { "noResults", noResults } })
-                ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName(named.Key, named.Value);
         }
 
         private static string Translate(string key)
