@@ -25,8 +25,8 @@ namespace SalesAnywhere.Tests
                 app.Start();
                 app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap B2-100");
                 var screen = app.Do("tap MutiSelectButton");
-                Assert.Contains("[0] A1-100 | Hammer | 1 | EA | 24.99 | EA | 24.99", screen);
-                Assert.Contains("[1] B2-100 | Wood screws | 1 | BOX | 10.00 | BOX | 10.00", screen);
+                Assert.Contains("[0] A1-100 | Hammer | 1 EA | 24.99 / EA | 24.99 | 24.99", screen);
+                Assert.Contains("[1] B2-100 | Wood screws | 1 BOX | 10.00 / BOX | 10.00 | 10.00", screen);
                 app.Do("item SaleItemList_phone 0", "type Quantity 3");
                 Assert.Contains("Sub_Total_BeforeDisc_phone_Item_Tab: \"84.97\"", app.Do("tap OKButton"));
                 Assert.Contains("Tax_phone: \"11.05\"", app.Do("tap TotalTabLabel", "tap AutoCalcTaxFrame_phone"));
@@ -45,7 +45,7 @@ namespace SalesAnywhere.Tests
             {
                 app.Start();
                 app.Do("tap quotationButton", "item Customer_List C1200", "tap SearchButton", "tap A1-100", "tap C3-100");
-                Assert.Contains("[0] A1-100 | Hammer | 1 | EA | 19.99 | EA | 19.99", app.Do("tap MutiSelectButton"));
+                Assert.Contains("[0] A1-100 | Hammer | 1 EA | 19.99 / EA | 19.99 | 19.99", app.Do("tap MutiSelectButton"));
                 app.Do("tap PostButton");
                 Assert.Contains(Posted("QUO0001002"), app.Do("answer " + StringResources.prompt_confirm));
                 app.Do("answer OK", "tap ViewButton", "tap ShareButton");
@@ -121,7 +121,7 @@ namespace SalesAnywhere.Tests
                 app.Start();
                 app.Do("tap salesButton", "item Customer_List C1100", "pick picker 2", "type entScan A1-100");
                 var screen = app.Do("type entScan 0012345678912");
-                Assert.Contains("[1] B2-100 | Wood screws | 1 | BOX | 10.00 | BOX | 10.00", screen);
+                Assert.Contains("[1] B2-100 | Wood screws | 1 BOX | 10.00 / BOX | 10.00 | 10.00", screen);
                 Assert.Contains("Popups: SignaturePage", app.Do("tap PostButton"));
                 app.Do("type signatureView 10,10 60,40 120,15", "tap ConfirmButton");
                 Assert.Contains(Posted("INV0001002"), app.Do("answer " + StringResources.prompt_confirm));

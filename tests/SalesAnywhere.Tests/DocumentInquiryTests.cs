@@ -57,8 +57,8 @@ INSERT INTO ARLines VALUES
                 screen = app.Do("item Document_List_NewForShipInv INV0001001");
                 Assert.Contains("Label CurrentDocNo: \"INV0001001\"", screen);
                 Assert.Contains("MyPicker picker: \"" + StringResources.sale_picker_paymentOnly + "\"", screen);
-                Assert.Contains("[0] A1-100 | Hammer | 2 | EA | 24.99 | EA | 49.98", screen);
-                Assert.Contains("[1] B2-100 | Wood screws | 10 | BOX | 10.00 | BOX | 100.00", screen);
+                Assert.Contains("[0] A1-100 | Hammer | 2 EA | 24.99 / EA | 49.98 | 49.98", screen);
+                Assert.Contains("[1] B2-100 | Wood screws | 10 BOX | 10.00 / BOX | 100.00 | Deliver to dock | 100.00", screen);
                 Assert.Contains("Sub_Total_BeforeDisc_phone_Item_Tab: \"149.98\"", screen);
             }
         }
@@ -109,7 +109,7 @@ INSERT INTO ARLines VALUES
                 Assert.Contains("[0] ORD0000801 | C1100 | Northwind Traders | PO-801", screen);
                 screen = app.Do("item 0 ORD0000801", "toggle ShipmentCheckbox", "tap OK");
                 Assert.Contains("Page: CustomerItem", screen);
-                Assert.Contains("[1] B2-100 | Wood screws | on | 2 | BOX | 10.00 | BOX | 20.00", screen);
+                Assert.Contains("[1] B2-100 | Wood screws | on | 2 BOX | 10.00 / BOX | 20.00 | 20.00", screen);
             }
         }
 
@@ -140,7 +140,7 @@ INSERT INTO ARLines VALUES
                 app.Start();
                 app.Do(OpenInquiry);
                 var screen = app.Do("tap Search_Button", "item Document_List QUO0001001", "toggle CopyCheckbox", "tap OK");
-                Assert.Contains("[0] A1-100 | Hammer | 10 | EA | 19.99 | EA | 199.90", screen);
+                Assert.Contains("[0] A1-100 | Hammer | 10 EA | 19.99 / EA | 199.90 | 199.90", screen);
                 Assert.Contains("QUO0001002", app.Do("tap PostButton", "answer " + StringResources.prompt_confirm));
                 Assert.Equal(225.89, System.Convert.ToDouble(app.Query("SELECT TOTAL FROM OEDocs WHERE DocNo = 'QUO0001002' AND CUSTOMER = 'C1200'")));
                 app.Do("answer OK", "toolbar up");

@@ -57,7 +57,7 @@ namespace SalesAnywhere.Tests
                 app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
                 // offline: customer, two items priced from the downloaded database, posted as a pending order
                 var screen = app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap B2-100", "tap MutiSelectButton");
-                Assert.Contains("A1-100 | Hammer | 1 | EA | 24.99 | EA | 24.99", screen);
+                Assert.Contains("A1-100 | Hammer | 1 EA | 24.99 / EA | 24.99 | 24.99", screen);
                 Assert.Contains("Sub_Total_BeforeDisc_phone_Item_Tab: \"34.99\"", screen);
                 screen = app.Do("tap PostButton", "tap No", "tap PostButton", "answer Confirm");
                 Assert.Contains("Document ADMIN_O", screen);
@@ -90,7 +90,7 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("ListView Document_List: 1 rows\n    [0] QUO0001001 | Blue Lake main store | C1200 | Blue Lake Wholesale", screen.Replace("\r", ""));
                 screen = app.Do("item Document_List QUO0001001", "toggle OrderCheckbox", "tap OK");
                 Assert.Contains("Label CustomerName_phone: \"Blue Lake Wholesale\"", screen);
-                Assert.Contains("[0] A1-100 | Hammer | 10 | EA | 19.99 | EA | 199.90", screen);
+                Assert.Contains("[0] A1-100 | Hammer | 10 EA | 19.99 / EA | 199.90 | 199.90", screen);
             }
         }
 

@@ -19,8 +19,8 @@ namespace SalesAnywhere.Tests
         {
             app.Start(tablet: true);
             Assert.Contains("Label ActionLabel: \"Action • Order\"", app.Do("tap posButton"));
-            app.Do("type ItemNo A1-100", "tap SearchButton", "type InputQty 2", "tap OKButton");
-            var screen = app.Do("type ItemNo B2-100", "tap SearchButton", "type InputQty 3", "tap OKButton");
+            app.Do("type ItemNo A1-100", "tap SearchButton", "type Hammer/Entry 2", "tap OKButton");
+            var screen = app.Do("type ItemNo B2-100", "tap SearchButton", "type \"Wood screws/Entry\" 3", "tap OKButton");
             Assert.Contains("[1] B2-100 | Wood screws | Comment | 3 | BOX | 10.00 | BOX | 30.00", screen);
             Assert.Contains("Label Sub_Total_phone: \"79.98\"", screen);
         }
@@ -67,7 +67,7 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("Label AllQoH: \"148\"", screen);
                 Assert.Contains("[1] WH2 | 30 | 30", app.Do("tap LocationLabel"));
                 Assert.Contains("[0] 04/15/2025 | WH1 | 50 | PO0000101 | 02/20/2025 | V100 | Acme Tool Supply", app.Do("tap Done", "tap CurQtyPurchaseOrderDrillDownButton"));
-                app.Do("back", "type InputQty 2", "tap OKButton", "tap PostButton", "answer Confirm", "answer OK", "tap btnClose", "answer Yes", "tap Done");
+                app.Do("back", "type Hammer/Entry 2", "tap OKButton", "tap PostButton", "answer Confirm", "answer OK", "tap btnClose", "answer Yes", "tap Done");
                 screen = app.Do("tap SearchButton", "item Item_Listview 0");
                 Assert.Contains("Label CurrentQtySalesOrder: \"2\"", screen);
                 Assert.Contains("Label AllQtyAvailable: \"146\"", screen);

@@ -64,6 +64,8 @@ namespace SalesAnywhere.Views
         public AddCustomer()
         {
             InitializeComponent();
+            SalesPersonListView.ItemTemplate = SalesPersonListView_Phone.ItemTemplate = SalesPersonItemTemplate();
+            SalesAnywhere_CustomerGroup.ItemTemplate = SalesAnywhere_CustomerGroup_Phone.ItemTemplate = CreateGroupTemplate();
             progress = new ProgressHelper(this);
             errMsg = "";
             Utility.selectedContact = null;
@@ -74,6 +76,8 @@ namespace SalesAnywhere.Views
         public AddCustomer(int toGo)
         {
             InitializeComponent();
+            SalesPersonListView.ItemTemplate = SalesPersonListView_Phone.ItemTemplate = SalesPersonItemTemplate();
+            SalesAnywhere_CustomerGroup.ItemTemplate = SalesAnywhere_CustomerGroup_Phone.ItemTemplate = CreateGroupTemplate();
             progress = new ProgressHelper(this);
             this.toGo = toGo;
             errMsg = "";

@@ -41,6 +41,8 @@ namespace SalesAnywhere.Views.OE
         public PosPage(bool Edit = false, bool paymentOnly = false, bool copy = false, bool viewOnly = false)
 		{
 			InitializeComponent();
+			Item_Listview.ItemTemplate = PosTransListing.ItemTemplate;
+			Misc_Listview.ItemTemplate = CreateItemRowTemplate();
             if(WS.customizations.Contains("CREATIVE") || Utility.CompareWebServiceVer(Utility.currentVersion, WS.Ver6900) >=0)
             {
                 ChangeCustomerButton.IsVisible = true;
