@@ -19,8 +19,8 @@ namespace SalesAnywhere.Tests
         {
             app.Start(tablet: true);
             Assert.Contains("Label ActionLabel: \"Action • Order\"", app.Do("tap posButton"));
-            app.Do("type ItemNo A1-100", "tap SearchButton", "type InputQty 2", "tap OKButton");
-            var screen = app.Do("type ItemNo B2-100", "tap SearchButton", "type InputQty 3", "tap OKButton");
+            app.Do("type ItemNo A1-100", "tap SearchButton", "type Hammer/Entry 2", "tap OKButton");
+            var screen = app.Do("type ItemNo B2-100", "tap SearchButton", "type \"Wood screws/Entry\" 3", "tap OKButton");
             Assert.Contains("[1] B2-100 | Wood screws | Comment | 3 | BOX | 10.00 | BOX | 30.00", screen);
             Assert.Contains("Label Sub_Total_phone: \"79.98\"", screen);
         }
@@ -71,7 +71,7 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("[1] WH2 | 30 | 30", app.Do("tap LocationLabel"));
                 Assert.Contains("[0] 04/15/2025 | WH1 | 50 | PO0000101 | 02/20/2025 | V100 | Acme Tool Supply", app.Do("tap Done", "tap CurQtyPurchaseOrderDrillDownButton"));
                 // the order's kit K4-100 holds one A1-100 too
-                app.Do("back", "type InputQty 2", "tap OKButton", "type ItemNo K4-100", "tap SearchButton", "type InputQty 1", "tap OKButton",
+                app.Do("back", "type Hammer/Entry 2", "tap OKButton", "type ItemNo K4-100", "tap SearchButton", "type \"Starter tool kit/Entry\" 1", "tap OKButton",
                     "tap PostButton", "answer Confirm", "answer OK", "tap btnClose", "answer Yes", "tap Done");
                 screen = app.Do("type ItemNo A1-100", "tap SearchButton", "item Item_Listview 0");
                 Assert.Contains("Label CurrentQtySalesOrder: \"3\"", screen);
@@ -158,7 +158,7 @@ namespace SalesAnywhere.Tests
             using (var app = Pos())
             {
                 app.Start(tablet: true);
-                app.Do("tap posButton", "toolbar addItemButton", "tap InvoiceCheckbox", "tap OK", "type ItemNo S9-100", "tap SearchButton", "type InputQty 1");
+                app.Do("tap posButton", "toolbar addItemButton", "tap InvoiceCheckbox", "tap OK", "type ItemNo S9-100", "tap SearchButton", "type \"Installation service/Entry\" 1");
                 Assert.Contains("[0] S9-100 | Installation service | Comment | 1 | HR | 85.00 | HR | 85.00", app.Do("tap OKButton"));
                 Assert.Contains(StringResources.warn_followingItemWillbeNegative, app.Do("tap PostButton", "answer Confirm"));
                 Assert.Contains("Document INV0001002 was posted.", app.Do("answer OK"));
