@@ -136,7 +136,7 @@ namespace SalesAnywhere.Tests
             {
                 app.Start();
                 Assert.Contains("Page: ZXingScannerPage", app.Do("tap salesButton", "item Customer_List C1300", "tap Button"));
-                Assert.Contains("[0] A1-100 | Hammer | 1 | EA | 18.99 | EA | 18.99", app.Do("scan A1-100"));
+                Assert.Contains("[0] A1-100 | Hammer | 1 EA | 18.99 / EA | 18.99 | 18.99", app.Do("scan A1-100"));
             }
         }
 

@@ -48,7 +48,7 @@ namespace SalesAnywhere.Tests
                 Assert.DoesNotContain("C9999", screen);
                 // A1-200 is not on Blue Lake's list WHS: it is priced from the company's default list STD
                 screen = app.Do("item Customer_List C1200", "toolbar addItemButton", "tap SearchButton", "tap A1-200", "tap MutiSelectButton");
-                Assert.Contains("A1-200 | Screwdriver set | 1 | EA | 39.50 | EA | 39.50", screen);
+                Assert.Contains("A1-200 | Screwdriver set | 1 EA | 39.50 / EA | 39.50 | 39.50", screen);
             }
         }
 
