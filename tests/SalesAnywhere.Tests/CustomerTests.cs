@@ -59,9 +59,7 @@ namespace SalesAnywhere.Tests
                 app.Do("tap salesButton");
                 var screen = app.Do(NewCustomer("C2000", "Lakeside Foods"));
                 Assert.Contains("TermsCodePicker_Phone: \"COD\"", screen);
-                // A 60/40 split: JS alone first (an only pick is 100%), so its row's entry shows a value to type over.
-                app.Do("tap btn_AddModifySalesPerson_Phone", "toggle unchecked", "toggle unchecked", "toggle checked", "tap btn_OK");
-                app.Do("tap btn_AddModifySalesPerson_Phone", "toggle unchecked", "type Entry 60", "type 100.00000 40", "tap btn_OK");
+                app.Do("tap btn_AddModifySalesPerson_Phone", "toggle unchecked", "toggle unchecked", "type \"Bob Lee/Entry\" 60", "type \"Jane Smith/Entry\" 40", "tap btn_OK");
                 Assert.Contains(StringResources.msg_addCust_succ, app.Do("tap SaveButton"));
                 screen = app.Do("answer OK");
                 Assert.Contains("Navigation: HomePage > SearchCustomer_Page > CustomerItem", screen);
