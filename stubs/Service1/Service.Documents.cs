@@ -1528,10 +1528,11 @@ namespace SalesAnywhere.Service1StandIn
             "INSERT INTO Offitemuomconv (itemNo, unit, convertRate) SELECT ITEMNO, UOM, CONVFACTOR FROM src.ItemUoms WHERE cmpName = @cmp",
             "Offitemmanu (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, manItemNo TEXT, itemDesc TEXT, unit TEXT)",
             "Offitemloc (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, location TEXT)",
-            "INSERT INTO Offitemloc (itemNo, location) SELECT ITEMNO, LOCATION FROM src.ItemLoc WHERE cmpName = @cmp",
+            "INSERT INTO Offitemloc (itemNo, location) SELECT i.ITEMNO, l.LOCATION FROM src.Items i JOIN src.Locations l ON l.cmpName = i.cmpName WHERE i.cmpName = @cmp",
             "Offitemlocdtl (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, location TEXT, QtytAvailableToShip REAL, QtyOnHand REAL, QtyOnOrder REAL, QTYSALORDR REAL, QTYCOMMIT REAL, ErrorMsg TEXT)",
             "INSERT INTO Offitemlocdtl (itemNo, location, QtytAvailableToShip, QtyOnHand, QtyOnOrder, QTYSALORDR, QTYCOMMIT, ErrorMsg) " +
-            "SELECT ITEMNO, LOCATION, QtyOnHand - QtyCommit, QtyOnHand, QtyOnPO, QtySalOrdr, QtyCommit, '' FROM src.ItemLoc WHERE cmpName = @cmp",
+            "SELECT i.ITEMNO, l.LOCATION, IFNULL(s.QtyOnHand - s.QtyCommit, 0), IFNULL(s.QtyOnHand, 0), IFNULL(s.QtyOnPO, 0), IFNULL(s.QtySalOrdr, 0), IFNULL(s.QtyCommit, 0), '' " +
+            "FROM src.Items i JOIN src.Locations l ON l.cmpName = i.cmpName LEFT JOIN src.ItemLoc s ON s.cmpName = i.cmpName AND s.ITEMNO = i.ITEMNO AND s.LOCATION = l.LOCATION WHERE i.cmpName = @cmp",
             "OffItemLotInfo (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, lotNum TEXT, itemNum TEXT, location TEXT, quartRelDT TEXT, stockDate TEXT, expiryDate TEXT, lotNumF TEXT, qtyAvail REAL, QTYORDED REAL)",
             "INSERT INTO OffItemLotInfo (lotNum, itemNum, location, quartRelDT, stockDate, expiryDate, lotNumF, qtyAvail, QTYORDED) " +
             "SELECT LotNo, ITEMNO, LOCATION, '0', StockDate, IFNULL(NULLIF(ExpireDate, ''), '0'), LotNo, QtyAvail, 0 FROM src.Lots WHERE cmpName = @cmp",
@@ -1626,7 +1627,7 @@ namespace SalesAnywhere.Service1StandIn
         const string BundlePrices = "INSERT INTO Offitemprice (customerId, itemNo, currency, priceList, pxdate, location, uom, qty, discount, stockUnit, priceBase, unitprice, pxuom, DEFBUNIT, priceDecs, baseprice, taxStatus, dPLbasePrice, dPLUOM) " +
             "SELECT c.IDCUST, p.ITEMNO, p.CURRENCY, p.PRICLIST, @day, l.LOCATION, p.UOM, 0, '0', i.StockUnit, 1, p.UNITPRICE, p.UOM, i.DefaultUOM, 2, p.UNITPRICE, CAST(c.TAXSTTS1 AS TEXT), p.UNITPRICE, p.UOM " +
             "FROM src.Customers c JOIN src.Companies o ON o.LTDNAME = c.cmpName JOIN src.ItemPrices p ON p.cmpName = c.cmpName AND p.PRICLIST IN (c.PRICLIST, o.DEFPRICE) AND p.CURRENCY = c.CODECURN " +
-            "JOIN src.Items i ON i.cmpName = p.cmpName AND i.ITEMNO = p.ITEMNO JOIN src.ItemLoc l ON l.cmpName = p.cmpName AND l.ITEMNO = p.ITEMNO WHERE c.cmpName = @cmp";
+            "JOIN src.Items i ON i.cmpName = p.cmpName AND i.ITEMNO = p.ITEMNO JOIN src.Locations l ON l.cmpName = p.cmpName WHERE c.cmpName = @cmp";
 
         /// <summary>
         /// Records the request and builds its bundle at once: a zip holding {cmp}-{user}.db, the app's offline tables
