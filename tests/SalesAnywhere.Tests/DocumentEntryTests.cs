@@ -23,8 +23,9 @@ namespace SalesAnywhere.Tests
             using (var app = Admin())
             {
                 app.Start();
-                app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton", "tap A1-100", "tap B2-100");
-                var screen = app.Do("tap MutiSelectButton");
+                var screen = app.Do("tap salesButton", "item Customer_List C1100", "toolbar addItemButton", "tap SearchButton");
+                Assert.Contains("[0] A1-100 | Hammer | STD | 24.99/EA\n", screen);
+                screen = app.Do("tap A1-100", "tap B2-100", "tap MutiSelectButton");
                 Assert.Contains("[0] A1-100 | Hammer | 1 EA | 24.99 / EA | 24.99 | 24.99", screen);
                 Assert.Contains("[1] B2-100 | Wood screws | 1 BOX | 10.00 / BOX | 10.00 | 10.00", screen);
                 app.Do("item SaleItemList_phone 0", "type Quantity 3");

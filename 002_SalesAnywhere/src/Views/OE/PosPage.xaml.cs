@@ -43,6 +43,7 @@ namespace SalesAnywhere.Views.OE
 			InitializeComponent();
 			Item_Listview.ItemTemplate = PosTransListing.ItemTemplate;
 			Misc_Listview.ItemTemplate = CreateItemRowTemplate();
+			GridViewItemGroup.ItemTemplate = CreateItemGroupTemplate();
             if(WS.customizations.Contains("CREATIVE") || Utility.CompareWebServiceVer(Utility.currentVersion, WS.Ver6900) >=0)
             {
                 ChangeCustomerButton.IsVisible = true;

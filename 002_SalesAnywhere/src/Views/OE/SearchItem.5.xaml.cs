@@ -64,7 +64,7 @@ namespace SalesAnywhere.Views.OE
             Grid.SetColumn(itemNoLabel, 1);
             grid.Children.Add(itemNoLabel);
 
-            grid.Children.Add(CreateItemNoWithTaxRow("AnItem.standardPosUnitPricewithTaxStatus"));
+            grid.Children.Add(CreateItemNoWithTaxRow("AnItem.StandardPosUnitPricewithTaxStatus"));
             grid.Children.Add(CreateItemNoWithTaxRow("AnItem.SYVOBEXPosBasePriceCus"));
 
             var descriptionLabel = new Label();

@@ -53,6 +53,8 @@ namespace SalesAnywhere.Views.OE
         public SearchItem(bool MiscFirst = false)
         {
             InitializeComponent();
+            Item_Listview.ItemTemplate = new DataTemplate(LoadItemTemplate);
+            Misc_Listview.ItemTemplate = new DataTemplate(LoadDataTemplate);
 
             this.progress = new ProgressHelper(this);
 
