@@ -1530,9 +1530,6 @@ namespace SalesAnywhere.Service1StandIn
             "Offitemloc (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, location TEXT)",
             "INSERT INTO Offitemloc (itemNo, location) SELECT i.ITEMNO, l.LOCATION FROM src.Items i JOIN src.Locations l ON l.cmpName = i.cmpName WHERE i.cmpName = @cmp",
             "Offitemlocdtl (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, itemNo TEXT, location TEXT, QtytAvailableToShip REAL, QtyOnHand REAL, QtyOnOrder REAL, QTYSALORDR REAL, QTYCOMMIT REAL, ErrorMsg TEXT)",
-            "INSERT INTO Offitemlocdtl (itemNo, location, QtytAvailableToShip, QtyOnHand, QtyOnOrder, QTYSALORDR, QTYCOMMIT, ErrorMsg) " +
-            "SELECT i.ITEMNO, l.LOCATION, IFNULL(s.QtyOnHand - s.QtyCommit, 0), IFNULL(s.QtyOnHand, 0), IFNULL(s.QtyOnPO, 0), IFNULL(s.QtySalOrdr, 0), IFNULL(s.QtyCommit, 0), '' " +
-            "FROM src.Items i JOIN src.Locations l ON l.cmpName = i.cmpName LEFT JOIN src.ItemLoc s ON s.cmpName = i.cmpName AND s.ITEMNO = i.ITEMNO AND s.LOCATION = l.LOCATION WHERE i.cmpName = @cmp",
             "OffItemLotInfo (Uniq INTEGER PRIMARY KEY AUTOINCREMENT, lotNum TEXT, itemNum TEXT, location TEXT, quartRelDT TEXT, stockDate TEXT, expiryDate TEXT, lotNumF TEXT, qtyAvail REAL, QTYORDED REAL)",
             "INSERT INTO OffItemLotInfo (lotNum, itemNum, location, quartRelDT, stockDate, expiryDate, lotNumF, qtyAvail, QTYORDED) " +
             "SELECT LotNo, ITEMNO, LOCATION, '0', StockDate, IFNULL(NULLIF(ExpireDate, ''), '0'), LotNo, QtyAvail, 0 FROM src.Lots WHERE cmpName = @cmp",
@@ -1665,6 +1662,12 @@ namespace SalesAnywhere.Service1StandIn
                         command.CommandText = sql.StartsWith("INSERT") ? sql : "CREATE TABLE main." + sql;
                         command.ExecuteNonQuery();
                     }
+                    // stock as the online answer gives it (moved by the stored documents); its tables are the attached ones
+                    command.Parameters.AddWithValue("@p0", cmp);
+                    command.CommandText = "INSERT INTO Offitemlocdtl (itemNo, location, QtytAvailableToShip, QtyOnHand, QtyOnOrder, QTYSALORDR, QTYCOMMIT, ErrorMsg) " +
+                        "SELECT i.ITEMNO, s.Location, s.QtytAvailableToShip, s.QtyOnHand, s.QtyOnOrder, s.QTYSALORDR, s.QTYCOMMIT, '' FROM (" + StockSql + "1 = 1) s " +
+                        "JOIN src.Items i ON i.cmpName = @p0 AND i.FMTITEMNO = s.FMTITEMNO";
+                    command.ExecuteNonQuery();
                     command.CommandText = BundlePrices;
                     var day = command.Parameters.Add("@day", SqliteType.Integer);
                     for (int i = 0; i < Math.Max(period, 1); i++)

@@ -35,6 +35,8 @@ namespace SalesAnywhere.Tests
                 Assert.Equal(1L, app.Query("SELECT COUNT(*) FROM OfflineRequests WHERE Downloaded = 1 AND userId = 'ADMIN'"));
                 Assert.Equal(app.Query("SELECT COUNT(*) FROM Customers WHERE cmpName = 'SAMINC'"), Local(app, "SAMINC-ADMIN.db", "SELECT COUNT(*) FROM OfflineCustomer"));
                 Assert.Equal(3L, Local(app, "SAMINC-ADMIN.db", "SELECT COUNT(DISTINCT pxdate) FROM Offitemprice"));
+                // stock as online: the seeded invoice INV0001001 has taken 2 hammers from WH1
+                Assert.Equal(118.0, Local(app, "SAMINC-ADMIN.db", "SELECT QtyOnHand FROM Offitemlocdtl WHERE itemNo = 'A1100' AND location = 'WH1'"));
 
                 screen = app.Do("back", "toggle switch1");
                 Assert.Contains("Switch switch1: on", screen);
@@ -69,7 +71,7 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("Document ADMIN_O", screen);
                 Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE REFERENCE LIKE 'ADMIN_O%'"));
                 // the offline stock of the lines' locations is reduced in stocking units (a BOX of B2-100 is 100 EA)
-                Assert.Equal(4900.0, Local(app, "SAMINC-ADMIN.db", "SELECT QtytAvailableToShip FROM Offitemlocdtl WHERE itemNo = 'B2100' AND location = 'WH1'"));
+                Assert.Equal(3900.0, Local(app, "SAMINC-ADMIN.db", "SELECT QtytAvailableToShip FROM Offitemlocdtl WHERE itemNo = 'B2100' AND location = 'WH1'"));
 
                 // a payment taken offline on the pending order
                 app.Do("answer OK", "tap pendingDocButton", "tab Order", "item view 0", "tap Payment", "pick PaymentCodePicker CASH", "type AmountEntry 20", "tap AddButton");
