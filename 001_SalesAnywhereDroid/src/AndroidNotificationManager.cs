@@ -53,7 +53,7 @@ namespace SalesAnywhere.Droid
 
             // The fixed request code and OneShot flag mean every notification shares one pending
             // intent slot.
-            PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, pendingIntentId, intent, PendingIntentFlags.OneShot);
+            PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, pendingIntentId, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
             Notification notification = new NotificationCompat.Builder(Application.Context, channelId)
                 .SetContentIntent(pendingIntent)
                 .SetContentTitle(e.Data[TitleKey].ToString())

@@ -63,7 +63,7 @@ namespace Android.App
     public enum NotificationDefaults { Sound = 1, Vibrate = 2 }
 
     [System.Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000 }
+    public enum PendingIntentFlags { OneShot = 0x40000000, UpdateCurrent = 0x08000000 }
 
     public partial class NotificationChannel : Java.Lang.Object
     {
