@@ -24,12 +24,18 @@ namespace SalesAnywhere.Droid
         {
             base.OnElementChanged(e);
 
+            if (thisButton != null)
+            {
+                thisButton.Touch -= ThisButton_Touch;
+                thisButton.Click -= HandleButtonClicked;
+            }
+
             thisButton = Control;
 
             customButton = e.NewElement as CustButton;
 
-            // Handlers are attached on every element change, so a reused renderer gains one more
-            // subscription each time.
+            // Handlers from a previous element change are detached above, so a reused renderer
+            // keeps a single subscription.
             thisButton.Touch += ThisButton_Touch;
 
             thisButton.Click += HandleButtonClicked;
