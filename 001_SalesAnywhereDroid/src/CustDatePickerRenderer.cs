@@ -15,10 +15,10 @@ namespace SalesAnywhere.Droid
         protected override void OnElementChanged(ElementChangedEventArgs<DatePicker> e)
         {
             base.OnElementChanged(e);
-            if (Control != null)
+            if (Control != null && e.NewElement is Control.CustDatePicker)
             {
-                // The cast assumes NewElement is a CustDatePicker; any other picker, or a null
-                // NewElement, makes this throw.
+                // Only a CustDatePicker carries an Align value; any other picker, or a null
+                // NewElement, keeps the platform default.
                 if ((e.NewElement as Control.CustDatePicker).Align == "End")
                 {
                     Control.Gravity = GravityFlags.End;
