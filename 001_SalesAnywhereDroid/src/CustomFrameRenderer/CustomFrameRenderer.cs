@@ -75,10 +75,13 @@ namespace SalesAnywhere.Droid.CustomFrameRenderer
         protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<XForms.Frame> e)
         {
             base.OnElementChanged(e);
-            // e.NewElement is null when the renderer is detached, so this line throws in that
-            // case.
-            _BackgroundColor = e.NewElement.BackgroundColor;
-            _BorderColor = e.NewElement.BorderColor;
+            // e.NewElement is null when the renderer is detached, so the colours are only read
+            // when it is set.
+            if (e.NewElement != null)
+            {
+                _BackgroundColor = e.NewElement.BackgroundColor;
+                _BorderColor = e.NewElement.BorderColor;
+            }
 
 
 
