@@ -368,7 +368,7 @@ public class ScannedData
 
         if (!string.IsNullOrEmpty(text))
         {
-            if (text.StartsWith(AIMMarker))
+            if (text.StartsWith(AIMMarker) && text.Length >= AIMLength)
             {
                 prefix = text.Substring(0, AIMLength);
                 data = text.Remove(0, AIMLength);
