@@ -259,6 +259,7 @@ namespace SalesAnywhere
         /// <returns>True if parsing was error free, otherwise false.</returns>
         public bool Parse()
         {
+            parseError = false;
             Parse(this.originalData);
             return !parseError;
         }
@@ -271,7 +272,6 @@ namespace SalesAnywhere
 		/// </summary>
 		/// <param name="code">A parsed string must be passed.</param>
 		void Parse(string code) {
-			parseError = false;
 			string currentAI, currentAI3, currentAI4;
 			if (code.Length > 0) {
 				if (code.Length >= 2) {
@@ -466,10 +466,15 @@ namespace SalesAnywhere
 				return validResult;
 			}
 			try {
+			int day = int.Parse(code.Substring(4, 2));
 			if (Today.Year - (int.Parse("19" + code.Substring(0, 2))) >= 50) {
-				validResult = new DateTime(int.Parse("20" + code.Substring(0, 2)), int.Parse(code.Substring(2, 2)), int.Parse(code.Substring(4, 2)));
+				validResult = new DateTime(int.Parse("20" + code.Substring(0, 2)), int.Parse(code.Substring(2, 2)), day == 0 ? 1 : day);
 				} else {
-				validResult = new DateTime(int.Parse("19" + code.Substring(0, 2)), int.Parse(code.Substring(2, 2)), int.Parse(code.Substring(4, 2)));
+				validResult = new DateTime(int.Parse("19" + code.Substring(0, 2)), int.Parse(code.Substring(2, 2)), day == 0 ? 1 : day);
+			}
+			// Day 00 denotes the last day of the month.
+			if (day == 0) {
+				validResult = validResult.AddDays(DateTime.DaysInMonth(validResult.Year, validResult.Month) - 1);
 			}
 			} catch (FormatException) {
 				parseError = true;
@@ -505,7 +510,12 @@ namespace SalesAnywhere
         public int extractInt(string code, string currentAI)
         {
 			code = dataCode(code, currentAI);
-            return int.Parse(code);
+            int result;
+            if (!int.TryParse(code, out result)) {
+                parseError = true;
+                return 0;
+            }
+            return result;
         }
 		#endregion
 	}
