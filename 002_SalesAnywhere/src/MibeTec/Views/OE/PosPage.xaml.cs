@@ -207,8 +207,8 @@ namespace SalesAnywhere.Views.OE
                         }
                         else
                         {
-                            // The price is reloaded only when the merged quantity is not 1.
-                            if (Utility.saleItemCollection[index].quantity != 1)
+                            // The price is reloaded for any merged quantity that remains above 0.
+                            if (Utility.saleItemCollection[index].quantity > 0)
                             {
                                 await Utility.saleItemCollection[index].LoadPrice(Utility.currentType, Utility.selectedCustomer, false); // price should remain as item.cs's unitPrice
                                 Utility.saleItemCollection[index].discountAmt = (Utility.saleItemCollection[index].quantity * Utility.saleItemCollection[index].unitPrice * Utility.saleItemCollection[index].convertFactor / Utility.saleItemCollection[index].puomConvertRatio * Convert.ToDouble(Utility.saleItemCollection[index].discount) / 100).ToString();
@@ -396,9 +396,9 @@ namespace SalesAnywhere.Views.OE
                     }
                 }
 
-                // This loops over all cached OEItems, not just the selection. Each item adds one
+                // This loops over the cached OEItems that are in the selection. Each item adds one
                 // unit or a new line.
-                foreach (var bb in WS.OEItems)
+                foreach (var bb in WS.OEItems.Where(x => tempSelectList.Any(s => s.itemNo == x.itemNo)))
                 {
                     var dbItem = await WS.GetOESaleItem(bb.itemNo, false, null, 1);
                     SaleItem tempItem = dbItem;
