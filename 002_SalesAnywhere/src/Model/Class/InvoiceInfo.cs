@@ -82,24 +82,24 @@ namespace SalesAnywhere.Model.Class
         public double salesPersonPCT5 { get; set; }
         public double taxTotalAll { get; set; }
         /// <summary>
-        /// This reads taxTotal, not taxTotalAll, so it follows taxTotal only.
+        /// This reads taxTotalAll.
         /// </summary>
-        public string taxTotalAllFMT { get { return Utility.GetFormatedNumber(taxTotal); } set { } }
+        public string taxTotalAllFMT { get { return Utility.GetFormatedNumber(taxTotalAll); } set { } }
         public double netTotalAll { get; set; }
         /// <summary>
-        /// This reads netTotal, not netTotalAll.
+        /// This reads netTotalAll.
         /// </summary>
-        public string netTotalAllFMT { get { return Utility.GetFormatedNumber(netTotal); } set { } }
+        public string netTotalAllFMT { get { return Utility.GetFormatedNumber(netTotalAll); } set { } }
         public double totalAll { get; set; }
         /// <summary>
-        /// This reads total, not totalAll.
+        /// This reads totalAll.
         /// </summary>
-        public string totalAllFMT { get { return Utility.GetFormatedNumber(total); } set { } }
+        public string totalAllFMT { get { return Utility.GetFormatedNumber(totalAll); } set { } }
         public double paymentAll { get; set; }
         /// <summary>
-        /// This reads total, not paymentAll.
+        /// This reads paymentAll.
         /// </summary>
-        public string paymentAllFMT { get { return Utility.GetFormatedNumber(total); } set { } }
+        public string paymentAllFMT { get { return Utility.GetFormatedNumber(paymentAll); } set { } }
         public DateTime expectedShipDate { get; set; }
         public string reference { get; set; }
         public string salesPersonCode1 { get; set; } = string.Empty;
