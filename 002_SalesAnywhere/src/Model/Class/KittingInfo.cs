@@ -222,8 +222,8 @@ namespace SalesAnywhere.Model.Class
         }
 
         /// <summary>
-        /// async void is required to serve as a command callback. Any exception after the first
-        /// await escapes to the synchronization context, and the flag would then stay set.
+        /// async void is required to serve as a command callback. Exceptions are caught here so
+        /// none escapes to the synchronization context, and the flag is always reset.
         /// </summary>
         private async void GoToItemDetail(KitComponent kitComponent)
         {
@@ -233,12 +233,21 @@ namespace SalesAnywhere.Model.Class
                 return;
             GoingToItemDetail = true;
 
-            // Stock information is loaded before the page is built, so the detail page opens with
-            // it in place. The parameter's item number is used, not this instance's.
-            await Utility.AddStockInfo(kitComponent.itemNo);
-            await Application.Current.MainPage.Navigation.PushAsync(new ItemDetailPage(kitComponent.itemNo, kitComponent.Description));
-
-            GoingToItemDetail = false;
+            try
+            {
+                // Stock information is loaded before the page is built, so the detail page opens with
+                // it in place. The parameter's item number is used, not this instance's.
+                await Utility.AddStockInfo(kitComponent.itemNo);
+                await Application.Current.MainPage.Navigation.PushAsync(new ItemDetailPage(kitComponent.itemNo, kitComponent.Description));
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
+            finally
+            {
+                GoingToItemDetail = false;
+            }
         }
     }
 
