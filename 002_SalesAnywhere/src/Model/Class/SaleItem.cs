@@ -1577,9 +1577,8 @@ namespace SalesAnywhere.Model.Class
 
                 isMenuItemEnabled = value;
                 OnPropertyChanged();
-                // MenuItemCommand is set only by the constructor with no arguments. The copy
-                // constructor never sets it, so on a copied line this call throws a null reference
-                // exception.
+                // MenuItemCommand is set by both constructors, so bound menu items re-query it
+                // here.
                 MenuItemCommand.ChangeCanExecute();
             }
         }
@@ -1924,6 +1923,7 @@ namespace SalesAnywhere.Model.Class
             dPLbasePrice = item.dPLbasePrice;
             dPLUOM = item.dPLUOM;
             OrigQty = item.OrigQty;
+            MenuItemCommand = new Command(() => { }, () => IsMenuItemEnabled);
             // Assigned last. Its setter raises the thumb colour, which by this point reads the
             // quantities already copied.
             ShipAll = item.ShipAll;
