@@ -19,16 +19,21 @@ namespace SalesAnywhere.Model.Functional
 
             string filePath = Path.Combine(directoryPath, name);
 
-            // Needs a seekable stream whose Length is known and under 2 GB. A single Read may
-            // return fewer bytes than asked, leaving the rest of the buffer zero.
+            // Needs a seekable stream whose Length is known and under 2 GB. Reads from the start
+            // until the stream ends, and only the bytes read are written.
             byte[] bArray = new byte[data.Length];
             using (FileStream fs = new FileStream(filePath, System.IO.FileMode.Create))
             {
                 // The input stream is disposed here, so callers must not reuse it.
+                int length = 0;
                 using (data)
-                    data.Read(bArray, 0, (int)data.Length);
+                {
+                    data.Position = 0;
+                    int read;
+                    while (length < bArray.Length && (read = data.Read(bArray, length, bArray.Length - length)) > 0)
+                        length += read;
+                }
 
-                int length = bArray.Length;
                 fs.Write(bArray, 0, length);
 
             }
