@@ -513,7 +513,7 @@ namespace SalesAnywhere.Model.Functional
                         }
                         catch (Exception ex)
                         {
-                            ErrorString = ErrorString + pymtNeedToPosted.DocNo.ToString() + " " + StringResources.txt_PostPaymentError + " " + Utility.ParseError(ex) + Environment.NewLine;
+                            ErrorString = ErrorString + pymtNeedToPosted.DocNo + " " + StringResources.txt_PostPaymentError + " " + Utility.ParseError(ex) + Environment.NewLine;
                             payPending.PostFailMessage = payPending.PostFailMessage + Utility.ParseError(ex) + Environment.NewLine;
                             conn = new SQLite.SQLiteConnection(OfflineClass.Pending.dbpath(), true);
                             conn.Update(payPending);
@@ -530,7 +530,7 @@ namespace SalesAnywhere.Model.Functional
                         }
                         else
                         {
-                            ErrorString = ErrorString + pymtNeedToPosted.DocNo.ToString() + " " + StringResources.txt_PostPaymentError + Environment.NewLine;
+                            ErrorString = ErrorString + pymtNeedToPosted.DocNo + " " + StringResources.txt_PostPaymentError + Environment.NewLine;
                             payPending.PostFailMessage = payPending.PostFailMessage + StringResources.txt_PostPaymentError + StringResources.txt_NoPaymentNoReturn + Environment.NewLine;
                             conn = new SQLite.SQLiteConnection(OfflineClass.Pending.dbpath(), true);
                             conn.Update(payPending);
@@ -545,7 +545,7 @@ namespace SalesAnywhere.Model.Functional
                         }
                         catch (Exception ex)
                         {
-                            ErrorString = ErrorString + pymtNeedToPosted.DocNo.ToString() + " " + StringResources.txt_PostPaymentError + " " + Utility.ParseError(ex) + Environment.NewLine;
+                            ErrorString = ErrorString + pymtNeedToPosted.DocNo + " " + StringResources.txt_PostPaymentError + " " + Utility.ParseError(ex) + Environment.NewLine;
                             payPending.PostFailMessage = payPending.PostFailMessage + Utility.ParseError(ex) + Environment.NewLine;
                             conn = new SQLite.SQLiteConnection(OfflineClass.Pending.dbpath(), true);
                             conn.Update(payPending);
@@ -565,7 +565,7 @@ namespace SalesAnywhere.Model.Functional
                         }
                         else
                         {
-                            ErrorString = ErrorString + pymtNeedToPosted.DocNo.ToString() + " " + StringResources.txt_PostPaymentError + Environment.NewLine;
+                            ErrorString = ErrorString + pymtNeedToPosted.DocNo + " " + StringResources.txt_PostPaymentError + Environment.NewLine;
                             payPending.PostFailMessage = payPending.PostFailMessage + StringResources.txt_PostPaymentError + StringResources.txt_NoPaymentNoReturn + Environment.NewLine;
                             conn = new SQLite.SQLiteConnection(OfflineClass.Pending.dbpath(), true);
                             conn.Update(payPending);
