@@ -65,6 +65,9 @@ namespace SalesAnywhere.Model.Functional
                 {
                     locList.Add(rdrLocal["location"].ToString().Trim());
                 }
+                rdrLocal.Dispose();
+                command.Dispose();
+                connection.Dispose();
 
                 string whereLoc = string.Empty;
                 int locIndex = 0;
@@ -78,9 +81,12 @@ namespace SalesAnywhere.Model.Functional
                 }
 
                 // Drops the trailing " OR " (four characters) left by the loop. If OffItemloc has
-                // no rows, whereLoc is empty and Substring throws before any query runs.
-                whereLoc =  whereLoc.Substring(0,whereLoc.Length - 4);
-                getLimitLocations = "AND (" + whereLoc + ") ";
+                // no rows, whereLoc is empty and no location limit is added.
+                if (whereLoc.Length > 0)
+                {
+                    whereLoc =  whereLoc.Substring(0,whereLoc.Length - 4);
+                    getLimitLocations = "AND (" + whereLoc + ") ";
+                }
             }
 
             bool swRunCode = false;
@@ -183,6 +189,10 @@ namespace SalesAnywhere.Model.Functional
             // stays null and gives "[]", and later calls on strConOFlineTableName throw outside
             // the try block.
             strQuery = strQuery + "[" + strConOFlineTableName + "] a ";
+            if (strViewTableName.Trim().Equals("ARCUS") && ListOfRetColumn.Contains("CODECURN"))
+            {
+                strQuery += "LEFT JOIN OffCSCCD c ON a.currency = c.CURID ";
+            }
 
             // The joins are added only when at least seven search values were passed. With fewer
             // values, the h alias used in the shipment and invoice SELECT lists is missing.
