@@ -242,11 +242,10 @@ namespace SalesAnywhere.Model.Functional
                     if (sItem != "")
                     {
                         // Each single quote in the search text is doubled so the text stays inside
-                        // the SQL literal. itemNo matches anywhere in the value, but
-                        // itemNoNumberFormat has no trailing % and so only matches values ending
-                        // with the text.
+                        // the SQL literal. itemNo and itemNoNumberFormat both match anywhere in
+                        // the value.
                         whereStatement += "(itemNo LIKE '%" + sItem.Replace("'", "''") + 
-                                          "%' OR itemNoNumberFormat LIKE '%" + sItem.Replace("'", "''") + "')";
+                                          "%' OR itemNoNumberFormat LIKE '%" + sItem.Replace("'", "''") + "%')";
 
                     }
                     // AND is only needed when both the item and description filters are present.
