@@ -50,6 +50,9 @@ namespace SalesAnywhere.Model.Functional
             foreach (var item in loadList)
             {
                 string strICItemNo = item;
+                recCount = 0;
+                hasitem = false;
+                int firstRow = dtbl.Rows.Count;
 
                 var db = new SQLiteConnection(Offitemmanu.dbpath());
                 var query2 = db.GetAllWithChildren<Offitemmanu>().Where(x => x.manItemNo.ToUpper() == strICItemNo.ToUpper()).ToList();
@@ -73,22 +76,21 @@ namespace SalesAnywhere.Model.Functional
                 // drop the temporary row so the item row is rebuilt below with full details.
                 if (recCount == 1)
                 {
-                    strICItemNo = dtbl.Rows[0]["ItemNoFM"].ToString();
-                    strStockUOM = dtbl.Rows[0]["StockUnit"].ToString();
-                    dtbl.Rows.Clear();
+                    strICItemNo = dtbl.Rows[firstRow]["ItemNoFM"].ToString();
+                    strStockUOM = dtbl.Rows[firstRow]["StockUnit"].ToString();
+                    dtbl.Rows.RemoveAt(firstRow);
                 }
 
                 // Several manufacturer matches: return only those candidate rows (ManuItem = 1) so
-                // the caller can choose; no prices, taxes or locations are loaded. recCount is
-                // never reset, so this also applies to later codes in loadList once the total
-                // passes one.
+                // the caller can choose; no prices, taxes or locations are loaded. recCount counts
+                // the matches of the current code only.
                 if (recCount > 1)
                 {
                     return dtbl;
                 }
 
-                // hasitem also carries over between codes; once any code matched a manufacturer
-                // item, the preset unit is no longer used for later codes.
+                // hasitem is set per code; a code without a manufacturer match uses the preset
+                // unit.
                 if (!hasitem)
                 {
                     strStockUOM = strManuItemUOMPreset;
