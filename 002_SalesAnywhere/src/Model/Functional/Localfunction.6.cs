@@ -78,12 +78,11 @@ namespace SalesAnywhere.Model.Functional
                 // value.
                 offitemprice.unitprice *= (dConvRate / dPXConvRate);
                 // When the ordered UoM is the pricing UoM, the extension is quantity × price.
-                // Otherwise it is also multiplied by dConvRate, and that applies on top of the
-                // conversion already made above.
+                // Otherwise it is quantity × the price already converted above.
                 if (uom == offitemprice.pxuom)
                     dt.Rows.Add(new object[] { offitemprice.pxuom, offitemprice.unitprice, quantity * offitemprice.unitprice, location, offitemprice.discount, dConvRate, true, offitemprice.unitprice * dConvRate, offitemprice.priceDecs, offitemprice.baseprice, offitemprice.priceList, offitemprice.dPLbasePrice, offitemprice.dPLUOM });
                 else
-                    dt.Rows.Add(new object[] { offitemprice.pxuom, offitemprice.unitprice, quantity * offitemprice.unitprice * dConvRate, location, offitemprice.discount, dConvRate, true, offitemprice.unitprice * dConvRate, offitemprice.priceDecs, offitemprice.baseprice, offitemprice.priceList, offitemprice.dPLbasePrice, offitemprice.dPLUOM });
+                    dt.Rows.Add(new object[] { offitemprice.pxuom, offitemprice.unitprice, quantity * offitemprice.unitprice, location, offitemprice.discount, dConvRate, true, offitemprice.unitprice * dConvRate, offitemprice.priceDecs, offitemprice.baseprice, offitemprice.priceList, offitemprice.dPLbasePrice, offitemprice.dPLUOM });
             }
             else
             {
@@ -139,7 +138,7 @@ namespace SalesAnywhere.Model.Functional
                         if (uom == DefOffitemprice.pxuom)
                             dt.Rows.Add(new object[] { DefOffitemprice.pxuom, DefOffitemprice.unitprice, quantity * DefOffitemprice.unitprice, location, DefOffitemprice.discount, dConvRate, true, DefOffitemprice.unitprice * dConvRate, DefOffitemprice.priceDecs, DefOffitemprice.baseprice, DefOffitemprice.priceList, DefOffitemprice.dPLbasePrice, DefOffitemprice.dPLUOM });
                         else
-                            dt.Rows.Add(new object[] { DefOffitemprice.pxuom, DefOffitemprice.unitprice, quantity * DefOffitemprice.unitprice * dConvRate, location, DefOffitemprice.discount, dConvRate, true, DefOffitemprice.unitprice * dConvRate, DefOffitemprice.priceDecs, DefOffitemprice.baseprice, DefOffitemprice.priceList, DefOffitemprice.dPLbasePrice, DefOffitemprice.dPLUOM });
+                            dt.Rows.Add(new object[] { DefOffitemprice.pxuom, DefOffitemprice.unitprice, quantity * DefOffitemprice.unitprice, location, DefOffitemprice.discount, dConvRate, true, DefOffitemprice.unitprice * dConvRate, DefOffitemprice.priceDecs, DefOffitemprice.baseprice, DefOffitemprice.priceList, DefOffitemprice.dPLbasePrice, DefOffitemprice.dPLUOM });
                     }
                     else
                     {                        
@@ -250,10 +249,10 @@ namespace SalesAnywhere.Model.Functional
                 }
 
                 // These conversion rows are read from the OffICPRICC database file.
-                // FirstOrDefault() is dereferenced directly, so a missing unit row throws.
-                double dbPriceUOMRate = db.Table<Offitemuomconv>().Where(x => x.itemNo == ItemNoFM && x.unit == sPUOM).FirstOrDefault().convertRate;
-                double dbStrPUOMRate = db.Table<Offitemuomconv>().Where(x => x.itemNo == ItemNoFM && x.unit == strPUOM).FirstOrDefault().convertRate;
-                double dbDeflUOMRate = db.Table<Offitemuomconv>().Where(x => x.itemNo == ItemNoFM && x.unit == offICPRICC.COSTUNIT).FirstOrDefault().convertRate;
+                // A missing unit row keeps a rate of 1.
+                double dbPriceUOMRate = db.Table<Offitemuomconv>().Where(x => x.itemNo == ItemNoFM && x.unit == sPUOM).FirstOrDefault()?.convertRate ?? 1;
+                double dbStrPUOMRate = db.Table<Offitemuomconv>().Where(x => x.itemNo == ItemNoFM && x.unit == strPUOM).FirstOrDefault()?.convertRate ?? 1;
+                double dbDeflUOMRate = db.Table<Offitemuomconv>().Where(x => x.itemNo == ItemNoFM && x.unit == offICPRICC.COSTUNIT).FirstOrDefault()?.convertRate ?? 1;
 
                 // Nonzero CCHECK values other than 1 and 2, and CCHECKBASE values outside 1–3,
                 // leave both limits at 0.
@@ -497,7 +496,7 @@ namespace SalesAnywhere.Model.Functional
                     return strAL;
                 }
                 // the Lot is Quareantine
-                if (iQuarantineLot != 0)
+                if (iQuarantineLot != 0 && iQuarantineLot > Convert.ToInt32(DateTime.Now.ToString("yyyyMMdd")))
                 {
                     strAL.Add("Error: Lot still on quarantine.");
                     return strAL;
