@@ -26,6 +26,10 @@ namespace SalesAnywhere.Model.Functional
             OffOEItem lineItem = conn.Table<OffOEItem>().Where(x => x.itemNoNumberFormat == item).FirstOrDefault();
             conn.Close();
             List<string> priceListz = new List<string>();
+            if (lineItem == null)
+            {
+                return priceListz;
+            }
 
             string sql = "SELECT *  FROM OffICPRIC WHERE CURRENCY = @ccy AND ITEMNO = @itemNo";
             SqliteConnection c = new SqliteConnection("Data Source=" + OffICPRIC.dbpath());
@@ -190,6 +194,7 @@ namespace SalesAnywhere.Model.Functional
                     pi.comment = item.comment;
                     pi.itemType = item.itemType;
                     pi.unitPriceDecimals = item.unitPriceDecimals;
+                    pi.Override = item.Override;
                     pi.detailNo = item.detailNo;
                     pi.isCompleted = item.isCompleted;
                     pi.LinePriceList = item.LinePriceList;
