@@ -186,30 +186,6 @@ namespace SalesAnywhere.Model.Functional
                 docNo = Sale.invoice.invoiceNo;
             }
 
-            //update original order or shipment to pending
-            conn = new SQLiteConnection(Pending.dbpath(), true);
-            // Only the first match is relinked; when nothing matches, no earlier record is
-            // changed.
-            Pending po = conn.Table<Pending>().Where(x => (x.DocNo == docNo)).FirstOrDefault();
-            if (po != null)
-            {
-                po.pendingDoc = pendingNo;
-                conn.Update(po);
-            }
-            conn.Close();
-
-            //update original payment method to pending
-            conn = new SQLiteConnection(Pending_PaymentInfo.dbpath(), true);
-            // Only payments flagged as new are moved to this pending number; other payments stay
-            // with their earlier document.
-            List<Pending_PaymentInfo> paymentInfoList = conn.Table<Pending_PaymentInfo>().Where(x => (x.DocNo == docNo) && (x.isNew == true)).ToList();
-            foreach (Pending_PaymentInfo paymentPend in paymentInfoList)
-            {
-                paymentPend.pendingDoc = pendingNo;
-                conn.Update(paymentPend);
-            }
-            conn.Close();
-
             //item
 
             Pending_item.CreateTables(Pending_item.dbpath());
@@ -218,8 +194,8 @@ namespace SalesAnywhere.Model.Functional
             Pending_PaymentInfo.CreateTables(Pending_PaymentInfo.dbpath());
 
             // Lines are written one by one, so a failure partway leaves the earlier lines, lots
-            // and serials, along with the relinked header and payments, already saved under this
-            // pending number.
+            // and serials already saved under this pending number; the earlier header and
+            // payments are relinked only after all lines are written.
             ObservableCollection<Pending_item> pendingItemList = new ObservableCollection<Pending_item>();
 
             foreach (SaleItem row in items)
@@ -372,6 +348,30 @@ namespace SalesAnywhere.Model.Functional
                 }
                 conn.Close();
             }
+
+            //update original order or shipment to pending
+            conn = new SQLiteConnection(Pending.dbpath(), true);
+            // Only the first match is relinked; when nothing matches, no earlier record is
+            // changed.
+            Pending po = conn.Table<Pending>().Where(x => (x.DocNo == docNo)).FirstOrDefault();
+            if (po != null)
+            {
+                po.pendingDoc = pendingNo;
+                conn.Update(po);
+            }
+            conn.Close();
+
+            //update original payment method to pending
+            conn = new SQLiteConnection(Pending_PaymentInfo.dbpath(), true);
+            // Only payments flagged as new are moved to this pending number; other payments stay
+            // with their earlier document.
+            List<Pending_PaymentInfo> paymentInfoList = conn.Table<Pending_PaymentInfo>().Where(x => (x.DocNo == docNo) && (x.isNew == true)).ToList();
+            foreach (Pending_PaymentInfo paymentPend in paymentInfoList)
+            {
+                paymentPend.pendingDoc = pendingNo;
+                conn.Update(paymentPend);
+            }
+            conn.Close();
 
             //header
             conn = new SQLiteConnection(Pending.dbpath(), true);
