@@ -223,8 +223,8 @@ namespace SalesAnywhere.Model.Functional
                     cmd7 += "a.LOCATION = '" + item.Replace("'", "''") + "' OR ";
                 }
                 // Strips the trailing " OR " (4 characters). With no cached locations cmd7 is
-                // empty here and Substring throws, because the length is -4.
-                cmd7 = cmd7.Substring(0, cmd7.Length - 4);
+                // empty here and becomes 1, so no location limit applies.
+                cmd7 = cmd7.Length >= 4 ? cmd7.Substring(0, cmd7.Length - 4) : "1";
 
                 // Every listed location is OR-ed inside one pair of brackets so the group combines
                 // with the AND filters as a unit. For example, locations A and B give "AND
@@ -257,7 +257,7 @@ namespace SalesAnywhere.Model.Functional
                 }
                 else
                 {
-                    cmdstr = "SELECT DISTINCT a.*, y.TRANUSER, cy.DECIMALS, cy.SYMBOL FROM ";
+                    cmdstr = "SELECT DISTINCT a.*, " + ((arrayResultMap.Length >= 7 && (trantp == 0 || trantp == 3) && ListOfRetColumn.Contains("TRANUSER")) ? "y.TRANUSER, " : "") + "cy.DECIMALS, cy.SYMBOL FROM ";
                 }
             }
 
