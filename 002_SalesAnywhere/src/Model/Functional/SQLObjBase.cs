@@ -17,8 +17,8 @@ namespace SalesAnywhere.Model.Functional
         {
             try
             {
-                // Each call replaces Db without closing the previous connection, and the open
-                // itself is not under syncer.
+                // Each call replaces Db without closing the previous connection; callers hold
+                // syncer around the whole open, use and close.
                 Db = new SQLiteConnection(dataBasePath, true);
                 return true;
             }
@@ -52,6 +52,7 @@ namespace SalesAnywhere.Model.Functional
 
         public static bool Delete<T>(string databasePath, object Key)
         {
+            lock (syncer)
             if (Open(databasePath))
             {
                 try
@@ -78,6 +79,7 @@ namespace SalesAnywhere.Model.Functional
 
         public static bool Delete(string databasePath, object obj)
         {
+            lock (syncer)
             if (Open(databasePath))
             {
                 try
@@ -102,6 +104,7 @@ namespace SalesAnywhere.Model.Functional
 
         public static bool Update(string databasePath, object obj)
         {
+            lock (syncer)
             if (Open(databasePath))
             {
                 lock (syncer)
@@ -121,6 +124,7 @@ namespace SalesAnywhere.Model.Functional
             // Stays -1 when the database cannot be opened; otherwise holds the count that Insert
             // returns.
             int id = -1;
+            lock (syncer)
             if (Open(databasePath))
             {
                 lock (syncer)
@@ -134,6 +138,7 @@ namespace SalesAnywhere.Model.Functional
 
         public static bool InsertAll<T>(string databasePath, List<T> obj)
         {
+            lock (syncer)
             if (Open(databasePath))
             {
                 lock (syncer)
