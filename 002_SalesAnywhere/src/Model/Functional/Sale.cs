@@ -154,7 +154,7 @@ namespace SalesAnywhere.Model.Functional
                 else
                 {
                     e.amount = e.unitPrice - itemDisc;
-                    MiscTotalAmt += ((decimal)e.amount);
+                    MiscTotalAmt += e.isCompleted ? 0 : ((decimal)e.amount);
                 }
                 // Completed lines keep their amount but are left out of the subtotal, so only open
                 // lines are billed.
