@@ -223,10 +223,11 @@ namespace SalesAnywhere.Model.Functional
                         {
                             newSaleItem.imageUrl = imageUrl + "/" + currentRow["url"].ToString();
                         }
-                        // The customer's decimals is only a starting value: TryParse overwrites
-                        // it, and on failure sets it to 0, not back to the customer default.
+                        // The customer's decimals is only a starting value: a numeric PriceDecimals
+                        // overwrites it, otherwise the customer default is kept.
                         int decimals = (Utility.selectedCustomer == null) ? 2 : Convert.ToInt32(Utility.selectedCustomer.decimals);
-                        Int32.TryParse(currentRow["PriceDecimals"].ToString(), out decimals);
+                        int parsedDecimals;
+                        if (Int32.TryParse(currentRow["PriceDecimals"].ToString(), out parsedDecimals)) decimals = parsedDecimals;
                         newSaleItem.unitPriceDecimals = decimals;
                         newSaleItem.puom = currentRow["priceuom"].ToString();
                         newSaleItem.LinePriceList = currentRow["priceList"].ToString();
