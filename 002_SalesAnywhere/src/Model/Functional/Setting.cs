@@ -27,8 +27,8 @@ namespace SalesAnywhere.Model.Functional
             }
             else
             {
-                // With no saved address the demo host is used, but the port still falls to the
-                // default below; IsDemo is then true only if a saved port of 4443 exists.
+                // With no saved address the demo host is used, and the port below falls to the
+                // demo port unless a port has been saved.
                 ipAddress = demoIpAddress;
             }
 
@@ -38,7 +38,7 @@ namespace SalesAnywhere.Model.Functional
             }
             else
             {
-                port = defaultPort;
+                port = PropertyHelper.CheckIpProperties() ? defaultPort : demoDefaultPort;
             }
         }
 
