@@ -949,7 +949,7 @@ namespace SalesAnywhere.Model.Functional
                     // expected to come with that column. Otherwise every lot gets MinValue.
                     if (lotList.Columns.Contains("LSORTBY"))
                     {
-                        lotNum.StockDate = (row["StockDate"] == null || row["StockDate"].ToString() == "0") ? DateTime.MinValue : DateTime.ParseExact(row["StockDate"].ToString(), SageDateFormat, CultureInfo.InvariantCulture);
+                        lotNum.StockDate = (row["StockDate"] == null || row["StockDate"] == DBNull.Value || row["StockDate"].ToString() == "0") ? DateTime.MinValue : DateTime.ParseExact(row["StockDate"].ToString(), SageDateFormat, CultureInfo.InvariantCulture);
                     }
                     else
                     {
