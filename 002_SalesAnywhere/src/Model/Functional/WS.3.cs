@@ -97,7 +97,7 @@ namespace SalesAnywhere.Model.Functional
                     // value must match SageDateFormat exactly or ParseExact throws.
                     resultItem.ExpireDate = row["ExpireDate"].ToString() == "0" ? DateTime.MinValue : DateTime.ParseExact(row["ExpireDate"].ToString(), SageDateFormat, System.Globalization.CultureInfo.InvariantCulture);
                     if (result.Columns.Contains("StockDate"))
-                        resultItem.StockDate = row["StockDate"] == null || row["StockDate"].ToString() == "0" ? DateTime.MinValue : DateTime.ParseExact(row["StockDate"].ToString(), SageDateFormat, System.Globalization.CultureInfo.InvariantCulture);
+                        resultItem.StockDate = row["StockDate"] == null || row["StockDate"] == DBNull.Value || row["StockDate"].ToString() == "0" ? DateTime.MinValue : DateTime.ParseExact(row["StockDate"].ToString(), SageDateFormat, System.Globalization.CultureInfo.InvariantCulture);
                     else
                         resultItem.StockDate = DateTime.MinValue;
                     resultList.Add(resultItem);
@@ -355,8 +355,8 @@ namespace SalesAnywhere.Model.Functional
         }
 
         /// <summary>
-        /// async void: exceptions rethrown here cannot be awaited by the caller and surface on the
-        /// synchronization context. ARItems is replaced only on success.
+        /// async void: exceptions are handled here because the caller cannot await them.
+        /// ARItems is replaced only on success.
         /// </summary>
         public async static void PreLoadARItemsList(string custNo, List<string> loadList)
         {
@@ -364,13 +364,13 @@ namespace SalesAnywhere.Model.Functional
             {
                 ARItems = await GetDefaultUOMAndItemDescList(loadList, custNo, WS.currentCompanyName);
             }
-            catch (SoapException e)
+            catch (SoapException)
             {
-                throw e;
+                // ARItems keeps its previous value.
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                throw e;
+                // ARItems keeps its previous value.
             }
         }
 
