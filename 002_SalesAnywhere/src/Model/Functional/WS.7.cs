@@ -233,7 +233,7 @@ namespace SalesAnywhere.Model.Functional
             foreach (SaleItem item in selectedCollection)
             {
                 var values = new List<string>();
-                values.Add(lineno.ToString());
+                values.Add((lineno++).ToString());
                 values.Add(item.itemNo);
                 values.Add(item.description);
                 values.Add(item.uom);
@@ -283,7 +283,7 @@ namespace SalesAnywhere.Model.Functional
             foreach (SaleItem item in itemCollection)
             {
                 var values = new List<string>();
-                values.Add(lineno.ToString());
+                values.Add((lineno++).ToString());
                 values.Add(item.itemNo);
                 values.Add(item.description);
                 values.Add(item.uom);
