@@ -465,8 +465,8 @@ namespace SalesAnywhere.Model.Functional
             catch (Exception ee)
             {
                 // Failures other than SOAP ones are replaced by the exception nested two levels
-                // inside them.
-                throw ee.InnerException.InnerException;
+                // inside them, when there is one.
+                throw ee.InnerException?.InnerException ?? ee;
             }
 
             return table;
@@ -487,7 +487,7 @@ namespace SalesAnywhere.Model.Functional
             }
             catch (Exception ee)
             {
-                throw ee.InnerException.InnerException;
+                throw ee.InnerException?.InnerException ?? ee;
             }
 
             return table;
@@ -527,7 +527,7 @@ namespace SalesAnywhere.Model.Functional
             }
             catch (Exception ee)
             {
-                throw ee.InnerException.InnerException;
+                throw ee.InnerException?.InnerException ?? ee;
             }
 
             return table;
