@@ -546,7 +546,7 @@ namespace SalesAnywhere.Model.OfflineClass
         public int id { get; set; }
         /// <summary>
         /// The property is named pendingid but the column is pendingNo, so the raw SQL in this
-        /// class that filters on pendingid depends on that name mapping.
+        /// class filters on pendingNo.
         /// </summary>
         [Column("pendingNo")]
         [ForeignKey(typeof(Pending))]
@@ -728,7 +728,7 @@ namespace SalesAnywhere.Model.OfflineClass
                     {
                         // Ordinary SQL equality never matches NULL, so a line whose lineNo or
                         // ordUniq is null is never found by this lookup.
-                        result = Db.Query<Pending_item>("select * from Pending_item where pendingid = ? and itemNo = ? and lineNo = ? and ordUniq = ?", pendingid, itemNo, lineNo,ordUniq);
+                        result = Db.Query<Pending_item>("select * from Pending_item where pendingNo = ? and itemNo = ? and lineNo = ? and ordUniq = ?", pendingid, itemNo, lineNo,ordUniq);
                     }
                 }
                 catch
@@ -761,7 +761,7 @@ namespace SalesAnywhere.Model.OfflineClass
                 {
                     lock (syncer)
                     {
-                        result = Db.Query<Pending_item>("select * from Pending_item where pendingid = ? and itemNo = ? and location = ? and uom = ?", pendingid, itemNo, location,uom);
+                        result = Db.Query<Pending_item>("select * from Pending_item where pendingNo = ? and itemNo = ? and location = ? and uom = ?", pendingid, itemNo, location,uom);
                     }
                 }
                 catch
@@ -976,7 +976,7 @@ namespace SalesAnywhere.Model.OfflineClass
                 {
                     lock (syncer)
                     {
-                        result = Db.Query<Pending_item_added>("select * from Pending_item_added where pendingid = ? and itemNo = ? and lineNo = ? and ordUniq = ?", pendingid, itemNo, lineNo,ordUniq);
+                        result = Db.Query<Pending_item_added>("select * from Pending_item_added where pendingNo = ? and itemNo = ? and lineNo = ? and ordUniq = ?", pendingid, itemNo, lineNo,ordUniq);
                     }
                 }
                 catch
@@ -1008,7 +1008,7 @@ namespace SalesAnywhere.Model.OfflineClass
                 {
                     lock (syncer)
                     {
-                        result = Db.Query<Pending_item_added>("select * from Pending_item_added where pendingid = ? and itemNo = ? and location = ? and uom = ?", pendingid, itemNo, location, uom);
+                        result = Db.Query<Pending_item_added>("select * from Pending_item_added where pendingNo = ? and itemNo = ? and location = ? and uom = ?", pendingid, itemNo, location, uom);
                     }
                 }
                 catch
