@@ -220,7 +220,7 @@ namespace SalesAnywhere.Model.OfflineClass
                     lock (syncer)
                     {
                         // Filters on pendingid, which is mapped to the column pendingNo.
-                        list = Db.Query<Pending_item_deleted>("select * from Pending_item_deleted where pendingid = ? and itemNo = ? and lineNo = ? and ordUniq = ?", pendingid, itemNo, lineNo, ordUniq);
+                        list = Db.Query<Pending_item_deleted>("select * from Pending_item_deleted where pendingNo = ? and itemNo = ? and lineNo = ? and ordUniq = ?", pendingid, itemNo, lineNo, ordUniq);
                     }
 
                 }
@@ -258,7 +258,7 @@ namespace SalesAnywhere.Model.OfflineClass
                 {
                     lock (syncer)
                     {
-                        list = Db.Query<Pending_item_deleted>("select * from Pending_item_deleted where pendingid = ? and itemNo = ? and location = ? and uom = ?", pendingid, itemNo, location, uom);
+                        list = Db.Query<Pending_item_deleted>("select * from Pending_item_deleted where pendingNo = ? and itemNo = ? and location = ? and uom = ?", pendingid, itemNo, location, uom);
                     }
 
                 }
