@@ -135,7 +135,7 @@ namespace SalesAnywhere.Model.OfflineClass
                     lock (syncer)
                     {
                         // itemlineid and pendingid are mapped to the columns id and pendingNo.
-                        list = Db.Query<Pending_lot>("select * from Pending_lot where itemlineid = ? and pendingid = ? and lot = ?", itemlineid, pendingid, lot);
+                        list = Db.Query<Pending_lot>("select * from Pending_lot where id = ? and pendingNo = ? and lot = ?", itemlineid, pendingid, lot);
                     }
 
                 }
