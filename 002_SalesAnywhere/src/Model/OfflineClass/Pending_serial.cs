@@ -132,7 +132,7 @@ namespace SalesAnywhere.Model.OfflineClass
                 {
                     lock (syncer)
                     {
-                        list = Db.Query<Pending_serial>("select * from Pending_serial where itemlineid = ? and pendingid = ? and serial = ?", itemlineid, pendingid, serial);
+                        list = Db.Query<Pending_serial>("select * from Pending_serial where id = ? and pendingNo = ? and serial = ?", itemlineid, pendingid, serial);
                     }
 
                 }
