@@ -8,7 +8,7 @@ namespace SalesAnywhere.ViewModel
     /// Pairs one device with the row colour used to show it in a list. GridColor raises
     /// PropertyChanged, but Adevice does not.
     /// </summary>
-    class BTPrinterModel<BTDevice>
+    class BTPrinterModel<BTDevice> : INotifyPropertyChanged
     {
         private BTDevice _onedevice;
         private Color _gridColor;
