@@ -92,8 +92,9 @@ namespace SalesAnywhere.Views.AR
 
 		private async void SAVE_Button_Clicked(object sender, EventArgs e)
 		{
-			// Throws if the quantity text is not a valid decimal.
-			if (decimal.Parse(Quantity.Text) == decimal.Zero)
+			// Quantity text that is not a valid decimal counts as zero.
+			decimal qty;
+			if (!decimal.TryParse(Quantity.Text, out qty) || qty == decimal.Zero)
 			{
 				await DisplayAlert(StringResources.prompt_error, StringResources.err_zeroQty, StringResources.prompt_ok);
 				Quantity.Focus();
