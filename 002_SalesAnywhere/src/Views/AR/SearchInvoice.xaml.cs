@@ -106,8 +106,15 @@ namespace SalesAnywhere.Views.AR
             string[] userInputs = { custNo, custName, invoiceNo };
 
             //search
-            searchResult = await SearchActivity.SearchARDocument(userInputs);
-            await refreshDocumentListView(userInputs);
+            try
+            {
+                searchResult = await SearchActivity.SearchARDocument(userInputs);
+                await refreshDocumentListView(userInputs);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+            }
 
             progress.Off();
         }
