@@ -113,8 +113,15 @@ namespace SalesAnywhere.Views
                 // The first returned entry is treated as a header: its Selected flag becomes
                 // UserForAllGroup and is then cleared, and it is dropped from the list when it has
                 // no groupID, so it never shows as a selectable group.
-                UserSalesAnywhereCustGroups = await WS.CheckUserCustomerGroup(WS.currentUser, WS.currentCompanyName, WS.currentDBID);
-                if(UserSalesAnywhereCustGroups.Count > 0)
+                try
+                {
+                    UserSalesAnywhereCustGroups = await WS.CheckUserCustomerGroup(WS.currentUser, WS.currentCompanyName, WS.currentDBID);
+                }
+                catch (Exception ex)
+                {
+                    await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+                }
+                if(UserSalesAnywhereCustGroups != null && UserSalesAnywhereCustGroups.Count > 0)
                 {
                     UserForAllGroup = UserSalesAnywhereCustGroups[0].Selected;
                     UserSalesAnywhereCustGroups[0].Selected = false;
@@ -128,7 +135,7 @@ namespace SalesAnywhere.Views
                 SalesAnywhere_CustomerGroup_Phone.ItemsSource = UserSalesAnywhereCustGroups;
 
                 // With no groups left, the group sections are hidden on both layouts.
-                if(UserSalesAnywhereCustGroups.Count == 0)
+                if(UserSalesAnywhereCustGroups != null && UserSalesAnywhereCustGroups.Count == 0)
                 {
                     tablet_bottom1.IsVisible = false;
                     phone_bottom1.IsVisible = false;
