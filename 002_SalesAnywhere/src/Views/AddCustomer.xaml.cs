@@ -325,6 +325,7 @@ namespace SalesAnywhere.Views
                 else
                 {
                     await DisplayAlert(StringResources.prompt_error, StringResources.err_addCust_failed, StringResources.prompt_ok);
+                    return;
                 }
             }
             catch (Exception ex)
