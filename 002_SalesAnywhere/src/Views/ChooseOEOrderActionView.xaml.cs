@@ -625,6 +625,7 @@ namespace SalesAnywhere.Views
             if (e.Value)
             {
                 EditCheckbox.IsChecked = false;
+                CopyCheckbox.IsChecked = false;
                 OrderCheckbox.IsChecked = false;
                 ShipmentCheckbox.IsChecked = false;
                 InvoiceCheckbox.IsChecked = false;
