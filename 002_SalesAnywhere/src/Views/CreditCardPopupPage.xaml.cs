@@ -58,14 +58,16 @@ namespace SalesAnywhere.Views
 				getOptions.ClientSecret = e.Url.Split(new[] { "client_secret=" }, StringSplitOptions.None)[1].Split(new[] { "&" }, StringSplitOptions.None)[0];
 
 				PaymentIntent paymentIntent = null;
+				string lookupError = null;
 				// Any exception from the lookup leaves paymentIntent null, so the failure view is
 				// shown.
 				try
 				{
 					paymentIntent = service.Get(paymentIntentId, getOptions);
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					lookupError = ex.Message;
 				}
 
 				this.webView.IsVisible = false;
@@ -79,9 +81,8 @@ namespace SalesAnywhere.Views
 				else
 				{
 					var lastError = paymentIntent?.LastPaymentError;
-					// When the lookup failed, lastError is null and the text is just a newline
-					// plus "Error code: " with no code.
-					ReturnErrorMessage = lastError?.Message + "\nError code: " + lastError?.Code;
+					// When the lookup failed, the text is the lookup's exception message.
+					ReturnErrorMessage = lookupError ?? (lastError?.Message + "\nError code: " + lastError?.Code);
 					this.UnsuccessfulMessage.Text = ReturnErrorMessage;
 					this.UnsuccessfulMessage.IsVisible = true;
 					this.paymentFailImage.IsVisible = true;
