@@ -68,9 +68,8 @@ namespace SalesAnywhere.Views
                     // becomes "555", "123" and "4567".
                     if (WS.PHONEFMTED)
                     {
-                        // The length checks keep Substring within range. Only the boxes the length
-                        // covers are written, so with a short number the later boxes keep whatever
-                        // the previous location put in them.
+                        // The length checks keep Substring within range. Boxes the length does not
+                        // cover are cleared, so no digits from the previous location remain.
                         if (ld.telephone.Length > 6)
                         {
                             Telephone1.Text = ld.telephone.Substring(0, 3).Trim();
@@ -81,10 +80,12 @@ namespace SalesAnywhere.Views
                         {
                             Telephone1.Text = ld.telephone.Substring(0, 3).Trim();
                             Telephone2.Text = ld.telephone.Substring(3).Trim();
+                            Telephone3.Text = "";
                         }
                         else if(ld.telephone.Length > 0)
                         {
                             Telephone1.Text = ld.telephone.Substring(0).Trim();
+                            Telephone2.Text = ""; Telephone3.Text = "";
                         }
                     }
                     else
@@ -103,7 +104,7 @@ namespace SalesAnywhere.Views
                 if (!String.IsNullOrEmpty(ld.fax))
                 {
                     // The fax is split the same way as the telephone: 3, 3 and the rest. The same
-                    // rule applies, so shorter values leave the later boxes untouched.
+                    // rule applies, so shorter values clear the later boxes.
                     if (WS.PHONEFMTED)
                     {
                         if (ld.fax.Length > 6)
@@ -116,10 +117,12 @@ namespace SalesAnywhere.Views
                         {
                             Fax1.Text = ld.fax.Substring(0, 3).Trim();
                             Fax2.Text = ld.fax.Substring(3).Trim();
+                            Fax3.Text = "";
                         }
                         else if (ld.fax.Length > 0)
                         {
                             Fax1.Text = ld.fax.Substring(0).Trim();
+                            Fax2.Text = ""; Fax3.Text = "";
                         }
                     }
                     else
@@ -151,10 +154,12 @@ namespace SalesAnywhere.Views
                         {
                             ContactPhone1.Text = ld.contactPhone.Substring(0, 3).Trim();
                             ContactPhone2.Text = ld.contactPhone.Substring(3).Trim();
+                            ContactPhone3.Text = "";
                         }
                         else if(ld.contactPhone.Length > 0)
                         {
                             ContactPhone1.Text = ld.contactPhone.Substring(0).Trim();
+                            ContactPhone2.Text = ""; ContactPhone3.Text = "";
                         }
                     }
                     else
@@ -183,10 +188,12 @@ namespace SalesAnywhere.Views
                         {
                             ContactFax1.Text = ld.contactFax.Substring(0, 3).Trim();
                             ContactFax2.Text = ld.contactFax.Substring(3).Trim();
+                            ContactFax3.Text = "";
                         }
                         else if(ld.contactFax.Length > 0)
                         {
                             ContactFax1.Text = ld.contactFax.Substring(0).Trim();
+                            ContactFax2.Text = ""; ContactFax3.Text = "";
                         }
                     }
                     else
