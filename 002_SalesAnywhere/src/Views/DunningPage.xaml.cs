@@ -192,7 +192,12 @@ namespace SalesAnywhere.Views
             string title = "";
             List<string> additional_paths = new List<string>();
             // reportFilePathOnLocal is set only by the view button, so sharing before viewing
-            // passes a null path.
+            // does nothing.
+            if (reportFilePathOnLocal == null)
+            {
+                progress.Off();
+                return;
+            }
             additional_paths.Add(reportFilePathOnLocal);
             await share.Show("Title", "", "", title, additional_paths);
             progress.Off();
