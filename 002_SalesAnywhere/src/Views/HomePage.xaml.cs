@@ -88,14 +88,14 @@ namespace SalesAnywhere.Views
             base.OnAppearing();
             // Server version and https state are fetched once per page instance. Later appearances
             // reuse Utility.currentVersion.
-            if (!IsInitialized)
-            {
-                await CommonInit();
-                IsInitialized = true;
-            }
             progress.On();
             try
             {
+                if (!IsInitialized)
+                {
+                    await CommonInit();
+                    IsInitialized = true;
+                }
                 bool isUserExist = await GetofflineOrOnlineData.IsUserExist(WS.currentUser, WS.currentUserKey, WS.currentCompanyName);
                 if (Xamarin.Forms.Device.RuntimePlatform != "UWP")
                 {
@@ -130,10 +130,13 @@ namespace SalesAnywhere.Views
                 else
                 { await Navigation.PushAsync(new SearchCustomer_Page(toGo)); targetPageType = null; toGo = -1; }
             }
-            // Runs after ScanQRCodeToolbarItemHandle (through CommonInit) and re-adds all three
-            // items, so a scan item removed for an old server comes back on every appearance. The
-            // removal only reapplies on the next tab change.
+            // Re-adds all three items, then reapplies the scan and per-tab rules so a scan item
+            // removed for an old server stays hidden.
             setToolbarItems();
+            if (IsInitialized)
+            {
+                ScanQRCodeToolbarItemHandle();
+            }
             progress.Off();
         }
 
@@ -195,66 +198,74 @@ namespace SalesAnywhere.Views
 
         public async void checkTokenandUpdate()
         {
-            // get logined token
-            string checkToken = Login_Page.GenerateToken();
-
-            // Tokens of two characters or fewer are treated as unusable and nothing is updated.
-            if (checkToken.Length > 2)
+            try
             {
-                int period = 3;
-                if (Xamarin.Forms.Device.RuntimePlatform != "UWP")
-                {
-                    UserDbInfo.CreateTables(UserDbInfo.dbpath());
+                // get logined token
+                string checkToken = Login_Page.GenerateToken();
 
-                    bool Success = false;
-                    // Rows whose RequestTime is older than `period` days are purged first. Rows
-                    // with DateTime.MinValue are kept.
-                    cleanupUserDbInfo(period);
-                    SQLiteConnection Db = new SQLiteConnection(UserDbInfo.dbpath(), true);
-                    // Only rows with a Uuid and a token that differs from the current one are sent
-                    // to the server. Rows without a Uuid are only updated locally, and only after
-                    // the server accepts the update.
-                    List<UserDbInfo> DbUserInfo = Db.Query<UserDbInfo>("select * from UserDbInfo where cmpName = ? and userId = ? and FBToken != ? and Uuid IS NOT NULL", WS.currentCompanyName, WS.currentUser, checkToken);
-                    if (DbUserInfo.Count > 0)
+                // Tokens of two characters or fewer are treated as unusable and nothing is updated.
+                if (checkToken.Length > 2)
+                {
+                    int period = 3;
+                    if (Xamarin.Forms.Device.RuntimePlatform != "UWP")
                     {
-                        List<string> Uuids = new List<string>();
-                        foreach (UserDbInfo us in DbUserInfo)
+                        UserDbInfo.CreateTables(UserDbInfo.dbpath());
+
+                        bool Success = false;
+                        // Rows whose RequestTime is older than `period` days are purged first. Rows
+                        // with DateTime.MinValue are kept.
+                        cleanupUserDbInfo(period);
+                        SQLiteConnection Db = new SQLiteConnection(UserDbInfo.dbpath(), true);
+                        // Only rows with a Uuid and a token that differs from the current one are sent
+                        // to the server. Rows without a Uuid are only updated locally, and only after
+                        // the server accepts the update.
+                        List<UserDbInfo> DbUserInfo = Db.Query<UserDbInfo>("select * from UserDbInfo where cmpName = ? and userId = ? and FBToken != ? and Uuid IS NOT NULL", WS.currentCompanyName, WS.currentUser, checkToken);
+                        if (DbUserInfo.Count > 0)
                         {
-                            Uuids.Add(us.Uuid);
+                            List<string> Uuids = new List<string>();
+                            foreach (UserDbInfo us in DbUserInfo)
+                            {
+                                Uuids.Add(us.Uuid);
+                            }
+                            Success = await WS.UpdateTokenRecord(checkToken, Uuids, WS.currentCompanyName, WS.currentUser, false);
                         }
-                        Success = await WS.UpdateTokenRecord(checkToken, Uuids, WS.currentCompanyName, WS.currentUser, false);
-                    }
-                    if (Success)
-                    {
-                        foreach (UserDbInfo us in DbUserInfo)
+                        if (Success)
                         {
-                            us.FBToken = checkToken;
-                            SQLObjBase.Update(UserDbInfo.dbpath(), us);
-                        }
-                        List<UserDbInfo> UserInfoWithoutUuid = Db.Query<UserDbInfo>("select * from UserDbInfo where cmpName = ? and userId = ? and FBToken != ? and Uuid IS NULL", WS.currentCompanyName, WS.currentUser, checkToken);
-                        if (UserInfoWithoutUuid.Count > 0)
-                        {
-                            foreach (UserDbInfo us in UserInfoWithoutUuid)
+                            foreach (UserDbInfo us in DbUserInfo)
                             {
                                 us.FBToken = checkToken;
                                 SQLObjBase.Update(UserDbInfo.dbpath(), us);
                             }
+                            List<UserDbInfo> UserInfoWithoutUuid = Db.Query<UserDbInfo>("select * from UserDbInfo where cmpName = ? and userId = ? and FBToken != ? and Uuid IS NULL", WS.currentCompanyName, WS.currentUser, checkToken);
+                            if (UserInfoWithoutUuid.Count > 0)
+                            {
+                                foreach (UserDbInfo us in UserInfoWithoutUuid)
+                                {
+                                    us.FBToken = checkToken;
+                                    SQLObjBase.Update(UserDbInfo.dbpath(), us);
+                                }
+                            }
+                            // Ensures one local row without a Uuid holds the current token for this
+                            // company and user. It is inserted only if none exists, to avoid
+                            // duplicates on every appearance.
+                            if (Db.Query<UserDbInfo>("select * from UserDbInfo where cmpName = ? and userId = ? and FBToken = ? and Uuid IS NULL", WS.currentCompanyName, WS.currentUser, checkToken).Count == 0)
+                            {
+                                UserDbInfo userDb = new UserDbInfo();
+                                userDb.cmpName = WS.currentCompanyName;
+                                userDb.userId = WS.currentUser;
+                                userDb.FBToken = checkToken;
+                                SQLObjBase.Insert(UserDbInfo.dbpath(), userDb);
+                            }
                         }
-                        // Ensures one local row without a Uuid holds the current token for this
-                        // company and user. It is inserted only if none exists, to avoid
-                        // duplicates on every appearance.
-                        if (Db.Query<UserDbInfo>("select * from UserDbInfo where cmpName = ? and userId = ? and FBToken = ? and Uuid IS NULL", WS.currentCompanyName, WS.currentUser, checkToken).Count == 0)
-                        {
-                            UserDbInfo userDb = new UserDbInfo();
-                            userDb.cmpName = WS.currentCompanyName;
-                            userDb.userId = WS.currentUser;
-                            userDb.FBToken = checkToken;
-                            SQLObjBase.Insert(UserDbInfo.dbpath(), userDb);
-                        }
-                    }
 
-                    Db.Close();
+                        Db.Close();
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                // A failed token refresh is ignored; it runs again on the next appearance.
+                _ = ex;
             }
         }
 
