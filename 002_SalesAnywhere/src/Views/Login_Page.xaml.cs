@@ -127,11 +127,17 @@ namespace SalesAnywhere.Views
                             Utility.currentVersion = await WS.GetVersion();
                         }
                         WebServiceVersion_Text.Text = StringResources.lblWebServiceVersion + ": " + Utility.currentVersion;
-                        var customizations = await WS.getCustomizations();
-                        if (customizations != null && customizations.Count > 0)
+                        try
                         {
-                            WebServiceVersion_Text.Text = WebServiceVersion_Text.Text + " " + customizations[0];
+                            var customizations = await WS.getCustomizations();
+                            if (customizations != null && customizations.Count > 0)
+                            {
+                                WebServiceVersion_Text.Text = WebServiceVersion_Text.Text + " " + customizations[0];
+                            }
                         }
+                        // A failed customization query still lets the version check run, unless the
+                        // version is unknown too (no server answered); then the block ends here.
+                        catch when (Utility.currentVersion != WS.VersionUnknown) { }
                         // Web service versions older than the minimum disable the Login button.
                         // LoginButton_Clicked repeats this check only when no version was cached
                         // yet.
@@ -286,6 +292,12 @@ namespace SalesAnywhere.Views
                     lastDefaultLocation = PropertyHelper.GetDefaultLocationProperties();
                 }
 
+                if (picker.SelectedItem == null)
+                {
+                    progress.Off();
+                    await DisplayAlert(StringResources.prompt_error, StringResources.err_login_emptyEntry, StringResources.prompt_ok);
+                    return;
+                }
                 string cmpName = ((Company)picker.SelectedItem).CompanyID;
                 int check = 0;
                 try
@@ -596,10 +608,10 @@ namespace SalesAnywhere.Views
             if (e.Value)
             {
                 var version = await WS.GetVersion();
-                // The versions are compared as plain strings, not as numbers. If the service is
+                // The versions are compared as web service versions. If the service is
                 // older than the offline-compatible version, the toggle is switched back off and a
                 // message is shown.
-                if (version.CompareTo(WS.OfflineCompatibleVer) >= 0)
+                if (Utility.CompareWebServiceVer(version, WS.OfflineCompatibleVer) >= 0)
                 {
                     PropertyHelper.UpdateIsEnableOfflineProperties(true);
                 }
@@ -618,6 +630,7 @@ namespace SalesAnywhere.Views
 
         private async void UserPW_Completed(object sender, System.EventArgs e)
         {
+            if (!LoginButton.IsEnabled) return;
             // The handler is detached while a login is running so that pressing Done again cannot
             // start a second login. It is attached again afterwards.
             UserPW.Completed -= UserPW_Completed;
