@@ -245,7 +245,7 @@ namespace SalesAnywhere.Views.OE
                 //Filter only from the item location
                 var itemlocationQty = allStockInfo.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault();
                 //Qty available in location
-                decimal qtyInLocation = decimal.Parse(itemlocationQty.available_quantity);
+                decimal qtyInLocation = itemlocationQty == null ? 0m : decimal.Parse(itemlocationQty.available_quantity);
 
                 //When variable has not been initialized
                 if (QtyAndCommitQtyinSalesCollection == null)
@@ -305,7 +305,7 @@ namespace SalesAnywhere.Views.OE
                 //Filter only from the item location
                 var itemlocationQty = allStockInfo.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault();
                 //Qty available in location
-                decimal qtyInLocation = decimal.Parse(itemlocationQty.available_quantity);
+                decimal qtyInLocation = itemlocationQty == null ? 0m : decimal.Parse(itemlocationQty.available_quantity);
 
                 //When variable has not been initialized
                 if (QtyAndCommitQtyinSalesCollection == null)
