@@ -369,7 +369,7 @@ namespace SalesAnywhere.Views.OE
                 // so the selection is not cleared.
                 await Task.Delay(10);
                 (sender as Entry).CursorPosition = 0;
-                (sender as Entry).SelectionLength = (sender as Entry).Text.Length;
+                (sender as Entry).SelectionLength = (sender as Entry).Text?.Length ?? 0;
             }
         }        
 
