@@ -74,12 +74,12 @@ namespace SalesAnywhere.Views.OE
 
                         parameters.Rows.Add(paraRow);
 
-                        // Rows[0] is read below without a count check, so an empty result raises
-                        // and is reported by the catch as an error alert, and no popup opens.
+                        // Rows[0] is read below only when the result has rows, so an empty result
+                        // still opens the popup with no documents.
                         tableArDocs = await SalesAnywhere.Model.Functional.WS.GetCustARDocs(parameters, WS.currentDBID, WS.currentCompanyName);
 
                         //after dmo version 2.2.2.8 GetCustARDocDetail WS add co and rep and gp
-                        if (tableArDocs.Columns.Contains("CODESLSP1"))
+                        if (tableArDocs.Rows.Count > 0 && tableArDocs.Columns.Contains("CODESLSP1"))
                         {
                             // Salesperson data is read from the first row only; the remaining rows
                             // are not checked for it.
@@ -122,7 +122,7 @@ namespace SalesAnywhere.Views.OE
                         }
 
                         //backward compatible
-                        if (string.IsNullOrEmpty(tableArDocs.Rows[0]["TRXTYPETXT"].ToString().Trim()))
+                        if (tableArDocs.Rows.Count > 0 && string.IsNullOrEmpty(tableArDocs.Rows[0]["TRXTYPETXT"].ToString().Trim()))
                         {
                             // A first row with no transaction type text is the salesperson header,
                             // not an AR document, so it is removed before the table reaches the
@@ -138,7 +138,7 @@ namespace SalesAnywhere.Views.OE
             }
             catch (Exception ex)
             {
-                // Any failure, including an empty document table, ends as an alert; finally still
+                // Any failure ends as an alert; finally still
                 // reattaches the tap handler.
                 await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
             }
