@@ -74,6 +74,7 @@ namespace SalesAnywhere.Views.OE
                         {
                             // Quantity is added as a signed value, so a negative quantity reduces
                             // the matched line and can bring it to zero or below.
+                            SaleItem mergedLine = Utility.saleItemCollection[index];
                             Utility.saleItemCollection[index].quantity += item.quantity;
                             Utility.saleItemCollection[index].quantityCommit += (string.IsNullOrEmpty(item.QuantityCommitStr) ? 0.0 : Convert.ToDouble(item.QuantityCommitStr));
 
@@ -110,9 +111,9 @@ namespace SalesAnywhere.Views.OE
                             await CalcDocTax(false);
                             UpdateOrderTotals();
                             refreshsummary();
-                            // Reset after totals are recalculated. The index is read again after
-                            // the earlier removal, so it then refers to whatever line followed.
-                            Utility.saleItemCollection[index].lineDisAmtOver = false;
+                            // Reset after totals are recalculated. The merged line is held by
+                            // reference, so a removal above leaves other lines untouched.
+                            mergedLine.lineDisAmtOver = false;
 
                         }
                         else
@@ -496,8 +497,10 @@ namespace SalesAnywhere.Views.OE
                 }
                 catch(Exception e)
                 {
-                    // After an exception is shown, the method falls through and returns true.
+                    // After an exception is shown, the method returns false.
                     await DisplayAlert(StringResources.prompt_error, Utility.ParseError(e), StringResources.prompt_ok);
+                    progress.Off();
+                    return false;
                 }
             }
             else
