@@ -49,7 +49,7 @@ namespace SalesAnywhere.Views.OE
                 // trimmed to match.
                 StockInfo stock = stocks.Where(x => x.location.Trim().Equals(location)).FirstOrDefault();
 
-                qtyInLocation = decimal.Parse(stock.available_quantity);
+                qtyInLocation = stock == null ? 0.00M : decimal.Parse(stock.available_quantity);
 
                 // An exact match of available and requested quantity counts as enough.
                 if (qtyInLocation < quantity)
