@@ -252,6 +252,8 @@ namespace SalesAnywhere.Views.OE {
                             Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]);
                             await Navigation.PopAsync(true);
 
+                            progress.Off();
+
                             return;
                         }
                         // Only reached online, because the offline branch always returns.
