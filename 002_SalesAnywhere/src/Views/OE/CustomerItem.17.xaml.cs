@@ -101,6 +101,7 @@ namespace SalesAnywhere.Views.OE
             }
             catch (Exception ex)
             {
+                await DisplayAlert(StringResources.prompt_warn, ex.Message, StringResources.prompt_ok);
             }
             finally
             {
@@ -108,7 +109,7 @@ namespace SalesAnywhere.Views.OE
             }
 
             // This runs after the finally block, so the page refreshes even when loading fails and
-            // the exception is swallowed.
+            // the error has been shown.
             OnAppearing();
         }
 
@@ -258,16 +259,16 @@ namespace SalesAnywhere.Views.OE
                     {
                         var itemAndUomAndCanAccess1 = await Utility.GetItemCodeFromBarcode(component.ItemNo);
 
-                        readItem = Utility.searchedItemCollection.Where(x => x.itemNo == itemAndUomAndCanAccess1.Item1).FirstOrDefault();
-                        if (readItem != null)
+                        var componentReadItem = Utility.searchedItemCollection.Where(x => x.itemNo == itemAndUomAndCanAccess1.Item1).FirstOrDefault();
+                        if (componentReadItem != null)
                         {
                             if (itemAndUomAndCanAccess1.Item3 == false)
                             {
-                                CommonFunc.AddSearchedItem(readItem, CommonFunc.SearchedItemType.Description);
+                                CommonFunc.AddSearchedItem(componentReadItem, CommonFunc.SearchedItemType.Description);
                                 return;
                             }
 
-                            var itemTemp = new SaleItem(readItem, 1, itemAndUomAndCanAccess1.Item2, 1);
+                            var itemTemp = new SaleItem(componentReadItem, 1, itemAndUomAndCanAccess1.Item2, 1);
                             await Utility.AddStockInfo(itemTemp);
                             await itemTemp.LoadPrice(Utility.currentType, Utility.selectedCustomer);
                             componentItem = itemTemp;
@@ -285,7 +286,7 @@ namespace SalesAnywhere.Views.OE
                     // Missing components are grouped by item number and their QtyPerKit values are
                     // summed, so each item yields one search entry.
                     var failList = (from a in componentsFailedToFind
-                                    group a.ItemNo by a.ItemNo into grp
+                                    group a by a.ItemNo into grp
                                     select new Tuple<string, decimal>(grp.Key, grp.Sum(a => a.QtyPerKit))).ToList();
 
                     foreach (var componentFail in failList)
@@ -384,7 +385,8 @@ namespace SalesAnywhere.Views.OE
                     if (kitToBeingEdited != null)
                     {
                         //replace components in kit with components in bom
-                        Utility.addedItemCollection.Add(kitToBeingEdited);
+                        if (!Utility.addedItemCollection.Contains(kitToBeingEdited))
+                            Utility.addedItemCollection.Add(kitToBeingEdited);
                         tempItem = kitToBeingEdited;
                     }
 
