@@ -86,8 +86,13 @@ namespace SalesAnywhere.Views.OE
 
 							// Picks the component list of the kit variant chosen on this line
 							// (KittingNo), not every variant of the item.
-							List<KitComponent> components = tempKittingItems.Where(cim =>
-							cim.ItemNo == item.itemNo).First().Kits.Where(cin =>
+							KittingItem cachedKit = tempKittingItems.Where(cim =>
+							cim.ItemNo == item.itemNo).FirstOrDefault();
+							if (cachedKit == null)
+							{
+								CheckQtyMsg += string.Format(StringResources.msg_componentNotEnoughStockInLocation, item.itemNo, item.location.Trim()) + Environment.NewLine;
+							}
+							List<KitComponent> components = cachedKit == null ? new List<KitComponent>() : cachedKit.Kits.Where(cin =>
 							cin.KittingNo == item.KittingNo).First().Component.ToList();
 
 							var componentsNoFound = new List<string>();
@@ -184,8 +189,9 @@ namespace SalesAnywhere.Views.OE
 								}
 							}
 
-							List<KitComponent> components = tempKittingItems.Where(cir =>
-							cir.ItemNo == item.itemNo).First().Kits.Where(cis =>
+							KittingItem cachedKit = tempKittingItems.Where(cir =>
+							cir.ItemNo == item.itemNo).FirstOrDefault();
+							List<KitComponent> components = cachedKit == null ? new List<KitComponent>() : cachedKit.Kits.Where(cis =>
 							cis.KittingNo == item.KittingNo).First().Component.ToList();
 
 							var componentsNoFound = new List<string>();
