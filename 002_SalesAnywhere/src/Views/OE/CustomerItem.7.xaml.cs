@@ -124,7 +124,7 @@ namespace SalesAnywhere.Views.OE
                                 {
                                     await DisplayAlert(StringResources.prompt_message, StringResources.err_serialNotMatch, StringResources.prompt_ok);
                                     Utility.temp_selectedItemIndex = i;
-                                    if (Utility.saleItemCollection[i].serialNo.Count > 0)
+                                    if (Utility.saleItemCollection[i].serialNo != null && Utility.saleItemCollection[i].serialNo.Count > 0)
                                     {
                                         // The serial and lot lists are sorted before the copy is
                                         // taken, so the editor receives them in order.
@@ -360,8 +360,7 @@ namespace SalesAnywhere.Views.OE
                 refreshsummary();
             }
 
-            if (Sale.currentDocType != -1
-                && saleItem.lineNo != "-1")
+            if (Sale.currentDocType != -1)
             {
                 // Matches the first added entry with the same item, location and UOM, which need
                 // not be the line being deleted.
