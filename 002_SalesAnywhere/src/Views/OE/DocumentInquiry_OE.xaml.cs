@@ -43,6 +43,7 @@ namespace SalesAnywhere.Views.OE
         /// 20 rows it is 40.
         /// </summary>
         private int lastItemNo = 0;
+        private string[] lastSearchInputs;
         private bool ShowNewListView = false;
         public DocumentInquiry_OE()
         {
@@ -134,8 +135,9 @@ namespace SalesAnywhere.Views.OE
 
         /// <summary>
         /// Fetches one page and appends it to searchResult. With needRenew set, it first clears the
-        /// results and resets the offset to 0. The userInputs argument is always rebuilt here from
-        /// the current fields, so callers only decide when a fetch happens.
+        /// results and resets the offset to 0. The userInputs argument is rebuilt here from the
+        /// current fields for a new search, and later pages reuse that search's filters, so callers
+        /// only decide when a fetch happens.
         /// </summary>
         private async Task refreshDocumentListView(string[] userInputs)
         {
@@ -239,6 +241,15 @@ namespace SalesAnywhere.Views.OE
                     {
                         userInputs = new string[] { custNoInput, custNameInput, orderNoInput, STNameInput, DateTime.MinValue.ToString("yyyyMMdd"), DateTime.MaxValue.ToString("yyyyMMdd"), trantp.ToString(), lastItemNo.ToString(), completed };
                     }
+                }
+                if (needRenew)
+                {
+                    lastSearchInputs = userInputs;
+                }
+                else
+                {
+                    userInputs = (string[])lastSearchInputs.Clone();
+                    userInputs[7] = lastItemNo.ToString();
                 }
                 // On an exception tempCollection stays null. That is then treated like an empty
                 // page, and further paging stops.
@@ -407,6 +418,9 @@ namespace SalesAnywhere.Views.OE
                 return;
             }
 
+            toPaymentOnly = false;
+            viewOnly = false;
+
             try {
                 ((ListView)sender).IsEnabled = false;
 
@@ -426,9 +440,8 @@ namespace SalesAnywhere.Views.OE
                             if (WS.OEPAYMAL)
                             {
                                 Sale.nextAction = StringResources.sale_picker_paymentOnly;
-                                // toPaymentOnly and viewOnly are fields and are never reset in
-                                // this class, so a value set for one pick stays in force for later
-                                // picks.
+                                // toPaymentOnly and viewOnly are fields; they are reset at the
+                                // start of each pick.
                                 toPaymentOnly = true;
                             }
                             else
