@@ -21,6 +21,8 @@ namespace SalesAnywhere.Views.OE
             // cannot raise this handler again while dialogs are awaited. It is attached again at
             // the end.
             locationPicker.SelectedIndexChanged -= LocationChanged;
+            try
+            {
 
 
             bool answer = true;
@@ -512,8 +514,16 @@ namespace SalesAnywhere.Views.OE
                 // is still detached, so this does not re-enter.
                 locationPicker.SelectedItem = Utility.temp_selectedItem.location;
             }
-            locationPicker.SelectedIndexChanged += LocationChanged;
-            progress.Off();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+            }
+            finally
+            {
+                locationPicker.SelectedIndexChanged += LocationChanged;
+                progress.Off();
+            }
         }
     } 
 }
