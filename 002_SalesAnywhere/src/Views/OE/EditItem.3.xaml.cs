@@ -300,7 +300,7 @@ namespace SalesAnywhere.Views.OE
                         // Both sides are compared in base units. For example, qty 2 at rate 12
                         // (24) against outstanding 20 at rate 1 (20) means the quantity exceeds
                         // what is outstanding.
-                        if (Utility.temp_selectedItem.quantity * Utility.temp_selectedItem.oeuomListConv.Where(n => n.unit == newUom).First().convertRate > Utility.temp_selectedItem.outStandingQty * Utility.temp_selectedItem.oeuomListConv.Where(n => n.unit == Utility.temp_selectedItem.outStandingUom.Trim()).First().convertRate)
+                        if (Utility.temp_selectedItem.quantity * Utility.temp_selectedItem.oeuomListConv.Where(n => n.unit.Trim() == newUom).First().convertRate > Utility.temp_selectedItem.outStandingQty * Utility.temp_selectedItem.oeuomListConv.Where(n => n.unit.Trim() == Utility.temp_selectedItem.outStandingUom.Trim()).First().convertRate)
                         {
                             //At this point Qty > OutstandingQty
                             if (await DisplayAlert(StringResources.prompt_warn, StringResources.warn_qtyShippedexceeded, StringResources.prompt_ok, StringResources.prompt_cancel) == false)
