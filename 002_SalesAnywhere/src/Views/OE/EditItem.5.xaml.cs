@@ -186,11 +186,15 @@ namespace SalesAnywhere.Views.OE
 									CheckCommitQty = true;
 								}
 							}
-							// A value that was rejected or cancelled is not written back here, so
-							// the entry keeps the typed value while the line keeps the old one.
+							// A value that was rejected or cancelled is not written back here, and
+							// the entry is reset to the value the line keeps.
 							if (CheckCommitQty)
 							{
 								Utility.temp_selectedItem.quantityCommit = temp_qty;
+							}
+							else
+							{
+								((Xamarin.Forms.Entry)(e.VisualElement)).Text = originalPropertyValue.ToString();
 							}
 						}
 						else if (property == "Quantity")
