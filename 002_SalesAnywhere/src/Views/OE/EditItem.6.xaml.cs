@@ -168,8 +168,8 @@ namespace SalesAnywhere.Views.OE
                 }
                  
                 // The location comparison trims both sides. FirstOrDefault returns null when the
-                // location is missing from the stock info, which makes this line throw.
-                qtyInLocation = decimal.Parse(result.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault().available_quantity);
+                // location is missing from the stock info, and the quantity is then taken as zero.
+                qtyInLocation = decimal.Parse(result.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault()?.available_quantity ?? "0");
 
 
                 //get max qty which not include real time this commit qty
@@ -211,7 +211,7 @@ namespace SalesAnywhere.Views.OE
                     await Utility.AddStockInfo(itemNo);
                     result = Utility.GetStockInfo(itemNo);
                 }
-                qtyInLocation = decimal.Parse(result.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault().available_quantity);
+                qtyInLocation = decimal.Parse(result.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault()?.available_quantity ?? "0");
 
                 if (qtyInLocation <= 0 || qtyInLocation < quantity - qtycommitted)
                 {
@@ -248,7 +248,7 @@ namespace SalesAnywhere.Views.OE
                     await Utility.AddStockInfo(itemNo);
                     result = Utility.GetStockInfo(itemNo);
                 }
-                qtyInLocation = decimal.Parse(result.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault().available_quantity);
+                qtyInLocation = decimal.Parse(result.Where(x => x.location.Trim().Equals(location.Trim())).FirstOrDefault()?.available_quantity ?? "0");
 
                 //get max qty which not include real time this commit qty
                 if (QtyAndCommitQtyNotIncludedThis == null)
