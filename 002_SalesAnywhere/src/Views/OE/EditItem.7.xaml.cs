@@ -36,13 +36,16 @@ namespace SalesAnywhere.Views.OE
                     {
                         // A kitting item gets no entry of its own. Only its components are
                         // tracked, at the kit line's location.
-                        if (!Utility.saleItemCollection[i].IsKittingItem && QtyAndCommitQtyNotIncludedThis.Where(x => x.itemNo == Utility.saleItemCollection[i].itemNo && x.location == Utility.saleItemCollection[i].location).ToList().Count <= 0)
+                        if (!Utility.saleItemCollection[i].IsKittingItem)
                         {
-                            itemSameLocation QtyAndCommtiobj = new itemSameLocation();
-                            QtyAndCommtiobj.itemNo = Utility.saleItemCollection[i].itemNo;
-                            QtyAndCommtiobj.location = Utility.saleItemCollection[i].location;
+                            if (QtyAndCommitQtyNotIncludedThis.Where(x => x.itemNo == Utility.saleItemCollection[i].itemNo && x.location == Utility.saleItemCollection[i].location).ToList().Count <= 0)
+                            {
+                                itemSameLocation QtyAndCommtiobj = new itemSameLocation();
+                                QtyAndCommtiobj.itemNo = Utility.saleItemCollection[i].itemNo;
+                                QtyAndCommtiobj.location = Utility.saleItemCollection[i].location;
 
-                            QtyAndCommitQtyNotIncludedThis.Add(QtyAndCommtiobj);
+                                QtyAndCommitQtyNotIncludedThis.Add(QtyAndCommtiobj);
+                            }
                             // When editing an unposted invoice, a line that has moved also needs
                             // an entry at its original location. The second pass subtracts the
                             // original committed quantity there.
@@ -50,7 +53,7 @@ namespace SalesAnywhere.Views.OE
                             {
                                 if (!string.IsNullOrEmpty(Utility.saleItemCollection[i].originallocation))
                                 {
-                                    if (Utility.saleItemCollection[i].location != Utility.saleItemCollection[i].originallocation)
+                                    if (Utility.saleItemCollection[i].location != Utility.saleItemCollection[i].originallocation && QtyAndCommitQtyNotIncludedThis.Where(x => x.itemNo == Utility.saleItemCollection[i].itemNo && x.location == Utility.saleItemCollection[i].originallocation).ToList().Count <= 0)
                                     {
                                         itemSameLocation QtyAndCommtiobj3 = new itemSameLocation();
                                         QtyAndCommtiobj3.itemNo = Utility.saleItemCollection[i].itemNo;
@@ -191,7 +194,7 @@ namespace SalesAnywhere.Views.OE
                                 {
                                     QtyAndCommitQtyNotIncludedThis.Where(x => x.itemNo == component.ItemNo && x.location == Utility.saleItemCollection[i].location).First().quantityCommit += Utility.saleItemCollection[i].quantityCommit * Utility.saleItemCollection[i].convertFactor * Convert.ToDouble(component.Qty) * WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(y => y.unit.Trim().Equals(component.UoM.Trim())).First().convertRate;
                                 }
-                                else if (Sale.isEdit && Sale.invoice != null && Sale.invoice.postFlag == 0)
+                                else if (Sale.isEdit && Sale.invoice != null && Sale.invoice.postFlag == 0 && Utility.saleItemCollection[i].lineNo != "-1")
                                 {
                                     if (!string.IsNullOrEmpty(Utility.saleItemCollection[i].originallocation) && Utility.saleItemCollection[i].location == Utility.saleItemCollection[i].originallocation)
                                     {
