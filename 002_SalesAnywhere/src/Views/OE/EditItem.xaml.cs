@@ -226,6 +226,8 @@ namespace SalesAnywhere.Views.OE
                 // refreshAll.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    try
+                    {
                     if (!IsInitKittingItem)
                     {
                         await InitKittingItem();
@@ -254,6 +256,11 @@ namespace SalesAnywhere.Views.OE
                     {
                         await VEHelper.SetFocus(Unit_Price);
                     }
+                    }
+                    catch (Exception ex)
+                    {
+                        await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+                    }
                 });
                 locationPicker.IsEnabled = CanLocationChanged;
                 UOMPicker.IsEnabled = !CannotUomChanged;
@@ -273,7 +280,7 @@ namespace SalesAnywhere.Views.OE
                     PriceListPicker.ItemsSource = priceList;
                     if (!string.IsNullOrEmpty(Utility.temp_selectedItem.LinePriceList) && priceList.Contains(Utility.temp_selectedItem.LinePriceList))
                     {
-                        PriceListPicker.SelectedItem = priceList.Where(a => a.Trim() == Utility.temp_selectedItem.LinePriceList).First();
+                        PriceListPicker.SelectedItem = priceList.Where(a => a.Trim() == Utility.temp_selectedItem.LinePriceList.Trim()).First();
                     }
                     PriceListPicker.SelectedIndexChanged += PriceListPicker_SelectedIndexChanged;
                 }
