@@ -398,6 +398,7 @@ namespace SalesAnywhere.Views.OE
             {
                 // Runs on success, on rejection and after errors, so highlights, button states and
                 // the label always follow lotNo.
+                progress.Off();
                 ClearSelected();
                 RefreshEntryButton();
                 UpdateQtyLabel();
@@ -408,8 +409,8 @@ namespace SalesAnywhere.Views.OE
 
         private async void SaveButtonClicked(object sender, EventArgs ev)
         {
-            // Compares lotTotal with quantity as stored, without convertFactor.
-            if (Utility.temp_selectedItem.lotTotal < Utility.temp_selectedItem.quantity)
+            // Compares lotTotal with quantity times convertFactor, in stocking units.
+            if (Utility.temp_selectedItem.lotTotal < Utility.temp_selectedItem.quantity * Utility.temp_selectedItem.convertFactor)
             {
                 await DisplayAlert(StringResources.prompt_error, StringResources.err_lotAssignedIncompletely, StringResources.prompt_ok);
                 return;
@@ -711,12 +712,12 @@ namespace SalesAnywhere.Views.OE
                     else
                     {
                         // With lot quantity model "1", the other lots take whatever is still
-                        // needed, computed from quantity without convertFactor. Otherwise the
+                        // needed, computed from quantity times convertFactor. Otherwise the
                         // quantity comes from the edit copy of the saved line, falling back to
                         // that line's lotTotal.
                         if (WS.lotQtyModel == "1")
                         {
-                            quantity = Utility.temp_selectedItem.quantity - tempTotal;
+                            quantity = Utility.temp_selectedItem.quantity * Utility.temp_selectedItem.convertFactor - tempTotal;
                         }
                         else
                         {
