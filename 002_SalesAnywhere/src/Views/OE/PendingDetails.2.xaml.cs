@@ -72,6 +72,7 @@ namespace SalesAnywhere.Views.OE
                             await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
                             // The first failure stops the whole run. Rows already saved above keep
                             // their payment numbers, so a later run sends only the rest.
+                            progress.Off();
                             return false;
                         }
                         progress.Off();
@@ -104,6 +105,7 @@ namespace SalesAnywhere.Views.OE
                         catch (Exception ex)
                         {
                             await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+                            progress.Off();
                             return false;
                         }
                         progress.Off();
