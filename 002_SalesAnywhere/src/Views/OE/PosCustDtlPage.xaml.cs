@@ -162,7 +162,8 @@ namespace SalesAnywhere.Views.OE
                 }
                 catch (Exception ex)
                 {
-                    throw ex;
+                    await DisplayAlert(StringResources.prompt_error, ex.Message, StringResources.prompt_ok);
+                    return;
                 }
             }
 
