@@ -25,7 +25,7 @@ namespace SalesAnywhere.Views.OE
 
             InitializeComponent();
             progress = new ProgressHelper(this);
-
+            this.posCustDisplayView.toGo = chosenFunction;
         }
         protected async override void OnAppearing()
         {
