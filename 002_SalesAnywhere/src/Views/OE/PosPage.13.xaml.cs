@@ -58,10 +58,10 @@ namespace SalesAnywhere.Views.OE
                                     tempKittingItems.Add(k);
                                 }
                             }
-                            if (!String.IsNullOrEmpty(item.KittingNo))
+                            if (!String.IsNullOrEmpty(item.KittingNo) && tempKittingItems.Any(a => a.ItemNo == item.itemNo))
                             {
-                                // First() throws if the kit was not cached (Kits was null) or if
-                                // no kit matches KittingNo.
+                                // Lines whose kit was not cached (Kits was null) are skipped.
+                                // First() throws if no kit matches KittingNo.
                                 var components = tempKittingItems.Where(a => a.ItemNo == item.itemNo).First().Kits.Where(b => b.KittingNo == item.KittingNo).First().Component.ToList();
                                 foreach (KitComponent component in components)
                                 {
@@ -112,7 +112,7 @@ namespace SalesAnywhere.Views.OE
                         }
                         else
                         {
-                            if (!String.IsNullOrEmpty(item.KittingNo))
+                            if (!String.IsNullOrEmpty(item.KittingNo) && tempKittingItems.Any(a => a.ItemNo == item.itemNo))
                             {
                                 var components = tempKittingItems.Where(a => a.ItemNo == item.itemNo).First().Kits.Where(b => b.KittingNo == item.KittingNo).First().Component.ToList();
                                 List<string> targetoeItemnoquery = new List<string>();
@@ -152,13 +152,14 @@ namespace SalesAnywhere.Views.OE
                                     }
                                     else
                                     {
-                                        // The original commit is taken off using the parent's
-                                        // originalconvertFactor and not the component UoM rate, so
-                                        // this delta mixes the two factors.
+                                        // The original commit is taken off using the same
+                                        // component UoM rate, so both sides of the delta are in
+                                        // base units.
                                         RightQtyAndCommitQty.Where(x => x.itemNo == component.ItemNo && x.location == item.location).First().quantityCommit
                                         += (item.quantityCommit * Convert.ToDouble(component.Qty)
                                         * WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(y => y.unit.Trim().Equals(component.UoM.Trim())).First().convertRate)
-                                        - (item.originalquantityCommit * Convert.ToDouble(component.Qty) * item.originalconvertFactor);
+                                        - (item.originalquantityCommit * Convert.ToDouble(component.Qty)
+                                        * WS.OEItems.Where(x => x.itemNo == component.ItemNo).First().uomListConv.Where(y => y.unit.Trim().Equals(component.UoM.Trim())).First().convertRate);
                                     }
                                 }
                             }
