@@ -110,7 +110,7 @@ namespace SalesAnywhere.Views.OE
                         // every path.
                         if (i)
                         {
-                            Utility.nextPostDocType = Utility.INQ_STAGE_INVOICE;
+                            Utility.nextPostDocType = Utility.INQ_STAGE_SHIP_INVOICE;
                             ActionLabel.Text += StringResources.lbl_Order + " ▸ " + StringResources.lbl_shipment + " ▸ " + StringResources.lbl_inv;
                             OKButton.IsEnabled = false;
                         }
