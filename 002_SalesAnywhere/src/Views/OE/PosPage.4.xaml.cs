@@ -233,9 +233,10 @@ namespace SalesAnywhere.Views.OE
                 catch (Exception e)
                 {
                     // Any failure during the check, including the rethrow from the stock lookups,
-                    // is reported here. Execution then falls through to return true, so the item
-                    // is still added.
+                    // is reported here, and the item is not added.
                     await DisplayAlert(StringResources.prompt_error, Utility.ParseError(e), StringResources.prompt_ok);
+                    progress.Off();
+                    return false;
                 }
             }
             else
