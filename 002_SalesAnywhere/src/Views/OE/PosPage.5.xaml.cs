@@ -314,9 +314,12 @@ namespace SalesAnywhere.Views.OE
             if (string.IsNullOrEmpty(Utility.defaultLocation))
             {
                 WS.CanAccessLocation = (await GetofflineOrOnlineData.LoadAllPhyLoc(WS.currentDBID)).ToList();
-                // Takes the first accessible location as the default. An empty location list makes
-                // this index throw.
-                Utility.defaultLocation = WS.CanAccessLocation[0].Trim();
+                // Takes the first accessible location as the default. An empty location list leaves
+                // the default unset.
+                if (WS.CanAccessLocation.Count > 0)
+                {
+                    Utility.defaultLocation = WS.CanAccessLocation[0].Trim();
+                }
             }
 
             PostButton.IsEnabled = ButtonController.CheckEnable(ButtonController.GetBTN_POST()) && !isPosted && !isPaymentOnly && !isViewOnly;
