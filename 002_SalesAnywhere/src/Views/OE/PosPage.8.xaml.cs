@@ -69,8 +69,8 @@ namespace SalesAnywhere.Views.OE
                         // Only the components of the kit variant named by KittingNo are used, not
                         // every kit defined for the item.
                         var components = tempKittingItems
-                            .Where(x => x.ItemNo == item.itemNo).First()
-                            .Kits.Where(x => x.KittingNo == item.KittingNo).First().Component.ToList();
+                            .Where(x => x.ItemNo == item.itemNo).Take(1)
+                            .SelectMany(x => x.Kits.Where(k => k.KittingNo == item.KittingNo).First().Component).ToList();
 
                         // The quantity calculation below needs each component's uomListConv from
                         // WS.OEItems. Any component not loaded yet is gathered here.
@@ -170,8 +170,8 @@ namespace SalesAnywhere.Views.OE
                         }
 
                         var components = tempKittingItems
-                            .Where(x => x.ItemNo == item.itemNo).First()
-                            .Kits.Where(x => x.KittingNo == item.KittingNo).First().Component.ToList();
+                            .Where(x => x.ItemNo == item.itemNo).Take(1)
+                            .SelectMany(x => x.Kits.Where(k => k.KittingNo == item.KittingNo).First().Component).ToList();
 
 
                         var componentNotInOEItems = new List<string>();
@@ -270,7 +270,7 @@ namespace SalesAnywhere.Views.OE
                 var itemStockInfo = stockinfo.Where(x =>
                     x.location.Trim().Equals(location.Trim())).FirstOrDefault();
                 // available_quantity is held as text and is parsed here.
-                var qtyInLocation = decimal.Parse(itemStockInfo.available_quantity);
+                var qtyInLocation = itemStockInfo == null ? 0 : decimal.Parse(itemStockInfo.available_quantity);
 
                 // RightQtyAndCommitQty is loaded once and then reused by every later call on this
                 // page.
@@ -356,7 +356,7 @@ namespace SalesAnywhere.Views.OE
                     x.location.Trim().Equals(location.Trim())).FirstOrDefault();
                 // As in the available check, a missing location gives a null itemStockInfo before
                 // this parse.
-                var qtyInLocation = decimal.Parse(itemStockInfo.available_quantity);
+                var qtyInLocation = itemStockInfo == null ? 0 : decimal.Parse(itemStockInfo.available_quantity);
 
                 
                 if (RightQtyAndCommitQty == null)
