@@ -231,6 +231,8 @@ namespace SalesAnywhere.Views.OE
                             // Sorting before the copy below makes the edit page show serials and
                             // lots in order; the copy is what the edit page works on, and the
                             // index lets it write back to the same line.
+                            if (Utility.saleItemCollection[cnt].serialNo == null)
+                                Utility.saleItemCollection[cnt].serialNo = new List<string>();
                             if (Utility.saleItemCollection[cnt].serialNo.Count > 0)
                                 Utility.saleItemCollection[cnt].serialNo = Utility.saleItemCollection[cnt].serialNo.OrderBy(o => o).ToList();
                             if (Utility.saleItemCollection[cnt].lotNo.Count > 0)
@@ -440,9 +442,9 @@ namespace SalesAnywhere.Views.OE
             // server deletes it on save.
             if (Sale.currentDocType != -1)
             {
-                // Lines are matched on item, location and unit of measure; IndexOf of a null
-                // result gives -1 when there is no match.
-                int i = Utility.addedItemCollection.IndexOf(Utility.addedItemCollection.Where(x => x.itemNo.Equals(item.itemNo) && x.location.Equals(item.location) && x.uom.Equals(item.uom)).FirstOrDefault());
+                // Lines are matched on item, location, unit of measure and line number; IndexOf of
+                // a null result gives -1 when there is no match.
+                int i = Utility.addedItemCollection.IndexOf(Utility.addedItemCollection.Where(x => x.itemNo.Equals(item.itemNo) && x.location.Equals(item.location) && x.uom.Equals(item.uom) && x.lineNo == item.lineNo).FirstOrDefault());
                 if (i >= 0)
                 {
                     Utility.addedItemCollection.RemoveAt(i);
