@@ -1253,13 +1253,20 @@ namespace SalesAnywhere.Views.OE
 
 
         /// <summary>
-        /// Runs when the WebClient finishes writing PrintReceipt.BMP. The print task is not
-        /// awaited, so its exceptions are not seen by this page, and it starts even when the
-        /// download reports an error or cancellation in e.
+        /// Runs when the WebClient finishes writing PrintReceipt.BMP. The print task is awaited
+        /// only when the download succeeded; a download or print error is shown to the user.
         /// </summary>
-        private void DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
+        private async void DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            PrintReceiptActionAsync();
+            try
+            {
+                if (e.Error != null || e.Cancelled) throw e.Error ?? new Exception(StringResources.msg_FailedRetrieveReceipt);
+                await PrintReceiptActionAsync();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+            }
         }
 
         /// <summary>
