@@ -84,10 +84,9 @@ namespace SalesAnywhere.Views.OE
 
             try
             {
-                // Search is async void, so it is not awaited here. Only exceptions thrown before
-                // its first await reach this catch, and the progress indicator turns off as soon
-                // as the first await yields, not when the search finishes.
-                Search();
+                // The search is awaited here, so its exceptions reach this catch and the progress
+                // indicator turns off only when the search finishes.
+                await Search();
             }
             catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); } finally { 
                 if (currContentPage is SalesHistoryPage)
@@ -103,7 +102,7 @@ namespace SalesAnywhere.Views.OE
 
         }
 
-        public async void Search()
+        public async Task Search()
         {
             // The disabled button also acts as a guard against running twice. A second Search
             // call, or a Completed event fired while a fetch is running, returns at once.
@@ -142,7 +141,7 @@ namespace SalesAnywhere.Views.OE
             {
                 ObservableCollection<SalesHistory> list = Result.ItemsSource as ObservableCollection<SalesHistory>;
                 //End of result will be reached when rows returned =0 even when reaching the end of the objectCollection
-                if (!EndOfResult && list != null && e.Item == list[list.Count - 1])
+                if (!EndOfResult && SearchButton.IsEnabled && list != null && e.Item == list[list.Count - 1])
                 {
                     try
                     {
@@ -329,6 +328,7 @@ namespace SalesAnywhere.Views.OE
                     }
                 }
             }
+            catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
             finally
             {
                 tgr.Tapped += TapGestureRecognizer_Tapped;
@@ -433,22 +433,22 @@ namespace SalesAnywhere.Views.OE
 
         async void CustomerId_Completed(System.Object sender, System.EventArgs e)
         {
-            try { Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
+            try { await Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
 
         }
         async void CustomerName_Completed(System.Object sender, System.EventArgs e)
         {
-            try { Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
+            try { await Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
 
         }
         async void ItemNo_Completed(System.Object sender, System.EventArgs e)
         {
-            try { Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
+            try { await Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
 
         }
         async void ItemDesc_Completed(System.Object sender, System.EventArgs e)
         {
-            try { Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
+            try { await Search(); } catch (Exception exp) { await currContentPage.DisplayAlert(StringResources.prompt_error, Utility.ParseError(exp), StringResources.prompt_ok); }
         }
 
         async void DropDownEvent(string field, string keyword)
