@@ -175,7 +175,7 @@ namespace SalesAnywhere.Views.OE
 
                         // A kit line with no KittingNo adds no components, and is skipped again in
                         // the second pass.
-                        if (!String.IsNullOrEmpty(item.KittingNo))
+                        if (!String.IsNullOrEmpty(item.KittingNo) && tempKittingItems.Any(a => a.ItemNo == item.itemNo))
                         {
                             var components = tempKittingItems.Where(a => a.ItemNo == item.itemNo).First().Kits.Where(b => b.KittingNo == item.KittingNo).First().Component.ToList();
 
@@ -212,7 +212,7 @@ namespace SalesAnywhere.Views.OE
                     }
                     else
                     {
-                        if (!String.IsNullOrEmpty(item.KittingNo))
+                        if (!String.IsNullOrEmpty(item.KittingNo) && tempKittingItems.Any(a => a.ItemNo == item.itemNo))
                         {
                             var components = tempKittingItems.Where(a => a.ItemNo == item.itemNo).First().Kits.Where(b => b.KittingNo == item.KittingNo).First().Component.ToList();
                             // Holds the component item numbers not yet in WS.OEItems. Their unit
