@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SalesAnywhere.Views.OE
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchItem : CustContentPage
     {
 		/// <summary>   
