@@ -448,6 +448,8 @@ namespace SalesAnywhere.Views.OE
         async void Restore_Button_Clicked(object sender, EventArgs e)
         {
             progress.On();
+            try
+            {
             List<SerialItem> SerialListWeb = await WS.CheckSerialList(Utility.temp_selectedItem.itemNo, Utility.temp_selectedItem.location, WS.currentCompanyName, WS.currentDBID);
             var AvailableSerial = Utility.CheckSerialVaildList(Utility.temp_selectedItem.itemNo, Utility.temp_selectedItem.location, SerialListWeb, Utility.temp_selectedItem);
             var foo = new List<SerialItem>(Utility.temp_selectedItem.originSerialInfo);
@@ -495,6 +497,12 @@ namespace SalesAnywhere.Views.OE
             else
             {
                 await DisplayAlert(StringResources.prompt_error, StringResources.err_otherRowsAssignedTheSerialOfThisOriginalReserved, StringResources.prompt_ok);
+            }
+            }
+            catch (Exception ex)
+            {
+                progress.Off();
+                await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
             }
             progress.Off();
         }
