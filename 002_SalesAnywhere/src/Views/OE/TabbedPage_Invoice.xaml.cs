@@ -30,6 +30,8 @@ namespace SalesAnywhere.Views.OE
                 // The selected customer is set before navigating so the details page works against
                 // this pending record's customer.
                 var pending = (Pending)e.SelectedItem;
+                if (pending == null)
+                    return;
                 
                 //Set Customer of Selected Pending
                 Localfunction.SetUtilitySelectedCustomer(pending.customerNo);
