@@ -32,8 +32,9 @@ namespace SalesAnywhere.Views.OE
 
             view.ItemSelected += async (sender, e) =>
             {
-                // SelectedItem is cast without a null check, so anything that resets the selection
-                // to null would throw here.
+                // SelectedItem is null when the selection is reset, so nothing is opened then.
+                if (e.SelectedItem == null)
+                    return;
                 var post = (Pending)e.SelectedItem;
                 // The order's customer is made the selected customer before the detail page opens.
                 Localfunction.SetUtilitySelectedCustomer(post.customerNo);
