@@ -26,6 +26,8 @@ namespace SalesAnywhere.Views.OE
             postAll.IsEnabled = !GetofflineOrOnlineData.getoffline();
             view.ItemSelected += async (sender, e) => {
                 SalesAnywhere.Model.OfflineClass.Pending a = (SalesAnywhere.Model.OfflineClass.Pending)e.SelectedItem;
+                if (a == null)
+                    return;
                 // The record's customer is set as the selected customer before the details page
                 // opens, so that page works on this customer.
                 SalesAnywhere.Model.Functional.Localfunction.SetUtilitySelectedCustomer(a.customerNo);
