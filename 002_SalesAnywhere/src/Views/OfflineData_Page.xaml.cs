@@ -301,6 +301,7 @@ namespace SalesAnywhere.Views
 				{
 					await DisplayAlert(StringResources.prompt_message, StringResources.lbl_offDBStatusnotfound, StringResources.prompt_ok);
 				}
+				requestButton.Text = StringResources.lbl_requestData;
 				requestButton.IsEnabled = true;
 				dateLength.IsEnabled = true;
 			}
