@@ -496,6 +496,10 @@ namespace SalesAnywhere.Views
                 await DisplayAlert(StringResources.prompt_error, StringResources.err_overPay, StringResources.prompt_ok);
                 return;
             }
+            else if (tempBalance < 0 && selectedPaymentCode.paymType == "1")
+            {
+                tempPaymAmt = Sale.balance;
+            }
 
             bool choice = false;
             if (selectedPaymentCode.paymType == "3")
