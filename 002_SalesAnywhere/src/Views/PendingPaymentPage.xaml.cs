@@ -97,8 +97,12 @@ namespace SalesAnywhere.Views
             if (!string.IsNullOrEmpty(Utility.selectedCustomer.defaultPaymentCode))
             {
                 // Selecting by item only matches when the customer's default code is present in
-                // currentPaymCodeList. Otherwise the picker is left without a selection.
+                // currentPaymCodeList. Otherwise the first payment code is selected.
                 PaymentCodePicker.SelectedItem = Utility.selectedCustomer.defaultPaymentCode;
+                if (PaymentCodePicker.SelectedIndex < 0)
+                {
+                    PaymentCodePicker.SelectedIndex = 0;
+                }
             }
             else
             {
