@@ -525,6 +525,10 @@ namespace SalesAnywhere.Views
                     ((SearchCustomer_Page)currContentPage).ResetToolBarItems();
                     ((SearchCustomer_Page)currContentPage).progress.Off();
                 }
+                else if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack != null && Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0 && Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack[Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count - 1] is ChangeCustomerPhone)
+                {
+                    ((ChangeCustomerPhone)Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack[Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count - 1]).progress.Off();
+                }
                 ((ListView)sender).SelectedItem = null;
             }
 
