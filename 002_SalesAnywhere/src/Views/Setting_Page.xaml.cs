@@ -86,9 +86,16 @@ namespace SalesAnywhere.Views
             
             if (!string.IsNullOrEmpty(PortEditor.Text))
             {
-                // Int32.Parse throws on text such as "99999x"; that exception is raised outside
-                // the try block, so no alert is shown for it.
-                Setting.port = Int32.Parse(PortEditor.Text);
+                // Int32.Parse throws on text such as "99999x"; the error is shown as an alert.
+                try
+                {
+                    Setting.port = Int32.Parse(PortEditor.Text);
+                }
+                catch (Exception e)
+                {
+                    await DisplayAlert(StringResources.prompt_error, e.Message, StringResources.prompt_ok);
+                    return;
+                }
             }
             else if (!string.IsNullOrEmpty(IpEditor.Text))
             {
