@@ -37,6 +37,7 @@ namespace SalesAnywhere.Views
 
             int n = App.Current.MainPage.Navigation.NavigationStack.Count - 1;
             var prePage = App.Current.MainPage.Navigation.NavigationStack[n];
+            currPage = prePage;
         }
 
         public async void OnAppearing()
