@@ -473,7 +473,7 @@ namespace SalesAnywhere.Views
             posButton.IsVisible = false;
 
             Utility.currentVersion = await WS.GetVersion();
-            if (Utility.currentVersion.CompareTo(offlineModeMinServerVersion) < 0 || !Setting.IsEnableOffline())
+            if (Utility.CompareWebServiceVer(Utility.currentVersion, offlineModeMinServerVersion) < 0 || !Setting.IsEnableOffline())
             {
                 {
                     MainStack.Children.Remove(OfflineStack);
