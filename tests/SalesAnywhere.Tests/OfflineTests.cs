@@ -48,9 +48,14 @@ namespace SalesAnywhere.Tests
                 screen = app.Do("tap salesButton");
                 Assert.Contains("C1100 | Northwind Traders", screen);
                 Assert.DoesNotContain("C9999", screen);
+                // the start of a formatted item number finds its items, as online
+                screen = app.Do("item Customer_List C1200", "toolbar addItemButton", "type ItemNo A1-", "tap SearchButton");
+                Assert.Contains("A1-100", screen);
+                Assert.Contains("A1-200", screen);
+                Assert.DoesNotContain("B2-100", screen);
                 // A1-200 is not on Blue Lake's list WHS: it is priced from the company's default list STD; the service
                 // item S9-100, stocked nowhere, is priced at the location too
-                screen = app.Do("item Customer_List C1200", "toolbar addItemButton", "tap SearchButton", "tap A1-200", "tap S9-100", "tap MutiSelectButton");
+                screen = app.Do("type ItemNo \"\"", "tap SearchButton", "tap A1-200", "tap S9-100", "tap MutiSelectButton");
                 Assert.Contains("A1-200 | Screwdriver set | 1 EA | 39.50 / EA | 39.50 | 39.50", screen);
                 Assert.Contains("S9-100 | Installation service | 1 HR | 85.00 / HR | 85.00 | 85.00", screen);
             }
