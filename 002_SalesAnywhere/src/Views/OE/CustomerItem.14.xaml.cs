@@ -211,7 +211,7 @@ namespace SalesAnywhere.Views.OE
                         {
                             Utility.saleItemCollection.RemoveAt(index2);
                         }
-                        else if (Utility.saleItemCollection[index2].quantity != 1)
+                        else
                         {
                             await Utility.saleItemCollection[index2].LoadPrice(Utility.currentType, Utility.selectedCustomer, false);
 
