@@ -147,7 +147,9 @@ namespace SalesAnywhere.Tests
             using (var app = Admin(orderAndShip: true, more: "REQSIGN|"))
             {
                 app.Start();
-                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 2", "type entScan A1-100");
+                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 2");
+                Assert.Contains("Alert: \"Error\" \"" + StringResources.err_invalidItem + "\"", app.Do("type entScan ]"));
+                app.Do("answer OK", "type entScan A1-100");
                 var screen = app.Do("type entScan 0012345678912");
                 Assert.Contains("[1] B2-100 | Wood screws | 1 BOX | 10.00 / BOX | 10.00 | 10.00", screen);
                 Assert.Contains("Popups: SignaturePage", app.Do("tap PostButton"));
