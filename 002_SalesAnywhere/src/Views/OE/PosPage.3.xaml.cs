@@ -559,7 +559,7 @@ namespace SalesAnywhere.Views.OE
                 }
                 var stockInfoList = Utility.GetStockInfo(itemNo);
                 // An empty cache for the item triggers one fetch and a re-read. If the fetch still
-                // yields no rows, FirstOrDefault gives null and the parse below throws.
+                // yields no rows, FirstOrDefault gives null and the location counts as 0 available.
                 if (stockInfoList.Count == 0)
                 {
                     await Utility.AddStockInfo(itemNo);
@@ -567,10 +567,9 @@ namespace SalesAnywhere.Views.OE
                 }
 
                 // Only the cached location is trimmed; the location argument is compared as
-                // passed. If no stock row matches, temp is null, the next line throws, and the
-                // catch rethrows it to the caller unchanged.
+                // passed. If no stock row matches, temp is null and the location has 0 available.
                 var temp = stockInfoList.Where(x => x.location.Trim().Equals(location)).FirstOrDefault();
-                qtyInLocation = decimal.Parse(temp.available_quantity);
+                qtyInLocation = temp == null ? 0 : decimal.Parse(temp.available_quantity);
                 // The committed-quantity list is fetched lazily, once, and reused for every later
                 // check. ResetOrder and SetOrder set it to null, so each new or loaded document
                 // fetches it again.
