@@ -643,6 +643,8 @@ namespace SalesAnywhere.Views.OE
             if (confirm)
             {
                 progress.On();
+                try
+                {
                 var data = await WS.RetrieveLotItems(Utility.temp_selectedItem.quantity.ToString(),
                     Utility.temp_selectedItem.location,
                     Utility.temp_selectedItem.itemNo,
@@ -776,6 +778,12 @@ namespace SalesAnywhere.Views.OE
                 Lot_List.ItemsSource = new ObservableCollection<SelectLot<LotItem>>();
                 Lot_List.ItemsSource = LotCollect;
                 #endregion
+                }
+                catch (Exception ex)
+                {
+                    progress.Off();
+                    await DisplayAlert(StringResources.prompt_error, Utility.ParseError(ex), StringResources.prompt_ok);
+                }
             }
             ClearSelected();
             RefreshEntryButton();
