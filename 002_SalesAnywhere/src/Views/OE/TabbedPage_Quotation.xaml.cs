@@ -31,6 +31,8 @@ namespace SalesAnywhere.Views.OE
             view.ItemSelected += async (sender, e) =>
             {
                 var item = (Pending)e.SelectedItem;
+                if (item == null)
+                    return;
                 Localfunction.SetUtilitySelectedCustomer(item.customerNo);
 
                 await Navigation.PushAsync(new PendingDetails(item.pendingNo, "Quotaton"));
