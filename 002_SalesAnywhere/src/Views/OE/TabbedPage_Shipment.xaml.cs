@@ -29,6 +29,8 @@ namespace SalesAnywhere.Views.OE
             view.ItemSelected += async (sender, e) =>
             {
                 var data = (Pending)e.SelectedItem;
+                if (data == null)
+                    return;
                 // The selected customer is set before opening details so the details page works
                 // against that customer.
                 Localfunction.SetUtilitySelectedCustomer(data.customerNo);
