@@ -78,6 +78,24 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void LotsOfAnItemSoldByTheBoxAreCountedInStockingUnits()
+        {
+            using (var app = Admin(orderAndShip: true))
+            {
+                // B2-200 sold by the box of 12
+                app.Query("UPDATE Items SET DefaultUOM = 'BOX' WHERE cmpName = 'SAMINC' AND ITEMNO = 'B2200'");
+                app.Query("INSERT INTO ItemUoms VALUES ('SAMINC', 'B2200', 'BOX', 12)");
+                app.Query("INSERT INTO ItemPrices VALUES ('SAMINC', 'STD', 'CAD', 'B2200', 'BOX', 100)");
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 1", "toolbar addItemButton", "tap SearchButton", "tap B2-200", "tap MutiSelectButton",
+                    "tap PostButton", "answer OK", "back", "answer " + StringResources.prompt_yes);
+                var screen = app.Do("item SaleItemList_phone 0", "tab 1", "type Lot_Entry LOT-0001", "type Quantity_Entry 1", "tap Add_Button");
+                Assert.Contains("Label: \"Quantity: 1 / 12\"", screen);
+                Assert.Contains(StringResources.err_lotAssignedIncompletely, app.Do("tap Save_Button"));
+            }
+        }
+
+        [Fact]
         public void ShipmentOverStockIsRefusedWhereStockMayNotGoNegative()
         {
             using (var app = Admin(orderAndShip: true))
