@@ -123,6 +123,8 @@ INSERT INTO ARLines VALUES
                 app.Do(OpenInquiry);
                 app.Do("pick completePicker Order", "tap Search_Button", "item Document_List ORD0000801", "toggle EditCheckbox", "tap OK");
                 app.Do("item SaleItemList_phone 0", "type Quantity 5", "type Unit_Price 22.50", "tap OKButton");
+                // A B2-100 line added and deleted again first must not keep the stored B2-100 line from being removed.
+                app.Do("toggle NewLineSwitch", "type entScan 0012345678912", "hold SaleItemList_phone 2 " + StringResources.mi_delete, "answer OK");
                 app.Do("hold SaleItemList_phone B2-100 " + StringResources.mi_delete, "answer OK", "type entScan A1-200", "tap PostButton");
                 Assert.Contains(StringResources.prompt_message, app.Do("answer " + StringResources.prompt_yes));
                 Assert.Equal(2L, app.Query("SELECT COUNT(*) FROM OELines WHERE DocNo = 'ORD0000801'"));
