@@ -76,6 +76,21 @@ INSERT INTO ARLines VALUES
         }
 
         [Fact]
+        public void OrderWithoutARightIsRefusedAfterAViewedQuotation()
+        {
+            using (var app = WithDocuments(new AppDriver()).PointAtService())
+            {
+                app.Query("UPDATE Users SET Permission = '|OEORDINQ|OEALLUSER|OESHIPAL|OEQUOTV|' WHERE userId = 'ADMIN'");
+                app.LoggedIn("ADMIN").Start();
+                app.Do(OpenInquiry);
+                Assert.Contains("picker: \"" + StringResources.sale_picker_readonly + "\"", app.Do("tap Search_Button", "item Document_List QUO0001001"));
+                var screen = app.Do("toolbar up", "pick completePicker Order", "toggle IncludeCompletedCheckBox", "tap Search_Button", "item Document_List ORD0000802");
+                Assert.Contains(StringResources.err_noSecurityRightToDoFurtherAction, screen);
+                Assert.Contains("Page: DocumentInquiry_OE", screen);
+            }
+        }
+
+        [Fact]
         public void ShipPartOfAnOrderThenInvoiceTheShipment()
         {
             using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("ADMIN"))
