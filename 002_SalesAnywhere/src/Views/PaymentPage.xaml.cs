@@ -149,6 +149,10 @@ namespace SalesAnywhere.Views
             if (!string.IsNullOrEmpty(Utility.selectedCustomer.defaultPaymentCode))
             {
                 PaymentCodePicker.SelectedItem = Utility.selectedCustomer.defaultPaymentCode;
+                if (PaymentCodePicker.SelectedIndex < 0)
+                {
+                    PaymentCodePicker.SelectedIndex = 0;
+                }
             }
             else
             {
