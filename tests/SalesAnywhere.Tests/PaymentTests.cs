@@ -76,6 +76,21 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void CashOverTheBalanceOfAnARInvoiceIsReceivedAsTheBalance()
+        {
+            using (var app = new AppDriver().PointAtService().LoggedIn("AR1"))
+            {
+                app.Start();
+                app.Do(ARInvoicePayment);
+                app.Do("pick PaymentCodePicker CASH", "type AmountEntry 600", "tap PostButton");
+                var screen = app.Do("answer " + StringResources.prompt_confirm);
+                Assert.Contains("| RCP0001002 | Receipt amount | 565.00", screen);
+                Assert.Contains("lbl_Balance: \"0.00\"", screen);
+                Assert.Equal("ARI0001001 CASH 565 AR", app.Query("SELECT DocNo || ' ' || PaymCode || ' ' || Amount || ' ' || Source FROM Payments WHERE PaymentNo = 'RCP0001002'"));
+            }
+        }
+
+        [Fact]
         public void CardPaymentPostsTheReceiptOnlyWhenThePaymentServiceSaysPaid()
         {
             using (var app = TrialSession())
