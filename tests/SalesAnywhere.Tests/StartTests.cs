@@ -72,6 +72,16 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void LoginWithoutACompanyIsRefused()
+        {
+            using (var app = new AppDriver().PointAtService(AppDriver.ClosedPort()))
+            {
+                app.Start();
+                Assert.Contains(StringResources.err_login_emptyEntry, app.Do("answer OK", "type UserID admin", "type UserPW admin"));
+            }
+        }
+
+        [Fact]
         public void LiveSessionIsOverriddenThenRefused()
         {
             using (var app = new AppDriver().PointAtService())
