@@ -50,6 +50,18 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void APortThatIsNotAWholeNumberIsNotSaved()
+        {
+            using (var app = new AppDriver().PointAtService())
+            {
+                app.Start();
+                var screen = app.Do("toolbar Settings", "type PortEditor 80.85", "tap Save");
+                Assert.Contains("Alert: \"" + StringResources.prompt_error + "\"", screen);
+                Assert.Contains("Page: Setting_Page", screen);
+            }
+        }
+
+        [Fact]
         public void LoginEndsInTheLicenceRefusal()
         {
             using (var app = new AppDriver().PointAtService())
