@@ -10,7 +10,7 @@ namespace Xamarin.Essentials
         public static string CurrentVersion => (Assembly.GetEntryAssembly() ?? typeof(VersionTracking).Assembly).GetName().Version.ToString();
     }
 
-    /// <summary>Named by an alias in PendingDetails.4; nothing calls it.</summary>
+    /// <summary>Named by an alias in PendingDetails.Post; nothing calls it.</summary>
     public static class Connectivity
     {
     }
