@@ -5,7 +5,7 @@ namespace SalesAnywhere.Views
 {
     public partial class PosDocumentInquiry_OEView : StackLayout
     {
-        private sealed partial class gk
+        private sealed partial class DocumentRowTemplate
         {
             /// <summary>
             /// Builds one list row: a ten-column grid wrapped in a zero-spacing stack inside a

@@ -32,20 +32,20 @@ namespace SalesAnywhere.Views
         /// <summary>
         /// The row template loaders get the page and the elements above the template.
         /// </summary>
-        private sealed partial class gk
+        private sealed partial class DocumentRowTemplate
         {
             internal object[] parentValues;
             internal PosDocumentInquiry_OEView root;
         }
 
-        private sealed partial class gl
+        private sealed partial class ShipInvRowTemplate
         {
             internal object[] parentValues;
             internal PosDocumentInquiry_OEView root;
         }
 
         /// <summary>
-        /// Builds the layout in code. Field names must match those the gk and gl template loaders
+        /// Builds the layout in code. Field names must match those the two row template loaders
         /// and event handlers expect.
         /// </summary>
         private void InitializeComponent()
@@ -242,7 +242,7 @@ namespace SalesAnywhere.Views
             Document_List.Header = documentHeader;
 
             var documentTemplate = new DataTemplate();
-            var documentTemplateLoader = new gk();
+            var documentTemplateLoader = new DocumentRowTemplate();
             documentTemplateLoader.parentValues = new object[] { documentTemplate, Document_List, listsStack, scroll, this };
             documentTemplateLoader.root = this;
             ((IDataTemplate)documentTemplate).LoadTemplate = documentTemplateLoader.LoadDataTemplate;
@@ -288,7 +288,7 @@ namespace SalesAnywhere.Views
             Document_List_NewForShipInv.Header = shipInvHeader;
 
             var shipInvTemplate = new DataTemplate();
-            var shipInvTemplateLoader = new gl();
+            var shipInvTemplateLoader = new ShipInvRowTemplate();
             shipInvTemplateLoader.parentValues = new object[] { shipInvTemplate, Document_List_NewForShipInv, listsStack, scroll, this };
             shipInvTemplateLoader.root = this;
             ((IDataTemplate)shipInvTemplate).LoadTemplate = shipInvTemplateLoader.LoadDataTemplate;

@@ -6,7 +6,7 @@ namespace SalesAnywhere.Views
 {
     public partial class PosDocumentInquiry_OEView : StackLayout
     {
-        private sealed partial class gl
+        private sealed partial class ShipInvRowTemplate
         {
             /// <summary>
             /// Builds one list row: a ViewCell wrapping a StackLayout that holds a single-row,

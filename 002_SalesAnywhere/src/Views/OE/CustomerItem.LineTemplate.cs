@@ -8,7 +8,7 @@ namespace SalesAnywhere.Views.OE
 {
 	public partial class CustomerItem : CustContentPage
 	{
-		private sealed partial class mh
+		private sealed partial class SaleItemRowTemplate
 		{
 			internal CustomerItem root;
 

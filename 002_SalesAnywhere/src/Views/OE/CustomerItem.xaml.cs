@@ -45,7 +45,7 @@ namespace SalesAnywhere.Views.OE
         public CustomerItem(Boolean Edit = false, Boolean paymentOnly = false, Boolean copy = false, Boolean viewOnly = false)
         {
             InitializeComponent();
-            SaleItemList_phone.ItemTemplate = SaleItemList_tablet.ItemTemplate = new DataTemplate(new mh { root = this }.LoadDataTemplate);
+            SaleItemList_phone.ItemTemplate = SaleItemList_tablet.ItemTemplate = new DataTemplate(new SaleItemRowTemplate { root = this }.LoadDataTemplate);
             // The change-customer button and the blue customer header are enabled for the CREATIVE
             // customization or for web service Ver6900 and later. The colour changes apply only on
             // tablet or UWP.
@@ -269,7 +269,7 @@ namespace SalesAnywhere.Views.OE
         public CustomerItem(String quotationNum)
         {
             InitializeComponent();
-            SaleItemList_phone.ItemTemplate = SaleItemList_tablet.ItemTemplate = new DataTemplate(new mh { root = this }.LoadDataTemplate);
+            SaleItemList_phone.ItemTemplate = SaleItemList_tablet.ItemTemplate = new DataTemplate(new SaleItemRowTemplate { root = this }.LoadDataTemplate);
             Sale.isEdit = false;
             progress = new ProgressHelper(this);
             Utility.UUID = RandomStringGenerator.GetRandString(16);

@@ -4,7 +4,7 @@ namespace SalesAnywhere.Views.OE
 {
 	public partial class PosCustDtlPage
 	{
-		private sealed partial class sy
+		private sealed partial class DocumentRowTemplate
 		{
 			internal object LoadDataTemplate()
 			{

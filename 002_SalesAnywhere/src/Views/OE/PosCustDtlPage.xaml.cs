@@ -24,7 +24,7 @@ namespace SalesAnywhere.Views.OE
         public PosCustDtlPage(Customer selectedCust, DataTable documentTable)
         {
             InitializeComponent();
-            DocumentList.ItemTemplate = new DataTemplate(new sy().LoadDataTemplate);
+            DocumentList.ItemTemplate = new DataTemplate(new DocumentRowTemplate().LoadDataTemplate);
 
             // Credit status and documents tabs are shown only for the CREATIVE customization or a
             // web service at or above Ver6900, and then each also needs its own setting. The
