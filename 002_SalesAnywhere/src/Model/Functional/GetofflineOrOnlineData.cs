@@ -69,17 +69,17 @@ namespace SalesAnywhere.Model.Functional
 
         public static async Task<bool> IsUserExist(string id, string key, string cmpName)
         {
-            bool boola;
+            bool result;
             if (getoffline())
             {
-                boola = await Localfunction.IsUserExist(cmpName, id);
+                result = await Localfunction.IsUserExist(cmpName, id);
             }
             else
             {
-                boola = await WS.IsUserExist(id, key, cmpName);
+                result = await WS.IsUserExist(id, key, cmpName);
             }
 
-            return boola;
+            return result;
         }
 
         public static List<string> searchitempicker()
@@ -109,89 +109,89 @@ namespace SalesAnywhere.Model.Functional
         /// </summary>
         public static async Task<System.Collections.ObjectModel.ObservableCollection<string>> LoadAllPhyLoc(string dbID)
         {
-            System.Collections.ObjectModel.ObservableCollection<string> boola;
+            System.Collections.ObjectModel.ObservableCollection<string> result;
             if (getoffline())
             {
-                boola = await Localfunction.LoadAllPhyLoc();
+                result = await Localfunction.LoadAllPhyLoc();
             }
             else
             {
-                boola = await WS.LoadAllPhyLoc(WS.currentDBID);
+                result = await WS.LoadAllPhyLoc(WS.currentDBID);
             }
 
-            return boola;
+            return result;
         }
         public static async Task<DataTable> LoadAllShipVia(string dbID)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.LoadAllShipVia();
+                result = await Localfunction.LoadAllShipVia();
             }
             else
             {
-                boola = await WSInterface.LoadAllShipVia(WS.currentDBID);
+                result = await WSInterface.LoadAllShipVia(WS.currentDBID);
             }
 
-            return boola;
+            return result;
         }
         #region SearchFunc
         public static async Task<DataTable> SearchFunc(string searchTable, List<string> list_SearchColumns, string[] userInputs, List<string> list_ResultColumns,string cmpName)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.SearchFunc(searchTable, list_SearchColumns, userInputs, list_ResultColumns);
+                result = await Localfunction.SearchFunc(searchTable, list_SearchColumns, userInputs, list_ResultColumns);
             }
             else
             {
-                boola = await WS.SearchFunc(searchTable, list_SearchColumns, userInputs, list_ResultColumns, cmpName);
+                result = await WS.SearchFunc(searchTable, list_SearchColumns, userInputs, list_ResultColumns, cmpName);
             }
 
-            return boola;
+            return result;
         }
         public static async Task<DataTable> SearchFuncWithCond(string searchTable, List<string> list_SearchColumns,
             string[] userInputs, List<string> list_ResultColumns, string condition, string crossView, string cmpName)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.SearchFuncWithCond(searchTable, list_SearchColumns, userInputs, list_ResultColumns, condition, crossView);
+                result = await Localfunction.SearchFuncWithCond(searchTable, list_SearchColumns, userInputs, list_ResultColumns, condition, crossView);
             }
             else
             {
-                boola = await WS.SearchFuncWithCond(searchTable, list_SearchColumns, userInputs, list_ResultColumns, condition, crossView, cmpName);
+                result = await WS.SearchFuncWithCond(searchTable, list_SearchColumns, userInputs, list_ResultColumns, condition, crossView, cmpName);
             }
-            return boola;
+            return result;
         }
         #endregion
         public static async Task<List<Model.Class.PostedInvoice>> SearchOrderRelatedDoc(string strOEOrderNo, int trantp, string cmpName, string strUser)
         {
-            var boola = new List<Model.Class.PostedInvoice>();
+            var result = new List<Model.Class.PostedInvoice>();
             if (getoffline())
             {
-                boola = await Localfunction.SearchOrderRelatedDoc(strOEOrderNo, trantp, cmpName, strUser);
+                result = await Localfunction.SearchOrderRelatedDoc(strOEOrderNo, trantp, cmpName, strUser);
             }
             else
             {
-                boola = await WS.SearchOrderRelatedDoc(strOEOrderNo, trantp, cmpName, strUser);
+                result = await WS.SearchOrderRelatedDoc(strOEOrderNo, trantp, cmpName, strUser);
             }
-            return boola;
+            return result;
         }
 
         public static async Task<DataTable> GetCusAndOECommentInvoiceInfoWithTRANTP(string invNo, int trantp, string ShipOrInvNum, bool isEdit, string cmpName, string DBID)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.GetCusAndOECommentInvoiceInfoWithTRANTP(invNo, trantp, ShipOrInvNum, isEdit);
+                result = await Localfunction.GetCusAndOECommentInvoiceInfoWithTRANTP(invNo, trantp, ShipOrInvNum, isEdit);
 
             }
             else
             {
-                boola = await WSInterface.GetCusAndOECommentInvoiceInfoWithTRANTP(invNo, trantp, ShipOrInvNum, isEdit, cmpName, DBID);
+                result = await WSInterface.GetCusAndOECommentInvoiceInfoWithTRANTP(invNo, trantp, ShipOrInvNum, isEdit, cmpName, DBID);
             }
-            return boola;
+            return result;
         }
 
         public static async Task<DataTable> GetItemInfoAndImagewithUomCcy(string custId, string lastItemNo, string cmpName,
@@ -214,121 +214,121 @@ namespace SalesAnywhere.Model.Functional
 
         public static async Task<DataTable> GetICItemNoInfoList(string custNo, string cmpName, string dbID, List<string> loadList)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.GetICItemNoInfoList(custNo, loadList, string.Empty);
+                result = await Localfunction.GetICItemNoInfoList(custNo, loadList, string.Empty);
             }
             else
             {
-                boola = await WSInterface.GetICItemNoInfoList(custNo, cmpName, dbID, loadList);
+                result = await WSInterface.GetICItemNoInfoList(custNo, cmpName, dbID, loadList);
             }
 
-            return boola;
+            return result;
         }
         public static async Task<DataTable> CheckLotList(string strItemCode, string Location, string cmpName, string dbName)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.CheckLotList(strItemCode, Location);
+                result = await Localfunction.CheckLotList(strItemCode, Location);
             }
             else
             {
-                boola = await WSInterface.CheckLotList(strItemCode, Location, cmpName, dbName);
+                result = await WSInterface.CheckLotList(strItemCode, Location, cmpName, dbName);
             }
 
-            return boola;
+            return result;
         }
         public static async Task<DataTable> CheckSerialList(string strItemCode, string Location, string cmpName, string dbName)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.CheckSerialList(strItemCode, Location);
+                result = await Localfunction.CheckSerialList(strItemCode, Location);
             }
             else
             {
-                boola = await WSInterface.CheckSerialList(strItemCode, Location, cmpName, dbName);
+                result = await WSInterface.CheckSerialList(strItemCode, Location, cmpName, dbName);
             }
 
-            return boola;
+            return result;
         }
         public static async Task<DataTable> GetICItemNoInfo(string itemNo, string custNo, string cmpName, string dbID, string strManuItemUOMPreset)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
                 // Offline mode has no single-item lookup, so this reuses the list query with one
                 // item and ignores strManuItemUOMPreset.
-                boola = await Localfunction.GetICItemNoInfoList(custNo, new List<string>() { itemNo }, string.Empty);
+                result = await Localfunction.GetICItemNoInfoList(custNo, new List<string>() { itemNo }, string.Empty);
             }
             else
             {
-                boola = await WSInterface.GetICItemNoInfo(itemNo, custNo, cmpName, dbID, strManuItemUOMPreset);
+                result = await WSInterface.GetICItemNoInfo(itemNo, custNo, cmpName, dbID, strManuItemUOMPreset);
             }
 
-            return boola;
+            return result;
         }
 
         public static async Task<DataTable> GetCustomerInfoWithPXList(string customerID, string cmpName, string dbID)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.GetCustomerInfoWithPXList(customerID);
+                result = await Localfunction.GetCustomerInfoWithPXList(customerID);
             }
             else
             {
-                boola = await WSInterface.GetCustomerInfoWithPXList(customerID, cmpName, dbID);
+                result = await WSInterface.GetCustomerInfoWithPXList(customerID, cmpName, dbID);
             }
 
-            return boola;
+            return result;
         }
 
         public static async Task<DataTable> GetCustomerShipToLocation(string custID, string cmpName, string DBID)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.GetCustomerShipToLocation(custID);
+                result = await Localfunction.GetCustomerShipToLocation(custID);
             }
             else
             {
-                boola = await WSInterface.GetCustomerShipToLocation(custID, cmpName, DBID);
+                result = await WSInterface.GetCustomerShipToLocation(custID, cmpName, DBID);
             }
-            return boola;
+            return result;
         }
 
         public static async Task<DataTable> GetStkCntTab(string itemNo, string DBID, string cmpName)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.GetStkCntTab(itemNo);
+                result = await Localfunction.GetStkCntTab(itemNo);
             }
             else
             {
-                boola = await WSInterface.GetStkCntTab(itemNo, DBID, cmpName);
+                result = await WSInterface.GetStkCntTab(itemNo, DBID, cmpName);
             }
 
-            return boola;
+            return result;
         }
 
         public static async Task<decimal> CheckLotStock(string cmpName, string strLotNum, string itemcode, string loc)
         {
-            decimal boola;
+            decimal result;
             if (getoffline())
             {
-                boola = await Localfunction.CheckLotStock(strLotNum, itemcode, loc);
+                result = await Localfunction.CheckLotStock(strLotNum, itemcode, loc);
 
             }
             else
             {
-                boola = await WSInterface.CheckLotStock(cmpName, strLotNum, itemcode, loc);
+                result = await WSInterface.CheckLotStock(cmpName, strLotNum, itemcode, loc);
 
             }
-            return boola;
+            return result;
         }
 
         public static async Task<string> CheckLotForIssues(string lotNo, string itemNo, string location, string cmpName)
@@ -353,26 +353,26 @@ namespace SalesAnywhere.Model.Functional
         public static async Task<string> UnitPriceCheck(string sCurrency, string sItemNo, string sPriceList
            , double dbUnitPrice, string sPUOM, string sLocation, string cmpName)
         {
-            string boola;
+            string result;
             if (getoffline())
             {
-                boola = await Localfunction.UnitPriceCheck(sCurrency, sItemNo, sPriceList, dbUnitPrice, sPUOM, sLocation, cmpName);
+                result = await Localfunction.UnitPriceCheck(sCurrency, sItemNo, sPriceList, dbUnitPrice, sPUOM, sLocation, cmpName);
 
             }
             else
             {
-                boola = await WSInterface.UnitPriceCheck(sCurrency, sItemNo, sPriceList, dbUnitPrice, sPUOM, sLocation, cmpName);
+                result = await WSInterface.UnitPriceCheck(sCurrency, sItemNo, sPriceList, dbUnitPrice, sPUOM, sLocation, cmpName);
 
             }
-            return boola;
+            return result;
         }
         public static async Task<System.Collections.Generic.List<string>> NewOEPrepayment(string docNo, string receiptNo, string paymentCode
             , string custCurrency, string custNo, decimal receiptAmt, int postFlag, string user, string cmpName, string DBID)
         {
-            System.Collections.Generic.List<string> boola;
+            System.Collections.Generic.List<string> result;
             if (getoffline())
             {
-                boola = await Localfunction.NewOEPrepayment(docNo, receiptNo, paymentCode, custCurrency, custNo, receiptAmt, postFlag, user, cmpName, DBID);
+                result = await Localfunction.NewOEPrepayment(docNo, receiptNo, paymentCode, custCurrency, custNo, receiptAmt, postFlag, user, cmpName, DBID);
 
             }
             else
@@ -381,7 +381,7 @@ namespace SalesAnywhere.Model.Functional
                 // still reaches the caller.
                 try
                 {
-                    boola = await WSInterface.NewOEPrepayment(docNo, receiptNo, paymentCode, custCurrency, custNo, receiptAmt, postFlag, user, cmpName, DBID);
+                    result = await WSInterface.NewOEPrepayment(docNo, receiptNo, paymentCode, custCurrency, custNo, receiptAmt, postFlag, user, cmpName, DBID);
                 }
                 catch (Exception e)
                 {
@@ -389,22 +389,22 @@ namespace SalesAnywhere.Model.Functional
                 }
 
             }
-            return boola;
+            return result;
         }
         public static async Task<DataTable> MSPostReceipt(string docNo, string paymentCode, string checkReceipt, string custCurrency
             , string custNo, double receiptAmt, string user, int oearFlag, string cmpName)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = await Localfunction.MSPostReceipt(docNo, paymentCode, checkReceipt, custCurrency, custNo, receiptAmt, user, oearFlag, cmpName);
+                result = await Localfunction.MSPostReceipt(docNo, paymentCode, checkReceipt, custCurrency, custNo, receiptAmt, user, oearFlag, cmpName);
 
             }
             else
             {
                 try
                 {
-                    boola = await WSInterface.MSPostReceipt(docNo, paymentCode, checkReceipt, custCurrency, custNo, receiptAmt, user, oearFlag, cmpName);
+                    result = await WSInterface.MSPostReceipt(docNo, paymentCode, checkReceipt, custCurrency, custNo, receiptAmt, user, oearFlag, cmpName);
 
                 }
                 catch (Exception e)
@@ -413,81 +413,81 @@ namespace SalesAnywhere.Model.Functional
                 }
 
             }
-            return boola;
+            return result;
         }
 
         public static async Task<string> CheckSerialForIssues(string serialNo, string itemNo,  string cmpName,  string location)
         {
-            string boola;
+            string result;
             if (getoffline())
             {
                 bool isLocalOnly = true;
-                boola = Localfunction.CheckSerialForIssues(serialNo, itemNo, isLocalOnly, location);
+                result = Localfunction.CheckSerialForIssues(serialNo, itemNo, isLocalOnly, location);
             }
             else
             {
-                boola = await WSInterface.CheckSerialForIssues(serialNo, itemNo, cmpName, location);
+                result = await WSInterface.CheckSerialForIssues(serialNo, itemNo, cmpName, location);
 
             }
-            return boola;
+            return result;
         }
 
         public static async Task<string> GetSerialFmt(string serialNo, string itemNo,string cmpName, string location)
         {
-            string boola;
+            string result;
             if (getoffline())
             {
               
-                boola = Localfunction.GetSerialFmt(serialNo, itemNo, location);
+                result = Localfunction.GetSerialFmt(serialNo, itemNo, location);
             }
             else
             {
-                boola = await WSInterface.GetSerialFmt(serialNo, itemNo, cmpName, location);
+                result = await WSInterface.GetSerialFmt(serialNo, itemNo, cmpName, location);
 
             }
-            return boola;
+            return result;
         }
         public static async Task<DataTable> GetKittingItem(string itemNo,string dbname, string cmpName)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = Localfunction.GetKittingItem(itemNo, dbname, cmpName);
+                result = Localfunction.GetKittingItem(itemNo, dbname, cmpName);
             }
             else
             {
-                boola = await WSInterface.GetKittingItem(itemNo, dbname, cmpName);
+                result = await WSInterface.GetKittingItem(itemNo, dbname, cmpName);
 
             }
 
-            return boola;
+            return result;
         }
         public static async Task<DataTable> GetMiscellaneousItem(string currency, string lastItemNo, string cmpName
                             , string sItem, string sDesc)
         {
-            DataTable boola;
+            DataTable result;
             if (getoffline())
             {
-                boola = Localfunction.GetMiscellaneousItem(currency, lastItemNo, cmpName, sItem, sDesc);
+                result = Localfunction.GetMiscellaneousItem(currency, lastItemNo, cmpName, sItem, sDesc);
             }
             else
             {
-                boola = await WS.GetMiscellaneousItem(currency, lastItemNo, cmpName, sItem, sDesc);
+                result = await WS.GetMiscellaneousItem(currency, lastItemNo, cmpName, sItem, sDesc);
             }
-            return boola;
+            return result;
         }
         public static async Task<System.Collections.Generic.List<string>> LoadCcyItemPriceList(string dbID, string ccy, string item)
         {
-            System.Collections.Generic.List<string> boola = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
             if (getoffline())
             {
-                boola = Localfunction.LoadCcyItemPriceList(ccy, item);
+                result = Localfunction.LoadCcyItemPriceList(ccy, item);
             }
             else
             {
-                boola = await WS.LoadCcyItemPriceList(dbID, ccy, item);
+                result = await WS.LoadCcyItemPriceList(dbID, ccy, item);
             }
-            return boola;
+            return result;
         }
 
         /// <summary>
