@@ -200,7 +200,7 @@ namespace SalesAnywhere.Views
         private async Task oeAddPayment(string pendingid)
         {
             int i = PaymentCodePicker.SelectedIndex;
-            decimal.TryParse((string)AmountEntry.Text, out decimal receiptAmount);
+            decimal.TryParse(AmountEntry.Text, out decimal receiptAmount);
 
             // An empty or non-numeric entry parses to 0 and is rejected here along with negative
             // amounts.

@@ -301,7 +301,7 @@ namespace SalesAnywhere.Views
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Thickness DatePickerMargin()

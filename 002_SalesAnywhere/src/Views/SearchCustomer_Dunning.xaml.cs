@@ -78,11 +78,11 @@ namespace SalesAnywhere.Views
                     // yellow, [0] green, anything else stays transparent. decimal.Parse throws on
                     // an empty or non-numeric averageDaysPay, which aborts the whole list and
                     // shows the error alert.
-                    if (decimal.Parse(_customer.averageDaysPay) > (decimal)Utility.agingPeriod[2])
+                    if (decimal.Parse(_customer.averageDaysPay) > Utility.agingPeriod[2])
                         CustomerList.Add(new DunningCustomer<Customer>{aCustomer = _customer, GridColor = GridColor_level4});
-                    else if (decimal.Parse(_customer.averageDaysPay) > (decimal)Utility.agingPeriod[1])
+                    else if (decimal.Parse(_customer.averageDaysPay) > Utility.agingPeriod[1])
                         CustomerList.Add(new DunningCustomer<Customer>{aCustomer = _customer, GridColor = GridColor_level3});
-                    else if (decimal.Parse(_customer.averageDaysPay) > (decimal)Utility.agingPeriod[0])
+                    else if (decimal.Parse(_customer.averageDaysPay) > Utility.agingPeriod[0])
                         CustomerList.Add(new DunningCustomer<Customer>{aCustomer = _customer, GridColor = GridColor_level2});
                     else
                         CustomerList.Add(new DunningCustomer<Customer>{aCustomer = _customer, GridColor = GridColor_level1});

@@ -324,7 +324,7 @@ namespace SalesAnywhere.Model.Functional
                         dr["PaymentInvoice"] = reader["DOCNUM"].ToString().Trim();
                         dr["PostFlag"] = 0;
                         // Set to 0 when the item has no conversion row for the ordered unit.
-                        dr["convfactor"] = reader.IsDBNull(reader.GetOrdinal("convertRate")) ? (double)0 : Convert.ToDouble(reader["convertRate"]);
+                        dr["convfactor"] = reader.IsDBNull(reader.GetOrdinal("convertRate")) ? 0 : Convert.ToDouble(reader["convertRate"]);
                         dr["Priceover"] = Convert.ToBoolean(reader["PRICEOVER"]);
                         dr["AllowNegative"] = !reader.IsDBNull(reader.GetOrdinal("AllowNegative")) ? Convert.ToBoolean(reader["AllowNegative"]) : false;
                         dr["price_list"] = reader["PRICELIST"].ToString().Trim();

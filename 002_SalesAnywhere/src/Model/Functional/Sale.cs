@@ -470,11 +470,11 @@ namespace SalesAnywhere.Model.Functional
             {
                 if(docDiscIncludedMisc)
                 {
-                    docDiscPer = subTotalBeforeDisc == 0 ? 0 : Math.Round(docDiscAmt / subTotalBeforeDisc * (decimal)100, 5, MidpointRounding.AwayFromZero);
+                    docDiscPer = subTotalBeforeDisc == 0 ? 0 : Math.Round(docDiscAmt / subTotalBeforeDisc * 100, 5, MidpointRounding.AwayFromZero);
                 }
                 else
                 {
-                    docDiscPer = (subTotalBeforeDisc - MiscTotalAmt) == 0 ? 0 : Math.Round(docDiscAmt / (subTotalBeforeDisc - MiscTotalAmt) * (decimal)100, 5, MidpointRounding.AwayFromZero);
+                    docDiscPer = (subTotalBeforeDisc - MiscTotalAmt) == 0 ? 0 : Math.Round(docDiscAmt / (subTotalBeforeDisc - MiscTotalAmt) * 100, 5, MidpointRounding.AwayFromZero);
                 }
             }
         }

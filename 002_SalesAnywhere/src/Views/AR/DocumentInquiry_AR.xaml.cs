@@ -101,7 +101,7 @@ namespace SalesAnywhere.Views.AR
                 {
                     // A non-null string means success, and it is appended to the success message.
                     // Null falls through to the static errMsg.
-                    var temp = await WS.VoidARInvoice(Utility.selectedCustomer.customerId, Utility.saleItemCollection, Sale.invoice.invoiceNo, WS.currentCompanyName) as string;
+                    var temp = await WS.VoidARInvoice(Utility.selectedCustomer.customerId, Utility.saleItemCollection, Sale.invoice.invoiceNo, WS.currentCompanyName);
 
                     if (temp != null)
                     {

@@ -148,7 +148,7 @@ namespace SalesAnywhere.Views.AR
             // The extension is called with a null service provider, so this works only while
             // TranslateExtension.ProvideValue never reads it; the "as" cast gives null if the
             // result is not a string.
-            return ((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null) as string;
+            return new TranslateExtension { Text = key }.ProvideValue(null) as string;
         }
     }
 }

@@ -281,7 +281,7 @@ namespace SalesAnywhere.Views.AR
 		/// </summary>
 		private static string TranslateText(string key)
 		{
-			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+			return (string)new TranslateExtension { Text = key }.ProvideValue(null);
 		}
 	}
 }

@@ -260,7 +260,7 @@ namespace SalesAnywhere.Views.OE
 			/// </summary>
 			private static string Translate(string key)
 			{
-				return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+				return (string)new TranslateExtension { Text = key }.ProvideValue(null);
 			}
 		}
 	}

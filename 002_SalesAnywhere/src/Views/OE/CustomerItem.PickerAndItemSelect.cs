@@ -199,14 +199,14 @@ namespace SalesAnywhere.Views.OE
                     {
                         // Checking Contains first falls back to the first entry when
                         // credit status has dropped this option.
-                        if (picker.ItemsSource.Contains((string)StringResources.sale_picker_osi))
+                        if (picker.ItemsSource.Contains(StringResources.sale_picker_osi))
                             picker.SelectedItem = StringResources.sale_picker_osi;
                         else
                             picker.SelectedIndex = 0;
                     }
                     else if (WS.defaultPOSShip && !WS.defaultPOSInv && WS.OEORDAL && WS.OEPOORD && WS.OESHIPAL)
                     {
-                        if (picker.ItemsSource.Contains((string)StringResources.sale_picker_os))
+                        if (picker.ItemsSource.Contains(StringResources.sale_picker_os))
                             picker.SelectedItem = StringResources.sale_picker_os;
                         else
                             picker.SelectedIndex = 0;

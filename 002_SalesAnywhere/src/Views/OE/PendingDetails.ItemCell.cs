@@ -15,10 +15,10 @@ namespace SalesAnywhere.Views.OE
                 // Translations are resolved once per cell build, not once per page, and the
                 // translated text is used as a String.Format pattern below. A translation without
                 // a {0} placeholder shows only the fixed text and never the bound value.
-                var lbl_qtyuom = (string)((IMarkupExtension)new TranslateExtension { Text = "lbl_qtyuom" }).ProvideValue(null);
-                var lbl_pricepuom = (string)((IMarkupExtension)new TranslateExtension { Text = "lbl_pricepuom" }).ProvideValue(null);
-                var lbl_discount_percent = (string)((IMarkupExtension)new TranslateExtension { Text = "lbl_discount_percent" }).ProvideValue(null);
-                var lbl_discount = (string)((IMarkupExtension)new TranslateExtension { Text = "lbl_discount" }).ProvideValue(null);
+                var lbl_qtyuom = (string)new TranslateExtension { Text = "lbl_qtyuom" }.ProvideValue(null);
+                var lbl_pricepuom = (string)new TranslateExtension { Text = "lbl_pricepuom" }.ProvideValue(null);
+                var lbl_discount_percent = (string)new TranslateExtension { Text = "lbl_discount_percent" }.ProvideValue(null);
+                var lbl_discount = (string)new TranslateExtension { Text = "lbl_discount" }.ProvideValue(null);
 
                 var itemNo = new Label
                 {

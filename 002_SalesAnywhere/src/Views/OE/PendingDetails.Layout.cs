@@ -46,7 +46,7 @@ namespace SalesAnywhere.Views.OE
         {
             // The markup extension is called directly so that labels built in code get the same
             // translated text as XAML would give them.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         /// <summary>

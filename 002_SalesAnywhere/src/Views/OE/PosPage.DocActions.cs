@@ -37,7 +37,7 @@ namespace SalesAnywhere.Views.OE
                 else
                 {
                     //from sale
-                    docType = (int)Sale.currentDocType;
+                    docType = Sale.currentDocType;
                     if (Sale.currentDocType == Utility.SALE_STAGE_ORDER || Sale.currentDocType == Utility.SALE_STAGE_QUOTATION)
                         docNo = Sale.invoice.orderNo;
                     else if (Sale.currentDocType == Utility.SALE_STAGE_SHIPMENT)

@@ -583,11 +583,11 @@ namespace SalesAnywhere.Views.OE
                 // returns (false, 10).
                 if (qtyInLocation < quantity + (decimal)((RightQtyAndCommitQty.Where(x => x.itemNo == itemNo && x.location == location).ToList().Count == 0) ? 0.0 : RightQtyAndCommitQty.Where(x => x.itemNo == itemNo && x.location == location).First().quantity))
                 {
-                    return new Tuple<bool, decimal>(false, (decimal)qtyInLocation);
+                    return new Tuple<bool, decimal>(false, qtyInLocation);
                 }
                 else
                 {
-                    return new Tuple<bool, decimal>(true, (decimal)qtyInLocation);
+                    return new Tuple<bool, decimal>(true, qtyInLocation);
                 }
             }
             catch

@@ -199,7 +199,7 @@ namespace SalesAnywhere.Views.OE
         {
             // The translation key is resolved through TranslateExtension with a null service
             // provider.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Thickness PlatformMargin(Thickness android, Thickness other)

@@ -462,7 +462,7 @@ namespace SalesAnywhere.Views.OE
             // changing the layout.
             this.PendingSearch.Add(new Tuple<string, string>(field, keyword));
 
-            await Task.Delay((int)300);
+            await Task.Delay(300);
 
             DataTable dropDownResults = null;
             if (!string.IsNullOrWhiteSpace(keyword))
