@@ -339,8 +339,7 @@ namespace SalesAnywhere.Model.Functional
 
                 // Offline lot check is synchronous and its first element is the result; an empty
                 // return would throw here.
-                var ggg = Localfunction.CheckLotForIssues(lotNo, itemNo, location);
-                result = ggg[0];
+                result = Localfunction.CheckLotForIssues(lotNo, itemNo, location)[0];
 
             }
             else
