@@ -68,13 +68,13 @@ namespace SalesAnywhere.Droid
         void IWSInterface.NewWS()
         {
             webService = new Service1();
-            webService.Timeout = 20000;
+            webService.Timeout = WS.ShortTimeOut;
 
             // The demo host always uses port 4443 and HTTPS. This overrides whatever port and
             // scheme were stored, and it must happen before the URL below is built.
             if (Setting.ipAddress == Setting.demoIpAddress)
             {
-                Setting.port = 4443;
+                Setting.port = Setting.demoDefaultPort;
                 // GetHeader reads this property when it builds the URL, so the property is updated
                 // first.
                 PropertyHelper.UpdateIsHttpsProperties(true);

@@ -81,7 +81,7 @@ namespace SalesAnywhere.Views
             else
             {
                 Setting.ipAddress = Setting.demoIpAddress;
-                Setting.port = 4443;
+                Setting.port = Setting.demoDefaultPort;
             }
             
             if (!string.IsNullOrEmpty(PortEditor.Text))

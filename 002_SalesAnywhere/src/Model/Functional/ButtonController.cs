@@ -11,8 +11,7 @@ namespace SalesAnywhere.Model.Functional
     public class ButtonController
     {
         /// <summary>
-        /// Button codes 1 to 6; the switch labels in CheckEnable and CheckEnable_salesAR use these
-        /// literals directly, so renumbering one means changing those cases too.
+        /// Button codes 1 to 6.
         /// </summary>
         private const int BTN_POST = 1,
             BTN_VIEW = 2,
@@ -55,7 +54,7 @@ namespace SalesAnywhere.Model.Functional
             Boolean result = true;
             switch (buttonCode)
             {
-                case 1://POST
+                case BTN_POST://POST
                     // Posting needs at least one line in the cart; a null collection counts as
                     // empty.
                     if (Utility.saleItemCollection == null || Utility.saleItemCollection.Count <1)//no item in cart
@@ -113,7 +112,7 @@ namespace SalesAnywhere.Model.Functional
                         result = false;
                     }
                     break;
-                case 2://VIEW
+                case BTN_VIEW://VIEW
                     // View, share, void and print need the online service, so they are always off
                     // in offline mode.
                     if(GetofflineOrOnlineData.getoffline())
@@ -127,7 +126,7 @@ namespace SalesAnywhere.Model.Functional
                         if (Utility.bFromQR || Utility.LastPromotion != null) result = false;
                     }
                     break;
-                case 3://SHARE
+                case BTN_SHARE://SHARE
                     if (GetofflineOrOnlineData.getoffline())
                     {
                         result = false;
@@ -142,7 +141,7 @@ namespace SalesAnywhere.Model.Functional
                         if (Sale.currentDocType == -1) result = false;
                     }
                     break;
-                case 4://Payment
+                case BTN_PAYMENT://Payment
                     // The quote check runs first so quotes never offer payment whatever the
                     // payment permissions say.
                     if (Utility.currentType == Utility.SALE_TYPE_QUOTE)
@@ -162,7 +161,7 @@ namespace SalesAnywhere.Model.Functional
                         return false;
                     if (Utility.bFromQR || Utility.LastPromotion != null) result = false;
                     break;
-                case 5://Void
+                case BTN_VOID://Void
                     if (GetofflineOrOnlineData.getoffline())
                     {
                         result = false;
@@ -204,7 +203,7 @@ namespace SalesAnywhere.Model.Functional
                     }
                     
                     break;
-                case 6:/*PRINT*/ 
+                case BTN_PRINT:/*PRINT*/ 
                     if (GetofflineOrOnlineData.getoffline())
                     {
                         result = false;
@@ -237,27 +236,27 @@ namespace SalesAnywhere.Model.Functional
             Boolean result = true;
             switch (buttonCode)
             {
-                case 1://Post
+                case BTN_POST://Post
                     if (Sale.invoice != null)
                         return false;
                     if (Utility.saleItemCollection == null || Utility.saleItemCollection.Count == 0)//no item in cart
                         return false;
                     break;
-                case 2://view
+                case BTN_VIEW://view
                     if (Sale.invoice == null)
                         return false;
                     break;
-                case 3://share
+                case BTN_SHARE://share
                     if (Sale.invoice == null)
                         result = false;
                     break;
-                case 4://payment
+                case BTN_PAYMENT://payment
                     if (Sale.invoice == null)
                         return false;
                     if (Sale.isVoided == true)
                         return false;
                     break;
-                case 5://void
+                case BTN_VOID://void
                     if (Sale.invoice == null)
                         return false;
                     if (Sale.isVoided == true)
@@ -269,7 +268,7 @@ namespace SalesAnywhere.Model.Functional
                         return false;
                     }
                     break;
-                case 6://print
+                case BTN_PRINT://print
                     if (Sale.invoice == null) return false;
                     // Print is never enabled on this screen; both branches return false.
                     return false;

@@ -163,7 +163,7 @@ namespace SalesAnywhere.Views.AR
 					{
 						// Unit price allows at most 6 decimal places, matching the 6 appended to
 						// the error text.
-						if (Utility.IsCorrectAmtFormat(((Entry)e.VisualElement).Text, 6))
+						if (Utility.IsCorrectAmtFormat(((Entry)e.VisualElement).Text, SaleItem.ARUnitPriceDecimals))
 						{
 							// Marks the price as user-entered before LoadPrice recalculates.
 							tempItem.editUnitPrice = true;
@@ -172,7 +172,7 @@ namespace SalesAnywhere.Views.AR
 						}
 						else
 						{
-							await DisplayAlert(StringResources.prompt_error, StringResources.err_invalidDP + 6, StringResources.prompt_ok);
+							await DisplayAlert(StringResources.prompt_error, StringResources.err_invalidDP + SaleItem.ARUnitPriceDecimals, StringResources.prompt_ok);
 							refreshAll();
 							progress.Off();
 							return;
