@@ -283,11 +283,11 @@ namespace SalesAnywhere.Model.Functional
             {
                 SetUtilitySelectedCustomer(UpdatingPending.customerNo);
                 conn = new SQLite.SQLiteConnection(OfflineClass.Pending_PaymentInfo.dbpath(), true);
-                foreach (var payfoto in Information2Update)
+                foreach (var paymentInfo in Information2Update)
                 {
-                    payfoto.DocNo = DocNo;
-                    payfoto.paymentVsDocNo = DocNo;
-                    conn.Update(payfoto);
+                    paymentInfo.DocNo = DocNo;
+                    paymentInfo.paymentVsDocNo = DocNo;
+                    conn.Update(paymentInfo);
                 }
                 conn.Close();
 

@@ -184,7 +184,7 @@ namespace SalesAnywhere.Model.Functional
             int lastrowno = -1;
             bool runcode = false;
             bool inclcompltd = false;
-            string happycondition = string.Empty;
+            string locationCondition = string.Empty;
 
             // TRANTP is read up front because the SELECT list and the joins below depend on it
             // before the filter loop runs. 0 is quotes, 1 is shipments, 2 is invoices and 3 is
@@ -229,7 +229,7 @@ namespace SalesAnywhere.Model.Functional
                 // Every listed location is OR-ed inside one pair of brackets so the group combines
                 // with the AND filters as a unit. For example, locations A and B give "AND
                 // (a.LOCATION = 'A' OR a.LOCATION = 'B') ".
-                happycondition = "AND (" + cmd7 + ") ";
+                locationCondition = "AND (" + cmd7 + ") ";
             }
 
             if (WS.customizations.Contains("RunCode"))
@@ -541,7 +541,7 @@ namespace SalesAnywhere.Model.Functional
 
                     if (WS.customizations.Contains("CYROTOR"))
                     {
-                        cmdstr += happycondition;
+                        cmdstr += locationCondition;
                     }
                 }
                 else if (strViewTableName.Equals("ICITEM") && ListOfCol.Count > 0)
