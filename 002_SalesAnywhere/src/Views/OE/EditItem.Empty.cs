@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace SalesAnywhere.Views.OE
-{
-	public partial class EditItem : ContentPage
-	{
-	}
-}
