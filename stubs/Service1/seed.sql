@@ -319,7 +319,6 @@ INSERT INTO PriceChecks VALUES ('SAMINC', 'STD', 'CAD', 'A1100', '', 1, 15, 40, 
 -- run through the app's own EncryptionHelper.EncryptRC4 with the key bytes Utility.GetPromotion passes, as hex.
 ALTER TABLE Promotions ADD COLUMN QRDATA TEXT;
 UPDATE Promotions SET QRDATA = '129C58DA7E36A2F9F0ABBB3C' WHERE PMID = 'PM001';
--- issue 10
 -- The app knows payment gateway '0' (Stripe): it sends the card request and shows Stripe's logo only for it.
 UPDATE PaymentGateways SET PAYGATE = '0' WHERE cmpName = 'SAMINC';
 -- Card payment requests (PaymentRequest): Amount and Currency are kept as the app sent them, encrypted.

@@ -1,4 +1,4 @@
-// Issue 9: the A/R invoice (items by search and scan, A/R prices, post with tax, view, share, void), the A/R document
+// The A/R invoice (items by search and scan, A/R prices, post with tax, view, share, void), the A/R document
 // inquiry with its void, and the O/E and A/R sales and payment inquiries over a date range.
 using System.IO;
 using Xunit;

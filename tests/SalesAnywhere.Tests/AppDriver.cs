@@ -186,7 +186,7 @@ namespace SalesAnywhere.Tests
             return dir;
         }
 
-        /// <summary>What login also keeps from the stand-in (issue 7): GetVariousSettingValue's default POS customer,
+        /// <summary>What login also keeps from the stand-in: GetVariousSettingValue's default POS customer,
         /// document type and isAutoCreatInv, and GetPaymCodes' payment codes, added to the saved session of LoggedIn.</summary>
         public AppDriver WithPosSettings(string company = "SAMINC")
         {
@@ -209,7 +209,7 @@ namespace SalesAnywhere.Tests
             return this;
         }
 
-        /// <summary>What logging in with Enable offline on leaves (issue 12): the saved switch and the user's
+        /// <summary>What logging in with Enable offline on leaves: the saved switch and the user's
         /// UserDbVension row (Localfunction.setcurrent) in the app's UserDbInfo.db, no download yet.</summary>
         public AppDriver OfflineEnabled(string user, string company = "SAMINC")
         {

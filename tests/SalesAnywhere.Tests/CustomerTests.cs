@@ -1,4 +1,4 @@
-// Issue 5: customers. Search (phone O/E, A/R, tablet), add a customer, import a phone contact, and the
+// Customers. Search (phone O/E, A/R, tablet), add a customer, import a phone contact, and the
 // customer's detail pages (phone ship-to, tablet A/R documents and saved changes).
 using System.IO;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 6: entering and posting a quotation, order, shipment or invoice on the phone (CustomerItem), and viewing,
+// Entering and posting a quotation, order, shipment or invoice on the phone (CustomerItem), and viewing,
 // sharing and printing the posted document.
 using System.IO;
 using Xunit;

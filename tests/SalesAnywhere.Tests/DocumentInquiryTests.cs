@@ -1,4 +1,4 @@
-// Issue 8: the O/E document inquiry (phone and tablet) and the actions on a chosen document: ship, invoice, edit,
+// The O/E document inquiry (phone and tablet) and the actions on a chosen document: ship, invoice, edit,
 // copy, delete a quotation, void an invoice; the user condition of the search and the action popup's own check.
 using SalesAnywhere.Model.Functional;
 using Xunit;

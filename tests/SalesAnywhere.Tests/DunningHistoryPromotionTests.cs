@@ -1,4 +1,4 @@
-// Issue 11: the dunning letter of chosen overdue invoices, the sales history of invoiced lines (tablet) and the
+// The dunning letter of chosen overdue invoices, the sales history of invoiced lines (tablet) and the
 // promotion QR scan from the home page.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 12: offline data (request, check, download, go offline), working offline on the downloaded database,
+// Offline data (request, check, download, go offline), working offline on the downloaded database,
 // the push token and the "offline data prepared" notice.
 using System.IO;
 using Microsoft.Data.Sqlite;

@@ -1,4 +1,4 @@
-// Issue 10: receiving a payment on a posted O/E or A/R document (PaymentPage: NewOEPrepayment, MSPostReceipt)
+// Receiving a payment on a posted O/E or A/R document (PaymentPage: NewOEPrepayment, MSPostReceipt)
 // and paying by card (PaymentRequest, CreditCardPage, the Stripe stand-in, CreditCardPopupPage).
 using System.IO;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 7: the tablet POS sale, the stock inquiry, printer setup and receipt printing, through the Host with --tablet.
+// The tablet POS sale, the stock inquiry, printer setup and receipt printing, through the Host with --tablet.
 // The session carries what login keeps from the stand-in (WithPosSettings): SAMINC's default POS customer C1000
 // and its default document type, an order.
 using System.IO;

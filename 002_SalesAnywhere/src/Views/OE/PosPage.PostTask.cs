@@ -97,7 +97,7 @@ namespace SalesAnywhere.Views.OE
                         headerArr.Add(Utility.selectedCustomer.shipmentContactPhone);
                         headerArr.Add(Utility.selectedCustomer.shipmentContactFax);
                         headerArr.Add(Utility.selectedCustomer.shipmentContactEmail);
-                        // Bug #33678 When converting inquiry with 2 or more persons assigned to Sales Person tab, It will show Each sales person percentage as zero.
+                        // When converting inquiry with 2 or more persons assigned to Sales Person tab, It will show Each sales person percentage as zero.
                         // Reason : Starting from the second sales person iteration, invInfo sales person percentages were not carved up, but were set to zero,
                         // Passing Down to Web Service causes Back End Error when process salesperson retrieval.
                         // Solution : Process AR0004 Sales Person Records in single header field arr.

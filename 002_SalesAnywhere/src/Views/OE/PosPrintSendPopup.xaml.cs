@@ -347,7 +347,7 @@ namespace SalesAnywhere.Views.OE
                 ((Button)sender).IsEnabled = true;
             }
         }
-        //PAD-202002 Android back button issue
+        //Android back button issue
         protected override bool OnBackButtonPressed()
         {
             // Returning true keeps the Android back button from leaving the page under the popup.
