@@ -262,10 +262,9 @@ namespace SalesAnywhere.Views
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // A failed token refresh is ignored; it runs again on the next appearance.
-                _ = ex;
             }
         }
 
