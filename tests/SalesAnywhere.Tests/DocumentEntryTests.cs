@@ -141,7 +141,7 @@ namespace SalesAnywhere.Tests
                 Assert.True(File.Exists(Path.Combine(downloads, "ORD0001002.PDF")));
                 var intents = File.ReadAllText(Path.Combine(app.DataDir, "intents.log"));
                 Assert.Contains("action.VIEW | type=application/pdf | data=content://com.SalesAnywhere.fileprovider" + Path.Combine(downloads, "ORD0001002_RECEIPT.PDF"), intents);
-                Assert.Contains("android.intent.extra.STREAM=[file://" + Path.Combine(downloads, "ORD0001002.PDF") + "]", intents);
+                Assert.Contains("android.intent.extra.STREAM=[content://com.SalesAnywhere.fileprovider" + Path.Combine(downloads, "ORD0001002.PDF") + "]", intents);
                 var printed = File.ReadAllText(Path.Combine(app.DataDir, "bluetooth.out"));
                 Assert.Contains("ORDER ORD0001002", printed);
                 Assert.Contains("Total CAD                            39.54", printed);

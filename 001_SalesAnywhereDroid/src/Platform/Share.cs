@@ -41,7 +41,7 @@ namespace SalesAnywhere.Droid.Platform
                 Android.Net.Uri uri = null;
                 try
                 {
-                    uri = Android.Net.Uri.FromFile(file);
+                    uri = AndroidX.Core.Content.FileProvider.GetUriForFile(_context, "com.SalesAnywhere.fileprovider", file);
                     uris.Add(uri);
                 }
                 catch (Exception e)

@@ -870,12 +870,11 @@ namespace SalesAnywhere.Model.Functional
                     var doc = new PostedInvoice();
                     doc.orderNo = dt["docNo"].ToString();
                     var taxCode = dt["tax"].ToString();
-                    // An empty tax or total string counts as 0. Double.Parse uses the current
-                    // culture, so a decimal separator that differs from the device locale makes it
-                    // throw.
+                    // An empty tax or total string counts as 0. The service sends dot-decimal
+                    // text, so it is read with the invariant culture whatever the device locale.
                     if (!String.IsNullOrEmpty(taxCode))
                     {
-                        doc.tax = Double.Parse(taxCode);
+                        doc.tax = Double.Parse(taxCode, CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -885,7 +884,7 @@ namespace SalesAnywhere.Model.Functional
                     var subTotal = dt["total"].ToString();
                     if (!String.IsNullOrEmpty(subTotal))
                     {
-                        doc.netTotal = Double.Parse(subTotal);
+                        doc.netTotal = Double.Parse(subTotal, CultureInfo.InvariantCulture);
                     }
                     else
                     {
