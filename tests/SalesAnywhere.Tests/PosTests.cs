@@ -12,7 +12,13 @@ namespace SalesAnywhere.Tests
 {
     public class PosTests
     {
-        static AppDriver Pos() => new AppDriver().PointAtService().LoggedIn("ADMIN").WithPosSettings();
+        /// <summary>ADMIN in POS; orderAndShip adds the order-and-ship right OEPOORD that shipments and invoices need.</summary>
+        static AppDriver Pos(bool orderAndShip = false)
+        {
+            var app = new AppDriver().PointAtService();
+            if (orderAndShip) app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
+            return app.LoggedIn("ADMIN").WithPosSettings();
+        }
 
         /// <summary>From the home page straight into POS with the default customer, two items added by search.</summary>
         static void SaleOfTwoItems(AppDriver app)
@@ -143,10 +149,14 @@ namespace SalesAnywhere.Tests
             using (var app = Pos())
             {
                 app.Start(tablet: true);
-                app.Do("tap posButton", "toolbar addItemButton");
+                // without OEPOORD only the quotation and order rows are shown
+                var screen = app.Do("tap posButton", "toolbar addItemButton");
+                Assert.Contains("CheckBox OrderCheckbox", screen);
+                Assert.DoesNotContain("CheckBox ShipmentCheckbox", screen);
+                Assert.DoesNotContain("CheckBox InvoiceCheckbox", screen);
                 Assert.Contains(StringResources.msg_nothingHaveChoose, app.Do("tap OrderCheckbox", "tap OK"));
                 app.Do("answer OK", "tap QuotationCheckbox");
-                var screen = app.Do("tap OK");
+                screen = app.Do("tap OK");
                 Assert.Contains("Label ActionLabel: \"Action • Quotation\"", screen);
                 Assert.Contains("Popups: (none)", screen);
             }
@@ -155,7 +165,7 @@ namespace SalesAnywhere.Tests
         [Fact]
         public void ServiceItemIsInvoicedAfterTheNegativeStockWarnings()
         {
-            using (var app = Pos())
+            using (var app = Pos(orderAndShip: true))
             {
                 app.Start(tablet: true);
                 app.Do("tap posButton", "toolbar addItemButton", "tap InvoiceCheckbox", "tap OK", "type ItemNo S9-100", "tap SearchButton", "type \"Installation service/Entry\" 1");

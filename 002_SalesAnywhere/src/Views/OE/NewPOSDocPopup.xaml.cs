@@ -221,8 +221,9 @@ namespace SalesAnywhere.Views.OE
                         }
                     }
 
-                    // The popup only resets the order when the top page is a PosPage. Otherwise
-                    // the state above is still changed, but the popup stays open.
+                    // The popup only resets the order, closes and clears tempSelectedCustomer when
+                    // the top page is a PosPage. Otherwise the state above is still changed, and the
+                    // popup stays open with its customer.
                     if (Navigation.NavigationStack != null && Navigation.NavigationStack[Navigation.NavigationStack.Count - 1] is SalesAnywhere.Views.OE.PosPage)
                     {
                         var posPage = (PosPage)Navigation.NavigationStack[Navigation.NavigationStack.Count - 1];
@@ -250,10 +251,10 @@ namespace SalesAnywhere.Views.OE
                         {
                             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
                         }
+                        // Clearing tempSelectedCustomer here means a later OnAppearing reseeds it
+                        // from the default or selected customer.
+                        Utility.tempSelectedCustomer = null;
                     }
-                    // Clearing tempSelectedCustomer here means a later OnAppearing reseeds it from
-                    // the default or selected customer.
-                    Utility.tempSelectedCustomer = null;
                 }
 
             }
@@ -406,8 +407,8 @@ namespace SalesAnywhere.Views.OE
         }
 
         /// <summary>
-        /// An on-hold or over-limit customer loses the shipment and invoice rows. The rows are
-        /// shown again for other customers even if the user's rights hid them in the constructor.
+        /// An on-hold or over-limit customer loses the shipment and invoice rows. For other
+        /// customers the rows are shown as far as the user's rights allow, as in the constructor.
         /// </summary>
         public async Task SetCheckBoxVisibleAndGiveWarmingMessage(Customer customer)
         {
@@ -419,8 +420,8 @@ namespace SalesAnywhere.Views.OE
             }
             else
             {
-                ShipmentStackLayout.IsVisible = true;
-                InvoiceStackLayout.IsVisible = true;
+                ShipmentStackLayout.IsVisible = WS.OEPOORD && WS.OESHIPAL;
+                InvoiceStackLayout.IsVisible = ShipmentStackLayout.IsVisible && WS.OEINVAL;
             }
 
             if (OrderCheckbox.IsChecked)
