@@ -163,6 +163,20 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void ScanToSearchIsNotRepeatedByAScanIntoTheSale()
+        {
+            using (var app = Pos())
+            {
+                app.Start(tablet: true);
+                // the left Scan button searches by the scanned code, the right one (cameraButton) adds the item
+                Assert.Contains("[0] A1-100 | Hammer | STD | EA | 24.99", app.Do("tap posButton", "tap Scan", "scan A1-100"));
+                var screen = app.Do("type ItemNo B2-100", "tap SearchButton", "tap cameraButton", "scan A1-100");
+                Assert.Contains("SaleItemList_phone: 1 rows\n    [0] A1-100 | Hammer |", screen);
+                Assert.Contains("Item_Listview: 1 rows\n    [0] B2-100 | Wood screws |", screen);
+            }
+        }
+
+        [Fact]
         public void ServiceItemIsInvoicedAfterTheNegativeStockWarnings()
         {
             using (var app = Pos(orderAndShip: true))

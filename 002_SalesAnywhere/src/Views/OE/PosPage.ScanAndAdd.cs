@@ -89,7 +89,8 @@ namespace SalesAnywhere.Views.OE
                 try
                 {
                     // Sets needRenew and scanneddata before the left-side search reads them, then
-                    // clears scanneddata so a later manual search does not reuse it.
+                    // clears scanneddata and the search flag so a later search or scan does not
+                    // reuse them.
                     needRenew = true;
                     scanneddata = scanned.Data;
                     await searchLeftItem();
@@ -97,7 +98,7 @@ namespace SalesAnywhere.Views.OE
                 finally
                 {
                     scanneddata = "";
-                    scanItemtoRight = false;
+                    scanItemtoSearch = false;
                 }     
             }
             
