@@ -160,6 +160,33 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void ScannedKitWithoutADefaultKitTakesItsOnlyKit()
+        {
+            using (var app = Admin())
+            {
+                app.Query("UPDATE Items SET DefaultKitNo = '' WHERE cmpName = 'SAMINC' AND ITEMNO = 'K4100'");
+                app.Start();
+                var screen = app.Do("tap salesButton", "item Customer_List C1100", "type entScan K4-100", "type entScan A1-100");
+                Assert.Contains("[0] K4-100 | Starter tool kit | 1 EA | 199.00 / EA | 199.00 | 199.00", screen);
+                Assert.Contains("[1] A1-100 | Hammer | 1 EA | 24.99 / EA | 24.99 | 24.99", screen);
+            }
+        }
+
+        [Fact]
+        public void ScanAtAnotherPriceThanTheItemsCommentedLineIsRefused()
+        {
+            using (var app = Admin())
+            {
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "type entScan A1-100", "type entScan 0012345678912",
+                    "item SaleItemList_phone 1", "type Comment Deliver to dock", "tap OKButton");
+                var screen = app.Do("type entScan B2-100");
+                Assert.Contains(string.Format(StringResources.prompt_warn_unit_price_changed_pos, "B2-100 with UoM BOX"), screen);
+                Assert.Contains("SaleItemList_phone: 2 rows", screen);
+            }
+        }
+
+        [Fact]
         public void ScannedItemsAreInvoicedWithTheSignature()
         {
             using (var app = Admin(orderAndShip: true, more: "REQSIGN|"))

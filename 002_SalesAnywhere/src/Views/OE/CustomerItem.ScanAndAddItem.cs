@@ -204,10 +204,8 @@ namespace SalesAnywhere.Views.OE
                             WS.OEItems.Add(itemInfo);
                         }
                     }
-                    // Only entries with IsSelected true get kit details; a scanned item is wrapped
-                    // in a new SelectItem and is not marked selected here, so the scan path skips
-                    // this kit lookup.
-                    List<SelectItem<SaleItem>> pendingGetKitting = needAdditems.Where(x => x.IsSelected == true).ToList();
+                    // The kit items among those to add, scanned or selected, get their kit details.
+                    List<SelectItem<SaleItem>> pendingGetKitting = needAdditems.Where(x => x.AnItem.IsKittingItem).ToList();
                     foreach (SelectItem<SaleItem> pendingGetKit in pendingGetKitting)
                     {
                         if (tempKittingItems.Where(x => x.ItemNo == pendingGetKit.AnItem.itemNo).Count() == 0)
@@ -250,9 +248,9 @@ namespace SalesAnywhere.Views.OE
                                 } 
                                 if (updatedButUnMergeableItem.Count() > 0)
                                 {
-                                    // A price difference is ignored when an order line already has
-                                    // the new item's comment.
-                                    var previousSaleItem = Utility.saleItemCollection.Where(x => x.comment == item.AnItem.comment).ToList();
+                                    // A price difference is ignored when one of those lines already
+                                    // has the new item's comment.
+                                    var previousSaleItem = updatedButUnMergeableItem.Where(x => x.comment == item.AnItem.comment).ToList();
                                     if (previousSaleItem == null || previousSaleItem.Count() == 0)
                                     {
                                         unMergeableItems.Add(updatedButUnMergeableItem.First().itemNo);
