@@ -187,6 +187,24 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void KitInCasesShortOfAComponentShowsItsStockUnitAndMayGoNegative()
+        {
+            using (var app = Admin(orderAndShip: true))
+            {
+                app.Query("UPDATE Items SET DefaultUOM = 'CS', AllowNegative = 1 WHERE cmpName = 'SAMINC' AND ITEMNO = 'K4100'");
+                app.Query("INSERT INTO ItemUoms VALUES ('SAMINC', 'K4100', 'CS', 10)");
+                app.Query("INSERT INTO ItemPrices VALUES ('SAMINC', 'STD', 'CAD', 'K4100', 'CS', 1900)");
+                app.Query("INSERT INTO Kits VALUES ('SAMINC', 'K4100', 'KIT2', 'Big kit', 'A1100', 20, 'EA')");
+                app.Start();
+                app.Do("tap salesButton", "item Customer_List C1100", "pick picker 1", "toolbar addItemButton", "tap SearchButton", "tap K4-100",
+                    "tap MutiSelectButton", "item SaleItemList_phone 0");
+                var screen = app.Do("pick kitPicker KIT2");
+                Assert.Contains("Alert: \"Warning\"", screen);
+                Assert.Contains("EA of component A1-100 in stock.\\n" + StringResources.msg_itemsStockWillBeNegative, screen);
+            }
+        }
+
+        [Fact]
         public void ScannedItemsAreInvoicedWithTheSignature()
         {
             using (var app = Admin(orderAndShip: true, more: "REQSIGN|"))

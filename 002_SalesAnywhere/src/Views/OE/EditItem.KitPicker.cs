@@ -99,9 +99,9 @@ namespace SalesAnywhere.Views.OE
                     string prompt1 = string.Format(StringResources.msg_componentNotEnoughStock, Utility.temp_selectedItem.itemNo);
                     foreach (Tuple<String, decimal> componentFail in componentNotEnoughStock)
                     {
-                        // The unit text is looked up in the component's UOM list by the line's
-                        // unit key. A missing key throws and ends in the catch block.
-                        prompt1 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.itemNo == componentFail.Item1).First().uomListConv.Where(uc => uc.unit == Utility.temp_selectedItem.uom).First().unit, componentFail.Item1);
+                        // The quantity in stock is in the component's stock unit, so that unit
+                        // is shown with it.
+                        prompt1 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.itemNo == componentFail.Item1).First().puom, componentFail.Item1);
                     }
 
                     // If the line item forbids negative stock, a shortage is a hard error.
@@ -178,7 +178,7 @@ namespace SalesAnywhere.Views.OE
                     string prompt2 = string.Format(StringResources.msg_componentNotEnoughStock, Utility.temp_selectedItem.itemNo);
                     foreach (Tuple<String, decimal> componentFail in componentNotEnoughStock)
                     {
-                        prompt2 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.itemNo == componentFail.Item1).First().uomListConv.Where(uc => uc.unit == Utility.temp_selectedItem.uom).First().unit, componentFail.Item1);
+                        prompt2 += Environment.NewLine + string.Format(StringResources.msg_componentInStock, componentFail.Item2.ToString() + WS.OEItems.Where(a => a.itemNo == componentFail.Item1).First().puom, componentFail.Item1);
                     }
 
                     if (!Utility.temp_selectedItem.AllowNegative)
