@@ -1,7 +1,10 @@
 // Offline data (request, check, download, go offline), working offline on the downloaded database,
 // the push token and the "offline data prepared" notice.
 using System.IO;
+using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
+using SalesAnywhere.Model.Functional;
+using SalesAnywhere.Model.OfflineClass;
 using Xunit;
 
 namespace SalesAnywhere.Tests
@@ -119,6 +122,34 @@ namespace SalesAnywhere.Tests
                 Assert.Contains("ListView view: 2 rows", app.Do("toggle switch1", "tap pendingDocButton", "tab Order"));
                 Assert.Contains(StringResources.msg_postAllSucc, app.Do("tap postAll", "answer Confirm"));
                 Assert.Equal("C1100 A1100;C1200 B2100", app.Query("SELECT group_concat(x, ';') FROM (SELECT d.CUSTOMER || ' ' || l.ITEMNO AS x FROM OEDocs d JOIN OELines l ON l.cmpName = d.cmpName AND l.DocNo = d.DocNo WHERE d.DocType = 'O' AND d.REFERENCE LIKE 'ADMIN_O%' ORDER BY d.REFERENCE)"));
+            }
+        }
+
+        [Fact]
+        public void ChangesOfAnInquiredOrderSendTheirAddedLines()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap pendingDocButton", "tab Order");
+                // pending changes of ORD0001001: its shipped line unchanged (nothing outstanding) and one added line each,
+                // sent from the pending details (E1) and by post-all (E2)
+                app.InApp(() =>
+                {
+                    var db = new SQLite.SQLiteConnection(Pending_item_added.dbpath(), true);
+                    db.CreateTable<Pending_item>();
+                    db.CreateTable<Pending_item_added>();
+                    db.CreateTable<Pending_item_deleted>();
+                    db.Execute("INSERT INTO Pending (pendingNo, invInfo_orderNo) VALUES ('E1', 'ORD0001001'), ('E2', 'ORD0001001')");
+                    foreach (var id in new[] { "E1", "E2" })
+                        db.Insert(new Pending_item { pendingid = id, itemNo = "A1-100", location = "WH1", uom = "EA", discount = "0", discountAmt = "0", lineNo = "1", detailNo = "1", ordUniq = "ORD0001001", itemType = "1" });
+                    db.Insert(new Pending_item_added { pendingid = "E1", itemNo = "A1-200", location = "WH1", uom = "EA", quantity = 1, unitPrice = 39.5, discount = "0", discountAmt = "0", itemType = "1" });
+                    db.Insert(new Pending_item_added { pendingid = "E2", itemNo = "S9-100", location = "WH1", uom = "HR", quantity = 2, unitPrice = 85, discount = "0", discountAmt = "0", itemType = "1" });
+                    db.Close();
+                    if (Task.Run(() => WS.InqDocChangedPostToWeb("E1")).Result == null || Task.Run(() => WS.InqDocChangedPostToWebForPostAll("E2")).Result == null)
+                        throw new System.InvalidOperationException("an edit brought back no totals");
+                });
+                Assert.Equal("A1100 2,B2100 10,A1200 1,S9100 2", app.Query("SELECT group_concat(x) FROM (SELECT ITEMNO || ' ' || QTY AS x FROM OELines WHERE DocNo = 'ORD0001001' ORDER BY LineNo)"));
             }
         }
 

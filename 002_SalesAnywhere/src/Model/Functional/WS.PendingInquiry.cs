@@ -438,9 +438,8 @@ namespace SalesAnywhere.Model.Functional
             try
             {
                 DataTable resultTable = null;
-                // The call receives removedItem in two argument positions, and addedItem is built
-                // but never passed.
-                resultTable = await WSInterface.EditOrderForNewLineHavePosition(pending.invInfo_orderNo, removedItem, ItemInfo, removedItem, currentCompanyName, currentUser, currentDBID);
+                // EditOrder takes the current lines, the removed lines and the added lines.
+                resultTable = await WSInterface.EditOrder(pending.invInfo_orderNo, ItemInfo, removedItem, addedItem, currentCompanyName);
                 if (resultTable != null)
                 {
                     resultDict = new Dictionary<string, double>();
@@ -555,7 +554,7 @@ namespace SalesAnywhere.Model.Functional
             try
             {
                 DataTable resultTable = null;
-                resultTable = await WSInterface.EditOrderForNewLineHavePosition(pending.invInfo_orderNo, removedItem, ItemInfo, removedItem, currentCompanyName, currentUser, currentDBID);
+                resultTable = await WSInterface.EditOrder(pending.invInfo_orderNo, ItemInfo, removedItem, addedItem, currentCompanyName);
                 if (resultTable != null)
                 {
                     resultDict = new Dictionary<string, double>();
