@@ -111,6 +111,21 @@ namespace SalesAnywhere.Tests
         }
 
         [Fact]
+        public void ADownloadedDocumentThatCannotBeReadIsReported()
+        {
+            using (var app = OfflineUser())
+            {
+                app.Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                // the I/C options row without its serial setting: the quotation's lines cannot be read in full
+                Local(app, "SAMINC-ADMIN.db", "UPDATE OffICOPT SET SALCQTYORD = NULL");
+                var screen = app.Do("tap documentButton", "toggle IncludedDateRangeCheckBox", "pick completePicker Quotation", "tap Search_Button", "item Document_List QUO0001001", "toggle OrderCheckbox", "tap OK");
+                Assert.Contains("Alert: \"Error\" \"Object cannot be cast from DBNull to other types.\"", screen);
+                Assert.DoesNotContain("CustomerName_phone", screen);
+            }
+        }
+
+        [Fact]
         public void PostAllSendsEveryPendingOrderBackOnline()
         {
             using (var app = OfflineUser())

@@ -13,8 +13,7 @@ namespace SalesAnywhere.Model.Functional
         /// one flat table. Line rows come first. Payments, lots, serials and unit-of-measure
         /// options are then written by row index into the same rows, so row N can carry line N and
         /// also the Nth payment, lot, serial and UOM option. Rows are appended when a list is
-        /// longer than the table. Any exception stops loading, and the rows filled so far are
-        /// returned.
+        /// longer than the table. Any exception stops loading and is passed on to the caller.
         /// </summary>
         public static async System.Threading.Tasks.Task<System.Data.DataTable> GetCusAndOECommentInvoiceInfoWithTRANTP(string strOEOrderNo, int trantp, string ShipOrInvNum, bool isEdit)
         {
@@ -847,7 +846,7 @@ namespace SalesAnywhere.Model.Functional
             }
             catch (Exception)
             {
-
+                throw;
             }
             return dtOEshipmentInfo;
         }
