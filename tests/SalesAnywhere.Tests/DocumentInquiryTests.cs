@@ -129,6 +129,25 @@ INSERT INTO ARLines VALUES
         }
 
         [Fact]
+        public void OrderEditedOfflineIsPostedBackOnline()
+        {
+            using (var app = WithDocuments(new AppDriver()).PointAtService())
+            {
+                app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
+                app.LoggedIn("ADMIN").OfflineEnabled("ADMIN").Start();
+                app.Do("tap offlineData", "tap requestButton", "tap checkButton", "answer OK", "tap downloadButton", "back", "toggle switch1");
+                app.Do(OpenInquiry);
+                app.Do("pick completePicker Order", "tap Search_Button", "item Document_List ORD0000801", "toggle EditCheckbox", "tap OK",
+                    "hold SaleItemList_phone B2-100 " + StringResources.mi_delete, "answer OK", "type entScan A1-200", "tap PostButton", "tap No");
+                Assert.Contains("ORD0000801", app.Do("tap PostButton"));
+                // the first pending document on the device is an edit: its details open and it is posted
+                app.Do("answer OK", "toolbar up", "toolbar up", "toggle switch1", "tap pendingDocButton", "tab Order", "item view 0", "tap Post");
+                Assert.Contains("ORD0000801", app.Do("answer " + StringResources.prompt_confirm));
+                Assert.Equal("A1100 3,A1200 1", app.Query("SELECT group_concat(x) FROM (SELECT ITEMNO || ' ' || QTY AS x FROM OELines WHERE DocNo = 'ORD0000801' ORDER BY LineNo)"));
+            }
+        }
+
+        [Fact]
         public void EditOrderStoresChangedRemovedAndAddedLines()
         {
             using (var app = WithDocuments(new AppDriver()).PointAtService())

@@ -167,9 +167,11 @@ namespace SalesAnywhere.Model.Functional
                 header.totalAll = Sale.invInfo.totalAll;
                 header.onHold = Sale.invInfo.onHold;
 
-                // The line table is created before the loop, so the first insert has somewhere to
-                // go.
+                // The line, lot and serial tables are created before the loop, so the first
+                // inserts have somewhere to go.
                 Pending_item.CreateTables(Pending_item.dbpath());
+                Pending_serial.CreateTables(Pending_serial.dbpath());
+                Pending_lot.CreateTables(Pending_lot.dbpath());
                 ObservableCollection<Pending_item> pitems = new ObservableCollection<Pending_item>();
                 foreach (Model.Class.SaleItem item in items)
                 {
