@@ -59,14 +59,14 @@ namespace SalesAnywhere.Model.Functional
                 {
                     lock (syncer)
                     {
-                        // Errors from the delete are swallowed, so true means only that the
-                        // database could be opened, not that a row was removed.
+                        // A failed delete returns false; true does not mean that a row with the
+                        // key existed.
                         Db.Delete<T>(Key);
                     }
                 }
                 catch
                 {
-
+                    return false;
                 }
                 finally
                 {
@@ -91,7 +91,7 @@ namespace SalesAnywhere.Model.Functional
                 }
                 catch
                 {
-
+                    return false;
                 }
                 finally
                 {
