@@ -169,11 +169,16 @@ INSERT INTO ARLines VALUES
         }
 
         [Fact]
-        public void QuotationIsCopiedToANewOneOrDeleted()
+        public void DocumentIsCopiedToANewOneOrAQuotationDeleted()
         {
-            using (var app = WithDocuments(new AppDriver()).PointAtService().LoggedIn("ADMIN"))
+            using (var app = WithDocuments(new AppDriver()).PointAtService())
             {
-                app.Start();
+                // ORD0000801 holds the hammer on a second line too, and every line is committed
+                app.Query("UPDATE OELines SET QTYCOMMIT = QTY WHERE DocNo = 'ORD0000801'");
+                app.Query("INSERT INTO OELines (cmpName, DocNo, LineNo, DetailNo, ITEMNO, DESC, LOCATION, UOM, PUOM, QTY, QTYSHIPPED, UNITPRICE, DISCPER, DISCAMT, AMOUNT, " +
+                    "CONVFACTOR, PRICELIST, COMMENT, ITEMTYPE, KITTINGNO, TaxClass, QTYCOMMIT) VALUES ('SAMINC', 'ORD0000801', 3, 3, 'A1100', 'Hammer', 'WH1', 'EA', 'EA', 2, 0, 24.99, 0, 0, 49.98, 1, 'STD', '', 1, '', 1, 2)");
+                app.Query("UPDATE Users SET Permission = Permission || 'OEPOORD|' WHERE userId = 'ADMIN'");
+                app.LoggedIn("ADMIN").Start();
                 app.Do(OpenInquiry);
                 var screen = app.Do("tap Search_Button", "item Document_List QUO0001001", "toggle CopyCheckbox", "tap OK");
                 Assert.Contains("[0] A1-100 | Hammer | 10 EA | 19.99 / EA | 199.90 | 199.90", screen);
@@ -183,6 +188,10 @@ INSERT INTO ARLines VALUES
                 app.Do("tap Search_Button", "item Document_List QUO0001001", "toggle DeleteCheckbox", "tap OK", "answer OK");
                 Assert.Contains("ListView Document_List: 1 rows\n    [0] QUO0001002", app.Do("answer OK"));
                 Assert.Equal(0L, app.Query("SELECT COUNT(*) FROM OEDocs WHERE DocNo = 'QUO0001001'"));
+                // the copy of an order is a new order: none of its lines keeps the source's commitment
+                app.Do("pick completePicker Order", "tap Search_Button", "item Document_List ORD0000801", "toggle CopyCheckbox", "tap OK");
+                Assert.Contains("ORD0001002", app.Do("tap PostButton", "answer " + StringResources.prompt_confirm));
+                Assert.Equal(0.0, System.Convert.ToDouble(app.Query("SELECT SUM(QTYCOMMIT) FROM OELines WHERE DocNo = 'ORD0001002'")));
             }
         }
 

@@ -836,12 +836,12 @@ namespace SalesAnywhere.Model.Functional
                     item.discountAmt = "0";
                     if (!item.itemType.Equals("2"))
                     {
+                        item.originalquantityCommit = 0;
+                        item.originallocation = string.Empty;
+                        item.originalconvertFactor = 0;
+                        item.quantityCommit = 0;
                         if (!OEItemNoList.Contains(item.itemNo))
                         {
-                            item.originalquantityCommit = 0;
-                            item.originallocation = string.Empty;
-                            item.originalconvertFactor = 0;
-                            item.quantityCommit = 0;
                             OEItemNoList.Add(item.itemNo);
                         }
                     }
