@@ -192,9 +192,9 @@ namespace SalesAnywhere.Model.OfflineClass
         [OneToMany(CascadeOperations = CascadeOperation.All)]
         public ObservableCollection<Pending_item> Pending_item { get; set; }
         [OneToMany(CascadeOperations = CascadeOperation.All)]
-        public ObservableCollection<Pending_item> removedItems { get; set; }
+        public ObservableCollection<Pending_item_deleted> removedItems { get; set; }
         [OneToMany(CascadeOperations = CascadeOperation.All)]
-        public ObservableCollection<Pending_item> addedItems { get; set; }
+        public ObservableCollection<Pending_item_added> addedItems { get; set; }
         [OneToMany(CascadeOperations = CascadeOperation.All)]
         public List<Pending_PaymentInfo> payments { get; set; }
 
