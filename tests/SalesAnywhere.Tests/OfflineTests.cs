@@ -107,6 +107,12 @@ namespace SalesAnywhere.Tests
                 screen = app.Do("item Document_List QUO0001001", "toggle OrderCheckbox", "tap OK");
                 Assert.Contains("Label CustomerName_phone: \"Blue Lake Wholesale\"", screen);
                 Assert.Contains("[0] A1-100 | Hammer | 10 EA | 19.99 / EA | 199.90 | 199.90", screen);
+                // order headers downloaded without a column that the search returns: the search says so, for all users' documents and for one's own
+                Local(app, "SAMINC-ADMIN.db", "ALTER TABLE OffOEORDH DROP COLUMN PONUMBER");
+                const string missingColumn = "ArgumentOutOfRangeException' was thrown.\\nParameter name: name\\nActual value was PONUMBER.\" [OK]";
+                Assert.Contains(missingColumn, app.Do("toolbar up", "pick completePicker Order", "tap Search_Button"));
+                app.InApp(() => WS.OEALLUSER = false);
+                Assert.Contains(missingColumn, app.Do("answer OK", "tap Search_Button"));
             }
         }
 

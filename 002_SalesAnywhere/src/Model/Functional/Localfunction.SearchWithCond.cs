@@ -684,8 +684,9 @@ namespace SalesAnywhere.Model.Functional
                 }
                 conn.Close();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                throw;
             }
 
 
@@ -695,7 +696,7 @@ namespace SalesAnywhere.Model.Functional
 
         /// <summary>
         /// Lists the open shipments (trantp 1) or unpaid invoices (trantp 2) of one order as tax
-        /// and net total per document. Any other trantp, or any error, gives an empty list.
+        /// and net total per document. Any other trantp gives an empty list; errors are passed on.
         /// </summary>
         public async static Task<List<PostedInvoice>> SearchOrderRelatedDoc(string strOEOrderNo, int trantp,
             string cmpName, string strUser)
@@ -756,8 +757,9 @@ namespace SalesAnywhere.Model.Functional
                     conn.Close();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                throw;
             }
             return strResult;
         }

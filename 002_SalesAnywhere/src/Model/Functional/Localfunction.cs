@@ -577,8 +577,7 @@ namespace SalesAnywhere.Model.Functional
                 SqliteDataReader reader = cmd5.ExecuteReader();
 
                 // The result columns filled here (IDCUST, NAMECUST, AVGDAYSPAY) must be in
-                // ListOfRetColumn, or setting the row value throws and the whole search returns an
-                // empty or partial table.
+                // ListOfRetColumn, or setting the row value throws and the whole search fails.
                 if (strViewTableName == "ARCUS")
                 {
                     while (reader.Read())
@@ -742,7 +741,7 @@ namespace SalesAnywhere.Model.Functional
                 }
                 sqliteconn.Close();
             }
-            catch (Exception){}
+            catch (Exception){ throw; }
 
             return dt;
         }
